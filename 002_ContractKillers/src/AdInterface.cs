@@ -1,0 +1,10 @@
+internal class AdInterface
+{
+	/// <summary>
+	/// Always reports zero, so layouts reserve no banner space.
+	/// </summary>
+	public static int getAdBannerHeight()
+	{
+		return 0;
+	}
+}

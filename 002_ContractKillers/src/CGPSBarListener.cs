@@ -1,0 +1,7 @@
+public interface CGPSBarListener
+{
+	/// <summary>
+	/// Called with the bar item the player selected.
+	/// </summary>
+	void OnBarItemSelected(CGPSBar pBar);
+}

@@ -1,0 +1,9 @@
+using DorreVan;
+
+// This is a stub
+public class CNGSDirectFileUpload
+{
+    public CNGSDirectFileUpload()
+    {
+    }
+}

@@ -1,0 +1,25 @@
+using com.zenmetor.shared;
+
+class COffer
+{
+	public int offerType;
+	public int offerItemId;
+	public int offerCategoryId;	
+		
+	/// <summary>
+	/// Starts with no item selected; -1 marks an offer that points at no item.
+	/// </summary>
+	public COffer()
+	{
+		offerType = 0;
+		offerItemId = -1;
+		offerCategoryId = 0;
+	}
+}
+
+public class CHttpTransport_gServe : CHttpTransport
+{
+	public CHttpTransport_gServe()
+	{
+	}
+}

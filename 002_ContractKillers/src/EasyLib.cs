@@ -1,0 +1,960 @@
+// Token: 0x0200014E RID: 334
+public class EasyLib
+{
+	// Token: 0x02000176 RID: 374
+	public enum EDirType
+	{
+		// Token: 0x040015F6 RID: 5622
+		NOTHING,
+		// Token: 0x040015F7 RID: 5623
+		FORWARD,
+		// Token: 0x040015F8 RID: 5624
+		BACK
+	}
+
+	// Token: 0x02000677 RID: 1655
+	public enum EMethod
+	{
+		// Token: 0x04003938 RID: 14648
+		LINEAR,
+		// Token: 0x04003939 RID: 14649
+		IN_QUAD,
+		// Token: 0x0400393A RID: 14650
+		OUT_QUAD,
+		// Token: 0x0400393B RID: 14651
+		IN_OUT_QUAD,
+		// Token: 0x0400393C RID: 14652
+		OUT_IN_QUAD,
+		// Token: 0x0400393D RID: 14653
+		IN_CUBIC,
+		// Token: 0x0400393E RID: 14654
+		OUT_CUBIC,
+		// Token: 0x0400393F RID: 14655
+		IN_OUT_CUBIC,
+		// Token: 0x04003940 RID: 14656
+		OUT_IN_CUBIC,
+		// Token: 0x04003941 RID: 14657
+		IN_QUART,
+		// Token: 0x04003942 RID: 14658
+		OUT_QUART,
+		// Token: 0x04003943 RID: 14659
+		IN_OUT_QUART,
+		// Token: 0x04003944 RID: 14660
+		OUT_IN_QUART,
+		// Token: 0x04003945 RID: 14661
+		IN_QUINT,
+		// Token: 0x04003946 RID: 14662
+		OUT_QUINT,
+		// Token: 0x04003947 RID: 14663
+		IN_OUT_QUINT,
+		// Token: 0x04003948 RID: 14664
+		OUT_IN_QUINT,
+		// Token: 0x04003949 RID: 14665
+		IN_EXPO,
+		// Token: 0x0400394A RID: 14666
+		OUT_EXPO,
+		// Token: 0x0400394B RID: 14667
+		IN_OUT_EXPO,
+		// Token: 0x0400394C RID: 14668
+		OUT_IN_EXPO,
+		// Token: 0x0400394D RID: 14669
+		IN_CIRC,
+		// Token: 0x0400394E RID: 14670
+		OUT_CIRC,
+		// Token: 0x0400394F RID: 14671
+		IN_OUT_CIRC,
+		// Token: 0x04003950 RID: 14672
+		OUT_IN_CIRC,
+		// Token: 0x04003951 RID: 14673
+		IN_BACK,
+		// Token: 0x04003952 RID: 14674
+		OUT_BACK,
+		// Token: 0x04003953 RID: 14675
+		IN_OUT_BACK,
+		// Token: 0x04003954 RID: 14676
+		OUT_IN_BACK,
+		// Token: 0x04003955 RID: 14677
+		IN_BOUNCE,
+		// Token: 0x04003956 RID: 14678
+		OUT_BOUNCE,
+		// Token: 0x04003957 RID: 14679
+		IN_OUT_BOUNCE,
+		// Token: 0x04003958 RID: 14680
+		OUT_IN_BOUNCE
+	}
+
+	// Token: 0x04001593 RID: 5523
+	public static float Linear(float t, float b, float c, float d)
+	{
+		// All easing functions share one convention: t is elapsed time, b the start value, c the
+		// total change, d the duration. t <= 0 returns exactly b and t >= d returns exactly b + c,
+		// so time outside 0..d never overshoots. With d = 0 no division runs, because every t
+		// lands in one of those two guards.
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		// Worked example: b = 10, c = 20, d = 2, t = 0.5 gives 10 + 20 * 0.5 / 2 = 15.
+		return b + c * t / d;
+	}
+
+	// Token: 0x04001594 RID: 5524
+	public static float InQuad(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		t /= d;
+		return c * t * t + b;
+	}
+
+	// Token: 0x04001595 RID: 5525
+	public static float OutQuad(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		t /= d;
+		return -c * t * (t - 2f) + b;
+	}
+
+	// Token: 0x04001596 RID: 5526
+	public static float InOutQuad(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		// Dividing by d/2 rescales t to the range 0..2, so a value below 1 means the first half.
+		// Example: d = 2, t = 0.5 gives t = 0.5 and a result of b + c/2 * 0.25.
+		if ((t /= d / 2f) < 1f)
+		{
+			return c / 2f * t * t + b;
+		}
+		float num = -c / 2f;
+		// The assignment both shifts t down by 1 and copies it into num2. The (t - 2) term then
+		// uses the shifted t.
+		float num2 = t -= 1f;
+		return num * (num2 * (t - 2f) - 1f) + b;
+	}
+
+	// Token: 0x04001597 RID: 5527
+	public static float OutInQuad(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		// The Out/In variants run the Out curve with doubled time and half the change for the
+		// first half. The second half runs the In curve starting from the midpoint b + c/2.
+		// Example: d = 1, t = 0.75 calls InQuad(0.5, b + c/2, c/2, 1).
+		if (t < d / 2f)
+		{
+			return EasyLib.OutQuad(t * 2f, b, c / 2f, d);
+		}
+		return EasyLib.InQuad(t * 2f - d, b + c / 2f, c / 2f, d);
+	}
+
+	// Token: 0x04001598 RID: 5528
+	public static float InCubic(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		float num = c;
+		float num2 = t / d;
+		t = num2;
+		return num * num2 * t * t + b;
+	}
+
+	// Token: 0x04001599 RID: 5529
+	public static float OutCubic(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		float num = c;
+		float num2 = t / d - 1f;
+		t = num2;
+		return num * (num2 * t * t + 1f) + b;
+	}
+
+	// Token: 0x0400159A RID: 5530
+	public static float InOutCubic(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		if ((t /= d / 2f) < 1f)
+		{
+			return c / 2f * t * t * t + b;
+		}
+		float num = c / 2f;
+		float num2 = t - 2f;
+		t = num2;
+		return num * (num2 * t * t + 2f) + b;
+	}
+
+	// Token: 0x0400159B RID: 5531
+	public static float OutInCubic(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		if (t < d / 2f)
+		{
+			return EasyLib.OutCubic(t * 2f, b, c / 2f, d);
+		}
+		return EasyLib.InCubic(t * 2f - d, b + c / 2f, c / 2f, d);
+	}
+
+	// Token: 0x0400159C RID: 5532
+	public static float InQuart(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		float num = c;
+		float num2 = t / d;
+		t = num2;
+		return num * num2 * t * t * t + b;
+	}
+
+	// Token: 0x0400159D RID: 5533
+	public static float OutQuart(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		float num = -c;
+		float num2 = t / d - 1f;
+		t = num2;
+		return num * (num2 * t * t * t - 1f) + b;
+	}
+
+	// Token: 0x0400159E RID: 5534
+	public static float InOutQuart(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		if ((t /= d / 2f) < 1f)
+		{
+			return c / 2f * t * t * t * t + b;
+		}
+		float num = -c / 2f;
+		float num2 = t - 2f;
+		t = num2;
+		return num * (num2 * t * t * t - 2f) + b;
+	}
+
+	// Token: 0x0400159F RID: 5535
+	public static float OutInQuart(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		if (t < d / 2f)
+		{
+			return EasyLib.OutQuart(t * 2f, b, c / 2f, d);
+		}
+		return EasyLib.InQuart(t * 2f - d, b + c / 2f, c / 2f, d);
+	}
+
+	// Token: 0x040015A0 RID: 5536
+	public static float InQuint(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		float num = c;
+		float num2 = t / d;
+		t = num2;
+		return num * num2 * t * t * t * t + b;
+	}
+
+	// Token: 0x040015A1 RID: 5537
+	public static float OutQuint(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		float num = c;
+		float num2 = t / d - 1f;
+		t = num2;
+		return num * (num2 * t * t * t * t + 1f) + b;
+	}
+
+	// Token: 0x040015A2 RID: 5538
+	public static float InOutQuint(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		if ((t /= d / 2f) < 1f)
+		{
+			return c / 2f * t * t * t * t * t + b;
+		}
+		t -= 2f;
+		return c / 2f * (t * t * t * t * t + 2f) + b;
+	}
+
+	// Token: 0x040015A3 RID: 5539
+	public static float OutInQuint(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		if (t < d / 2f)
+		{
+			return EasyLib.OutQuint(t * 2f, b, c / 2f, d);
+		}
+		return EasyLib.InQuint(t * 2f - d, b + c / 2f, c / 2f, d);
+	}
+
+	// Token: 0x040015A4 RID: 5540
+	public static float InExpo(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		// Just after t = 0 this formula gives b + c * 2^-10, about b + 0.001c, not b. The t <= 0
+		// guard is what makes the start exact.
+		return c * MathLib.Pow(2f, 10f * (t / d - 1f)) + b;
+	}
+
+	// Token: 0x040015A5 RID: 5541
+	public static float OutExpo(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		// Just before t = d this gives b + c * (1 - 2^-10). The t >= d guard snaps the end to
+		// exactly b + c.
+		return c * (-MathLib.Pow(2f, -10f * t / d) + 1f) + b;
+	}
+
+	// Token: 0x040015A6 RID: 5542
+	public static float InOutExpo(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		if ((t /= d / 2f) < 1f)
+		{
+			return c / 2f * MathLib.Pow(2f, 10f * (t - 1f)) + b;
+		}
+		return c / 2f * (-MathLib.Pow(2f, -10f * (t -= 1f)) + 2f) + b;
+	}
+
+	// Token: 0x040015A7 RID: 5543
+	public static float OutInExpo(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		if (t < d / 2f)
+		{
+			return EasyLib.OutExpo(t * 2f, b, c / 2f, d);
+		}
+		return EasyLib.InExpo(t * 2f - d, b + c / 2f, c / 2f, d);
+	}
+
+	// Token: 0x040015A8 RID: 5544
+	public static float InCirc(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		float num = -c;
+		float num2 = 1f;
+		float num3 = t / d;
+		t = num3;
+		// The guards keep t/d strictly inside 0..1, so the square-root argument 1 - (t/d)^2 stays
+		// positive.
+		return num * (MathLib.Sqrt(num2 - num3 * t) - 1f) + b;
+	}
+
+	// Token: 0x040015A9 RID: 5545
+	public static float OutCirc(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		float num = c;
+		float num2 = 1f;
+		float num3 = t / d - 1f;
+		t = num3;
+		// Here (t/d - 1) lies in -1..0, so 1 - num3^2 stays in 0..1 and the square root is
+		// defined.
+		return num * MathLib.Sqrt(num2 - num3 * t) + b;
+	}
+
+	// Token: 0x040015AA RID: 5546
+	public static float InOutCirc(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		if ((t /= d / 2f) < 1f)
+		{
+			return -c / 2f * (MathLib.Sqrt(1f - t * t) - 1f) + b;
+		}
+		float num = c / 2f;
+		float num2 = 1f;
+		float num3 = t - 2f;
+		t = num3;
+		return num * (MathLib.Sqrt(num2 - num3 * t) + 1f) + b;
+	}
+
+	// Token: 0x040015AB RID: 5547
+	public static float OutInCirc(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		if (t < d / 2f)
+		{
+			return EasyLib.OutCirc(t * 2f, b, c / 2f, d);
+		}
+		return EasyLib.InCirc(t * 2f - d, b + c / 2f, c / 2f, d);
+	}
+
+	// Token: 0x040015AC RID: 5548
+	public static float InBack(float t, float b, float c, float d, float s = 1.70158f)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		float num = c;
+		float num2 = t / d;
+		t = num2;
+		// s controls the overshoot. With the default 1.70158 at t/d = 0.5, the factor is 0.25 *
+		// (2.70158 * 0.5 - 1.70158), about -0.088. The value briefly dips below b before rising to
+		// b + c.
+		return num * num2 * t * ((s + 1f) * t - s) + b;
+	}
+
+	// Token: 0x040015AD RID: 5549
+	public static float OutBack(float t, float b, float c, float d, float s = 1.70158f)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		float num = c;
+		float num2 = t / d - 1f;
+		t = num2;
+		return num * (num2 * t * ((s + 1f) * t + s) + 1f) + b;
+	}
+
+	// Token: 0x040015AE RID: 5550
+	public static float InOutBack(float t, float b, float c, float d, float s = 1.70158f)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		if ((t /= d / 2f) < 1f)
+		{
+			float num = c / 2f * t * t;
+			// The compound assignment also updates s itself, so the trailing "- s" uses the scaled
+			// value. With the default, s becomes about 2.595. Only one branch runs, so s is scaled
+			// once per call.
+			float num2 = (s *= 1.525f);
+			return num * ((num2 + 1f) * t - s) + b;
+		}
+		float num3 = c / 2f;
+		float num4 = t - 2f;
+		t = num4;
+		float num5 = num4 * t;
+		float num6 = (s *= 1.525f);
+		return num3 * (num5 * ((num6 + 1f) * t + s) + 2f) + b;
+	}
+
+	// Token: 0x040015AF RID: 5551
+	public static float OutInBack(float t, float b, float c, float d, float s = 1.70158f)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		if (t < d / 2f)
+		{
+			return EasyLib.OutBack(t * 2f, b, c / 2f, d, s);
+		}
+		return EasyLib.InBack(t * 2f - d, b + c / 2f, c / 2f, d, s);
+	}
+
+	// Token: 0x040015B0 RID: 5552
+	public static float InBounce(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		// The In bounce is the Out bounce mirrored in time and value. It evaluates OutBounce at d
+		// - t from a base of 0 and subtracts that from c.
+		return c - EasyLib.OutBounce(d - t, 0f, c, d) + b;
+	}
+
+	// Token: 0x040015B1 RID: 5553
+	public static float OutBounce(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		// The four arcs split t/d at 4/11, 8/11 and 10/11. 7.5625 * 0.3636^2 = 1, so the first arc
+		// reaches full height exactly at its boundary. The later arcs rise back to 1 at each
+		// boundary, with minimums of 0.75, 0.9375 and 0.984375.
+		if ((t /= d) < 0.36363637f)
+		{
+			return c * 7.5625f * t * t + b;
+		}
+		if (t < 0.72727275f)
+		{
+			float num = c;
+			float num2 = 7.5625f;
+			float num3 = t - 0.54545456f;
+			t = num3;
+			return num * (num2 * num3 * t + 0.75f) + b;
+		}
+		if (t < 0.90909094f)
+		{
+			float num4 = c;
+			float num5 = 7.5625f;
+			float num6 = t - 0.8181818f;
+			t = num6;
+			return num4 * (num5 * num6 * t + 0.9375f) + b;
+		}
+		float num7 = c;
+		float num8 = 7.5625f;
+		float num9 = t - 0.95454544f;
+		t = num9;
+		return num7 * (num8 * num9 * t + 0.984375f) + b;
+	}
+
+	// Token: 0x040015B2 RID: 5554
+	public static float InOutBounce(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		if (t < d / 2f)
+		{
+			// Both halves evaluate with base 0 and half their output, then add b. The second half
+			// also adds c * 0.5, so it starts where the first half ended.
+			return EasyLib.InBounce(t * 2f, 0f, c, d) * 0.5f + b;
+		}
+		return EasyLib.OutBounce(t * 2f - d, 0f, c, d) * 0.5f + c * 0.5f + b;
+	}
+
+	// Token: 0x040015B3 RID: 5555
+	public static float OutInBounce(float t, float b, float c, float d)
+	{
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		if (t < d / 2f)
+		{
+			return EasyLib.OutBounce(t * 2f, b, c / 2f, d);
+		}
+		return EasyLib.InBounce(t * 2f - d, b + c / 2f, c / 2f, d);
+	}
+
+	// Token: 0x040015B4 RID: 5556
+	public static float Run(EasyLib.EDirType dir, EasyLib.EMethod method, float t, float b, float c, float d, float s = 1.70158f)
+	{
+		// For BACK the change is negated, and b is moved to the old end value (b + c). Example: b
+		// = 10, c = 5 becomes b = 15, c = -5, so the animation runs from 15 back to 10.
+		bool flag = dir == EasyLib.EDirType.BACK;
+		if (flag)
+		{
+			c = -c;
+			b -= c;
+		}
+		// These guards run after the BACK adjustment, so the endpoints use the swapped start and
+		// end.
+		if (t <= 0f)
+		{
+			return b;
+		}
+		if (t >= d)
+		{
+			return b + c;
+		}
+		bool flag2 = false;
+		switch (method)
+		{
+		case EasyLib.EMethod.IN_QUAD:
+		case EasyLib.EMethod.OUT_QUAD:
+			flag2 = method == EasyLib.EMethod.IN_QUAD;
+			// Playing an In curve backwards traces an Out curve, so BACK swaps In and Out. flag2
+			// == flag picks Out when going FORWARD with an Out method or BACK with an In method.
+			// This keeps a reversed animation on the same path.
+			if (flag2 == flag)
+			{
+				return EasyLib.OutQuad(t, b, c, d);
+			}
+			return EasyLib.InQuad(t, b, c, d);
+		case EasyLib.EMethod.IN_OUT_QUAD:
+		case EasyLib.EMethod.OUT_IN_QUAD:
+			flag2 = method == EasyLib.EMethod.IN_OUT_QUAD;
+			if (flag2 == flag)
+			{
+				return EasyLib.OutInQuad(t, b, c, d);
+			}
+			return EasyLib.InOutQuad(t, b, c, d);
+		case EasyLib.EMethod.IN_CUBIC:
+		case EasyLib.EMethod.OUT_CUBIC:
+			flag2 = method == EasyLib.EMethod.IN_CUBIC;
+			if (flag2 == flag)
+			{
+				return EasyLib.OutCubic(t, b, c, d);
+			}
+			return EasyLib.InCubic(t, b, c, d);
+		case EasyLib.EMethod.IN_OUT_CUBIC:
+		case EasyLib.EMethod.OUT_IN_CUBIC:
+			flag2 = method == EasyLib.EMethod.IN_OUT_CUBIC;
+			if (flag2 == flag)
+			{
+				return EasyLib.OutInCubic(t, b, c, d);
+			}
+			return EasyLib.InOutCubic(t, b, c, d);
+		case EasyLib.EMethod.IN_QUART:
+		case EasyLib.EMethod.OUT_QUART:
+			flag2 = method == EasyLib.EMethod.IN_QUART;
+			if (flag2 == flag)
+			{
+				return EasyLib.OutQuart(t, b, c, d);
+			}
+			return EasyLib.InQuart(t, b, c, d);
+		case EasyLib.EMethod.IN_OUT_QUART:
+		case EasyLib.EMethod.OUT_IN_QUART:
+			flag2 = method == EasyLib.EMethod.IN_OUT_QUART;
+			if (flag2 == flag)
+			{
+				return EasyLib.OutInQuart(t, b, c, d);
+			}
+			return EasyLib.InOutQuart(t, b, c, d);
+		case EasyLib.EMethod.IN_QUINT:
+		case EasyLib.EMethod.OUT_QUINT:
+			flag2 = method == EasyLib.EMethod.IN_QUINT;
+			if (flag2 == flag)
+			{
+				return EasyLib.OutQuint(t, b, c, d);
+			}
+			return EasyLib.InQuint(t, b, c, d);
+		case EasyLib.EMethod.IN_OUT_QUINT:
+		case EasyLib.EMethod.OUT_IN_QUINT:
+			flag2 = method == EasyLib.EMethod.IN_OUT_QUINT;
+			if (flag2 == flag)
+			{
+				return EasyLib.OutInQuint(t, b, c, d);
+			}
+			return EasyLib.InOutQuint(t, b, c, d);
+		case EasyLib.EMethod.IN_EXPO:
+		case EasyLib.EMethod.OUT_EXPO:
+			flag2 = method == EasyLib.EMethod.IN_EXPO;
+			if (flag2 == flag)
+			{
+				return EasyLib.OutExpo(t, b, c, d);
+			}
+			return EasyLib.InExpo(t, b, c, d);
+		case EasyLib.EMethod.IN_OUT_EXPO:
+		case EasyLib.EMethod.OUT_IN_EXPO:
+			flag2 = method == EasyLib.EMethod.IN_OUT_EXPO;
+			if (flag2 == flag)
+			{
+				return EasyLib.OutInExpo(t, b, c, d);
+			}
+			return EasyLib.InOutExpo(t, b, c, d);
+		case EasyLib.EMethod.IN_CIRC:
+		case EasyLib.EMethod.OUT_CIRC:
+			flag2 = method == EasyLib.EMethod.IN_CIRC;
+			if (flag2 == flag)
+			{
+				return EasyLib.OutCirc(t, b, c, d);
+			}
+			return EasyLib.InCirc(t, b, c, d);
+		case EasyLib.EMethod.IN_OUT_CIRC:
+		case EasyLib.EMethod.OUT_IN_CIRC:
+			flag2 = method == EasyLib.EMethod.IN_OUT_CIRC;
+			if (flag2 == flag)
+			{
+				return EasyLib.OutInCirc(t, b, c, d);
+			}
+			return EasyLib.InOutCirc(t, b, c, d);
+		case EasyLib.EMethod.IN_BACK:
+		case EasyLib.EMethod.OUT_BACK:
+			flag2 = method == EasyLib.EMethod.IN_BACK;
+			if (flag2 == flag)
+			{
+				return EasyLib.OutBack(t, b, c, d, s);
+			}
+			return EasyLib.InBack(t, b, c, d, s);
+		case EasyLib.EMethod.IN_OUT_BACK:
+		case EasyLib.EMethod.OUT_IN_BACK:
+			flag2 = method == EasyLib.EMethod.IN_OUT_BACK;
+			if (flag2 == flag)
+			{
+				return EasyLib.OutInBack(t, b, c, d, s);
+			}
+			return EasyLib.InOutBack(t, b, c, d, s);
+		case EasyLib.EMethod.IN_BOUNCE:
+		case EasyLib.EMethod.OUT_BOUNCE:
+			flag2 = method == EasyLib.EMethod.IN_BOUNCE;
+			if (flag2 == flag)
+			{
+				return EasyLib.OutBounce(t, b, c, d);
+			}
+			return EasyLib.InBounce(t, b, c, d);
+		case EasyLib.EMethod.IN_OUT_BOUNCE:
+		case EasyLib.EMethod.OUT_IN_BOUNCE:
+			flag2 = method == EasyLib.EMethod.IN_OUT_BOUNCE;
+			if (flag2 == flag)
+			{
+				return EasyLib.OutInBounce(t, b, c, d);
+			}
+			return EasyLib.InOutBounce(t, b, c, d);
+		}
+		// LINEAR and any value not listed above fall through to the linear formula.
+		return b + c * t / d;
+	}
+
+	// Token: 0x040015B5 RID: 5557
+	public static EasyLib.EMethod ReverseMethod(EasyLib.EMethod method)
+	{
+		// The pairs are symmetric, so reversing twice returns the original method. LINEAR and
+		// unknown values come back unchanged.
+		switch (method)
+		{
+		case EasyLib.EMethod.LINEAR:
+			return EasyLib.EMethod.LINEAR;
+		case EasyLib.EMethod.IN_QUAD:
+			return EasyLib.EMethod.OUT_QUAD;
+		case EasyLib.EMethod.OUT_QUAD:
+			return EasyLib.EMethod.IN_QUAD;
+		case EasyLib.EMethod.IN_OUT_QUAD:
+			return EasyLib.EMethod.OUT_IN_QUAD;
+		case EasyLib.EMethod.OUT_IN_QUAD:
+			return EasyLib.EMethod.IN_OUT_QUAD;
+		case EasyLib.EMethod.IN_CUBIC:
+			return EasyLib.EMethod.OUT_CUBIC;
+		case EasyLib.EMethod.OUT_CUBIC:
+			return EasyLib.EMethod.IN_CUBIC;
+		case EasyLib.EMethod.IN_OUT_CUBIC:
+			return EasyLib.EMethod.OUT_IN_CUBIC;
+		case EasyLib.EMethod.OUT_IN_CUBIC:
+			return EasyLib.EMethod.IN_OUT_CUBIC;
+		case EasyLib.EMethod.IN_QUART:
+			return EasyLib.EMethod.OUT_QUART;
+		case EasyLib.EMethod.OUT_QUART:
+			return EasyLib.EMethod.IN_QUART;
+		case EasyLib.EMethod.IN_OUT_QUART:
+			return EasyLib.EMethod.OUT_IN_QUART;
+		case EasyLib.EMethod.OUT_IN_QUART:
+			return EasyLib.EMethod.IN_OUT_QUART;
+		case EasyLib.EMethod.IN_QUINT:
+			return EasyLib.EMethod.OUT_QUINT;
+		case EasyLib.EMethod.OUT_QUINT:
+			return EasyLib.EMethod.IN_QUINT;
+		case EasyLib.EMethod.IN_OUT_QUINT:
+			return EasyLib.EMethod.OUT_IN_QUINT;
+		case EasyLib.EMethod.OUT_IN_QUINT:
+			return EasyLib.EMethod.IN_OUT_QUINT;
+		case EasyLib.EMethod.IN_EXPO:
+			return EasyLib.EMethod.OUT_EXPO;
+		case EasyLib.EMethod.OUT_EXPO:
+			return EasyLib.EMethod.IN_EXPO;
+		case EasyLib.EMethod.IN_OUT_EXPO:
+			return EasyLib.EMethod.OUT_IN_EXPO;
+		case EasyLib.EMethod.OUT_IN_EXPO:
+			return EasyLib.EMethod.IN_OUT_EXPO;
+		case EasyLib.EMethod.IN_CIRC:
+			return EasyLib.EMethod.OUT_CIRC;
+		case EasyLib.EMethod.OUT_CIRC:
+			return EasyLib.EMethod.IN_CIRC;
+		case EasyLib.EMethod.IN_OUT_CIRC:
+			return EasyLib.EMethod.OUT_IN_CIRC;
+		case EasyLib.EMethod.OUT_IN_CIRC:
+			return EasyLib.EMethod.IN_OUT_CIRC;
+		case EasyLib.EMethod.IN_BACK:
+			return EasyLib.EMethod.OUT_BACK;
+		case EasyLib.EMethod.OUT_BACK:
+			return EasyLib.EMethod.IN_BACK;
+		case EasyLib.EMethod.IN_OUT_BACK:
+			return EasyLib.EMethod.OUT_IN_BACK;
+		case EasyLib.EMethod.OUT_IN_BACK:
+			return EasyLib.EMethod.IN_OUT_BACK;
+		case EasyLib.EMethod.IN_BOUNCE:
+			return EasyLib.EMethod.OUT_BOUNCE;
+		case EasyLib.EMethod.OUT_BOUNCE:
+			return EasyLib.EMethod.IN_BOUNCE;
+		case EasyLib.EMethod.IN_OUT_BOUNCE:
+			return EasyLib.EMethod.OUT_IN_BOUNCE;
+		case EasyLib.EMethod.OUT_IN_BOUNCE:
+			return EasyLib.EMethod.IN_OUT_BOUNCE;
+		default:
+			return method;
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using com.zenmetor.shared;
+/// <summary>
+/// Holds no state and does nothing; the constructor is empty.
+/// </summary>
+class IAPInterface
+{
+    public IAPInterface()
+    {
+
+    }
+	
+}

@@ -1,0 +1,14 @@
+using System.Windows;
+using Microsoft.Phone.Tasks;
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Net.NetworkInformation;
+using Microsoft.Phone.Info;
+using DLCFramework;
+
+/// <summary>
+/// Holds no members; the imports are its only content.
+/// </summary>
+class PurchaseHandler
+{
+
+}

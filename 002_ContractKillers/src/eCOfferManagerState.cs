@@ -1,0 +1,14 @@
+/// <summary>
+/// UNINITIALIZED is 0, so a zeroed manager state reads as uninitialized.
+/// </summary>
+public enum eCOfferManagerState
+{
+	GOFFER_UNINITIALIZED,
+	GOFFER_GET_OFFERS_FOR_GAME,
+	GOFFER_GET_OFFER_DETAILS,
+	GOFFER_INITIALIZED,
+	GOFFER_EXECUTING,
+	GOFFER_SET_SELECTED_OFFER,
+	GOFFER_SET_PURCHASED_OFFER,
+	GOFFER_GET_INCENTIVE
+};
