@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 
 using com.zenmetor.shared;
-using com.zenmetor.app;
-using com.zenmetor.apps.contractkillers;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,10 +1,8 @@
 using com.zenmetor.shared;
-using com.galrolio.taptaptap2;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
-using shared;
 using Microsoft.Xna.Framework.Input.Touch;
 
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using com.zenmetor.minigameslib;
 
 /// <summary>
 /// Base of the attack state machine. Subclasses pick the next state; the base plays the matching

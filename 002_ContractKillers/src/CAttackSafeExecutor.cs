@@ -1,4 +1,3 @@
-using com.zenmetor.minigameslib;
 
 
 /// <summary>

@@ -1,4 +1,3 @@
-using com.zenmetor.minigameslib;
 
 /// <summary>
 /// Cycle: IDLE, SHOT, RELOAD, IDLE (timed 2000 ms). The unit never takes cover, so HIDE and UNHIDE

@@ -1,10 +1,6 @@
 using System.Windows;
-using BaseHunter;
 
-using com.zenmetor.platform;
-using com.zenmetor.platform.mme;
 using com.zenmetor.shared;
-using res;
 
 
 public class CBeforeHuntDialog : CDialogWindow

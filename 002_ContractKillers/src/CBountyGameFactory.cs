@@ -1,4 +1,3 @@
-using com.zenmetor.platform;
 using com.zenmetor.shared;
 
 

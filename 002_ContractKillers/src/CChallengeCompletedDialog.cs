@@ -1,8 +1,6 @@
 using DorreVan;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using ContractKillers.Database;
-using ContractKillers.GameScreens;
 
 /// <summary>
 /// Dialog shown when a co-op challenge is completed, with a faded shop background and a completion

@@ -1,28 +1,13 @@
 using System.Linq;
 
-using BaseHunter;
 
-using com.zenmetor.cloud;
-using com.zenmetor.cloud.notifications;
 
-using com.zenmetor.platform;
-using com.zenmetor.platform.mme;
-using com.zenmetor.platform.singularity;
-using com.zenmetor.platform.socialmanager;
-using com.zenmetor.platform.usermanager;
-using com.zenmetor.platform.zg2;
 
-using com.zenmetor.rpc;
 using com.zenmetor.shared;
-using com.zenmetor.shared.errors;
 
-using com.zenmetor.DorreVan;
 
 using Microsoft.Phone.Controls;
-using SwerveClient;
 
-using com.zenmetor.cloudvc;
-using com.zenmetor.cloudvc.umb;
 using FlurryWP7SDK;
 
 using System.Xml.Serialization;
@@ -33,7 +18,6 @@ using Microsoft.Devices;
 
 using Microsoft.Xna.Framework.Media;
 
-using res;
 using Microsoft.Xna.Framework;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using com.zenmetor.CKCommon;
 
 /// <summary>
 /// Lifetime and per-mission challenge counters. Mission-scoped flags are armed by

@@ -1,10 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
-using Swerve.Graphics;
-using Swerve.Utilities;
-using EnumeratorTable;
-using com.FireFly;
 using com.zenmetor.shared;
 using DorreVan;
 

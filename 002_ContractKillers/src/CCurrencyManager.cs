@@ -1,5 +1,4 @@
 using com.zenmetor.shared;
-using com.zenmetor.utils;
 
 /// <summary>
 /// Holds the currencies loaded from the config list, with a currency's position in the list used as

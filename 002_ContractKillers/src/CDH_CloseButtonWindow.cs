@@ -1,5 +1,4 @@
 using com.zenmetor.shared;
-using dorvivan;
 
 public class CDH_CloseButtonWindow : ButtonWindow
 {

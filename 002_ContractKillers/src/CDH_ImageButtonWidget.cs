@@ -1,8 +1,5 @@
-using com.zenmetor.gl;
-using com.zenmetor.gl.angel;
 using com.zenmetor.shared;
 using com.zenmetor.m3g;
-using com.ixtarex.android.ANMP.TordenixDAHM;
 
 
 /// <summary>

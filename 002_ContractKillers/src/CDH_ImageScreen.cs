@@ -1,5 +1,4 @@
 using com.zenmetor.shared;
-using com.zenmetor.shared.Debuggable;
 
 /**
  * A simple utility screen that shows an image and fills the window.  It will close after a certain amount of time.

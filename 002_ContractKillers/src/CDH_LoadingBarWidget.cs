@@ -1,5 +1,4 @@
 using com.zenmetor.shared;
-using com.zenmetor.utils;
 
 public class CDH_LoadingBarWidget : Window
 {

@@ -1,5 +1,4 @@
 using System;
-using com.zenmetor.lang;
 
 public class CDH_RadioButtonWidget : Window
 {

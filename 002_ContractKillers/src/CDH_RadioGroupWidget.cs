@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using com.zenmetor.shared;
-using com.zenmetor.shared.render;
 
 /// <summary>
 /// Keeps exactly one child button checked, matching m_value.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using com.zenmetor.shared;
-using com.zenmetor.shared.render;
 /// <summary>
 /// Horizontal strip of option cells that slides so one option fills the widget; arrows or a swipe
 /// change the selection with an eased animation.

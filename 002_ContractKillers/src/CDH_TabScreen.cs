@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 
 using com.zenmetor.shared;
-using com.zenmetor.UIToolkit;
-using com.zenmetor.utility;
-using com.zenmetor.platform;
 
 /**
  * A screen with tab buttons drawn in its title bar.

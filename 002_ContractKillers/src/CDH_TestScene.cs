@@ -1,7 +1,5 @@
-using com.zenmetor.gl;
 using com.zenmetor.shared;
 using com.zenmetor.m3g;
-using com.ixtarex.android.ANMP.TordenixDAHM;
 
 
 public class CDH_TestScene : Window

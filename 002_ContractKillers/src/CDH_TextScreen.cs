@@ -1,4 +1,3 @@
-using com.zenmetor.graphics;
 using com.zenmetor.shared;
 
 public class CDH_TextScreen : CDH_BaseScreen

@@ -1,13 +1,8 @@
 using System;
 using System.Text;
 
-using com.zenmetor.gluiframework;
-using com.zenmetor.jrive;
-using com.zenmetor.jrive.audio;
-using com.zenmetor.jrive.lib;
 using com.zenmetor.shared;
 
-using ContentLib;
 
 // Базовый класс для всех диалогов
 public class CDialogWindow : Window

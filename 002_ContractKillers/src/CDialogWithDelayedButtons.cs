@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using DorreVan;
-using ContractKillers.Core;
 
 /// <summary>
 /// Text dialog whose buttons stay hidden and unclickable until delayMS milliseconds have passed.

@@ -1,5 +1,4 @@
 using com.zenmetor.shared;
-using com.zenmetor.kinggdk;
 
 /// <summary>
 /// Shows the reputation bar for each faction and an overall rating bar with a title looked up from

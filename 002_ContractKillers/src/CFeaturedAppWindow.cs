@@ -1,5 +1,3 @@
-using Zenmetor.Plugins.AScoreLib;
-using com.zenmetor.game_contracts.win;
 using com.zenmetor.shared;
 using KlugeSoft.Json;
 

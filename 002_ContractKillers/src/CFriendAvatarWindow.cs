@@ -1,29 +1,11 @@
-using BaseHunter;
 
-using com.zenmetor.cloud;
-using com.zenmetor.cloud.notifications;
-using com.zenmetor.cloudvc;
-using com.zenmetor.cloudvc.umb;
-using com.zenmetor.platform;
-using com.zenmetor.platform.mme;
-using com.zenmetor.platform.singularity;
-using com.zenmetor.platform.socialmanager;
-using com.zenmetor.platform.usermanager;
-using com.zenmetor.platform.zg2;
-using com.zenmetor.rpc;
 using com.zenmetor.shared;
-using com.zenmetor.shared.errors;
-using com.zenmetor.videochat;
 
-using com.zenmetor.DorreVan;
 using System.Xml.Serialization;
 
 using Microsoft.Phone.Controls;
-using SwerveClient;
 using Microsoft.Devices;
-using res;
 
-using AdFlurryPlugin;
 
 
 #if ANDROID

@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
-using com.zenmetor.engines.SwerveClient;
 
-using com.zenmetor.game.swerve;
 
 using com.zenmetor.shared;
-using com.zenmetor.kinggdk;
 
 /// <summary>
 /// Data for one friend entry. A null avatarImage falls back to the default avatar when a button is

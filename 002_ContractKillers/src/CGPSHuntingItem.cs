@@ -1,5 +1,4 @@
 using System;
-using CSharpJavaTranslator;
 using com.zenmetor.shared;
 
 public abstract class CGPSHuntingItem

@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using com.zenmetor.events;
 using com.zenmetor.shared;
 
 public class CGPSMapScreen : Window {

@@ -1,9 +1,6 @@
 using DorreVan;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using ContractKillers.Core;
-using ContractKillers.Database;
-using ContractKillers.GameScreens;
 
 /// <summary>
 /// Server selection dialog whose button positions are computed here rather than fixed by the base

@@ -1,9 +1,6 @@
 using System;
-using com.zenmetor.gl;
-using com.zenmetor.gl.angel;
 using com.zenmetor.m3g;
 using com.zenmetor.shared;
-using com.ixtarex.android.ANMP.TordenixDAHM;
 
 /// <summary>
 /// Hosts the loading, play and pause windows as a stack of states and moves between them on child

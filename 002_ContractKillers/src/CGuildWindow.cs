@@ -1,7 +1,5 @@
 using System;
 
-using Zenmetor.Plugins.AStoreBilling;
-using com.zenmetor.game_contracts.win;
 using com.zenmetor.shared;
 using KlugeSoft.Json;
 

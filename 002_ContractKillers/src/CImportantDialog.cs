@@ -4,11 +4,8 @@ using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 
-using com.galrolio.taptaptap2;
 using com.zenmetor.shared;
-using shared;
 using System.Xml.Serialization;
-using CK2;
 
 
 

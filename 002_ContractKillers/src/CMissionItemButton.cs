@@ -1,9 +1,5 @@
-using com.zenmetor.gluiframework;
-using com.zenmetor.jrive;
 using com.zenmetor.shared;
-using com.zenmetor.jrive.lib;
 
-using ContentLib;
 
 /// <summary>
 /// Button for one mission item; it frees the icon resource recorded in iconImageId when disposed.

@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using System.Security.Cryptography;
 using com.zenmetor.shared;
-using ContractKillers.Swerve;
 
 /// <summary>
 /// Notify functor bound to a local user that passes itself to an optional handler when the

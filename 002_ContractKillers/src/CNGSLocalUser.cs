@@ -1,6 +1,5 @@
 using System;
 using com.zenmetor.shared;
-using SwerveClient;
 
 public class CNGSLocalUser : CNGSUser
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Media.Animation;
 using com.zenmetor.shared;
-using com.zenmetor.cng;
 
 public class CNGSLoginStep_SocialNetwork : CNGSLoginStep
 {

@@ -1,6 +1,5 @@
 using System;
 using com.zenmetor.shared;
-using com.zenmetor.NGS;
 
 /// <summary>
 /// Remote users are held in a list plus hash indexes by client ID and by each of 7 social-network

@@ -3,7 +3,6 @@ using com.zenmetor.shared;
 using System.IO;
 using System.Security.Cryptography;
 using System.Linq;
-using ContractKillers.Swerve;
 
 /// <summary>
 /// Server-request functor for the bonus check; passes the response and itself to the handler.

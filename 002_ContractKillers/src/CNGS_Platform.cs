@@ -5,9 +5,6 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 
 using com.zenmetor.shared;
-using com.zenmetor.reflected;
-using com.zenmetor.IO;
-using com.zenmetor.ModelLoader;
 using Microsoft.Phone.Marketplace;
 using System.Windows.Resources;
 using Microsoft.Phone.Info;

@@ -1,5 +1,4 @@
 using System;
-using com.zenmetor.platform;
 using com.zenmetor.shared;
 
 

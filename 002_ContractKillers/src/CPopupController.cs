@@ -1,4 +1,3 @@
-using CSharpJavaTranslator;
 using com.zenmetor.shared;
 
 public class CPopupController : WindowTransparent

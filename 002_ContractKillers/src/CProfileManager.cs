@@ -1,6 +1,5 @@
 using System;
 using com.zenmetor.shared;
-using CKObjects;
 using DorreVan;
 
 public class CProfileManager : CNGSServerObject

@@ -1,4 +1,3 @@
-using com.zenmetor.games.DorreVan;
 using com.zenmetor.shared;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using com.zenmetor.game_contracts.win;
 using com.zenmetor.shared;
 
 

@@ -1,7 +1,5 @@
 using System;
-using com.zenmetor.sppartanams;
 using com.zenmetor.shared;
-using com.zenmetor.supernova;
 
 /// <summary>
 /// The shop screen builds five tabs: bank, weapons, energy, ammo and other. Both filter fields are

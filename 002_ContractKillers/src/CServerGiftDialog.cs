@@ -1,9 +1,6 @@
 using DorreVan;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using ContractKillers.Core;
-using ContractKillers.Database;
-using ContractKillers.GameScreens;
 
 /// <summary>
 /// Dialog that grants one server award message to the player when either button is pressed, then

@@ -1,8 +1,6 @@
 using DorreVan;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using ContractKillers.Core;
-using ContractKillers.Database;
 
 /// <summary>
 /// Gift notice that pauses game time while it is open.

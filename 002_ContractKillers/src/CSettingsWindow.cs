@@ -1,7 +1,6 @@
 using System;
 
 using com.zenmetor.shared;
-using com.zenmetor.kinggdk;
 
 /// <summary>
 /// Pause and settings overlay. Starts on the pause menu when opened from gameplay, otherwise

@@ -1,5 +1,4 @@
 using com.zenmetor.shared;
-using com.zenmetor.ck_lib_wp;
 
 public class CShopButtonWeapon : CShopItemButton
 {

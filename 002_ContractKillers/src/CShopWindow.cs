@@ -1,20 +1,12 @@
-using BaseHunter;
 
-using com.zenmetor.platform;
-using com.zenmetor.platform.mme;
-using com.zenmetor.platform.zg2;
 
 using com.zenmetor.shared;
-using com.zenmetor.shared.errors;
 
-using com.zenmetor.DorreVan;
 
 using System.Xml.Serialization;
 
 using Microsoft.Phone.Controls;
-using SwerveClient;
 
-using res;
 using Microsoft.Xna.Framework.Media;
 
 #if ANDROID

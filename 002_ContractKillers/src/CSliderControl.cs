@@ -1,5 +1,3 @@
-using com.zenmetor.gl;
-using com.zenmetor.gl.angel;
 using com.zenmetor.shared;
 using com.zenmetor.m3g;
 

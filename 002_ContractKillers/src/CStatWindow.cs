@@ -5,12 +5,9 @@ using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 
-using com.galrolio.taptaptap2;
 using com.zenmetor.shared;
-using shared;
 using System.Xml.Serialization;
 using System.IO;
-using CK2;
 
 
 /// <summary>

@@ -1,10 +1,5 @@
-using com.zenmetor.gluiframework;
-using com.zenmetor.jrive;
-using com.zenmetor.jrive.audio;
-using com.zenmetor.jrive.lib;
 using com.zenmetor.shared;
 
-using ContentLib;
 
 /// <summary>
 /// Dialog with no picture whose message is centred. It places its buttons itself because it turns

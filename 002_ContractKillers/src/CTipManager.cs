@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using com.zenmetor.shared;
-using com.zenmetor.CKCommon;
 using DorreVan;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using com.d_project.xml;
 using com.zenmetor.m3g;
 
 public class CUnit

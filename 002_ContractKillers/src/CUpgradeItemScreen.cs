@@ -1,5 +1,4 @@
 using com.zenmetor.shared;
-using com.zenmetor.utils;
 
 /// <summary>
 /// Upgrade screen for the weapon in one slot. Purchases are spent against tempMoney/tempCredits and

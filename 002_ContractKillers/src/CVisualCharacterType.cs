@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using com.zenmetor.swervegameframework.wphonegl;
 using Microsoft.Xna.Framework;
 
 using M3G = com.zenmetor.m3g;

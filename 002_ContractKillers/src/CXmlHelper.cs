@@ -3,7 +3,6 @@ using System.Linq;
 using System.IO;
 using System.Xml.Serialization;
 using com.zenmetor.shared;
-using ZenmetorMobile;
 
 public class CXmlHelper
 {

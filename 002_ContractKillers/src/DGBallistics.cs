@@ -1,5 +1,4 @@
 using com.zenmetor.m3g;
-using com.zenmetor.platform;
 using com.zenmetor.shared;
 
 /// <summary>

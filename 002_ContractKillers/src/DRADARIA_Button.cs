@@ -1,12 +1,7 @@
 using System;
 
-using com.zenmetor.gluiframework;
-using com.zenmetor.jrive;
-using com.zenmetor.jrive.audio;
-using com.zenmetor.jrive.lib;
 using com.zenmetor.shared;
 
-using ContentLib;
 
 /// <summary>
 /// Touch button that plays a click sound on press and tunnels its command with up to three

@@ -1,5 +1,4 @@
 using com.zenmetor.shared;
-using BaseHunter;
 
 /// <summary>
 /// Enemy archetype read from config, with links to visual, nationality and weapon types resolved by

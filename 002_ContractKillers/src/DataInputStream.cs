@@ -1,6 +1,5 @@
 using System;
 using com.zenmetor.shared;
-using com.zenmetor.binary_content;
 
 public class DataInputStream : CArrayInputStream
 {

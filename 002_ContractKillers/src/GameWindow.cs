@@ -1,21 +1,10 @@
 using System;
 using System.Linq;
-using com.zenmetor.M.button;
-using com.zenmetor.game;
 using com.zenmetor.m3g;
 using com.zenmetor.shared;
-using com.zenmetor.utils;
 using D = com.zenmetor.shared.Debug;
 using W = com.zenmetor.shared.CWindow;
-using com.zenmetor.M.button.algorithm;
-using com.zenmetor.M.button.resolution;
-using com.zenmetor.M.text;
-using com.zenmetor.M.utils;
-using com.zenmetor.M.service;
 using Microsoft.Xna.Framework.GamerServices;
-using com.zenmetor.media;
-using Bank;
-using Window = com.gardetix.ck.Window;
 using dg = System.Diagnostics;
 
 /// <summary>

@@ -10,7 +10,6 @@ using Microsoft.Phone.Marketplace;
 using com.zenmetor.shared;
 
 using DLCFramework;
-using DLCFramework.IsoStorageHelpers;
 
 
 public class MyOffer

@@ -1,4 +1,3 @@
-using CKUtils;
 using com.zenmetor.m3g;
 using com.zenmetor;
 

@@ -1,6 +1,5 @@
 using System.Windows.Media.Animation;
 using com.zenmetor.shared;
-using com.zenmetor.cng;
 
 //////////////////////////////////////////////////////////////////////////
 //  Class: ProfileManagerFunctor

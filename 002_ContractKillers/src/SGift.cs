@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using com.zenmetor.shared;
-using com.zenmetor.ixnevik;
 
 /// <summary>
 /// A gift item by id, with a flag to keep it hidden and the manager that owns it.

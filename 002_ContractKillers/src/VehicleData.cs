@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using com.zenmetor.swervegameframework.wphonegl;
 using Microsoft.Xna.Framework;
 
 //

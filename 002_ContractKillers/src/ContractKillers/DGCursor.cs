@@ -1,9 +1,5 @@
-using com.zenmetor.games.contracts;
 using com.zenmetor.m3g;
-using com.zenmetor.m3g.nokia;
 using com.zenmetor.shared;
-using com.zenmetor.games.contracts.dynamics;
-using com.zenmetor.players.soldier;
 
 namespace ContractKillers
 {

@@ -1,6 +1,5 @@
 using System;
 using com.zenmetor.m3g;
-using com.zenmetor.m3g.nokia;
 namespace ContractKillers
 {
 	public class DGWorld

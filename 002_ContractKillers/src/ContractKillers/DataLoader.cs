@@ -14,7 +14,6 @@ using Microsoft.Xna.Framework.Media;
 using System.Windows.Resources;
 using Microsoft.Xna.Framework.Audio;
 using DorreVan;
-using com.zenmetor.binary_content;
 using System.Text;
 using System.Windows.Markup;
 

@@ -7,12 +7,10 @@ using Microsoft.Phone.Controls;
 using Microsoft.Phone.Marketplace;
 using Microsoft.Xna.Framework;
 using System.IO.IsolatedStorage;
-using XNAConnectLib;
 using Microsoft.Xna.Framework.Input.Touch;
 using com.zenmetor.shared;
 using Microsoft.Phone.Net.NetworkInformation;
 using System.Xml.Serialization;
-using CKUtils;
 
 namespace DLCFramework
 {

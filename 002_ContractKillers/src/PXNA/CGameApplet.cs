@@ -12,8 +12,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
 using com.zenmetor.shared;
-using com.zenmetor.platform;
-using com.zenmetor.phone.wp7;
 using DLCFramework;
 using Microsoft.Phone.Shell;
 using Microsoft.Phone.Tasks;

@@ -1,6 +1,4 @@
 namespace com.zenmetor.ngs {
-	using ZENMETOR.Core;
-	using ZENMETOR.Core.NetSocial;
 
 	/// <summary>
 	/// Base for the social-network back ends. Most members are empty virtual hooks or return empty
