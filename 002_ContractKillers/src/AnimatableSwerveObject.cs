@@ -47,8 +47,8 @@ public class AnimatableSwerveObject : AnimatableObject
         channelTotalWeight = new int[totalChannelsCount];
         channelUsed = new bool[totalChannelsCount];
         channelType = new byte[totalChannelsCount];
-        typedChannelStartIndex = new int[(int) ChannelType.CHANNEL_COUNT];
-        typedChannelValues = new object[(int) ChannelType.CHANNEL_COUNT][];
+        typedChannelStartIndex = new int[(int) ChannelType.CHANNEL_TYPES_COUNT];
+        typedChannelValues = new object[(int) ChannelType.CHANNEL_TYPES_COUNT][];
 
         for (int i = 0; i < totalChannelsCount; ++i)
         {
@@ -58,7 +58,7 @@ public class AnimatableSwerveObject : AnimatableObject
             channelType[i] = 0;
         }
 
-        for (int i = 0; i < (int) ChannelType.CHANNEL_COUNT; ++i)
+        for (int i = 0; i < (int) ChannelType.CHANNEL_TYPES_COUNT; ++i)
         {
             typedChannelStartIndex[i] = 0;
             typedChannelValues[i] = null;
@@ -296,7 +296,7 @@ public class AnimatableSwerveObject : AnimatableObject
     //---------------------------------------------------------------------------------------------------
     override public void Dispose()
     {
-        for (int i = 0; i < (int) ChannelType.CHANNEL_COUNT; i++)
+        for (int i = 0; i < (int) ChannelType.CHANNEL_TYPES_COUNT; i++)
         {
             AnimatableObject.ChannelType t = (AnimatableObject.ChannelType) i;
             if (t == AnimatableObject.ChannelType.CHANNEL_TYPE_ROTATION)

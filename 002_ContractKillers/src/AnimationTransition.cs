@@ -311,10 +311,10 @@ public class AnimationTransition : AnimationListener
         {
             switch ((AnimationListener.EventAnimation)_event.m_id)
             {
-                case EventAnimation.EVENT_ANIMATION_SEEK_TO_START:
+                case EventAnimation.EVENT_ANIMATION_STARTED:
                     isExpectedEvent = true;
                     break;
-                case EventAnimation.EVENT_ANIMATION_SEEK_TO_FINISH:
+                case EventAnimation.EVENT_ANIMATION_FINISHED:
                     isExpectedEvent = true;
                     break;
             }

@@ -184,7 +184,7 @@ public class ButtonWindow : Window
                     {
                         BeginBlend(ref g, m_backgroundOpacity);
                         // Uses the normal image when no valid pressed image is set.
-                        DrawImage(ref g, ((m_imgPressed[0].IsValid()) ? m_imgPressed[0] : m_imgNormal[0]), Width() / 2, Height() / 2, CENTER);
+                        DrawImage(ref g, ((m_imgPressed[0].IsValid()) ? m_imgPressed[0] : m_imgNormal[0]), Width() / 2, Height() / 2, ALIGN_CENTER);
                         EndBlend(ref g);
                         break;
                     }
@@ -204,7 +204,7 @@ public class ButtonWindow : Window
             }
             App.Inc2DLayer();
             // Pressed text is drawn 1 pixel right and down to look pushed in.
-            DrawFontText(ref g, m_fontPressed, m_namePressed, Width() / 2 + m_textOffs.x + 1, Height() / 2 + m_textOffs.y + 1, CENTER);
+            DrawFontText(ref g, m_fontPressed, m_namePressed, Width() / 2 + m_textOffs.x + 1, Height() / 2 + m_textOffs.y + 1, ALIGN_CENTER);
         }
         else
         {
@@ -218,7 +218,7 @@ public class ButtonWindow : Window
                 case EImageType.IMG_SINGLE:
                     {
                         BeginBlend(ref g, m_backgroundOpacity);
-                        DrawImage(ref g, m_imgNormal[0], Width() / 2, Height() / 2, CENTER);
+                        DrawImage(ref g, m_imgNormal[0], Width() / 2, Height() / 2, ALIGN_CENTER);
                         EndBlend(ref g);
                         break;
                     } case EImageType.IMG_LEFT_CENTER_RIGHT:
@@ -234,7 +234,7 @@ public class ButtonWindow : Window
                     }
             }
             App.Inc2DLayer();
-            DrawFontText(ref g, m_fontNormal, m_nameNormal, Width() / 2 + m_textOffs.x, Height() / 2 + m_textOffs.y, CENTER);
+            DrawFontText(ref g, m_fontNormal, m_nameNormal, Width() / 2 + m_textOffs.x, Height() / 2 + m_textOffs.y, ALIGN_CENTER);
         }
     }
 

@@ -402,7 +402,7 @@ public class CGameApp : CApp, Scripter.ScriptErrorHandler
     }
 
     /* Methods (Optional) */
-	public virtual void OnFree()
+	public override void OnFree()
 	{		
         SG_Home.GetInstance().Destroy();
 		/* CLEAN UP MEMBERS */
@@ -419,7 +419,7 @@ public class CGameApp : CApp, Scripter.ScriptErrorHandler
 		DestroyPools();
 	}
 
-	public virtual void OnTimer()
+	public override void OnTimer()
 	{
 		/* Prepare For Updates */
 		if (m_executor != null)

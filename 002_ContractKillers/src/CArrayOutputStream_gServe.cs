@@ -13,15 +13,15 @@ public class CArrayOutputStream_gServe : CArrayOutputStream
     {
         if (wszText != null)
         {
-            // write length prefix
-            uint szLen32 = (uint)wszText.Length;
+            // write length prefix: the UTF-8 byte count, which ReadJMUtf32 reads back
+            byte[] szOutBytes8 = System.Text.Encoding.UTF8.GetBytes(wszText);
+            uint szLen32 = (uint)szOutBytes8.Length;
             bool oldEndian = m_bigEndian;
             m_bigEndian = true;
             base.WriteUInt32(szLen32);
             m_bigEndian = oldEndian;
 
             // write the text
-            byte[] szOutBytes8 = System.Text.Encoding.UTF8.GetBytes(wszText);
             base.Write(szOutBytes8, (uint)szOutBytes8.Length);
         }
     }

@@ -229,14 +229,14 @@ public class CAttributeManager : CSingleton
 
                     CNGSAttribute nextAtt = null;
 
-                    if (attType == (int)CNGSAttribute.AttributeType.ATTR_TYPE_STR || attType == (int)CNGSAttribute.AttributeType.ATTR_TYPE_OPAQUE)
+                    if (attType == (int)eDataType.NGS_STRING || attType == (int)eDataType.NGS_BASE64)
                     {
 
                         CObjectMapString attObjMapStr = (CObjectMapString)attObj.getEntry(new CStrWChar("stringValue"));
                         CStrWChar attStr = attObjMapStr.get();
 
                         // Opaque values are flagged readIsSafe; plain strings are not.
-                        bool readIsSafe = ((attType == (int)CNGSAttribute.AttributeType.ATTR_TYPE_OPAQUE) ? true : false);
+                        bool readIsSafe = ((attType == (int)eDataType.NGS_BASE64) ? true : false);
 
                         nextAtt = new CNGSAttribute(attNameStr, attStr, readIsSafe, attCollectionType);
                     }
@@ -249,30 +249,30 @@ public class CAttributeManager : CSingleton
 
                         switch (attType)
                         {
-                            case (int)CNGSAttribute.AttributeType.ATTR_TYPE_INT8:
+                            case (int)eDataType.NGS_UINT8:
                                 nextAtt = new CNGSAttribute(attNameStr, (byte)attIntVal, attCollectionType);
                                 break;
-                            case (int)CNGSAttribute.AttributeType.ATTR_TYPE_INT16:
+                            case (int)eDataType.NGS_UINT16:
                                 nextAtt = new CNGSAttribute(attNameStr, (ushort)attIntVal, attCollectionType);
                                 break;
-                            case (int)CNGSAttribute.AttributeType.ATTR_TYPE_INT32:
+                            case (int)eDataType.NGS_UINT32:
                                 nextAtt = new CNGSAttribute(attNameStr, (uint)attIntVal, attCollectionType);
                                 break;
-                            case (int)CNGSAttribute.AttributeType.ATTR_TYPE_INT64:
+                            case (int)eDataType.NGS_UINT64:
                                 nextAtt = new CNGSAttribute(attNameStr, (ulong)attIntVal, attCollectionType);
                                 break;
-                            case (int)CNGSAttribute.AttributeType.ATTR_TYPE_SINT8:
+                            case (int)eDataType.NGS_INT8:
                                 // SINT8 is carried in a char, so negative values wrap to high code
                                 // units. For example, -1 becomes 0xFFFF.
                                 nextAtt = new CNGSAttribute(attNameStr, (char)attIntVal, attCollectionType);
                                 break;
-                            case (int)CNGSAttribute.AttributeType.ATTR_TYPE_SINT16:
+                            case (int)eDataType.NGS_INT16:
                                 nextAtt = new CNGSAttribute(attNameStr, (short)attIntVal, attCollectionType);
                                 break;
-                            case (int)CNGSAttribute.AttributeType.ATTR_TYPE_SINT32:
+                            case (int)eDataType.NGS_INT32:
                                 nextAtt = new CNGSAttribute(attNameStr, (int)attIntVal, attCollectionType);
                                 break;
-                            case (int)CNGSAttribute.AttributeType.ATTR_TYPE_SINT64:
+                            case (int)eDataType.NGS_INT64:
                                 nextAtt = new CNGSAttribute(attNameStr, (long)attIntVal, attCollectionType);
                                 break;
                             default:

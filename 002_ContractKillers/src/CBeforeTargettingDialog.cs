@@ -3,8 +3,6 @@ using com.zenmetor.shared;
 
 using System.Xml.Serialization;
 
-using Microsoft.Phone.Controls;
-using Microsoft.Devices;
 
 
 

@@ -6,7 +6,6 @@ using System.Linq;
 using com.zenmetor.shared;
 
 
-using Microsoft.Phone.Controls;
 
 using FlurryWP7SDK;
 
@@ -14,7 +13,6 @@ using System.Xml.Serialization;
 
 using System.Net.NetworkInformation;
 
-using Microsoft.Devices;
 
 using Microsoft.Xna.Framework.Media;
 

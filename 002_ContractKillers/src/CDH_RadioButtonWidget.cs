@@ -32,7 +32,7 @@ public class CDH_RadioButtonWidget : Window
 	/// Must run before SetValue, because m_Image is only created here. The image sits in cell
 	/// column 0 and the text in column 1.
 	/// </summary>
-	public virtual void Init( bool value, XString text, CFont.eGameFont fontID )
+	public virtual void Init( bool value, XString text, eGameFont fontID )
 	{
 		m_Image = new ImageWindow();
 		m_Image.SetImage(emptyImage);

@@ -267,7 +267,7 @@ public class CDH_WeaponsManager : CItemManager
 	/// No count or ID is written, so Deserialize only lines up when the weapon list has the same
 	/// order and length as when saved.
 	/// </summary>
-	private void Serialize(com.zenmetor.shared.DataOutputStream dos)
+	private void Serialize(DataOutputStream dos)
 	{
 		for (int i = 0; i < weapons().Size(); i++)
 		{
@@ -275,7 +275,7 @@ public class CDH_WeaponsManager : CItemManager
 		}
 	}
 
-	private void Deserialize(com.zenmetor.shared.JDataInputStream jdis)
+	private void Deserialize(JDataInputStream jdis)
 	{
 		for (int i = 0; i < weapons().Size(); i++)
 		{

@@ -69,11 +69,11 @@ public class CFriendInfoWindow : CBaseScreen  //CBasePopUp
         pSubWnd.SetCellPos(0, 0, 1, 1);
         pWnd.AddToFront(pSubWnd);
         pSubWnd = new TextWindow((XString)ResString("IDS_MENU_FRIEND_BOUNTIES"), fontSkillsBigRed);
-        pSubWnd.SetAlign((int)(TextAlign.TEXT_ALIGN_TOP | TextAlign.TEXT_ALIGN_HCENTER));
+        pSubWnd.SetAlign((int)(ALIGN_TOP | ALIGN_HCENTER));
         pSubWnd.SetCellPos(1, 0, 1, 1);
         pWnd.AddToFront(pSubWnd);
         pSubWnd = new TextWindow((XString)"60", fontSkillsBigRed);
-        pSubWnd.SetAlign((int)(TextAlign.TEXT_ALIGN_TOP | TextAlign.TEXT_ALIGN_HCENTER));
+        pSubWnd.SetAlign((int)(ALIGN_TOP | ALIGN_HCENTER));
         pSubWnd.SetCellPos(2, 0, 1, 1);
         pWnd.AddToFront(pSubWnd);
         wnd.AddToFront(pWnd);
@@ -169,7 +169,7 @@ public class CFriendInfoWindow : CBaseScreen  //CBasePopUp
         pSetBountyButton.SetLayoutType ( Window.ELayoutType.LT_ALIGN );
         pSetBountyButton.setImage ( "IDB_BUTTON_SET_BOUNTY" ); 
         pSetBountyButton.SetCaption ( "IDS_BUTTON_SET_BOUNTY" );
-        pSetBountyButton.SetAlign ( (int)(TextAlign.TEXT_ALIGN_BOTTOM | TextAlign.TEXT_ALIGN_HCENTER) ); 
+        pSetBountyButton.SetAlign ( (int)(ALIGN_BOTTOM | ALIGN_HCENTER) ); 
         AddToFront ( pSetBountyButton );
     }
     

@@ -49,7 +49,7 @@ public class CFriendsManager : CSingleton
         CFriendsManager pFriendsMgr = CFriendsManager.GetInstance();
 
         CVector<eSocialNetworkType> socialNetworks = new CVector<eSocialNetworkType>();
-        for (int i = (int)eSocialNetworkType.SOCIAL_NETWORK_FACEBOOK; i < (int)eSocialNetworkType.SOCIAL_NETWORK_MAX_NETWORKS; i++)
+        for (int i = (int)eSocialNetworkType.SOCIAL_NETWORK_FACEBOOK; i < (int)eSocialNetworkType.SOCIAL_NETWORK_COUNT; i++)
         {
             socialNetworks.Add((eSocialNetworkType)i);
         }
@@ -82,7 +82,7 @@ public class CFriendsManager : CSingleton
         FriendsManagerFunctor pFunctor = new FriendsManagerFunctor(this, handleResponse_synchronizeFriendsStep1);
         pFunctor.m_userCredentials.CopyCredentials(pUserCredentials);
 
-        for (int i = (int)eSocialNetworkType.SOCIAL_NETWORK_FACEBOOK; i < (int)eSocialNetworkType.SOCIAL_NETWORK_MAX_NETWORKS; i++)
+        for (int i = (int)eSocialNetworkType.SOCIAL_NETWORK_FACEBOOK; i < (int)eSocialNetworkType.SOCIAL_NETWORK_COUNT; i++)
         {
             CNGSSocialInterface pSocialInterface = CNGS_Platform.GetInstance().getSocialInterface(i);
             if (pSocialInterface != null && pSocialInterface.getLoadFriendState() == eCNGSLoadFriendState.CNGS_LOAD_FRIENDS_COMPLETED)

@@ -231,7 +231,7 @@ public class CGPSHauntCamera : CGPSItem
         // the parsed unlock level.
         ParseNode(node);
 
-        m_pFont = CFontMgr.GetInstance().GetFont(com.zenmetor.shared.eGameFont.FONT_ITEMS_22_WHITE);
+        m_pFont = CFontMgr.GetInstance().GetFont(eGameFont.FONT_ITEMS_22_WHITE);
         m_lockedCaption = XString.Format(Window.ResString("IDS_GPS_CAMERA_LEVEL"), m_unlockLvl);
         m_lockedCaptionWidth = App.DGH().GetTextWidth(m_lockedCaption.ToChar(), m_pFont);
 

@@ -568,7 +568,7 @@ public class CGPSMapScreen : Window {
     /// <summary>
     /// The field order here must match DeSerialize exactly; the stream has no tags.
     /// </summary>
-    public override void Serialize(com.zenmetor.shared.DataOutputStream dos) {
+    public override void Serialize(DataOutputStream dos) {
       dos.writeInt((int)m_time_line);
       dos.writeByte(m_animals_to_kill_count);
       Serializable.SerializeValue(m_killed_animals_count, dos);

@@ -103,7 +103,7 @@ public class CGuildInviteNewsWindow : Window
                         }
                     }
 
-                    NewsFeedManager feedManager = App.NewsFeedManager();
+                    CNewsFeedManager feedManager = App.NewsFeedManager();
                     feedManager.RemoveMessage(m_pMessage);
 
                     Close();

@@ -5,7 +5,7 @@ using com.zenmetor.shared;
 /// Chained hash table keyed by uint, with a prime bucket count. A key may appear more than once:
 /// Insert never replaces, and the newest entry shadows older ones.
 /// </summary>
-public sealed class CHash_gServe : CClass
+public class CHash_gServe : CClass
 {
 
     public static uint ClassId_CHash_gServe = 3643628384;

@@ -16,6 +16,11 @@ public class CHumanLogicExecutor : IExecutor
 		base.Dispose();
 	}
 
+	public override string GetName()
+	{
+		return "CHumanLogicExecutor";
+	}
+
 	public override void OnTranquillize()
 	{
 		// Registration comes before CancelChildren so XP and squad exit happen while the unit
@@ -63,7 +68,7 @@ public class CHumanLogicExecutor : IExecutor
 		// not removed from squads.
 		App.DGH().getCSwerveGame().RegisterUnitNeutralization(m_pUnitMind.GetUnit().GetMindType());
 
-		if (EUnitMindType.MIND_UNIT_CIVILIAN == m_pUnitMind.GetUnit().GetMindType())
+		if (EUnitMindType.UNIT_MIND_TYPE_CIVILIAN == m_pUnitMind.GetUnit().GetMindType())
 			return;
 		
 		int neutralizationType = 0;
@@ -84,7 +89,7 @@ public class CHumanLogicExecutor : IExecutor
 
 		App.DGH().getCSwerveGame().RegisterUnitNeutralization(m_pUnitMind.GetUnit().GetMindType());
 
-		if (EUnitMindType.MIND_UNIT_CIVILIAN == m_pUnitMind.GetUnit().GetMindType())
+		if (EUnitMindType.UNIT_MIND_TYPE_CIVILIAN == m_pUnitMind.GetUnit().GetMindType())
 			return;
 
 		int xp = CProgressSystem.CalcXpForKilledUnit(m_pUnitMind.GetUnit());

@@ -255,7 +255,7 @@ public class CNGS : CSingleton
 	{
 		
 		CNGSLocalUser localUser = GetLocalUser();
-		for (int i=(int)eSocialNetworkType.SOCIAL_NETWORK_ZENMETOR_PHONE;i<(int)eSocialNetworkType.SOCIAL_NETWORK_MAX_NETWORKS;i++)
+		for (int i=(int)eSocialNetworkType.SOCIAL_NETWORK_ZENMETOR;i<(int)eSocialNetworkType.SOCIAL_NETWORK_COUNT;i++)
 		{
 			if (localUser.isAuthenticated(i))
 			{
@@ -264,7 +264,7 @@ public class CNGS : CSingleton
 				{
 					CNGS_Platform.GetInstance().getSocialInterface(i).finishLogout();
 				}
-				else if (i != (int) eSocialNetworkType.SOCIAL_NETWORK_ZENMETOR_PHONE)
+				else if (i != (int) eSocialNetworkType.SOCIAL_NETWORK_ZENMETOR)
 				{
 					CNGS_Platform.GetInstance().getSocialInterface(i).logout();
 				}

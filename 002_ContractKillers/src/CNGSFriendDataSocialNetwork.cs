@@ -26,7 +26,7 @@ public class CNGSFriendDataSocialNetwork
 		// Values outside NONE..COUNT, exclusive, yield an empty name rather than an index error.
 		CStrWChar result = new CStrWChar("");
 
-		if(socialNet > eSocialNetworkType.SOCIAL_NETWORK_NONE && socialNet < eSocialNetworkType.SOCIAL_NETWORK_COUNT)
+		if(socialNet > eSocialNetworkType.SOCIAL_NETWORK_UNDEFINED && socialNet < eSocialNetworkType.SOCIAL_NETWORK_COUNT)
 		{ 
 			result = new CStrWChar(CNGSConst.SocialNetworkTypeStrings[(int)socialNet]);
 		}

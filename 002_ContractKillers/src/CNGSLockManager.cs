@@ -367,7 +367,7 @@ public class CNGSLockManager : CNGSServerObject
             // Network errors are passed on as the error code. The list is still delivered, empty,
             // so the handler is always called once.
             eNetworkConnectionState error = (eNetworkConnectionState)WasErrorInResponse(pReturnObject, pFunctor, "CNGSLockManager.handleResponseQueryAllSharedData");
-            if (error == eNetworkConnectionState.NCS_NONE)
+            if (error == eNetworkConnectionState.NETWORK_CONNECTION_CONNECTED)
             {
                   attribMgr.extractAttributeValuesAsArray(pReturnObject, pFunctor, queriedAttribs);
                   for (int i = 0; i < queriedAttribs.Size(); i++)
@@ -394,7 +394,7 @@ public class CNGSLockManager : CNGSServerObject
             CNGSLockMgrResponse response = new CNGSLockMgrResponse();
             CNGSAttribute pAttrib = null;
             eNetworkConnectionState error = (eNetworkConnectionState)WasErrorInResponse(pReturnObject, pFunctor_in, "CNGSLockManager.handleResponseQueryLockedSharedData");
-            if (error == eNetworkConnectionState.NCS_NONE)
+            if (error == eNetworkConnectionState.NETWORK_CONNECTION_CONNECTED)
             {
                   CVector<CNGSAttribute> queriedAttribs = new CVector<CNGSAttribute>();
                   attribMgr.extractAttributeValuesAsArray(pReturnObject, pFunctor_in, queriedAttribs);
@@ -424,7 +424,7 @@ public class CNGSLockManager : CNGSServerObject
             CNGSLockMgrResponse response = new CNGSLockMgrResponse();
             eNetworkConnectionState error = (eNetworkConnectionState)WasErrorInResponse(pReturnObject, pFunctor_in, "CNGSLockManager.handleResponseSaveLockedSharedData");
             CNGSLocalUser pLocalUser = CNGS.GetInstance().GetLocalUser();
-            if (error == eNetworkConnectionState.NCS_NONE)
+            if (error == eNetworkConnectionState.NETWORK_CONNECTION_CONNECTED)
             {
                   // With release requested, the caller is notified only after the release response
                   // arrives.
@@ -455,7 +455,7 @@ public class CNGSLockManager : CNGSServerObject
       {
             eNetworkConnectionState error = (eNetworkConnectionState)WasErrorInResponse(pReturnObject, pFunctor, "CNGSLockManager.getLockFromResponse");
             CNGSLock pLock = new CNGSLock();
-            if (error == eNetworkConnectionState.NCS_NONE)
+            if (error == eNetworkConnectionState.NETWORK_CONNECTION_CONNECTED)
             {
                   CObjectMapValue content = pReturnObject.getDataAt("content");
                   CObjectMapValue pSuccessFlag = ((CObjectMapObject)content).getEntry("success");
@@ -499,7 +499,7 @@ public class CNGSLockManager : CNGSServerObject
       private void getLockReleasedInfoFromResponse(CObjectMap pReturnObject, CNGSLockFunctor pFunctor, CNGSLockMgrResponse response)
       {
             eNetworkConnectionState error = (eNetworkConnectionState)WasErrorInResponse(pReturnObject, pFunctor, "CNGSLockManager.getLockReleasedInfoFromResponse");
-            if (error == eNetworkConnectionState.NCS_NONE)
+            if (error == eNetworkConnectionState.NETWORK_CONNECTION_CONNECTED)
             {
                   CObjectMapValue content = pReturnObject.getDataAt("content");
                   CObjectMapValue pSuccessFlag = ((CObjectMapObject)content).getEntry("success");

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Windows.Media.Animation;
 using com.zenmetor.shared;
 
 public class CNGSLoginStep_SocialNetwork : CNGSLoginStep
@@ -59,7 +58,7 @@ public class CNGSLoginStep_LoadFriendsList : CNGSLoginStep
 
   public override void OnEvent(eLoginFlowEvent e, string processString)
   {
-    if (e == eLoginFlowEvent.LFW_EVT_SocialFriendsListLoaded)
+    if (e == eLoginFlowEvent.LFW_Success)
     {
       CNGSLoginFlow.GetInstance().NextStep();
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using SortedList = com.zenmetor.shared.CSortedList;
 using LinkList = com.zenmetor.shared.CLinkList;
 using LinkListNode = com.zenmetor.shared.CLinkListNode;
 

@@ -1,9 +1,5 @@
 using System.IO.IsolatedStorage;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media.Animation;
-using System.Windows.Ink;
-using System.Windows.Resources;
 
 
 using com.zenmetor.shared;
@@ -79,13 +75,13 @@ public class CNGSURLMgr : CSingleton
 		ALL_BASE_URLS[(int)eServerBaseURLType.SERVER_BASEURL_GOFFER,(int)eServerEnvType.SERVER_ENV_DEV]		= BASE_GOFFER_DEV;
 		ALL_BASE_URLS[(int)eServerBaseURLType.SERVER_BASEURL_GOFFER,(int)eServerEnvType.SERVER_ENV_STAGE]		= BASE_GOFFER_STAGE;
 		ALL_BASE_URLS[(int)eServerBaseURLType.SERVER_BASEURL_GOFFER,(int)eServerEnvType.SERVER_ENV_PREPROD]		= BASE_GOFFER_PREPROD;
-		ALL_BASE_URLS[(int)eServerBaseURLType.SERVER_BASEURL_GOFFER,(int)eServerEnvType.SERVER_ENV_PRODUCTION]	= BASE_GOFFER_PROD;
+		ALL_BASE_URLS[(int)eServerBaseURLType.SERVER_BASEURL_GOFFER,(int)eServerEnvType.SERVER_ENV_PROD]	= BASE_GOFFER_PROD;
 		
 		ALL_BASE_URLS[(int)eServerBaseURLType.SERVER_BASEURL_LEADERBOARD,(int)eServerEnvType.SERVER_ENV_LOCAL]		= "http://leaderboard.example/ngleaderboard/rest/";
 		ALL_BASE_URLS[(int)eServerBaseURLType.SERVER_BASEURL_LEADERBOARD,(int)eServerEnvType.SERVER_ENV_DEV]		= "http://leaderboard.example/ngleaderboard/rest/";
 		ALL_BASE_URLS[(int)eServerBaseURLType.SERVER_BASEURL_LEADERBOARD,(int)eServerEnvType.SERVER_ENV_STAGE]		= "http://leaderboard.example/ngleaderboard/rest/";
 		ALL_BASE_URLS[(int)eServerBaseURLType.SERVER_BASEURL_LEADERBOARD,(int)eServerEnvType.SERVER_ENV_PREPROD]	= "http://leaderboard.example/ngleaderboard/rest/";
-		ALL_BASE_URLS[(int)eServerBaseURLType.SERVER_BASEURL_LEADERBOARD,(int)eServerEnvType.SERVER_ENV_PRODUCTION]	= "http://leaderboard.example/ngleaderboard/rest/";
+		ALL_BASE_URLS[(int)eServerBaseURLType.SERVER_BASEURL_LEADERBOARD,(int)eServerEnvType.SERVER_ENV_PROD]	= "http://leaderboard.example/ngleaderboard/rest/";
 	
 		// default to development server
 		currentServerEnv = eServerEnvType.SERVER_ENV_DEV;
@@ -98,14 +94,14 @@ public class CNGSURLMgr : CSingleton
 		SERVICE_GOFFER_INCENTIVE	= "resources/offer/v1/incentive";
 		SERVICE_GOFFER_INVITEDFRIENDS = "resources/offer/v1/invitedfriendsforgame";
 		
-		GOFFER_SERVICE_URLS[(int)eGOfferServiceType.GOFFER_SERVICE_GETOFFERS]		= SERVICE_GOFFER_OFFERS;
-		GOFFER_SERVICE_URLS[(int)eGOfferServiceType.GOFFER_SERVICE_OFFERSELECTED]	= SERVICE_GOFFER_SELECTED;
-		GOFFER_SERVICE_URLS[(int)eGOfferServiceType.GOFFER_SERVICE_OFFERPURCHASED]	= SERVICE_GOFFER_PURCHASED;
-		GOFFER_SERVICE_URLS[(int)eGOfferServiceType.GOFFER_SERVICE_OFFERREWARDED]	= SERVICE_GOFFER_REWARDED;
+		GOFFER_SERVICE_URLS[(int)eGOfferServiceType.GOFFER_SERVICE_OFFERS]		= SERVICE_GOFFER_OFFERS;
+		GOFFER_SERVICE_URLS[(int)eGOfferServiceType.GOFFER_SERVICE_SELECTED]	= SERVICE_GOFFER_SELECTED;
+		GOFFER_SERVICE_URLS[(int)eGOfferServiceType.GOFFER_SERVICE_PURCHASED]	= SERVICE_GOFFER_PURCHASED;
+		GOFFER_SERVICE_URLS[(int)eGOfferServiceType.GOFFER_SERVICE_REWARDED]	= SERVICE_GOFFER_REWARDED;
 		GOFFER_SERVICE_URLS[(int)eGOfferServiceType.GOFFER_SERVICE_INCENTIVE]		= SERVICE_GOFFER_INCENTIVE;
-		GOFFER_SERVICE_URLS[(int)eGOfferServiceType.GOFFER_OFFERNETWORKS]			= "resources/offer/v1/offernetworks";
-		GOFFER_SERVICE_URLS[(int)eGOfferServiceType.GOFFER_SOURCEGAMEOFFERNETWORKS]	= "resources/offer/v1/sourcegameoffernetworks";
-		GOFFER_SERVICE_URLS[(int)eGOfferServiceType.GOFFER_SERVICE_INVITED_FRIENDS] = SERVICE_GOFFER_INVITEDFRIENDS;
+		GOFFER_SERVICE_URLS[(int)eGOfferServiceType.GOFFER_SERVICE_ALLNETWORKS]			= "resources/offer/v1/offernetworks";
+		GOFFER_SERVICE_URLS[(int)eGOfferServiceType.GOFFER_SERVICE_NETWORKSFORGAME]	= "resources/offer/v1/sourcegameoffernetworks";
+		GOFFER_SERVICE_URLS[(int)eGOfferServiceType.GOFFER_SERVICE_INVITEDFRIENDS] = SERVICE_GOFFER_INVITEDFRIENDS;
 		
 		LEADERBOARD_SERVICE_URLS[(int)eLeaderboardServiceType.LEADERBOARD_SERVICE_GETRANK]			= "leaderboard/v1/getrank";
 		LEADERBOARD_SERVICE_URLS[(int)eLeaderboardServiceType.LEADERBOARD_SERVICE_GETFRIENDSRANKS]	= "leaderboard/v1/getfriendsranks";

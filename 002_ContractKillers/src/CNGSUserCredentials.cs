@@ -49,8 +49,8 @@ public class CNGSUserCredentials
     {
         // The arrays have one slot per network, and reset fills every slot with an empty string so
         // GetLength calls never see null.
-        m_userIDs		= new CStrWChar[(int)eSocialNetworkType.NUM_NETWORKS];
-        m_userAliases	= new CStrWChar[(int)eSocialNetworkType.NUM_NETWORKS];
+        m_userIDs		= new CStrWChar[(int)eSocialNetworkType.SOCIAL_NETWORK_COUNT];
+        m_userAliases	= new CStrWChar[(int)eSocialNetworkType.SOCIAL_NETWORK_COUNT];
         reset();
     }
     public void reset()
@@ -61,7 +61,7 @@ public class CNGSUserCredentials
         m_nickName	= ""; 
         m_email		= "";
         m_avatarId  = -1;
-        for (int i = 0; i < (int)eSocialNetworkType.NUM_NETWORKS; ++i)
+        for (int i = 0; i < (int)eSocialNetworkType.SOCIAL_NETWORK_COUNT; ++i)
         {
             m_userIDs[i] = "";
             m_userAliases[i] = "";
@@ -75,13 +75,13 @@ public class CNGSUserCredentials
         this.m_avatarId = sourceCredentials.m_avatarId;
         // The nickname looked up by the NGS user ID wins; the source nickname is used only when
         // that lookup is empty.
-        this.m_nickName = XNAConnect.Instance.GetUsertagFromUid(sourceCredentials.m_userIDs[(int)eSocialNetworkType.NGS_CREDENTIALS_ID].ToString());
+        this.m_nickName = XNAConnect.Instance.GetUsertagFromUid(sourceCredentials.m_userIDs[(int)eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE].ToString());
         if (this.m_nickName.GetLength() == 0)
         {
             this.m_nickName = sourceCredentials.m_nickName;
         }
         this.m_email = sourceCredentials.m_email;
-        for (int i = 0; i < (int)eSocialNetworkType.NUM_NETWORKS; ++i)
+        for (int i = 0; i < (int)eSocialNetworkType.SOCIAL_NETWORK_COUNT; ++i)
         {
             m_userIDs[i] = sourceCredentials.m_userIDs[i];
             m_userAliases[i] = sourceCredentials.m_userAliases[i];
@@ -158,7 +158,7 @@ public class CNGSUserCredentials
         if(matchAllIds)
         {
             returnBool = true;
-            for (int i = 0; i < (int)eSocialNetworkType.NUM_NETWORKS; ++i)
+            for (int i = 0; i < (int)eSocialNetworkType.SOCIAL_NETWORK_COUNT; ++i)
             {
                 CStrWChar myID = m_userIDs[i];
                 CStrWChar compareID = userCredentials.m_userIDs[i];
@@ -174,7 +174,7 @@ public class CNGSUserCredentials
         else
         {
             returnBool = false;
-            for (int i = 0; i < (int)eSocialNetworkType.NUM_NETWORKS; ++i)
+            for (int i = 0; i < (int)eSocialNetworkType.SOCIAL_NETWORK_COUNT; ++i)
             {
                 CStrWChar myID = m_userIDs[i];
                 CStrWChar compareID = userCredentials.m_userIDs[i];
@@ -202,7 +202,7 @@ public class CNGSUserCredentials
             (m_email == userCredentials.m_email))
         {
             returnBool = true;
-            for (int i = 0; i < (int)eSocialNetworkType.NUM_NETWORKS; ++i)
+            for (int i = 0; i < (int)eSocialNetworkType.SOCIAL_NETWORK_COUNT; ++i)
             {
                 if (m_userAliases[i] != userCredentials.m_userAliases[i])
                 {
@@ -256,7 +256,7 @@ public class CNGSUserCredentials
 
 		if (!returnBool)
 		{
-			for (int i = 0; i < (int)eSocialNetworkType.NUM_NETWORKS; ++i)
+			for (int i = 0; i < (int)eSocialNetworkType.SOCIAL_NETWORK_COUNT; ++i)
 			{
 				if (m_userIDs[i].GetLength() != 0)
 				{
@@ -310,7 +310,7 @@ public class CNGSUserCredentials
         returnObject.addEntry("nickname", new CObjectMapString(m_nickName));
         returnObject.addEntry("email", new CObjectMapString(m_email));
         
-        for (int i = 0; i < (int)eSocialNetworkType.NUM_NETWORKS; ++i)
+        for (int i = 0; i < (int)eSocialNetworkType.SOCIAL_NETWORK_COUNT; ++i)
         {
             returnObject.addEntry(CNGSConst.SocialNetworkIDNames[i], new CObjectMapString(m_userIDs[i].ToString()));
             returnObject.addEntry(CNGSConst.SocialNetworkAliasNames[i], new CObjectMapString(m_userAliases[i].ToString()));
@@ -416,7 +416,7 @@ public class CNGSUserCredentials
                 // Retrieves the NGS ID of the social network based on its name, so we can use the eSocialNetworkType enum value
                 // as an index into the user ID and alias arrays.
                 socialNetworkName = ((CObjectMapString)pObjectMapValue).get();
-                for (int i = 0; i < (int)eSocialNetworkType.NUM_NETWORKS; ++i)
+                for (int i = 0; i < (int)eSocialNetworkType.SOCIAL_NETWORK_COUNT; ++i)
                 {
                     if (socialNetworkName == CNGSConst.SocialNetwork_NGS_ID_TOKEN[i])
                     {
@@ -430,7 +430,7 @@ public class CNGSUserCredentials
         else
         {
             // User IDs
-            for (int i = 0; i < (int)eSocialNetworkType.NUM_NETWORKS; ++i)
+            for (int i = 0; i < (int)eSocialNetworkType.SOCIAL_NETWORK_COUNT; ++i)
             {
                 pObjectMapValue = pSourceObjectRepresentation.getEntry(CNGSConst.SocialNetworkIDNames[i]);
                 if (pObjectMapValue != null && CObjectMapValue.CObjectMapType.COM_TYPE_STRING == pObjectMapValue.getType())
@@ -440,7 +440,7 @@ public class CNGSUserCredentials
             }
 
             // Aliases
-            for (int i = 0; i < (int)eSocialNetworkType.NUM_NETWORKS; ++i)
+            for (int i = 0; i < (int)eSocialNetworkType.SOCIAL_NETWORK_COUNT; ++i)
             {
                 pObjectMapValue = pSourceObjectRepresentation.getEntry(CNGSConst.SocialNetworkAliasNames[i]);
                 if (pObjectMapValue != null && CObjectMapValue.CObjectMapType.COM_TYPE_STRING == pObjectMapValue.getType())
@@ -499,7 +499,7 @@ public class CNGSUserCredentials
             }
         }
         
-        for (int i = 0; i < (int)eSocialNetworkType.NUM_NETWORKS; ++i)
+        for (int i = 0; i < (int)eSocialNetworkType.SOCIAL_NETWORK_COUNT; ++i)
         {
             CStrWChar sourceID = sourceCredentials.m_userIDs[i];
             if (sourceID.GetLength() > 0)

@@ -1,12 +1,8 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 
 using com.zenmetor.shared;
 using Microsoft.Phone.Marketplace;
-using System.Windows.Resources;
 using Microsoft.Phone.Info;
 
 public class CNGS_Platform : com.zenmetor.shared.CSingleton

@@ -507,7 +507,7 @@ public class CProfileManager : CNGSServerObject
 
             // A friend download starts only while the content manager is idle. The result reflects
             // the last collection only.
-            if (cNGSContentManager.getContentManagerStatus() == DorreVan.ContentManagerStatus.CMS_IDLE)
+            if (cNGSContentManager.getContentManagerStatus() == ContentManagerStatus.CMS_IDLE)
             {
                 cNGSContentManager.GetContentFriend(friendId, sFilename);
                 result = true;
@@ -1421,6 +1421,7 @@ public class CProfileManager : CNGSServerObject
     {
     }
 
+#if false
     // Really silly class that gives us delegate functions
     // This is kind of annoying but I didn't want to do a whole project-wide change of
     // CNGSNotificationHandler
@@ -1458,4 +1459,5 @@ public class CProfileManager : CNGSServerObject
             base.Kill();
         }
     }
+#endif
 }

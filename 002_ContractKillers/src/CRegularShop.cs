@@ -300,7 +300,7 @@ public class CRegularShop : CShopWindow
                 (int)(CRegularShop.ARRANGED_WINDOW_HEIGHT));
         arrangedWindow.SetMaxRows(2);
         arrangedWindow.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-        arrangedWindow.SetAlign((WindowAlignStyle)
+        arrangedWindow.SetAlign(
             ((int)WindowAlignStyle.LAFlagHorizontal | 
              (int)WindowAlignStyle.LAFlagVerticalCenter));
 
@@ -992,7 +992,7 @@ public class CRegularShop : CShopWindow
         ImageRes imageRes = new ImageRes(iconId);
         ImageWindow imageWindow = new ImageWindow(ImageWindow.EFillType.FT_SINGLE, imageRes);
         imageWindow.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-        imageWindow.SetAlign((WindowAlignStyle)
+        imageWindow.SetAlign(
             ((int)WindowAlignStyle.LAFlagHorizontal | 
              (int)WindowAlignStyle.LAFlagVerticalCenter));
         iconDescriptionWindow.AddToFront(imageWindow, 0, 0);

@@ -122,13 +122,13 @@ public class CSaveManager
 
     /// <summary>
     /// Replaces every in-memory root with the roots from a downloaded chunk. If the data can't be
-    /// parsed, the roots stay untouched and the method returns SAVE_OTHER_ERROR.
+    /// parsed, the roots stay untouched and the method returns SAVE_PARSING_ERROR.
     /// </summary>
     public ESaveResult SetData( byte[] data, int size)
     {
         XDictionary massiveChunk = DataLoader.Instance.LoadDict(data, SERVER_ROOT_NAME);
 
-        ESaveResult status = massiveChunk == null ? ESaveResult.SAVE_OTHER_ERROR : ESaveResult.SAVE_OK;
+        ESaveResult status = massiveChunk == null ? ESaveResult.SAVE_PARSING_ERROR : ESaveResult.SAVE_OK;
 
         if (ESaveResult.SAVE_OK == status)
         {
@@ -406,8 +406,8 @@ public class CSaveManager
                 // The full chunk is uploaded only for a Facebook or Zenmetor Mobile login. It is
                 // uploaded only when the content manager is idle; otherwise this sync simply skips
                 // the upload.
-                if (CNGS.GetInstance().GetLocalUser().isAuthenticated((int)eSocialNetworkType.FACEBOOK)
-                    || CNGS.GetInstance().GetLocalUser().isAuthenticated((int)eSocialNetworkType.ZENMETOR_MOBILE))
+                if (CNGS.GetInstance().GetLocalUser().isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_FACEBOOK)
+                    || CNGS.GetInstance().GetLocalUser().isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_ZENMETOR))
                 {
                     CNGSContentManager cntManager = CNGSContentManager.GetInstance();
                     if (cntManager.getContentManagerStatus() == ContentManagerStatus.CMS_IDLE)

@@ -5,7 +5,6 @@ using com.zenmetor.shared;
 
 using System.Xml.Serialization;
 
-using Microsoft.Phone.Controls;
 
 using Microsoft.Xna.Framework.Media;
 

@@ -60,7 +60,7 @@ public class CSocialFriends : CBaseScreen
 		// Tabs and the friends list exist only for an internal-network login; otherwise
 		// m_friendsTabsWindow and m_friendsListWindow stay null and only the offline text is
 		// shown.
-		if (localUser.isValid() && localUser.isAuthenticated(eSocialNetworkType.SOCIAL_NETWORK_INTERNAL))
+		if (localUser.isValid() && localUser.isAuthenticated(eSocialNetworkType.SOCIAL_NETWORK_ZENMETOR))
 		{
 			m_friendsTabsWindow = new CTabWindow(false);
 			m_friendsTabsWindow.SetPercentHeight(100);

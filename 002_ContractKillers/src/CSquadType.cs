@@ -84,8 +84,8 @@ public class CSquadType
 
         for (int minionIter = 0; minionIter < cntMinion; ++minionIter)
         {
-            CPersonType pPersonType = App.PersonTypeManager().GetType(m_minion[minionIter]);
-            CWeapon pWeapon = pPersonType.GetWeapon();
+            DRADARIA_PersonType pPersonType = App.PersonTypeManager().GetType(m_minion[minionIter]);
+            CEnemyWeaponType pWeapon = pPersonType.GetWeapon();
             float fDamage = pWeapon.GetDamage();
             m_dpm += fDamage;
         }

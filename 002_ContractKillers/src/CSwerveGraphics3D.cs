@@ -59,7 +59,7 @@ public class CSwerveGraphics3D
     surface.GetWidthAndHeight(out width, out height);
 
     m_clip = clip;
-    m_pIGraphics3D.bindTarget(surface);
+    m_pIGraphics3D.bindTarget(surface.GetBindTarget());
   }
 
   public void BindTarget(ICRenderSurface surface, CRectangle clip, bool depthbuffer, int hints)
@@ -73,7 +73,7 @@ public class CSwerveGraphics3D
 
     m_clip = clip;
 
-    m_pIGraphics3D.bindTarget(surface,
+    m_pIGraphics3D.bindTarget(surface.GetBindTarget(),
       depthbuffer,
       hints);
   }
@@ -102,7 +102,7 @@ public class CSwerveGraphics3D
       m_pRenderSurface = null;
 
       m_pIGraphics3D.releaseTarget();
-      m_pIGraphics3D.bindTarget(m_pRenderSurfaceToRestore);
+      m_pIGraphics3D.bindTarget(m_pRenderSurfaceToRestore.GetBindTarget());
       m_pRenderSurfaceToRestore = null;
 
     }

@@ -132,7 +132,7 @@ public class CTargettenewsWindow : Window
     {
         if (DRADARIA_GPSMap.GetInstance().StartTargettingMission(m_senderId, true))
         {
-            NewsFeedManager feedManager = App.NewsFeedManager();
+            CNewsFeedManager feedManager = App.NewsFeedManager();
             // The entry is removed from both the local feed and the server notification handler,
             // so it does not come back from either one.
             feedManager.RemoveMessage(m_pMessage);
@@ -155,7 +155,7 @@ public class CTargettenewsWindow : Window
             // Forgiving removes the entry the same way as revenge but starts no mission.
             case CMD_FORGIVE_FROM_NEWS_FEED:
                 {
-                    NewsFeedManager feedManager = App.NewsFeedManager();
+                    CNewsFeedManager feedManager = App.NewsFeedManager();
                     feedManager.RemoveMessage(m_pMessage);
                     CNGS.GetInstance().GetLocalUser().getNotificationHandler().RemoveGameSpecificMessage(m_gserv_message_id);
                     Close();

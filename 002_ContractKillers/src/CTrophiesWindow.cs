@@ -24,7 +24,7 @@ public class CTrophiesWindow : CBaseScreen
             {
                 // Each page is as tall as the window minus the title bar and a scaled 10-pixel
                 // margin.
-                aaw = new CAutoArrangedWindow(container.Width(), Window.WindowApp.Height() - m_titleBarHeight - 10*App.Scale());
+                aaw = new CAutoArrangedWindow(container.Width(), WindowApp.Height() - m_titleBarHeight - 10*App.Scale());
                 container.Add(aaw);
                 // A trophy that did not fit on the previous page is placed first on the new page.
                 // An empty page is expected to take it.
@@ -78,7 +78,7 @@ public class CTrophiesWindow : CBaseScreen
     override public void OnClosed()
     {
         // Closing returns to the window menu.
-        Window.WindowApp.HandleTunnelCommand(eCKCommands.CK_CMD_OPEN_WINDOW_MENU, null, null, null);
+        WindowApp.HandleTunnelCommand(eCKCommands.CK_CMD_OPEN_WINDOW_MENU, null, null, null);
     }
     
     /******************************************************************************/

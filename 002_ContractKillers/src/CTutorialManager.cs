@@ -102,8 +102,8 @@ public class CTutorialManager : WindowTransparent
     public bool IsPlayerInTutorial()
     {
         int tutorial_state = DRADARIA_Player.GetInstance().GetTutorialState();
-        // Any state below TSTATE_FINISH, including TSTATE_FINISH_MESSAGE, counts as in tutorial.
-        return tutorial_state < (int)ETutorialStateId.TSTATE_FINISH;
+        // Any state below TSTATE_FINISHED, including TSTATE_LAST_WORDS, counts as in tutorial.
+        return tutorial_state < (int)ETutorialStateId.TSTATE_FINISHED;
     }
     /// <summary>
     /// Advances the stored state by one, skipping steps that do not apply, then shows the entry
@@ -112,7 +112,7 @@ public class CTutorialManager : WindowTransparent
     public void NextTutorialStep()
     {
         int step = DRADARIA_Player.GetInstance().GetTutorialState();
-        if (step == (int)ETutorialStateId.TSTATE_FINISH)
+        if (step == (int)ETutorialStateId.TSTATE_FINISHED)
         {
             GlobalFunctions.ASSERT(false, "We finished tutorial already");
             return;
@@ -120,8 +120,8 @@ public class CTutorialManager : WindowTransparent
         step = step + 1;
 
         // The UI unblock and completion event fire only when the step lands exactly on
-        // TSTATE_FINISH.
-        if (step == (int)ETutorialStateId.TSTATE_FINISH)
+        // TSTATE_FINISHED.
+        if (step == (int)ETutorialStateId.TSTATE_FINISHED)
         {
             WindowApp.HandleTunnelCommand(GlobalCommands.CMD_UNBLOCK_UI, null, null, null);
             CGameAnalytics.logTutorialEvents(CGameAnalytics.ETutorialEvent.TUTORIAL_EVENT_COMPLETE_TUTORIAL); //Flurry
@@ -153,7 +153,7 @@ public class CTutorialManager : WindowTransparent
 
     public bool IsAutoStartMission()
     {
-        if (GetState() == (int)ETutorialStateId.TSTATE_MISSION)            
+        if (GetState() == (int)ETutorialStateId.TSTATE_START_FIRST_MISSION)            
         {
             return true;
         }
@@ -480,7 +480,7 @@ public class CTutorialManager : WindowTransparent
 
     public bool IsShowObjective()
     {
-        if (GetState() == (int)ETutorialStateId.TSTATE_MISSION)
+        if (GetState() == (int)ETutorialStateId.TSTATE_START_FIRST_MISSION)
         {
             return false;
         }
@@ -628,7 +628,7 @@ public class CTutorialManager : WindowTransparent
         }
         else if (cmd == GlobalCommands.CMD_ASSASSINATION_START)
         {
-            if (GetState() == (int)ETutorialStateId.TSTATE_MISSION)
+            if (GetState() == (int)ETutorialStateId.TSTATE_START_FIRST_MISSION)
             {
                 NextTutorialStep();
             }
@@ -680,10 +680,10 @@ public class CTutorialManager : WindowTransparent
             {
                 ShowMessage("IDS_TUTORIAL_TITLE", "IDS_TUTORIAL_MAP_RANDOM_INFORMANTS", true);
             }
-            else if (GetState() == (int)ETutorialStateId.TSTATE_FINISH_MESSAGE)
+            else if (GetState() == (int)ETutorialStateId.TSTATE_LAST_WORDS)
             {
                 ShowMessage("IDS_TUTORIAL_TITLE", "IDS_TUTORIAL_FINISH", true);
-                // Shows the finish text first, then steps to TSTATE_FINISH, which unblocks the UI.
+                // Shows the finish text first, then steps to TSTATE_FINISHED, which unblocks the UI.
                 NextTutorialStep();
             }
             e.Clear();

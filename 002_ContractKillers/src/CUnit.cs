@@ -476,7 +476,7 @@ public class CUnit
 
 	public void  SetAnimWeapon(EPersonAnimWeaponType weapon)
 	{
-		GlobalFunctions.ASSERT((EPersonAnimWeaponType.PERSON_ANIM_WEAPON_TYPE_NULL <= weapon) && (weapon < EPersonAnimWeaponType.PERSON_ANIM_WEAPON_TYPE_MAX), "Wrong unit's weapon type");
+		GlobalFunctions.ASSERT((EPersonAnimWeaponType.PERSON_ANIM_WEAPON_TYPE_PISTOL <= weapon) && (weapon < EPersonAnimWeaponType.PERSON_ANIM_WEAPON_TYPE_COUNT), "Wrong unit's weapon type");
 		m_animWeapon = weapon;
 	}
 	

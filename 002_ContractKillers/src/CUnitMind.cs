@@ -179,7 +179,7 @@ public class CUnitMind
     // RESULT:
     public void FinishExecutor(IExecutor pExecutor, EExecutosResult result)
     {
-        GlobalFunctions.ASSERT(result >= EExecutosResult.EXECUTOR_RESULT_SUCCESS && result < EExecutosResult.EXECUTOR_RESULT_COUNT, "Incorrect result");
+        GlobalFunctions.ASSERT(result >= EExecutosResult.EXECUTOR_RESULT_OK && result < EExecutosResult.EXECUTOR_RESULT_COUNT, "Incorrect result");
 
         int nStackSize = m_executorStack.Size();
         GlobalFunctions.ASSERT((nStackSize > 0), "Inconsistent behaviour. Executor stack is empty");

@@ -53,7 +53,7 @@ public class CWaitWindow : Window
 
     public override void Update()
     {
-        uint delta = (uint)Window.WindowApp.DeltaTimeMS();
+        uint delta = (uint)WindowApp.DeltaTimeMS();
         for (int i = 0; i < m_dots.Size(); ++i)
         {
             CDot dot = m_dots.ElementAt(i);

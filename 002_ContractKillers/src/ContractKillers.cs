@@ -22,4 +22,10 @@ public class CHttpTransport_gServe : CHttpTransport
 	public CHttpTransport_gServe()
 	{
 	}
+
+	// The gServe client reads a finished request as SWPHTTPTRANSPORT_RESPONSE.
+	public new SwpError GetStatus(out int responseCode)
+	{
+		return base.GetStatus(out responseCode) == EIoStatus.IO_STATUS_DONE ? SwpError.SWPHTTPTRANSPORT_RESPONSE : SwpError.SWP_OK;
+	}
 }

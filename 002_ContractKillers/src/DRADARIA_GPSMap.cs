@@ -2739,7 +2739,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		int money = lastBeforeHuntInfo.money;
 		int xp = lastBeforeHuntInfo.xp;
 		int energy = lastBeforeHuntInfo.energy;
-		eGameFont itemColor = lastBeforeHuntInfo.hasBonus ? eGameFont.FONT_ITEMS_22_LIGHTGREEN : eGameFont.FONT_ITEMS_22_WHITE;
+		eGameFont itemColor = lastBeforeHuntInfo.hasBonus ? eGameFont.FONT_ITEMS_22_GREEN : eGameFont.FONT_ITEMS_22_WHITE;
 
 		// Get items list
 		dlg.AddDownTextWithIcon("+" + money, "IDB_HUD_ICON_MONEY", false, true, itemColor);
@@ -2785,7 +2785,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		int money = lastBeforeHuntInfo.money;
 		int xp = lastBeforeHuntInfo.xp;
 		int energy = lastBeforeHuntInfo.energy;
-		eGameFont itemColor = lastBeforeHuntInfo.hasBonus ? eGameFont.FONT_ITEMS_22_LIGHTGREEN : eGameFont.FONT_ITEMS_22_WHITE;
+		eGameFont itemColor = lastBeforeHuntInfo.hasBonus ? eGameFont.FONT_ITEMS_22_GREEN : eGameFont.FONT_ITEMS_22_WHITE;
 
 		// Get items list
 		dlg.AddDownTextWithIcon("+" + money, "IDB_HUD_ICON_MONEY", false, true, itemColor);

@@ -57,7 +57,7 @@ public class DRADARIA_MessageBox : CDH_BaseScreen
         m_xpGained = 0;
         // Text wider than 400 wraps instead of widening the box.
         m_maxWidth = 400;
-        m_fontID = (int)eGameFont.FONT_SPLASH_LOADING;
+        m_fontID = (int)eGameFont.FONT_WHITE;
         m_textAlign = Window.Align.MIDDLE_CENTER;
     }
 

@@ -114,8 +114,8 @@ public class DRADARIA_NetworkWindow : CBaseScreen {
     /// Writes inherited fields; GetX and GetY read the same two fields back.
     /// </summary>
     public void SetPos(int x, int y) {
-        bh = (short)x;
-        bi = (short)y;
+        m_left = (short)x;
+        m_top = (short)y;
     }
 
     public override void Shutdown() {
@@ -541,16 +541,16 @@ public class DRADARIA_NetworkWindow : CBaseScreen {
     }
 
     public int GetX() {
-        return bh;
+        return m_left;
     }
     public int GetY() {
-        return bi;
+        return m_top;
     }
     public int GetWidth() {
-        return bj;
+        return m_width;
     }
     public int GetHeigth() {
-        return bk;
+        return m_height;
     }
 
     /// <summary>

@@ -139,9 +139,9 @@ public class DRADARIA_ProgressBar : DRADARIA_Button
 		m_imgId = imgId;
 		// The bar takes the height of the description image and text alignment is recomputed for
 		// the new width.
-		bk = (short)ImageHeight(m_pExtraImage);
-		SetSize(Width(), (int)bk);
-		SetDesiredHeight((int)bk);
+		m_height = (short)ImageHeight(m_pExtraImage);
+		SetSize(Width(), (int)m_height);
+		SetDesiredHeight((int)m_height);
 		SetTextAlign(m_oldCrapAlign);
 	}
 

@@ -136,7 +136,7 @@ public class EasyParams
         opacityStartTime = 0.0f;
         horizMethods[0] = vertMethods[0] = forwardMethod;
         horizMethods[1] = vertMethods[1] = reverseMethod;
-        opacityMethods[0] = opacityMethods[1] = EasyLib.EMethod.Linear;
+        opacityMethods[0] = opacityMethods[1] = EasyLib.EMethod.LINEAR;
         dirType = EasyLib.EDirType.NOTHING;
         clearFlags[0] = clearFlags[1] = 0;
         setFlags[0] = setFlags[1] = 0;

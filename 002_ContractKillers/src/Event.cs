@@ -116,6 +116,7 @@ public class Event
         TUNNEL_COMMAND = 1134794781u,
         SYSTEM_COMMAND = 1134794782u,
         NOT_USED_VALUE = 1134794783u,
+        POINTER_REPEATED = NOT_USED_VALUE + 1, // nothing raises it
     }
 
     public enum ECommand : uint

@@ -8,15 +8,11 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
 
 using Microsoft.Phone.Shell;
 
 // System.Windows namespace
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Resources;
 
 
 public class CNGSSharedData

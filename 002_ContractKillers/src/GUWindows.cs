@@ -319,21 +319,21 @@ public class WindowLine : WindowTransparent
     }
 
     /// <summary>
-    /// bh and bi are the draw origin, and size is the line length along the chosen axis.
+    /// m_left and m_top are the draw origin, and size is the line length along the chosen axis.
     /// </summary>
     public void SetSizes(int x, int y, int size)
     {
-        bh = (short)x;
-        bi = (short)y;
+        m_left = (short)x;
+        m_top = (short)y;
         m_size = size;
     }
 
     public override void Paint(ref com.zenmetor.shared.ICGraphics2d g)
     {
         if (m_vertical)
-            DrawLineImageVert(ref g, m_corner1.Surface, m_middle.Surface, m_corner2.Surface, (int)bh, (int)bi, m_size);
+            DrawLineImageVert(ref g, m_corner1.Surface, m_middle.Surface, m_corner2.Surface, (int)m_left, (int)m_top, m_size);
         else
-            DrawLineImageHoriz(ref g, m_corner1.Surface, m_middle.Surface, m_corner2.Surface, (int)bh, (int)bi, m_size);
+            DrawLineImageHoriz(ref g, m_corner1.Surface, m_middle.Surface, m_corner2.Surface, (int)m_left, (int)m_top, m_size);
     }
 
     private bool m_vertical;
@@ -464,7 +464,7 @@ public class StretchImageButton : DRADARIA_Button
         TextWindow pTexWind = new TextWindow(m_text, m_pFont);
         pTexWind.SetLayoutType(Window.ELayoutType.LT_ALIGN);
         pTexWind.SetAlign(CAlign.CENTER_HORIZONTAL | CAlign.TOP);
-        pTexWind.SetOutsetSpacing(4 * Window.App.Scale(), 0, 0, 0);
+        pTexWind.SetOutsetSpacing(4 * App.Scale(), 0, 0, 0);
         pTexWind.SetSize(w, Window.ImageHeight(centerImage));
         this.AddToFront(pTexWind);
 

@@ -308,13 +308,13 @@ public partial class GamePlayHUD : Window
 				{
 					App.DGH().DrawImage(m_cur_hint.m_img,
 											TUTORIAL_SLIDE_TO_ZOOM_OUT_LEFT_OFFS, TUTORIAL_SLIDE_TO_ZOOM_OUT_TOP_OFFS,
-											TUTORIAL_TIPS_ALPHA, 0, 0, 0, Window.TOP_LEFT);
+											TUTORIAL_TIPS_ALPHA, 0, 0, 0, DGHelper.ALIGN_TOP | DGHelper.ALIGN_LEFT);
 				}
 				else if (GlobalFunctions.RESID_IS_EQUAL(m_cur_hint.m_img_id, "SUR_TUTORIAL_SLIDE_TO_ZOOM_IN"))
 				{
 					App.DGH().DrawImage(m_cur_hint.m_img,
 											width - TUTORIAL_SLIDE_TO_ZOOM_IN_RIGHT_OFFS, TUTORIAL_SLIDE_TO_ZOOM_IN_TOP_OFFS,
-											TUTORIAL_TIPS_ALPHA, 0, 0, 0, Window.TOP_RIGHT);
+											TUTORIAL_TIPS_ALPHA, 0, 0, 0, DGHelper.ALIGN_TOP | DGHelper.ALIGN_RIGHT);
 				}
 				else if (GlobalFunctions.RESID_IS_EQUAL(m_cur_hint.m_img_id, "SUR_TUTORIAL_SLIDE_TO_AIM"))
 				{
@@ -328,13 +328,13 @@ public partial class GamePlayHUD : Window
                     if (!App.Settings().IsFireButtonEnabled())
                     {
                         App.DGH().DrawImage(pTutorialTapToShoot, width / 2, height / 2,
-											TUTORIAL_TIPS_ALPHA, 0, 0, 0, Window.CENTER);
+											TUTORIAL_TIPS_ALPHA, 0, 0, 0, DGHelper.ALIGN_HCENTER | DGHelper.ALIGN_VCENTER);
                     }
                     else
                     {
                         App.DGH().DrawImage(m_cur_hint.m_img,
                                                             width - TUTORIAL_SHOT_TO_ZOOM_IN_RIGHT_OFFS, height - TUTORIAL_TAP_TO_SHOT_BOTTOM_OFFS,
-                                                            TUTORIAL_TIPS_ALPHA, 0, 0, 0, Window.BOTTOM_RIGHT);
+                                                            TUTORIAL_TIPS_ALPHA, 0, 0, 0, DGHelper.ALIGN_BOTTOM | DGHelper.ALIGN_RIGHT);
                     }
 				}
 			}
@@ -713,7 +713,7 @@ public partial class GamePlayHUD : Window
 	private void DrawPictureImpl(ICRenderSurface pSurface, int centerX, int centerY)
 	{
 		GlobalFunctions.ASSERT(pSurface != null, "Invalid pointer to surface");
-		App.DGH().DrawImage(pSurface, centerX, centerY, 1, 0, 0, 0, CENTER);
+		App.DGH().DrawImage(pSurface, centerX, centerY, 1, 0, 0, 0, DGHelper.ALIGN_HCENTER | DGHelper.ALIGN_VCENTER);
 	}
 
 	private bool IsWeaponButtonPressed( int x, int y )

@@ -3,7 +3,7 @@ using System.Linq;
 using com.zenmetor.m3g;
 using com.zenmetor.shared;
 using D = com.zenmetor.shared.Debug;
-using W = com.zenmetor.shared.CWindow;
+using W = Window;
 using Microsoft.Xna.Framework.GamerServices;
 using dg = System.Diagnostics;
 

@@ -1,8 +1,4 @@
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
-using System.Windows.Shapes;
 using System.IO;
 using System.IO.IsolatedStorage;
 using Microsoft.Phone.Marketplace;

@@ -1,7 +1,5 @@
 using System.Windows;
 using Microsoft.Phone.Tasks;
-using Microsoft.Phone.Controls;
-using Microsoft.Phone.Net.NetworkInformation;
 using Microsoft.Phone.Info;
 using DLCFramework;
 

@@ -190,7 +190,7 @@ public class SimpleDialog : CDH_SoftkeysScreen
 					itemH += ((SimpleDialog)Parent()).m_itemsSpace;
 				// This is the number of whole rows that fit. The spacing is added to the row
 				// height only when the selection is not the last row.
-				int allowItemNum = bk / itemH;
+				int allowItemNum = m_height / itemH;
 
 				// The top index changes only when the selection reaches or passes the last visible
 				// slot, or goes above the current top. Otherwise the view stays where it is.
@@ -271,7 +271,7 @@ public class SimpleDialog : CDH_SoftkeysScreen
 				int i = 0;
 				// Walks the visible rows using the m_y and m_height recorded during the last
 				// Paint. Rows that have not been painted have zero height and are never hit.
-				while(visiblePos < bk)
+				while(visiblePos < m_height)
 				{
 					int index = TopIndex() + i;
 					if(index >= itemNum)
@@ -336,15 +336,15 @@ public class SimpleDialog : CDH_SoftkeysScreen
 		}
 
 		/// <summary>
-		/// Clamps the scroll offset so it never goes past VirtualHeight() minus bk and never below
+		/// Clamps the scroll offset so it never goes past VirtualHeight() minus m_height and never below
 		/// zero. When the rows fit without scrolling, the result is always 0.
 		/// </summary>
 		public void SetVirtualScrollY(int ay)
 		{
 			int vh = VirtualHeight();
 			int deltaH = vh - ay;
-			if(deltaH < bk)
-				ay = vh - bk;
+			if(deltaH < m_height)
+				ay = vh - m_height;
 			if(ay < 0) ay = 0;
 			m_virtualScrollY = ay;
 		}
@@ -646,7 +646,7 @@ public class SimpleDialog : CDH_SoftkeysScreen
 
 		public bool IsFullVisible()
 		{
-			return bk >= VirtualHeight();
+			return m_height >= VirtualHeight();
 		}
 
 		public float ScrollPos()
@@ -655,7 +655,7 @@ public class SimpleDialog : CDH_SoftkeysScreen
 				return 1;
 			// Gives the scroll position as a fraction from 0 to 1. A fully visible list always
 			// reports 1.
-			return (float)m_virtualScrollY / (float)(VirtualHeight() - bk);
+			return (float)m_virtualScrollY / (float)(VirtualHeight() - m_height);
 		}
 
 		public virtual void PaintItem(ref ICGraphics2d g, int itemIdx, int ax, int ay, int h, bool retroLine = false)
@@ -705,12 +705,12 @@ public class SimpleDialog : CDH_SoftkeysScreen
 				int spaceW = font.MeasureTextWidth(" ");
 				if(selIndex == itemIdx)
 				{
-					// Options are right-aligned against bj: the right arrow sits at the edge, then
+					// Options are right-aligned against m_width: the right arrow sits at the edge, then
 					// a space, then the text, then a space and the left arrow.
-					int ax2 = bj - subW - spaceW * 2 - arrowLeftW; // ax of text
+					int ax2 = m_width - subW - spaceW * 2 - arrowLeftW; // ax of text
 					item.m_optX[0] = (short)(ax2 - arrowW - spaceW);
 					item.m_optWidth[0] = (short)(arrowW + spaceW * 2);
-					item.m_optX[1] = (short)(bj - arrowLeftW - spaceW);
+					item.m_optX[1] = (short)(m_width - arrowLeftW - spaceW);
 					item.m_optWidth[1] = (short)(arrowLeftW + spaceW * 2);
 					// The right arrow's zone is moved to the midpoint between both arrows. With
 					// optX[0] = 100, optX[1] = 180 and optWidth[1] = 20, this gives (180 - 100 +
@@ -725,7 +725,7 @@ public class SimpleDialog : CDH_SoftkeysScreen
 					int xx; int yy;
 					if(m_imgArrowLeft != null)
 					{
-						xx = bj - arrowLeftW;
+						xx = m_width - arrowLeftW;
 						yy = ay + halfFh - arrowLeftH / 2;
 						g.PushTransform();
 						g.Translate(CMathFixed.Int32ToFixed(xx),CMathFixed.Int32ToFixed(yy));
@@ -743,7 +743,7 @@ public class SimpleDialog : CDH_SoftkeysScreen
 
 				// The option text is drawn on every row that has options. Arrows appear only on
 				// the selected row.
-				DrawFontText(ref g, font, subItem.m_text, bj - subW - spaceW - arrowLeftW, ay, 0);
+				DrawFontText(ref g, font, subItem.m_text, m_width - subW - spaceW - arrowLeftW, ay, 0);
 			}
 		}
 
@@ -767,7 +767,7 @@ public class SimpleDialog : CDH_SoftkeysScreen
 
 			visiblePos -= VirtualScrollY(); 
 			int i = 0; 
-			while(visiblePos < bk)
+			while(visiblePos < m_height)
 			{
 				int index = TopIndex() + i;
 				if(index >= n) break;
@@ -988,7 +988,7 @@ public class SimpleDialog : CDH_SoftkeysScreen
 		m_items = null;
 
 		m_textArea = new SimpleTextArea(CFontMgr.GetInstance().GetFont(eGameFont.FONT_TEXT));
-		m_textArea.SetRect(m_sideSpace, m_topSpace, bj - m_sideSpace * 2, bk - m_topSpace - m_bottomSpace, false);
+		m_textArea.SetRect(m_sideSpace, m_topSpace, m_width - m_sideSpace * 2, m_height - m_topSpace - m_bottomSpace, false);
 		AddToFront(m_textArea);
 	}
 
@@ -1153,27 +1153,27 @@ public class SimpleDialog : CDH_SoftkeysScreen
 				// Text may take whatever height remains after the margins, the title and, if there
 				// are rows, the split gap plus the full height of the rows. It is then raised to
 				// the area's minimum, even if that leaves less room for the rows.
-				int maxTextHeight = bk - m_topSpace - titleHeight - m_bottomSpace - (itemsHeight != 0 ? m_splitSpace + itemsHeight : 0);
+				int maxTextHeight = m_height - m_topSpace - titleHeight - m_bottomSpace - (itemsHeight != 0 ? m_splitSpace + itemsHeight : 0);
 				if(textHeight > maxTextHeight)
 					textHeight = maxTextHeight;
 				if(textHeight < minTextHeight)
 					textHeight = minTextHeight;
-				m_textArea.SetRect(m_sideSpace, m_topSpace + titleHeight, bj - m_sideSpace * 2, textHeight, true);
+				m_textArea.SetRect(m_sideSpace, m_topSpace + titleHeight, m_width - m_sideSpace * 2, textHeight, true);
 				itemsTop = m_textArea.Top() + m_textArea.Height() + m_splitSpace;
 			}
 			else
 			{
-				m_textArea.SetRect(m_sideSpace, m_topSpace + titleHeight, bj - m_sideSpace * 2, 0, true);
+				m_textArea.SetRect(m_sideSpace, m_topSpace + titleHeight, m_width - m_sideSpace * 2, 0, true);
 			}
 
 			// The rows are limited to the inner width and centred, but never placed closer than
 			// the side margin.
-			if(itemsWidth > bj - m_sideSpace * 2)
-				itemsWidth = bj - m_sideSpace * 2;
+			if(itemsWidth > m_width - m_sideSpace * 2)
+				itemsWidth = m_width - m_sideSpace * 2;
 			// The rows take all the height left below the text, so a long list scrolls inside that
 			// area.
-			itemsHeight = bk - m_bottomSpace - itemsTop;
-			int itemsLeft = (bj - itemsWidth) / 2;
+			itemsHeight = m_height - m_bottomSpace - itemsTop;
+			int itemsLeft = (m_width - itemsWidth) / 2;
 			if(itemsLeft < m_sideSpace)
 				itemsLeft = m_sideSpace;
 			m_items.SetRect(itemsLeft, itemsTop, itemsWidth, itemsHeight, true);
@@ -1181,7 +1181,7 @@ public class SimpleDialog : CDH_SoftkeysScreen
 		}
 
 		// Without rows, the text fills the whole inner height.
-		m_textArea.SetRect(m_sideSpace, m_topSpace + titleHeight, bj - m_sideSpace * 2, bk - m_bottomSpace - m_topSpace, true);
+		m_textArea.SetRect(m_sideSpace, m_topSpace + titleHeight, m_width - m_sideSpace * 2, m_height - m_bottomSpace - m_topSpace, true);
 	}
 
 	public override void OnGetFocus()

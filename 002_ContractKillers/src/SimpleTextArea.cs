@@ -84,8 +84,8 @@ public class SimpleTextArea : Window
 	public virtual void SetText(XString f_text)
     {
 		m_text.CopyFrom(ref f_text);
-		// Re-wraps the text to the width bj for the current font and resets scrolling to the top.
-		m_text.Split(ref m_lines, (int)bj, m_font);
+		// Re-wraps the text to the width m_width for the current font and resets scrolling to the top.
+		m_text.Split(ref m_lines, (int)m_width, m_font);
 		m_virtualScrollY = 0;
 		m_virtualHeight = LinesNumber() * LineHeight();
 	}
@@ -117,8 +117,8 @@ public class SimpleTextArea : Window
 	// State Check
 	public bool IsFullVisible()
     {
-		// bk is compared as the visible height.
-		return m_virtualHeight <= bk;
+		// m_height is compared as the visible height.
+		return m_virtualHeight <= m_height;
 	}
 	
 	// Scroll
@@ -128,8 +128,8 @@ public class SimpleTextArea : Window
 		if(IsFullVisible())
 			return 1;
 	
-		// With 10 lines of 20 px and bk = 100, virtual height is 200, so a scroll of 50 gives 0.5.
-		return ((float)m_virtualScrollY) / (m_virtualHeight - bk);
+		// With 10 lines of 20 px and m_height = 100, virtual height is 200, so a scroll of 50 gives 0.5.
+		return ((float)m_virtualScrollY) / (m_virtualHeight - m_height);
 	}
 
 	public int VirtualHeight()
@@ -144,10 +144,10 @@ public class SimpleTextArea : Window
 	public void SetVirtualScrollY(float ay)
     {
 		// Clamps the scroll so the last page stays filled, then to zero; zero wins when the text
-		// is shorter than bk.
+		// is shorter than m_height.
 		float invY = m_virtualHeight - ay;
-		if(invY < bk)
-			ay = m_virtualHeight - bk;
+		if(invY < m_height)
+			ay = m_virtualHeight - m_height;
 		
 		if(ay < 0)
 			ay  = 0;
@@ -167,9 +167,9 @@ public class SimpleTextArea : Window
 		float dx = 0;
 		XString dl = m_lines.ElementAt(i);
 		
-		// Any non-zero flag centres the line within width bj.
+		// Any non-zero flag centres the line within width m_width.
 		if(m_flags != 0)
-			dx = (bj - m_font.MeasureTextWidth((string)dl)) / 2;		
+			dx = (m_width - m_font.MeasureTextWidth((string)dl)) / 2;		
 
 		DrawFontText(ref g, m_font, (string)dl, (int)dx, (int)ay);
 	}
@@ -189,7 +189,7 @@ public class SimpleTextArea : Window
 		int line = (int)(m_virtualScrollY / lineHeight);
 		float linesNumber = LinesNumber();
 		
-		while(ay < bk && line < linesNumber)
+		while(ay < m_height && line < linesNumber)
 		{
 			DrawLine(ref g, ay, line);
 

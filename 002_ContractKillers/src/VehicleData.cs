@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 
+#if false
 //
 // CVehicleType
 //
@@ -64,6 +65,7 @@ public class CVehicleType
         }
     }
 }
+#endif
 
 //
 // CVehicleManager

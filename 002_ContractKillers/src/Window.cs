@@ -47,6 +47,14 @@ public class Window
     /// </summary>
     public const int FLAG_READY_TO_SHUTDOWN           = -2147483648;					// ready to delete
 
+    // Other names the screens use for the flags above. A tab's content is shown and touchable only
+    // while it is the current tab. Window has no bit for the last ones and nothing reads them: 0.
+    public const int eFlag_Visible = FLAG_VISIBLE, FLAG_TOUCHABLE = FLAG_ENABLE_EVENTS;
+    public const int FLAG_ENABLED_IN_SET_CURR_CHILD = FLAG_VISIBLE | FLAG_ENABLE_EVENTS;
+    public const int FLAG_PAINT_BACKGROUND = 0, FLAG_ALWAYS_ON_TOP = 0, ID_FLAG_AUTO_POINTER_PRESSED = 0, ID_FLAG_STRICT_POINTERS_COORD = 0;
+    public const int ID_FLAG_WIDTH_FIXED = 0, ID_FLAG_HEIGHT_FIXED = 0, ID_FLAG_BOTTOM_FIXED = 0, ID_FLAG_LEFT_FIXED = 0;
+    public enum EWindowInterrupt { WINDOW_INT_KILL = 1 }
+
     // halign
     public const int ALIGN_NOTHING					= 0x0000;	// пусть класс сам решает, где кого выравнивать
 
@@ -71,6 +79,46 @@ public class Window
     public const int ALIGN_RIGHT_TOP				= (ALIGN_RIGHT | ALIGN_TOP );
     public const int ALIGN_LEFT_BOTTOM				= (ALIGN_LEFT | ALIGN_BOTTOM );
     public const int ALIGN_RIGHT_BOTTOM				= (ALIGN_RIGHT | ALIGN_BOTTOM );
+
+    // Other names the screens use for the values above (one table). CENTER combines with TOP,
+    // BOTTOM or VCENTER, so it is the horizontal centre. ALIGN_ALL is the default, ALIGN_JUSTIFY.
+    public const int LEFT = ALIGN_LEFT, RIGHT = ALIGN_RIGHT, TOP = ALIGN_TOP, BOTTOM = ALIGN_BOTTOM;
+    public const int CENTER = ALIGN_HORIZ_CENTER, HCENTER = ALIGN_HORIZ_CENTER, VCENTER = ALIGN_VERT_CENTER;
+    public const int ALIGN_HCENTER = ALIGN_HORIZ_CENTER, ALIGN_HOR_CENTER = ALIGN_HORIZ_CENTER, ALIGN_CENTER_HORIZONTAL = ALIGN_HORIZ_CENTER;
+    public const int ALIGN_VCENTER = ALIGN_VERT_CENTER, ALIGN_VEV_CENTER = ALIGN_VERT_CENTER;
+    public const int ALIGN_HOR_LEFT = ALIGN_LEFT, ALIGN_HOR_RIGHT = ALIGN_RIGHT, ALIGN_VEV_BOTTOM = ALIGN_BOTTOM;
+    public const int ALIGN_ALL = ALIGN_JUSTIFY, Flag_ALIGN_CENTER = ALIGN_CENTER, Flag_ALIGN_BOTTOM = ALIGN_BOTTOM;
+    public const int TEXT_ALIGN_LEFT = ALIGN_LEFT, TEXT_ALIGN_RIGHT = ALIGN_RIGHT, TEXT_ALIGN_CENTER = ALIGN_HORIZ_CENTER, TEXT_ALIGN_VCENTER = ALIGN_VERT_CENTER;
+    public static class EAlign {
+        public const int LEFT = ALIGN_LEFT, RIGHT = ALIGN_RIGHT, TOP = ALIGN_TOP, BOTTOM = ALIGN_BOTTOM;
+        public const int ALIGN_LEFT = Window.ALIGN_LEFT, ALIGN_RIGHT = Window.ALIGN_RIGHT, ALIGN_TOP = Window.ALIGN_TOP, ALIGN_BOTTOM = Window.ALIGN_BOTTOM;
+        public const int HCENTER = ALIGN_HORIZ_CENTER, CENTER_HORIZ = ALIGN_HORIZ_CENTER, ALIGN_HCENTER = ALIGN_HORIZ_CENTER, ALIGN_H_CENTER = ALIGN_HORIZ_CENTER;
+        public const int VCENTER = ALIGN_VERT_CENTER, CENTER_VERT = ALIGN_VERT_CENTER, ALIGN_VCENTER = ALIGN_VERT_CENTER, ALIGN_V_CENTER = ALIGN_VERT_CENTER;
+        public const int ALIGN_CENTER = Window.ALIGN_CENTER, ALIGN_CENTER_BOTTOM = Window.ALIGN_CENTER_BOTTOM;
+    }
+    public static class EJust { public const int JUST_LEFT = ALIGN_LEFT, JUST_BOTTOM = ALIGN_BOTTOM, JUST_CENTER = ALIGN_CENTER; }
+    public static class EWindowAlign { public const int WA_LEFT = ALIGN_LEFT, WA_RIGHT = ALIGN_RIGHT, WA_TOP = ALIGN_TOP, WA_CENTER = ALIGN_HORIZ_CENTER; }
+    public static class CAlign {
+        public const int LEFT = ALIGN_LEFT, RIGHT = ALIGN_RIGHT, TOP = ALIGN_TOP, BOTTOM = ALIGN_BOTTOM, HVCENTER = ALIGN_CENTER;
+        public const int CENTER_HORIZONTAL = ALIGN_HORIZ_CENTER, CENTER_VERTICAL = ALIGN_VERT_CENTER;
+    }
+    public static class EAlignment {
+        public const int ALIGN_CENTER = Window.ALIGN_CENTER, ALIGN_CENTERED = Window.ALIGN_CENTER, ALIGN_RIGHT = Window.ALIGN_RIGHT;
+        public const int ALIGN_CENTER_LEFT = Window.ALIGN_CENTER_LEFT, ALIGN_CENTER_RIGHT = Window.ALIGN_CENTER_RIGHT, ALIGN_BOTTOM_LEFT = ALIGN_LEFT_BOTTOM;
+        public const int ALIGN_TOP_CENTER = ALIGN_CENTER_TOP, ALIGN_BOTTOM_CENTER = ALIGN_CENTER_BOTTOM;
+    }
+    public static class CDesignerEnum {
+        public static class Align {
+            public const int ALIGN_LEFT = Window.ALIGN_LEFT, ALIGN_RIGHT = Window.ALIGN_RIGHT, ALIGN_TOP = Window.ALIGN_TOP, ALIGN_BOTTOM = Window.ALIGN_BOTTOM;
+            public const int ALIGN_HCENTER = ALIGN_HORIZ_CENTER, ALIGN_VCENTER = ALIGN_VERT_CENTER, ALIGN_CENTER = Window.ALIGN_CENTER;
+        }
+    }
+    public static class WindowAlignStyle {
+        public const int LAFlagHorizontal = ALIGN_HORIZ_JUSTIFY, LAFlagVertical = ALIGN_VERT_JUSTIFY, LAFlagLeftTop = ALIGN_LEFT_TOP;
+        public const int LAFlagHorizontalCenter = ALIGN_HORIZ_CENTER, LAFlagVerticalCenter = ALIGN_VERT_CENTER, LAFlagCenter = ALIGN_CENTER;
+        public const int LAFlagBottom = ALIGN_BOTTOM, LAFlagVerticalBottom = ALIGN_BOTTOM;
+    }
+    public static class WindowConstants { public const int ALIGN_VCENTER_HCENTER = ALIGN_CENTER; }
 
     // transforms
     public const int TRANS_NONE						= 0;

@@ -59,9 +59,9 @@ namespace ContractKillers
 
         private void init()
         {
-            // Large widgets use FONT_HEAD and small ones FONT_INPUT; the icon images follow the
+            // Large widgets use FONT_HEAD and small ones FONT_TEXT; the icon images follow the
             // same size choice.
-            m_font = CFontMgr.GetInstance().GetFont((m_size == eSize.VS_LARGE ? eGameFont.FONT_HEAD : eGameFont.FONT_INPUT));
+            m_font = CFontMgr.GetInstance().GetFont((m_size == eSize.VS_LARGE ? eGameFont.FONT_HEAD : eGameFont.FONT_TEXT));
             ImageRes icon = new ImageRes();
 
             switch (m_valueType)

@@ -11,11 +11,9 @@ using System.Windows;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
-using System.Windows.Resources;
 using Microsoft.Xna.Framework.Audio;
 using DorreVan;
 using System.Text;
-using System.Windows.Markup;
 
 namespace ContractKillers
 {

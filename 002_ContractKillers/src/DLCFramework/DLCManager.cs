@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Windows;
-using Microsoft.Phone.Controls;
 using Microsoft.Phone.Marketplace;
 using Microsoft.Xna.Framework;
 using System.IO.IsolatedStorage;
 using Microsoft.Xna.Framework.Input.Touch;
 using com.zenmetor.shared;
-using Microsoft.Phone.Net.NetworkInformation;
 using System.Xml.Serialization;
 
 namespace DLCFramework

@@ -219,12 +219,18 @@ namespace PXNA
             XNAConnect.PromptForUpdate();
         }
 
+        // Asks the store again whether this copy is a trial; the demo manager keeps the answer.
+        public void CheckTrialMode()
+        {
+            CDemoMgr.GetInstance().Read();
+        }
+
         public void UpdateNeeded()
         {
             signinStatus = SigninStatus.UpdateNeeded;
         }
 
-        protected override void OnExiting(object sender, EventArgs args)
+        protected override void OnExiting(object sender, ExitingEventArgs args)
         {
             App.Instance().Shutdown();
 

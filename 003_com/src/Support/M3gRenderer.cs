@@ -599,7 +599,7 @@ namespace Support
         public void SetLights(ResizableList<com.zenmetor.m3g.Light> lightList, ResizableList<Transform2> transforms)
         {
             hasNonAmbientLights = false;
-            int count = lightList.Count();
+            int count = lightList.Count;
             lights.SetCount(0);
             lights.Resize(count);
             for (int i = 0; i < count; i++)
@@ -1109,7 +1109,7 @@ namespace Support
             ((com.zenmetor.m3g.Node)sprite).ClearModified();
             modelView *= sprite.worldTransform;
             Vector eyePosition = new Vector();
-            eyePosition.Xyz = modelView.Matrix.Translation;
+            eyePosition.vector = modelView.Matrix.Translation;
             System.Nullable<Vector> projected = this.Project(ref modelView, ref eyePosition);
             if (!projected.HasValue)
             {
@@ -1266,7 +1266,7 @@ namespace Support
 
             // World is a translation to the clip position. View and projection are left as set on
             // the shared effects, so the quad is placed directly in clip space.
-            matrices.World = Microsoft.Xna.Framework.Matrix.CreateTranslation(clipPosition.Xyz);
+            matrices.World = Microsoft.Xna.Framework.Matrix.CreateTranslation(clipPosition.vector);
             Microsoft.Xna.Framework.Vector2 cropOrigin = sprite.UpdateComposite();
             Microsoft.Xna.Framework.Vector2 topLeft = new Microsoft.Xna.Framework.Vector2(-halfWidth, halfHeight);
             Microsoft.Xna.Framework.Vector2 bottomRight = new Microsoft.Xna.Framework.Vector2(halfWidth, -halfHeight);
@@ -1429,9 +1429,9 @@ namespace Support
             {
                 Microsoft.Xna.Framework.Vector3 ambient = Microsoft.Xna.Framework.Vector3.Zero;
                 int directionalCount = 0;
-                if (lights.Count() > 0)
+                if (lights.Count > 0)
                 {
-                    for (int i = 0; i < lights.Count(); i++)
+                    for (int i = 0; i < lights.Count; i++)
                     {
                         com.zenmetor.m3g.Light light = lights.Get(i).SourceLight;
                         if ((light.getScope() & scope) != 0)
@@ -1447,7 +1447,7 @@ namespace Support
                                 DirectionalLight directional = GetDirectionalLight(effect, directionalCount);
                                 directional.DiffuseColor = lightColor;
                                 directional.SpecularColor = lightColor;
-                                directional.Direction = lights.Get(i).transform.Xyz;
+                                directional.Direction = lights.Get(i).transform.vector;
                                 directional.Enabled = true;
                                 directionalCount++;
                             }
@@ -1491,7 +1491,7 @@ namespace Support
             Microsoft.Xna.Framework.Vector4 min = Microsoft.Xna.Framework.Vector4.Zero;
             Microsoft.Xna.Framework.Vector4 max = Microsoft.Xna.Framework.Vector4.Zero;
             float element = viewProjection.Matrix.M11;
-            float term = element * center.Xyz.X;
+            float term = element * center.vector.X;
             float extent;
             if ((extent = element * radius) < 0f)
             {
@@ -1501,7 +1501,7 @@ namespace Support
             max.X += (term + extent);
             min.X += (term - extent);
             element = viewProjection.Matrix.M21;
-            term = element * center.Xyz.Y;
+            term = element * center.vector.Y;
             if ((extent = element * radius) < 0f)
             {
                 extent = -extent;
@@ -1510,7 +1510,7 @@ namespace Support
             max.X += (term + extent);
             min.X += (term - extent);
             element = viewProjection.Matrix.M31;
-            term = element * center.Xyz.Z;
+            term = element * center.vector.Z;
             if ((extent = element * radius) < 0f)
             {
                 extent = -extent;
@@ -1521,7 +1521,7 @@ namespace Support
             max.X += viewProjection.Matrix.M41;
             min.X += viewProjection.Matrix.M41;
             element = viewProjection.Matrix.M12;
-            term = element * center.Xyz.X;
+            term = element * center.vector.X;
             if ((extent = element * radius) < 0f)
             {
                 extent = -extent;
@@ -1530,7 +1530,7 @@ namespace Support
             max.Y += (term + extent);
             min.Y += (term - extent);
             element = viewProjection.Matrix.M22;
-            term = element * center.Xyz.Y;
+            term = element * center.vector.Y;
             if ((extent = element * radius) < 0f)
             {
                 extent = -extent;
@@ -1539,7 +1539,7 @@ namespace Support
             max.Y += (term + extent);
             min.Y += (term - extent);
             element = viewProjection.Matrix.M32;
-            term = element * center.Xyz.Z;
+            term = element * center.vector.Z;
             if ((extent = element * radius) < 0f)
             {
                 extent = -extent;
@@ -1550,7 +1550,7 @@ namespace Support
             max.Y += viewProjection.Matrix.M42;
             min.Y += viewProjection.Matrix.M42;
             element = viewProjection.Matrix.M13;
-            term = element * center.Xyz.X;
+            term = element * center.vector.X;
             if ((extent = element * radius) < 0f)
             {
                 extent = -extent;
@@ -1559,7 +1559,7 @@ namespace Support
             max.Z += (term + extent);
             min.Z += (term - extent);
             element = viewProjection.Matrix.M23;
-            term = element * center.Xyz.Y;
+            term = element * center.vector.Y;
             if ((extent = element * radius) < 0f)
             {
                 extent = -extent;
@@ -1568,7 +1568,7 @@ namespace Support
             max.Z += (term + extent);
             min.Z += (term - extent);
             element = viewProjection.Matrix.M33;
-            term = element * center.Xyz.Z;
+            term = element * center.vector.Z;
             if ((extent = element * radius) < 0f)
             {
                 extent = -extent;
@@ -1579,7 +1579,7 @@ namespace Support
             max.Z += viewProjection.Matrix.M43;
             min.Z += viewProjection.Matrix.M43;
             element = viewProjection.Matrix.M14;
-            term = element * center.Xyz.X;
+            term = element * center.vector.X;
             if ((extent = element * radius) < 0f)
             {
                 extent = -extent;
@@ -1588,7 +1588,7 @@ namespace Support
             max.W += (term + extent);
             min.W += (term - extent);
             element = viewProjection.Matrix.M24;
-            term = element * center.Xyz.Y;
+            term = element * center.vector.Y;
             if ((extent = element * radius) < 0f)
             {
                 extent = -extent;
@@ -1597,7 +1597,7 @@ namespace Support
             max.W += (term + extent);
             min.W += (term - extent);
             element = viewProjection.Matrix.M34;
-            term = element * center.Xyz.Z;
+            term = element * center.vector.Z;
             if ((extent = element * radius) < 0f)
             {
                 extent = -extent;

@@ -40,7 +40,7 @@ namespace Support
         {
             // The vector is a copy, so normalizing it does not change the caller's axis.
             axis.Normalize();
-            Microsoft.Xna.Framework.Quaternion.CreateFromAxisAngle(ref axis.iq, angle, out Value);
+            Microsoft.Xna.Framework.Quaternion.CreateFromAxisAngle(ref axis.vector, angle, out Value);
         }
 
         public Orientation(ref Transform2 transform)

@@ -159,8 +159,8 @@ namespace Support
         public static bool IntersectBox(Vector origin, Vector direction, Vector min, Vector max)
         {
             direction.Normalize();
-            Microsoft.Xna.Framework.Ray ray = new Microsoft.Xna.Framework.Ray(origin.XnaVector, direction.XnaVector);
-            Microsoft.Xna.Framework.BoundingBox box = new Microsoft.Xna.Framework.BoundingBox(min.XnaVector, max.XnaVector);
+            Microsoft.Xna.Framework.Ray ray = new Microsoft.Xna.Framework.Ray(origin.vector, direction.vector);
+            Microsoft.Xna.Framework.BoundingBox box = new Microsoft.Xna.Framework.BoundingBox(min.vector, max.vector);
             if (ray.Intersects(box).HasValue)
             {
                 return true;

@@ -106,6 +106,11 @@ namespace Support
             set { this.m_storage[index] = value; }
         }
 
+        public T Get(int index)
+        {
+            return this.m_storage[index];
+        }
+
         public T[] GetStorage()
         {
             return this.m_storage;

@@ -90,7 +90,7 @@ namespace Support
 		/// </summary>
 		public Transform2( ref Vector translation )
 		{
-			Microsoft.Xna.Framework.Matrix.CreateTranslation( ref translation.Xna, out this.Matrix );
+			Microsoft.Xna.Framework.Matrix.CreateTranslation( ref translation.vector, out this.Matrix );
 			Flags = TranslationScaleFlags;
 		}
 
@@ -320,14 +320,14 @@ namespace Support
 		public void GetTranslation( out Vector translateVector )
 		{
 			translateVector = new Vector();
-			translateVector.Xna.X = Matrix.M41;
-			translateVector.Xna.Y = Matrix.M42;
-			translateVector.Xna.Z = Matrix.M43;
+			translateVector.vector.X = Matrix.M41;
+			translateVector.vector.Y = Matrix.M42;
+			translateVector.vector.Z = Matrix.M43;
 		}
 
 		public void TranslateBy( ref Vector translateVector ) 
 		{
-			Translate( translateVector.Xna.X, translateVector.Xna.Y, translateVector.Xna.Z );
+			Translate( translateVector.vector.X, translateVector.vector.Y, translateVector.vector.Z );
 		}
 
 		public void Translate( Single translateX, Single translateY, Single translateZ )
@@ -363,7 +363,7 @@ namespace Support
 		{
 			if ((left.Flags & IdentityFlag) == 0)
 			{
-				Microsoft.Xna.Framework.Vector3.Transform( ref right.Xna, ref left.Matrix, out right.Xna );
+				Microsoft.Xna.Framework.Vector3.Transform( ref right.vector, ref left.Matrix, out right.vector );
 			}
 			return right;
 		}
@@ -375,7 +375,7 @@ namespace Support
 		/// </summary>
 		public Vector TransformPoint( ref Vector vec, Single w )
 		{
-              Microsoft.Xna.Framework.Vector4 xyz = new Microsoft.Xna.Framework.Vector4(vec.Xna, w);
+              Microsoft.Xna.Framework.Vector4 xyz = new Microsoft.Xna.Framework.Vector4(vec.vector, w);
               Microsoft.Xna.Framework.Vector4.Transform(ref xyz, ref Matrix, out xyz);
 
 
@@ -592,7 +592,7 @@ namespace Support
 		{
 			Microsoft.Xna.Framework.Vector4 xyz;
 			// The Vector3 overload of Vector4.Transform assumes w = 1.
-			Microsoft.Xna.Framework.Vector4.Transform( ref vectorInOut.Xna, ref Matrix, out xyz );
+			Microsoft.Xna.Framework.Vector4.Transform( ref vectorInOut.vector, ref Matrix, out xyz );
 			Vector result = new Vector( xyz.X, xyz.Y, xyz.Z );
 			w = xyz.W;
 			return result;

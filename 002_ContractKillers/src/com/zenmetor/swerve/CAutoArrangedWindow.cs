@@ -16,7 +16,7 @@ namespace com.zenmetor.swerve
             this.m_oneLineMode = false;
             this.m_maxRows = 0;
             this.m_maxCols = 0;
-            this.SetLayoutType(com.zenmetor.swerve.Window.ELayoutType.LT_SIMPLE);
+            this.SetLayoutType(Window.ELayoutType.LT_SIMPLE);
             this.SetSize( width, height );
             this.SetDesiredWidth(width);
             this.SetDesiredHeight(height);
@@ -173,7 +173,7 @@ namespace com.zenmetor.swerve
                 }
 
                 AddToFront(thisItem);
-                thisItem.SetLayoutType(com.zenmetor.swerve.Window.ELayoutType.LT_SIMPLE);
+                thisItem.SetLayoutType(Window.ELayoutType.LT_SIMPLE);
                 thisItem.SetCorner(thisItemX, thisItemY);
                 thisItemX += spaceX + itemWidth;
                 thisCol++;

@@ -81,7 +81,7 @@ namespace com.zenmetor.swerve
             float[] table = new float[(int)swvProjectionType.SWV_CP_COUNT];
             int projectionType = camera.getProjection(table);
             // Generic projections have no aspect ratio, so they use the whole surface.
-            if (projectionType != (int)CameraProjectionType.CameraProjectionType_Generic)
+            if (projectionType != Camera.GENERIC)
             {
                 float screenAspect = ((float)width) / ((float)height);
                 

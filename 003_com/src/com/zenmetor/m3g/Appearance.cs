@@ -470,7 +470,7 @@ namespace com.zenmetor.m3g
             {
                 // Look up in the cache:
                 BlendEntry[] items = s_blendCache.GetStorage();
-                int n = s_blendCache.Count();
+                int n = s_blendCache.Count;
                 for (int i = 0; i < n; ++i)
                 {
                     if (items[i].Mode == newBlendState)
@@ -505,7 +505,7 @@ namespace com.zenmetor.m3g
             {
                 // Look up in the cache:
                 DepthStencilEntry[] items = s_depthCache.GetStorage();
-                int n = s_depthCache.Count();
+                int n = s_depthCache.Count;
                 for (int i = 0; i < n; ++i)
                 {
                     if (items[i].Mode == newDepthState)
@@ -542,7 +542,7 @@ namespace com.zenmetor.m3g
             {
                 // Look up in the cache:
                 RasterizerEntry[] items = s_cullCache.GetStorage();
-                int n = s_cullCache.Count();
+                int n = s_cullCache.Count;
                 for (int i = 0; i < n; ++i)
                 {
                     if (items[i].Mode == culling)
@@ -583,7 +583,7 @@ namespace com.zenmetor.m3g
             if (newSampler != m_lastSampler[unit])
             {
                 SamplerEntry[] items = s_samplerCache.GetStorage();
-                int n = s_samplerCache.Count();
+                int n = s_samplerCache.Count;
                 for (int i = 0; i < n; ++i)
                 {
                     if (items[i].Key == newSampler)
@@ -665,6 +665,8 @@ namespace com.zenmetor.m3g
         internal static bool UsesAlphaBlending(Texture2D tex)
         {
             bool res = false;
+            // The placeholder of an empty unit has no image, and so no alpha.
+            if (tex == Texture2D.Placeholder) return false;
             int blend = tex.getBlending();
             if (blend == Texture2D.FUNC_MODULATE)
             {
@@ -683,6 +685,7 @@ namespace com.zenmetor.m3g
         internal static bool HasAlphaChannel(Texture2D tex)
         {
             bool res = false;
+            if (tex == Texture2D.Placeholder) return false;
             if (tex.getBlending() == Texture2D.FUNC_MODULATE)
             {
                 res = !tex.getImage().HasNoAlpha();

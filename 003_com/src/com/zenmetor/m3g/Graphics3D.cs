@@ -146,7 +146,7 @@ namespace com.zenmetor.m3g
             {
                 Image2D image2d = (Image2D)target;
                 int format = image2d.getFormat();
-                if (!image2d.isMutable() || format != Image2D.RGB && format != Image2D.RGBA)
+                if (!image2d.isMutable() || format != Image2D.RGB && format != Image2D.Rgba)
                 {
                     throw new ArgumentException();
                 }
@@ -161,7 +161,7 @@ namespace com.zenmetor.m3g
                 this.target = target;
                 this.targetRect = new ClipRect(0, 0, width, height);
                 // Only an RGBA image counts as a true-color target.
-                this.trueColorTarget = format == Image2D.RGBA;
+                this.trueColorTarget = format == Image2D.Rgba;
                 SetClip(0, 0, width, height);
                 ApplyClipToViewport();
                 return;
@@ -314,7 +314,7 @@ namespace com.zenmetor.m3g
         {
             ResizableList<Light> worldLights = world.UpdateComposite();
             resetLights();
-            int count = worldLights.Count();
+            int count = worldLights.Count;
             if (count > 0)
             {
                 this.lights.SetCount(0);
@@ -347,7 +347,7 @@ namespace com.zenmetor.m3g
                 }
             }
 
-            int num = this.lights.Count();
+            int num = this.lights.Count;
             bool changed = false;
             for (int i = 0; i < num; i++)
             {
@@ -428,7 +428,7 @@ namespace com.zenmetor.m3g
         /// </summary>
         public int addLight(Light light, Transform transform)
         {
-            int num = this.lightTransforms.Count();
+            int num = this.lightTransforms.Count;
             this.lights.Add(light);
             Transform2 lightTransform;
             if (transform != null)
@@ -447,14 +447,14 @@ namespace com.zenmetor.m3g
 
         public void setLight(int index, Light light, Transform transform)
         {
-            this.lights.Set(index, light);
+            this.lights[index] = light;
             if (transform != null)
             {
-                this.lightTransforms.Set(index, transform.Matrix);
+                this.lightTransforms[index] = transform.Matrix;
             }
             else
             {
-                this.lightTransforms.Set(index, Transform2.Identity);
+                this.lightTransforms[index] = Transform2.Identity;
             }
 
             this.lightsChanged = true;
@@ -469,7 +469,7 @@ namespace com.zenmetor.m3g
 
         public int getLightCount()
         {
-            return this.lights.Count();
+            return this.lights.Count;
         }
 
         public Light getLight(int index, Transform transform)

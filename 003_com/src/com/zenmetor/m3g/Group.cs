@@ -120,7 +120,7 @@ namespace com.zenmetor.m3g
         {
             Vector direction = new Vector(dx, dy, dz);
 
-            if (direction.IsZero())
+            if (direction.IsZero)
             {
                 throw new ArgumentException("dx = dy = dz = 0");
             }
@@ -132,24 +132,24 @@ namespace com.zenmetor.m3g
                 ri = RayIntersection.Shared;
             }
 
-            PickingContext stack = PickingContext.Instance();
+            PickingContext stack = PickingContext.Instance;
 
             stack.Reset();
             stack.ViewCamera = null;
-            stack.Depth(scope);
-            stack.CurrentBounds.Origin = new Vector(ox, oy, oz);
-            stack.CurrentBounds.SetDirection(direction);
+            stack.Depth = scope;
+            stack.CurrentBounds.Min = new Vector(ox, oy, oz);
+            stack.CurrentBounds.SetExtent(direction);
             stack.Intersection = ri;
             ri.SetIntersected(null);
             ri.SetDistance(float.MaxValue);
 
-            ri.SetRay(ref stack.CurrentBounds.Origin, ref direction);
+            ri.SetRay(ref stack.CurrentBounds.Min, ref direction);
 
             bool hit = false;
             
             // The group itself must be pickable and inside the scope mask, otherwise the result is
             // false without any traversal.
-            if (isPickingEnabled() && (stack.Depth() & getScope()) != 0)
+            if (isPickingEnabled() && (stack.Depth & getScope()) != 0)
             {
                 Render(stack);
 
@@ -190,10 +190,10 @@ namespace com.zenmetor.m3g
                 ri = RayIntersection.Shared;
             }
 
-            PickingContext stack = PickingContext.Instance();
+            PickingContext stack = PickingContext.Instance;
 
             stack.Reset();
-            stack.Depth(scope);
+            stack.Depth = scope;
             stack.ViewCamera = camera;
 
             Transform2 projection;
@@ -212,11 +212,11 @@ namespace com.zenmetor.m3g
                                   1 - y * 2,
                                   -1);
     
-            stack.CurrentBounds.Origin = p;
+            stack.CurrentBounds.Min = p;
             
             p.Z = 1.0f;
 
-            stack.CurrentBounds.End = p;
+            stack.CurrentBounds.Max = p;
             stack.PushBounds();
 
             // Transform ray position and vector from clip space into viewport
@@ -238,14 +238,14 @@ namespace com.zenmetor.m3g
             ri.SetIntersected(null);
             ri.SetDistance(float.MaxValue);
 
-            Vector direction = stack.CurrentBounds.GetDirection();
+            Vector direction = stack.CurrentBounds.Extent;
 
-            ri.SetRay(ref stack.CurrentBounds.Origin, ref direction);
+            ri.SetRay(ref stack.CurrentBounds.Min, ref direction);
 
             bool hit = false;
     
             if (isPickingEnabled() &&
-                (stack.Depth() & getScope()) != 0)
+                (stack.Depth & getScope()) != 0)
             {
                 Render(stack);
                 
@@ -322,7 +322,7 @@ namespace com.zenmetor.m3g
                 
                 pickStack.TransformBounds(ref objectToWorldTransform);
                 
-                if (c.isPickingEnabled() && (pickStack.Depth() & c.getScope()) != 0)
+                if (c.isPickingEnabled() && (pickStack.Depth & c.getScope()) != 0)
                 {
                     c.Render(pickStack);
                 }

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using com.zenmetor.m3g.impl.engine;
+using XnaTexture2D = Microsoft.Xna.Framework.Graphics.Texture2D;
 
 namespace com.zenmetor.m3g
 {
@@ -27,7 +28,7 @@ namespace com.zenmetor.m3g
         [ContentSerializer(ElementName = "Alpha")]
         private byte[] fAlphaMask;
         [ContentSerializer(ElementName = "Texture")]
-        private Texture2D fTexture;
+        private XnaTexture2D fTexture;
 
         internal enum Origin
         {
@@ -51,7 +52,7 @@ namespace com.zenmetor.m3g
             }
             // The texture follows the header fields, so the read order has to match the write
             // order exactly.
-            fTexture = input.ReadObject<Texture2D>();
+            fTexture = input.ReadObject<XnaTexture2D>();
         }
 
         ~Image2D()
@@ -106,7 +107,7 @@ namespace com.zenmetor.m3g
                 throw new ArgumentOutOfRangeException("image.Length");
             Width = (uint)width;
             Height = (uint)height;
-            fTexture = new Texture2D(Engine.GetGraphicsDevice(), width, height, false, SurfaceFormat.Color);
+            fTexture = new XnaTexture2D(Engine.GetGraphicsDevice(), width, height, false, SurfaceFormat.Color);
             WriteToTexture(0, 0, Width, Height, image);
         }
 
@@ -128,7 +129,7 @@ namespace com.zenmetor.m3g
             uint bytesPerPixel = BytesPerPixel();
             if (palette.Length < 256 * bytesPerPixel && palette.Length % bytesPerPixel != 0)
                 throw new ArgumentOutOfRangeException("palette.Length");
-            fTexture = new Texture2D(Engine.GetGraphicsDevice(), width, height, false, SurfaceFormat.Color);
+            fTexture = new XnaTexture2D(Engine.GetGraphicsDevice(), width, height, false, SurfaceFormat.Color);
 
             // Need to convert the image into a raw image first
             int x = 0;
@@ -199,17 +200,17 @@ namespace com.zenmetor.m3g
             if (format < ALPHA || format > Rgba)
                 throw new ArgumentOutOfRangeException("format");
             fFormat = format;
-            if (!(image is Texture2D))
+            if (!(image is XnaTexture2D))
                 throw new ArgumentException("image");
-            Texture2D reference = (Texture2D) image;
+            XnaTexture2D reference = (XnaTexture2D) image;
             Width = (uint)reference.Width;
             Height = (uint)reference.Height;
-            Texture2D tex = CopyToRenderTarget(reference);
+            XnaTexture2D tex = CopyToRenderTarget(reference);
             ConvertTextureToFormat(tex, format);
             fTexture = tex;
         }
 
-        internal Image2D(int format, Texture2D image, Origin origin)
+        internal Image2D(int format, XnaTexture2D image, Origin origin)
         {
             Mutable = false; // Immutable
             if (format < ALPHA || format > Rgba)
@@ -225,7 +226,7 @@ namespace com.zenmetor.m3g
             fTexture = image;
         }
 
-        private static Texture2D CopyToRenderTarget(Texture2D image)
+        private static XnaTexture2D CopyToRenderTarget(XnaTexture2D image)
         {
             GraphicsDevice gd = Engine.GetGraphicsDevice();
             
@@ -247,7 +248,7 @@ namespace com.zenmetor.m3g
             return tex;
         }
 
-        private static void ConvertTextureToFormat(Texture2D image, int format)
+        private static void ConvertTextureToFormat(XnaTexture2D image, int format)
         {
             // RGBA needs no conversion, so the texture is left untouched and no read-back is made.
             if (format != Rgba)
@@ -480,11 +481,11 @@ namespace com.zenmetor.m3g
             return _isPowerOfTwo(getWidth()) && _isPowerOfTwo(getHeight());
         }
 
-        static Texture2D fsTexWhite;
-        static Texture2D fsTexGray;
+        static XnaTexture2D fsTexWhite;
+        static XnaTexture2D fsTexGray;
         private static SpriteBatch spriteBatch;
 
-        internal static Texture2D GetGrayTexture(GraphicsDevice gd)
+        internal static XnaTexture2D GetGrayTexture(GraphicsDevice gd)
         {
             // The cached 1x1 texture is rebuilt if it was disposed, for example after the device
             // was lost.
@@ -496,7 +497,7 @@ namespace com.zenmetor.m3g
             return fsTexGray;
         }
 
-        internal static Texture2D GetWhiteTexture(GraphicsDevice gd)
+        internal static XnaTexture2D GetWhiteTexture(GraphicsDevice gd)
         {
             if (fsTexWhite == null || fsTexWhite.IsDisposed)
             {
@@ -506,7 +507,7 @@ namespace com.zenmetor.m3g
             return fsTexWhite;
         }
 
-        internal Texture2D GetTexture(GraphicsDevice gd)
+        internal XnaTexture2D GetTexture(GraphicsDevice gd)
         {
             // While this image is the current render target it is replaced by a 1x1 white texture,
             // because the same surface cannot be sampled and rendered to at once.

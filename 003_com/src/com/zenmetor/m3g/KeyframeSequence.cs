@@ -119,7 +119,7 @@ namespace com.zenmetor.m3g
 
       this.duration = 0;
       this.validRangeFirst = 0;
-      this.validRangeLast = 0;
+      this.validRangeLast = numKeyframes - 1;
       this.preProcessed = false;
     }
 
@@ -561,10 +561,10 @@ namespace com.zenmetor.m3g
                 quatOut *= weight;
               }
 
-              outVal[0] += quatOut.lx.X;
-              outVal[1] += quatOut.lx.Y;
-              outVal[2] += quatOut.lx.Z;
-              outVal[3] += quatOut.lx.W;
+              outVal[0] += quatOut.Value.X;
+              outVal[1] += quatOut.Value.Y;
+              outVal[2] += quatOut.Value.Z;
+              outVal[3] += quatOut.Value.W;
             }
             break;
 
@@ -633,10 +633,10 @@ namespace com.zenmetor.m3g
                 quatOut *= weight;
               }
 
-              outVal[0] += quatOut.lx.X;
-              outVal[1] += quatOut.lx.Y;
-              outVal[2] += quatOut.lx.Z;
-              outVal[3] += quatOut.lx.W;
+              outVal[0] += quatOut.Value.X;
+              outVal[1] += quatOut.Value.Y;
+              outVal[2] += quatOut.Value.Z;
+              outVal[3] += quatOut.Value.W;
             }
             break;
 

@@ -254,11 +254,11 @@ namespace com.zenmetor.m3g
             VertexBuffer vb = this.GetActiveVertexBuffer(false);
             Appearance app = this.getAppearance(ri.getSubmeshIndex());
 
-            int i0 = context.Mode();
-            int i1 = context.Layer();
-            int i2 = context.Flags();
-            float alpha = context.MinDistance();
-            float beta = context.MaxDistance();
+            int i0 = context.Mode;
+            int i1 = context.Layer;
+            int i2 = context.Flags;
+            float alpha = context.MinDistance;
+            float beta = context.MaxDistance;
 
             // Compute texture coordinates at the intersection point if required:
             for (int i = 0; i < 2; i++)
@@ -370,7 +370,7 @@ namespace com.zenmetor.m3g
             Vector bias;
             vb.getPositionBias(out bias);
 
-            bool inside = PickingContext.IntersectBox(context.CurrentBounds.Direction, context.CurrentBounds.GetOrigin(), va.ScaledMin(scale, ref bias), va.ScaledMax(scale, ref bias));
+            bool inside = PickingContext.IntersectBox(context.CurrentBounds.Min, context.CurrentBounds.Extent, va.ScaledMin(scale, ref bias), va.ScaledMax(scale, ref bias));
             if (inside)
             {
                 context.PushBounds();
@@ -399,7 +399,7 @@ namespace com.zenmetor.m3g
         {
             VertexArray positions = vb.getPositions();
 
-            Vector cameraPos = context.CurrentBounds.GetOrigin();
+            Vector cameraPos = context.CurrentBounds.Min;
             Vector viewMin, viewMax;
             context.GetPickBounds(out viewMin, out viewMax);
             int submeshCount = this.getSubmeshCount();
@@ -471,7 +471,8 @@ namespace com.zenmetor.m3g
                             float t;
                             float alpha;
                             float beta;
-                            bool hit = PickingContext.IntersectTriangle(ref cameraPos, ref context.CurrentBounds.Direction, ref n1, ref n2, ref n3, culling, out t, out alpha, out beta);
+                            Vector rayExtent = context.CurrentBounds.Extent;
+                            bool hit = PickingContext.IntersectTriangle(ref rayExtent, ref cameraPos, ref n1, ref n2, ref n3, culling, out t, out alpha, out beta);
 
                             // Keeps only the nearest hit. The distance already in Intersection is
                             // the upper limit that a new hit must beat.
@@ -483,11 +484,11 @@ namespace com.zenmetor.m3g
                                 ri.SetDistance(t);
 
                                 // Remember the hit triangle for the call-back:
-                                context.Mode(vi_0);
-                                context.Layer(vi_1);
-                                context.Flags(vi_2);
-                                context.MinDistance(alpha);
-                                context.MaxDistance(beta);
+                                context.Mode = vi_0;
+                                context.Layer = vi_1;
+                                context.Flags = vi_2;
+                                context.MinDistance = alpha;
+                                context.MaxDistance = beta;
 
                                 // Update the bounding box:
                                 context.GetPickBounds(out viewMin, out viewMax);

@@ -400,7 +400,7 @@ namespace com.zenmetor.m3g
 
                         staticNormals.MarkDirty();
 
-                        for (int i = 0; i < boneRef_v.Count(); ++i)
+                        for (int i = 0; i < boneRef_v.Count; ++i)
                         {
                             VertexBlend boneRef = boneRef_v.Get(i);
 
@@ -416,7 +416,7 @@ namespace com.zenmetor.m3g
                     MarkDirty();
                 }
 
-                for (int i = 0; i < boneRef_v.Count(); ++i)
+                for (int i = 0; i < boneRef_v.Count; ++i)
                 {
                     VertexBlend boneRef = boneRef_v.Get(i);
 
@@ -452,7 +452,7 @@ namespace com.zenmetor.m3g
                 
                 boneIndex_v.SetCount(numVertices);
                 
-                Array.Clear(boneIndex_v.GetStorage(), 0, boneIndex_v.Count());
+                Array.Clear(boneIndex_v.GetStorage(), 0, boneIndex_v.Count);
 
                 ushort[] boneData = ushortTemp;
 
@@ -501,11 +501,11 @@ namespace com.zenmetor.m3g
                     {
                         // Vertices with an equal pair of bone and weight share one blend, so each
                         // distinct blend is computed and quantized only once.
-                        boneIndex_v.Set((int)svertex, setBoneRefX(bref));
+                        boneIndex_v[(int)svertex] = setBoneRefX(bref);
                     }
                     else
                     {
-                        boneIndex_v.Set((int)svertex, (ushort)0);
+                        boneIndex_v[(int)svertex] = (ushort)0;
                     }
                 }
 
@@ -599,7 +599,7 @@ namespace com.zenmetor.m3g
 
                 positionTransform.TranslateBy(ref positionBias_prev);
 
-                for (int i = 0; i < boneRef_v.Count(); ++i)
+                for (int i = 0; i < boneRef_v.Count; ++i)
                 {
                     boneRef_v.Get(i).Dirty = true;
                     boneRef_v.Get(i).NormalsDirty = true;
@@ -688,7 +688,7 @@ namespace com.zenmetor.m3g
 
         private ushort setBoneRefX(VertexBlend boneRef)
         {
-            ushort count = (ushort)boneRef_v.Count();
+            ushort count = (ushort)boneRef_v.Count;
 
             for (ushort i = 1; i < count; ++i)
             {
@@ -718,7 +718,7 @@ namespace com.zenmetor.m3g
                 }
             }
 
-            for (int i = 0; i < boneRef_v.Count(); ++i)
+            for (int i = 0; i < boneRef_v.Count; ++i)
             {
                 VertexBlend boneRef = boneRef_v.Get(i);
 
@@ -779,7 +779,7 @@ namespace com.zenmetor.m3g
         {
             boneData_maxExtent = 0f;
 
-            for (int i = 0; i < boneRef_v.Count(); ++i)
+            for (int i = 0; i < boneRef_v.Count; ++i)
             {
                 VertexBlend boneRef = boneRef_v.Get(i);
 
@@ -835,7 +835,7 @@ namespace com.zenmetor.m3g
                 }
             }
 
-            for (int i = 0; i < boneRef_v.Count(); ++i)
+            for (int i = 0; i < boneRef_v.Count; ++i)
             {
                 VertexBlend boneRef = boneRef_v.Get(i);
 

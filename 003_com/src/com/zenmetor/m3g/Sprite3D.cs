@@ -219,8 +219,8 @@ namespace com.zenmetor.m3g
 
       // -------------------------------------------
       // Position of the sprite center along the ray
-      Vector start = param.BoundsStack()[1].F;
-      Vector end = param.BoundsStack()[1].n;
+      Vector start = param.BoundsStack[1].Min;
+      Vector end = param.BoundsStack[1].Max;
 
       // Ray parameter at the depth of the sprite centre, in camera space.
       float t = (wControlPoint3.Z - start.Z) / (end.Z - start.Z);
@@ -237,7 +237,7 @@ namespace com.zenmetor.m3g
 
       Vector clipControl = cam.projectionMatrix.TransformPoint(ref wControlPoint3, 1.0f);
 
-      Vector originalPosition = param.BoundsStack()[0].F;
+      Vector originalPosition = param.BoundsStack[0].Min;
       Vector wPosition = new Vector(
           originalPosition.X,
           originalPosition.Y,

@@ -37,8 +37,8 @@ public abstract class Transformable : Object3D
 	internal override void ReadContent(ContentReader input)
 	{
 		base.ReadContent(input);
-		translation.Read(input);
-		scaling.Read(input);
+		translation.ReadContent(input);
+		scaling.ReadContent(input);
 		orientation.Read(input);
 		localTransform.Read(input);
 		this.flags = input.ReadUInt16();
@@ -231,7 +231,7 @@ public abstract class Transformable : Object3D
 		this.compositeTransform = localTransform;
 		if ((this.flags & (UInt16)TransformFlags.HasScale) == 0)
 		{
-			compositeTransform.Scale(scaling.Value.X, scaling.Value.Y, scaling.Value.Z);
+			compositeTransform.Scale(scaling.vector.X, scaling.vector.Y, scaling.vector.Z);
 		}
 		if ((this.flags & (UInt16)TransformFlags.HasRotation) == 0)
 		{
@@ -241,7 +241,7 @@ public abstract class Transformable : Object3D
 		}
 		if ((this.flags & (UInt16)TransformFlags.HasTranslation) == 0)
 		{
-			compositeTransform.Translate(translation.Value.X, translation.Value.Y, translation.Value.Z);
+			compositeTransform.Translate(translation.vector.X, translation.vector.Y, translation.vector.Z);
 		}
 		
 		// Cleared only after all steps have run, so a throw partway through leaves the cache
@@ -284,7 +284,7 @@ public abstract class Transformable : Object3D
 
 	private void UpdateTranslationFlag()
 	{
-		if (translation.IsZero())
+		if (translation.IsZero)
 		{
 			flags |= (UInt16)TransformFlags.HasTranslation;
 		} else {
@@ -294,7 +294,7 @@ public abstract class Transformable : Object3D
 	
 	private void UpdateScaleFlag()
 	{
-		if(scaling.IsOne())
+		if(scaling.IsOne)
 		{
 			flags |= (UInt16)TransformFlags.HasScale;
 		} else {

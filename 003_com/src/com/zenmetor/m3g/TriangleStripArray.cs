@@ -275,7 +275,7 @@ namespace com.zenmetor.m3g
             {
                 // The element count must match indexData, because Draw derives the triangle count
                 // from its length.
-                DynamicIndexBuffer dynBuffer = new DynamicIndexBuffer(device, typeof(ushort), indexData.Length, BufferUsage.None);
+                DynamicIndexBuffer dynBuffer = new DynamicIndexBuffer(device, IndexElementSize.SixteenBits, indexData.Length, BufferUsage.None);
                 dynBuffer.SetData<ushort>(indexData, 0, indexData.Length, SetDataOptions.Discard);
 
                 deviceIndexBuffer = dynBuffer;

@@ -248,6 +248,11 @@ namespace com.zenmetor.m3g
 			System.Array.Copy(Components16, firstVertex * ComponentCount, values, 0, numVertices * ComponentCount);
 		}
 
+		public void get(int firstVertex, int numVertices, short[] values)
+		{
+			GetValues(firstVertex, numVertices, values);
+		}
+
 		public void GetValues(int firstVertex, int numVertices, sbyte[] values)
 		{
 			if (ComponentSize != 1)
@@ -2065,15 +2070,15 @@ namespace com.zenmetor.m3g
 
 			if (ComponentSize == 1)
 			{
-				result.iq.X = Components8[index++];
-				result.iq.Y = Components8[index++];
-				result.iq.Z = ComponentCount > 2 ? Components8[index] : 0F;
+				result.vector.X = Components8[index++];
+				result.vector.Y = Components8[index++];
+				result.vector.Z = ComponentCount > 2 ? Components8[index] : 0F;
 			}
 			else
 			{
-				result.iq.X = Components16[index++];
-				result.iq.Y = Components16[index++];
-				result.iq.Z = ComponentCount > 2 ? Components16[index] : 0F;
+				result.vector.X = Components16[index++];
+				result.vector.Y = Components16[index++];
+				result.vector.Z = ComponentCount > 2 ? Components16[index] : 0F;
 			}
 		}
 
@@ -2111,11 +2116,11 @@ namespace com.zenmetor.m3g
 		/// </summary>
 		private void NotifyOwners()
 		{
-			int count = owners.Count();
+			int count = owners.Count;
 
 			for (int i = 0; i < count; i++)
 			{
-				owners.e(i).Q(this);
+				owners[i].Q(this);
 			}
 		}
 
@@ -2125,11 +2130,11 @@ namespace com.zenmetor.m3g
 		/// </summary>
 		internal void AddOwner(VertexBuffer buffer)
 		{
-			int count = owners.Count();
+			int count = owners.Count;
 
 			for (int i = 0; i < count; i++)
 			{
-				if (owners.e(i) == buffer)
+				if (owners[i] == buffer)
 				{
 					return;
 				}
@@ -2144,11 +2149,11 @@ namespace com.zenmetor.m3g
 		/// </summary>
 		internal void RemoveOwner(VertexBuffer buffer)
 		{
-			int count = owners.Count();
+			int count = owners.Count;
 
 			for (int i = 0; i < count; i++)
 			{
-				if (owners.e(i) == buffer)
+				if (owners[i] == buffer)
 				{
 					owners.RemoveAt(i);
 					return;

@@ -125,7 +125,7 @@ namespace com.zenmetor.m3g
         /// </summary>
         internal ResizableList<Light> UpdateComposite()
         {
-            if (lights.Count() == 0)
+            if (lights.Count == 0)
             {
                 CollectLights(this);
             }

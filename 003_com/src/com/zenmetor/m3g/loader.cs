@@ -41,7 +41,7 @@ namespace com.zenmetor.m3g
         return objects;
       }
 
-      Texture2D texture = result as Texture2D;
+      Microsoft.Xna.Framework.Graphics.Texture2D texture = result as Microsoft.Xna.Framework.Graphics.Texture2D;
       if (texture != null)
       {
         // A texture loaded alone is wrapped in an Image2D, so callers always receive an Object3D

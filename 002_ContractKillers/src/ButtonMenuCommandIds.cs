@@ -1,0 +1,7 @@
+/// <summary>
+/// Command of the challenges dialog's view button (below 2^31: the caller casts it to int).
+/// </summary>
+public static class ButtonMenuCommandIds
+{
+    public const uint CHALLENGES = 89218825u;
+}

@@ -1,0 +1,20 @@
+// The game's files use each other's classes across these namespaces without a using line.
+// Not com.zenmetor.m3g or Support: they would make Texture2D and Group ambiguous.
+// A namespace moves above the #if once a file of the normal build defines it
+// (a global using of a namespace nothing compiled defines is an error).
+global using DorreVan;
+global using com.zenmetor.shared;
+#if ALL_FILES
+global using ContractKillers;
+global using PXNA;
+global using DLCFramework;
+global using com.zenmetor.swerve;
+global using com.zenmetor.ngs;
+global using com.zenmetor.games.cw;
+global using com.zenmetor.ContractKillers;
+global using Zenmetor.Plugins.AENativeTemplate.NGS;
+global using Zenmetor.Plugins.AExternal.NGS;
+global using Belvefen.GARRENOR.XNA;
+global using Pumpkin;
+global using luabridge;
+#endif
