@@ -2,6 +2,17 @@ using com.zenmetor.shared;
 
 public class CBaseScreen : Window
 {
+   /// <summary>
+   /// Back button and back key both give the back command; the swap button has its GlobalEventIds id.
+   /// </summary>
+   public enum EBSEvent : uint
+   {
+      BS_BUTTON_BACK_PRESSED = Commands.CMD_BACK,
+      BS_KEY_BACK_PRESSED = (uint)Event.ECommand.COMMAND_INPUT_BACK,
+      BS_BUTTON_WEAPON_SWAP_PRESSED = GlobalEventIds.EventId_SwapWeapons,
+   }
+   public static class eCKCommands { public const uint CK_CMD_OPEN_WINDOW_MENU = 1412930166u; } // nothing else uses this id
+
    public CBaseScreen(bool showWealth = false, bool fillBackground = false, bool showBackButton = true, bool showButtons = false, bool fillTitleBackgroung=true)
       : base(false)
    {

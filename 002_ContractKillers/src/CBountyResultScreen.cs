@@ -293,7 +293,7 @@ public class CBountyResultScreen : InsetPanel
         CNGSLocalUser user = CNGS.GetInstance().GetLocalUser();
         // The share button is added only when the local user is authenticated with the identity
         // service; the OK button is added whenever the network is up.
-        bool zenmetor_validated = user.isValid() && user.isAuthenticated(CNGSUser.SERVICE_TYPE.SERVICE_IDENTITY);
+        bool zenmetor_validated = user.isValid() && user.isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_ZENMETOR);
         bool post_available = (App.HuntingInfo().IsRevenge() || App.HuntingInfo().IsTargetting());
         bool network_avail = App.Instance().m_NetworkCheck.IsAvailable();
         

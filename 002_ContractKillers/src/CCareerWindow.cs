@@ -151,6 +151,6 @@ public class CCareerWindow : CBaseScreen
 	
 	public override void OnClosed()
 	{
-		WindowApp.HandleTunnelCommand(ECommand.BACK_TO_MENU, null, null, null);
+		WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_ToMainMenuCommand, null, null, null);
 	}
 }

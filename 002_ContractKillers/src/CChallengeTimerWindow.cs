@@ -1,3 +1,5 @@
+using System;
+
 /// <summary>
 /// Text label that counts down to the absolute time m_time, counted in ChallengeManager seconds,
 /// formatted as hh:mm:ss.

@@ -1,8 +1,12 @@
+using System;
 /// <summary>
 /// Window that displays a single challenge
 /// </summary>
 public class CChallengeWindow : Window
     {
+        // Commands: CChallengesWindow takes CHALLENGE_SELECTED; CHALLENGE_SHARED is used only here.
+        private const uint CHALLENGE_SELECTED = GlobalEventIds.EventId_ChallengeWindowPressed, CHALLENGE_SHARED = 2916154686u;
+        private const uint SHOW_CHALLENGE_SHARE_WINDOW = GlobalEventIds.EventId_ShowShareChallengeDialog, SHOW_CHALLENGE_NOTIFICATION_WINDOW = GlobalEventIds.EventId_ShareChallengePressed;
         private Window m_pRewardInfoWnd;
         private StretchImageButton m_pCompleteChallengeBtn;
 

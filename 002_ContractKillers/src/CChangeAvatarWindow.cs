@@ -11,10 +11,10 @@ public class CChangeAvatarWindow : CBaseScreen
 	private CImageButton m_currentButton;
 
 	public CChangeAvatarWindow()
-		: base(isFullscreen: false)
+		: base(false)
 	{
 		SetTitleText(Window.ResString("IDS_CHANGE_AVATAR_TITLE"));
-		CScrollWindow scrollWindow = new CScrollWindow(isFrameCurved: false);
+		CScrollWindow scrollWindow = new CScrollWindow(false);
 		GetContentContainter().AddToFront(scrollWindow);
 		CAutoArrangedWindow page = new CAutoArrangedWindow(scrollWindow.Width(), WindowApp.Height() - GetTitleBarHeight() - 20);
 		scrollWindow.Add(page);
@@ -89,7 +89,7 @@ public class CChangeAvatarWindow : CBaseScreen
 	{
 		if (App.TutorialManager().IsPlayerInTutorial() && App.TutorialManager().IsAvatarChoiceCloseBlink())
 		{
-			m_pBackButton.SetBlinking(value: true);
+			m_pBackButton.SetBlinking(true);
 		}
 	}
 }

@@ -19,7 +19,7 @@ public class CDH_CloseButtonWindow : ButtonWindow
         switch (e.m_type)
         {
             case Event.EType.POINTER_PRESSED:
-                WindowApp.HandleEvent(Event.EType.COMMAND, (uint)eCommand.CMD_BACK, null, null, null);
+                WindowApp.HandleEvent(Event.EType.COMMAND, Commands.CMD_BACK, null, null, null);
                 e.Clear();
                 break;
         }

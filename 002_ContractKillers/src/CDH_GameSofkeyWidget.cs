@@ -2,6 +2,7 @@
 /// Pause button in the game HUD; pressing it sends the pause command.
 /// </summary>
 public class CDH_GameSofkeyWidget : ButtonWindow {
+    private const uint CMD_GAME_PAUSE = GlobalEventIds.EventId_WidgetPause;    // the pause command CGameScreen takes
     
     public CDH_GameSofkeyWidget() {
         ImageRes pauseButtonImage = new ImageRes("SUR_HUD_PAUSE_BUTTON");

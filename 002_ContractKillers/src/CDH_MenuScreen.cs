@@ -34,7 +34,7 @@ public class CDH_MenuScreen : MenuWindow.MenuDialog
 
         if (m_bBackBtn)
         {
-            ButtonWindow btn = App.NewSoftkeyButton(ResString("IDS_SK_BACK"), (uint)eCommand.CMD_BACK, App.SoftkeyMenuBackAlign());
+            ButtonWindow btn = App.NewSoftkeyButton(ResString("IDS_SK_BACK"), Commands.CMD_BACK, App.SoftkeyMenuBackAlign());
             softkeys.AddToFront(btn);
         }
 
@@ -139,16 +139,16 @@ public class CDH_MenuScreen : MenuWindow.MenuDialog
         }
 
         App.SoundManager().PlaySound("IDM_MENU_WINDOW_BUTTON", false, false);
-        SetInterrupt((int)eExitCode.EXIT_ACCEPT);
+        SetInterrupt(IResult.ACCEPTED);
     }
 
     public override void OnCommand(ref Event e)
     {
         switch (e.m_cmd)
         {
-            case (uint)eCommand.CMD_BACK:
+            case Commands.CMD_BACK:
 
-                SetInterrupt((int)eExitCode.EXIT_BACK);
+                SetInterrupt(IResult.CANCELED);
                 e.Clear(); // prevent duplicated commands from being propagated through the windows
                 break;
         }

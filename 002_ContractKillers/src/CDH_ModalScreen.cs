@@ -3,6 +3,7 @@ using com.zenmetor.shared;
 
 public class CDH_ModalScreen : CDH_WidgetScreen
 {
+  private enum eFlags { FLAG_DISABLED = 0 }  // Window has no such bit and nothing reads it
   string m_caption;
   string m_text;
 
@@ -17,7 +18,7 @@ public class CDH_ModalScreen : CDH_WidgetScreen
 
   public CDH_ModalScreen()
   {
-    SetAlign((int)(eAlignFlags.ALIGN_LEFT | eAlignFlags.ALIGN_TOP));
+    SetAlign((int)(ALIGN_LEFT | ALIGN_TOP));
   }
 
   // Operations
@@ -50,17 +51,17 @@ public class CDH_ModalScreen : CDH_WidgetScreen
     CFont headFont = CFontMgr.GetInstance().GetFont(eGameFont.FONT_HEAD);
     // The head window shows the body text, not the caption.
     TextWindow headWindow = new TextWindow(m_text, headFont);
-    headWindow.SetAlign((int)(eAlignFlags.ALIGN_HCENTER));
+    headWindow.SetAlign((int)(ALIGN_HCENTER));
     headWindow.SetWidthByContent(0, 0);
     headWindow.SetHeightByContent(0, 0);
 
     CDH_ButtonWidget _leftButton = new CDH_ButtonWidget();
-    _leftButton.SetAlign((int)eAlignFlags.ALIGN_LEFT);
+    _leftButton.SetAlign((int)ALIGN_LEFT);
     _leftButton.setText(m_buttonLeft);
     _leftButton.setCommand(m_buttonLeftCommand);
 
     CDH_ButtonWidget _rightButton = new CDH_ButtonWidget();
-    _rightButton.SetAlign((int)eAlignFlags.ALIGN_RIGHT);
+    _rightButton.SetAlign((int)ALIGN_RIGHT);
     _rightButton.setText(m_buttonRight);
     _rightButton.setCommand(m_buttonRightCommand);
 
@@ -90,12 +91,12 @@ public class CDH_ModalScreen : CDH_WidgetScreen
       // further.
       case 4061274082u:
       case 129075783u:
-        SetInterrupt((int)eCDH_ResultCode.RC_OK);
+        SetInterrupt(IResult.ACCEPTED);
         e.Clear();
         break;
       case 555763780u:
       case 522264706u:
-        SetInterrupt((int)eCDH_ResultCode.RC_CANCEL);
+        SetInterrupt(IResult.CANCELED);
         e.Clear();
         break;
     }
@@ -104,11 +105,11 @@ public class CDH_ModalScreen : CDH_WidgetScreen
   public override void OnLostFocus()
   {
     // The disabled flag is cleared when focus is lost and set when focus is gained.
-    ClearFlags((uint)eFlags.FLAG_DISABLED);
+    ClearFlags((int)eFlags.FLAG_DISABLED);
   }
 
   public override void OnGetFocus()
   {
-    SetFlags((uint)eFlags.FLAG_DISABLED);
+    SetFlags((int)eFlags.FLAG_DISABLED);
   }
 }

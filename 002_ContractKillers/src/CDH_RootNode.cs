@@ -64,7 +64,7 @@ public class CDH_RootNode : Window
 			case eRootState.ROOT_INTRO:
 			{
 				CIntroScene pIntro = (CIntroScene) pState;
-				if( pIntro.GetInterrupt() == (int)CIntroScene.eIntroSceneInterrupt.INTRO_SCENE_INTERRUPT_FINISHED)
+				if( pIntro.GetInterrupt() == (int)eNodeInterrupt.NODE_INTERRUPT_ADVANCE)
 				{
 					// Only a finished intro goes on to play; any other interrupt exits the app.
 					ChangeState((int)eRootState.ROOT_PLAY, eStateTransitionType.STATE_CHANGE_REPLACE );	

@@ -59,8 +59,8 @@ public class CDH_TestScene : Window
                 {
                     // Maps touch X from 0 to screen width onto the angle range, e.g. at the left
                     // edge the angle is 12, at the right edge -22.
-                    float angleZ = MODEL_ANGLE_TOP + e.m_params[0] * (MODEL_ANGLE_RIGHT - MODEL_ANGLE_TOP) / WindowApp.Width();
-                    float angleX = MODEL_ANGLE_TOP + e.m_params[1] * (MODEL_ANGLE_BOTTOM - MODEL_ANGLE_TOP) / WindowApp.Height();
+                    float angleZ = MODEL_ANGLE_TOP + e.ParamsUint(0) * (MODEL_ANGLE_RIGHT - MODEL_ANGLE_TOP) / WindowApp.Width();
+                    float angleX = MODEL_ANGLE_TOP + e.ParamsUint(1) * (MODEL_ANGLE_BOTTOM - MODEL_ANGLE_TOP) / WindowApp.Height();
 
                     // setOrientation resets the rotation before postRotate adds the second axis,
                     // so the tilts never add up across events.

@@ -1150,7 +1150,7 @@ public class CDH_Weapon : CItem
 	/// </summary>
 	public void Save(bool saveToDisk = true)
 	{
-		XDictionary saveLocation = App.SaveManager().GetRootElement(CSaveManager.RootType.Weapons);
+		XDictionary saveLocation = App.SaveManager().GetRootElement(CSaveManager.RootType.Weapons, true);
 		XDictionary weaponsElement = saveLocation.Dict("weapons");
 
 		if(weaponsElement == null)
@@ -1178,7 +1178,7 @@ public class CDH_Weapon : CItem
 	/// </summary>
 	public void Load()
 	{
-		XDictionary saveLocation = App.SaveManager().GetRootElement(CSaveManager.RootType.Weapons);
+		XDictionary saveLocation = App.SaveManager().GetRootElement(CSaveManager.RootType.Weapons, false);
 		XDictionary weaponsElement = CXmlHelper.GetElement(saveLocation, "weapons");
 		if(weaponsElement == null)
 			return;

@@ -161,13 +161,13 @@ public class CDialogWindow : Window
         m_messageContainerWindow.SetHeightByContent();
 
         m_messageTextWindow = new TextWindow();
-        m_messageTextWindow.SetPercentWidth();
+        m_messageTextWindow.SetPercentWidth(100);
         m_messageTextWindow.SetCellPos(0, 0, 1, 1);
         m_messageTextWindow.SetHeightByContent();
         m_messageContainerWindow.AddToFront(m_messageTextWindow);
 
         m_downMessageContainerWindow = new WindowTransparent();
-        m_downMessageContainerWindow.SetPercentWidth();
+        m_downMessageContainerWindow.SetPercentWidth(100);
         m_downMessageContainerWindow.SetHeightByContent();
         m_downMessageContainerWindow.SetAlign(Window.ALIGN_LEFT);
 
@@ -219,7 +219,7 @@ public class CDialogWindow : Window
     {
         m_titleTextWindow.SetLayoutType(ELayoutType.LT_SIMPLE);
         m_titleTextWindow.SetCorner(0, TITLE_TEXT_Y);
-        m_messageContainerWindow.SetPercentHeight();
+        m_messageContainerWindow.SetPercentHeight(100);
         m_messageTextWindow.SetLayoutType(ELayoutType.LT_SIMPLE);
         m_messageTextWindow.SetCorner(new SScreenAdaptingConstant(15, 30, -1), 0);
 
@@ -354,7 +354,7 @@ public class CDialogWindow : Window
             else
                 label.SetOutsetSpacing(0, 4 * App.Scale(), 0, 0);
         }
-        m_downMessageContainerWindow.AddToFront(label, m_downMessageContainerWindowCol++);
+        m_downMessageContainerWindow.AddToFront(label, m_downMessageContainerWindowCol++, 0);
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using com.zenmetor.shared;
-using KlugeSoft.Json;
 
 
 /** CFeaturedAppWindow

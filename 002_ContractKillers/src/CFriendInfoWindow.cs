@@ -7,6 +7,9 @@ using com.zenmetor.shared;
 /// </summary>
 public class CFriendInfoWindow : CBaseScreen  //CBasePopUp
 {
+    // Bar colours, as DRADARIA_NetworkWindow gives its XP and other bars.
+    private enum eGameTexture { TEX_DASH_SPRITE1 = (int)DRADARIA_ProgressBar.BarColors.COL_BLUE, TEX_DASH_SPRITE3 = (int)DRADARIA_ProgressBar.BarColors.COL_GREEN }
+
     // members
     public const int PROGRESS_BAR_WIDTH = 120;
     DRADARIA_ProgressBar m_pXPBar;
@@ -113,7 +116,7 @@ public class CFriendInfoWindow : CBaseScreen  //CBasePopUp
         Window statusWnd = new Window(false);
         
         //==================================================
-        m_pXPBar = new DRADARIA_ProgressBar ( (uint) eGameTexture.TEX_DASH_SPRITE3, (int) (PROGRESS_BAR_WIDTH * App.Scale ()), -1 );
+        m_pXPBar = new DRADARIA_ProgressBar ( (int) eGameTexture.TEX_DASH_SPRITE3, (int) (PROGRESS_BAR_WIDTH * App.Scale ()), -1 );
         // XP is shown as progress toward the next level, so the maximum is the XP needed for the
         // next level.
         m_pXPBar.SetMaxValue ( DRADARIA_Player.GetInstance().GetXpForNextLvl() );
@@ -121,21 +124,21 @@ public class CFriendInfoWindow : CBaseScreen  //CBasePopUp
         m_pXPBar.SetDescImage ( "IDB_HUD_ICON_EXP" );
         statusWnd.AddToFront ( m_pXPBar , 0 , 0 );
          
-        m_pEnergyBar = new DRADARIA_ProgressBar ( (uint) eGameTexture.TEX_DASH_SPRITE1, (int) (PROGRESS_BAR_WIDTH * App.Scale ()), -1 );
+        m_pEnergyBar = new DRADARIA_ProgressBar ( (int) eGameTexture.TEX_DASH_SPRITE1, (int) (PROGRESS_BAR_WIDTH * App.Scale ()), -1 );
         m_pEnergyBar.SetMaxValue ( DRADARIA_Player.GetInstance().GetMaxEnergy () );
         m_pEnergyBar.SetCurrValue ( DRADARIA_Player.GetInstance().GetEnergy () );
         m_pEnergyBar.SetDescImage ( "IDB_HUD_ICON_ENERGY" );
         statusWnd.AddToFront ( m_pEnergyBar , 1 , 0 );
          
         // Money and credits use MONEY display with right alignment and no maximum set.
-        m_pMoneyBar = new DRADARIA_ProgressBar ( (uint) eGameTexture.TEX_DASH_SPRITE1 , (int) (PROGRESS_BAR_WIDTH * App.Scale ()), -1 );
+        m_pMoneyBar = new DRADARIA_ProgressBar ( (int) eGameTexture.TEX_DASH_SPRITE1 , (int) (PROGRESS_BAR_WIDTH * App.Scale ()), -1 );
         m_pMoneyBar.SetDisplayMode ( DRADARIA_ProgressBar.DisplayMode.MONEY );
         m_pMoneyBar.SetTextAlign ( TextAlign.TEXT_ALIGN_RIGHT );
         m_pMoneyBar.SetCurrValue ( DRADARIA_Player.GetInstance().GetMoney() );
         m_pMoneyBar.SetDescImage ( "IDB_HUD_ICON_MONEY" );
         statusWnd.AddToFront ( m_pMoneyBar, 0 , 1 );
          
-        m_pCreditsBar = new DRADARIA_ProgressBar( (uint) eGameTexture.TEX_DASH_SPRITE1 , (int) (PROGRESS_BAR_WIDTH * App.Scale ()), -1 );
+        m_pCreditsBar = new DRADARIA_ProgressBar( (int) eGameTexture.TEX_DASH_SPRITE1 , (int) (PROGRESS_BAR_WIDTH * App.Scale ()), -1 );
         m_pCreditsBar.SetDisplayMode ( DRADARIA_ProgressBar.DisplayMode.MONEY );
         m_pCreditsBar.SetTextAlign ( TextAlign.TEXT_ALIGN_RIGHT );
         m_pCreditsBar.SetCurrValue ( DRADARIA_Player.GetInstance().GetCredits() );

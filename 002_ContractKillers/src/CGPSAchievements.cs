@@ -38,7 +38,7 @@ public class CGPSAchievements : CGPSItem
 	{
         // The icon becomes visible once the tutorial reaches the mission select step. Nothing here
         // hides it again.
-        if (DRADARIA_Player.GetInstance().GetTutorialState() >= eTutorialState.MISSION_SELECT_BUTTON)
+        if (DRADARIA_Player.GetInstance().GetTutorialState() >= (int)ETutorialStateId.TSTATE_MAP_FIRST_TIME)
         {
             m_visible = true;
         }

@@ -565,7 +565,7 @@ public class CGPSHauntCamera : CGPSItem
                 {
                     CVector<int> availableFriends = new CVector<int>();
 
-                    CNGSSocialInterface pNGSSocialInterface = CNGS_Platform.GetInstance().getSocialInterface(eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE);
+                    CNGSSocialInterface pNGSSocialInterface = CNGS_Platform.GetInstance().getSocialInterface((int)eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE);
                     CNGSRemoteUserList friendList = CNGS.GetInstance().GetLocalUser().getFriendList();
                     for (int j = 0; j < pNGSSocialInterface.getFriendsCount(); j++)
                     {
@@ -579,7 +579,7 @@ public class CGPSHauntCamera : CGPSItem
                         for (; i < friendList.size(); i++)
                         {
                             CNGSRemoteUser remoteUser = friendList.getElementAt(i);
-                            if (remoteUser.IsFromSocialNetwork(eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE) && (CStrChar)friendID == (CStrChar)remoteUser.GetIDForSocialNetwork(eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE))
+                            if (remoteUser.IsFromSocialNetwork((int)eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE) && (CStrChar)friendID == (CStrChar)remoteUser.GetIDForSocialNetwork(eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE))
                             {
                                 break;
                             }

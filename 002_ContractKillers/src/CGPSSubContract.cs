@@ -1,3 +1,5 @@
+using System;
+
 /// <summary>
 /// Map bonus icon. A tap after activateTime adds rewardFactor times the hunting item's money and XP
 /// to that item, then the icon flies to the haunt camera.

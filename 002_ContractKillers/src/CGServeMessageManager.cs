@@ -8,6 +8,9 @@ using com.zenmetor.shared;
 /// </summary>
 public class CGServeMessageManager
 {
+    // getPostConnectionState value of a network whose post is still running, its waiting state.
+    private enum ePostConnectionState { PCS_IN_PROGRESS = CNGSSocialInterface.CNGSSocialInterfaceState.INTERFACE_STATE_WAITING }
+
     /// <summary>
     /// Holds one queued post: the message and the network it goes to.
     /// </summary>

@@ -84,7 +84,7 @@ public class CGameScene : Window
     public override void Update()
     {
         base.Update();
-        UInt32 deltaTimeMS = WindowApp.DeltaTimeMS();
+        UInt32 deltaTimeMS = (UInt32)WindowApp.DeltaTimeMS();
     }
 
     public override void OnCreateState(out Window pOut, int id)

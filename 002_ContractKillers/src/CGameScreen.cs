@@ -86,7 +86,7 @@ public class CGameScreen : Window
 			{
 				// No hunt pause while the swerve game is still running or time is frozen, as a
 				// dialog or resume is already in progress. The && binds before the ||.
-				if( App.DGH().getCSwerveGame() != null && App.DGH().getCSwerveGame().GetCurState() != (int)CSwerveGame.eSwerveGameState.SWERVE_GAME_STATE_END || App.TimeSpeed() == 0 )
+				if( App.DGH().getCSwerveGame() != null && App.DGH().getCSwerveGame().GetCurState() != (int)CSwerveGame.game_states_type_t.GAMEPLAY_STATE_HUNTING || App.TimeSpeed() == 0 )
 				{
 					//already ended and a resume is in progress..
 					e.Clear();
@@ -273,11 +273,11 @@ public class CGameScreen : Window
 
 				switch( interrupt )
 				{
-				case (int)CGPSMapScreen.EState.GPSMAPSCREEN_HUNT:
+				case (int)CGPSMapScreen.Interrupts.NODE_INTERRUPT_ADVANCE:
 				{
 					CGPSMapScreen pGPSScreen = (CGPSMapScreen)pState;
 
-					if (pGPSScreen.GetState() == (int)CGPSMapScreen.EState.GPSMAPSCREEN_STATE_9FREE)
+					if (pGPSScreen.GetState() == CGPSMapScreen.GPS_STATE_INFORMANT)
 					{
 						ChangeState((int)eGameScreenState.GAMESCREEN_INFORMANT_PROMPT, eStateTransitionType.STATE_CHANGE_ADD);
 					}
@@ -287,7 +287,7 @@ public class CGameScreen : Window
 					}
 					break;
 				}
-				case (int)CGPSMapScreen.EState.GPSMAPSCREEN_LOSE:
+				case (int)CGPSMapScreen.Interrupts.NODE_INTERRUPT_BACK:
 					// Only game type 1 finishes and shows the lose screen here; other types were
 					// already ended by the gameplay manager.
 					if( m_gpsMapScreen_cachedData.isHuntingTimeElapsed() )

@@ -3,6 +3,7 @@ using com.zenmetor.shared;
 //-----------------------
 public class CGiftsWindow : Window
 {
+    private enum eGameCommand : uint { CMD_USE_GIFT = 3122616409u }    // nothing else uses this id
     // members
     public static string GIFTS_CONFIG = "res/common/configs/gserve_gifts.xml";
     /// <summary>
@@ -79,7 +80,7 @@ public class CGiftsWindow : Window
         // Caption goes in the cell below the image, at column 0, row 1.
         root.AddToFront(caption, 0, 1);
 
-        root.HandleUpdate();
+        root.HandleUpdate(true);
 
         return root;
     }

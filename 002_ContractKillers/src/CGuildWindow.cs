@@ -1,7 +1,6 @@
 using System;
 
 using com.zenmetor.shared;
-using KlugeSoft.Json;
 
 
 /** CGuildWindow
@@ -87,6 +86,62 @@ public partial class CGuildWindow : Window
         return ret;
     }
     
+    /// <summary>
+    /// One row per friend already asked into the guild; the player keeps no other guild roster.
+    /// </summary>
+    private Window UpdateMemberList()
+    {
+        Window list = new Window(false);
+        CNGSRemoteUserList friends = CNGS.GetInstance().GetLocalUser().getFriendList();
+        int row = 0;
+        for (int i = 0; i < friends.size(); i++)
+        {
+            CNGSRemoteUser cur = friends.getElementAt(i);
+            if (DRADARIA_Player.GetInstance().IsFriendInvitedToGuild(cur.GetClientID()))
+            {
+                list.AddToFront(new PXNA.CGuildMemberWindow(cur.GetClientID()), 0, row++);
+            }
+        }
+        return list;
+    }
+
+    /// <summary>
+    /// Lists the friends not yet invited; its accept button sends the invite command handled in
+    /// OnCommand. With no such friend nothing opens.
+    /// </summary>
+    private void ShowHireFriendWindow()
+    {
+        m_pInviteWnd = null;
+        CNGSRemoteUserList friends = CNGS.GetInstance().GetLocalUser().getFriendList();
+        for (int i = 0; i < friends.size(); i++)
+        {
+            CNGSRemoteUser cur = friends.getElementAt(i);
+            if (!DRADARIA_Player.GetInstance().IsFriendInvitedToGuild(cur.GetClientID()))
+            {
+                if (m_pInviteWnd == null)
+                {
+                    m_pInviteWnd = new CIncentivizedWindow(new XString("INVITE"));
+                    m_pInviteWnd.SetEventReciever(this);
+                }
+                m_pInviteWnd.AddFriend(cur.GetNickName().ToString(), cur.GetClientID());
+            }
+        }
+        if (m_pInviteWnd != null)
+        {
+            m_pInviteWnd.SetCommand(GlobalEventIds.EventId_InviteToGuildPressed);
+            m_pInviteWnd.ShowSelectAllButton();
+            App.GameLayer().AddModal(m_pInviteWnd);
+        }
+    }
+
+    /// <summary>
+    /// The city map starts the friend-gated mission on this command.
+    /// </summary>
+    private void HandleFriendGatedMission()
+    {
+        WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_StartFriendGatedMission, null, null, null);
+    }
+
     private void HandleRecruitPressed()
     {
         ShowHireFriendWindow();

@@ -48,7 +48,7 @@ public class CHelpScreen : CBaseScreen
     {
         // Replaces the About tab's text with the extended version that includes the service
         // details.
-        m_pAboutWnd.SetText(m_advancedAbountText.CString());
+        m_pAboutWnd.SetText(m_advancedAbountText.ToChar());
     }
     
     public CHelpScreen()

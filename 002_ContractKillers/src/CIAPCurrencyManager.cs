@@ -78,7 +78,7 @@ public class CIAPCurrencyManager : CItemManager
 		{
 			if (!(m_currencies[i].getCurrencyType() == "tapjoy"))
 			{
-				m_currencies[i].setAvailable(value: false);
+				m_currencies[i].setAvailable(false);
 			}
 		}
 	}
@@ -176,7 +176,7 @@ public class CIAPCurrencyManager : CItemManager
 				m_offers.Add(i, myOffer);
 				CIAPCurrency currency = new CIAPCurrency();
 				currency.OverrideCurrency(myOffer, i);
-				currency.setAvailable(value: true);
+				currency.setAvailable(true);
 				m_currencies.Add(currency);
 			}
 			return true;

@@ -4,6 +4,9 @@
 /// </summary>
 public class CImageButton : DRADARIA_Button
 {
+	// Caption alignments for SetText: above the images, or centred over them (the default).
+	public static class EImageAlignType { public const int ABOVE = ALIGN_CENTER_TOP, BEHIND = ALIGN_CENTER; }
+
 	override public void Update()
 	{	
 		base.Update();

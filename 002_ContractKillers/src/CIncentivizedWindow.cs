@@ -51,14 +51,14 @@ public class CIncentivizedWindow : CTextDialog
 		m_pPrevPageButton = null;
 		m_pEventReciever = null;
 		m_titleTextWindow.SetAlign(0xC);
-		Window window = new Window(isFrameCurved: false);
+		Window window = new Window(false);
 		window.SetOutsetSpacing(new SScreenAdaptingConstant(90, 180), new SScreenAdaptingConstant(50, 100), new SScreenAdaptingConstant(85, 180), new SScreenAdaptingConstant(75, 150));
 		AddToFront(window);
-		m_checklistContainer = new Window(isFrameCurved: false);
+		m_checklistContainer = new Window(false);
 		m_checklistContainer.SetLayoutType(Window.ELayoutType.LT_SIMPLE);
 		m_checklistContainer.SetWidthByContent();
 		m_checklistContainer.SetHeightByContent();
-		m_checklistPage = new Window(isFrameCurved: false);
+		m_checklistPage = new Window(false);
 		m_checklistPage.SetLayoutType(Window.ELayoutType.LT_SIMPLE);
 		m_checklistPage.SetPercentWidth(100);
 		m_checklistPage.SetHeightByContent();
@@ -179,7 +179,7 @@ public class CIncentivizedWindow : CTextDialog
 	/// </summary>
 	private CCheckBox CreateCheckBox(XString name, int id, int row)
 	{
-		Window window = new Window(isFrameCurved: false);
+		Window window = new Window(false);
 		window.SetLayoutType(Window.ELayoutType.LT_SIMPLE);
 		window.SetWidthByContent();
 		window.SetHeightByContent();
@@ -201,7 +201,7 @@ public class CIncentivizedWindow : CTextDialog
 		for (int i = 0; i < m_checkBoxes.Size(); i++)
 		{
 			CCheckBox cCheckBox = m_checkBoxes.ElementAt(i);
-			cCheckBox.SetChecked(value: false);
+			cCheckBox.SetChecked(false);
 		}
 	}
 
@@ -236,7 +236,7 @@ public class CIncentivizedWindow : CTextDialog
 		{
 			m_checkedIds.AddElement(val);
 		}
-		cCheckBox.SetChecked(value: true);
+		cCheckBox.SetChecked(true);
 	}
 
 	/// <summary>
@@ -322,7 +322,7 @@ public class CIncentivizedWindow : CTextDialog
 				m_checkBoxes.AddElement(cCheckBox);
 				if (m_checkedIds.Contains(i))
 				{
-					cCheckBox.SetChecked(value: true);
+					cCheckBox.SetChecked(true);
 				}
 				m_checkBoxes.AddElement(cCheckBox);
 			}

@@ -45,7 +45,7 @@ public class CIntroScene : Window
 			break;
 		case eIntroState.INTRO_LICENSOR:
 		{
-			int color = new com.zenmetor.shared.Color_A8R8G8B8(255,0,0,0).color;
+			uint color = new com.zenmetor.shared.Color_A8R8G8B8(255,0,0,0).color;
 			// Black background. The image is shown with the value 2000.
 			CDH_ImageScreen imageScreen = new CDH_ImageScreen(color, "SUR_LICENSOR", 2000);
 			pState = imageScreen;

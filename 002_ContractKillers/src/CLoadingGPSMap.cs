@@ -7,6 +7,7 @@ using com.zenmetor.ContractKillers;
 /// </summary>
 public class CLoadingGPSMap : Window
 {
+    private enum eGameMessage : uint { MSG_GPS_MAP_INIT = 1806350522u }    // nothing takes this command yet
     private XDictionary m_xml = new XDictionary();
     private XString m_bgResourceId = new XString();
 

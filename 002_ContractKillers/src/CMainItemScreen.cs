@@ -8,6 +8,13 @@ using Microsoft.Xna.Framework;
 /// </summary>
 public class CMainItemScreen : CBaseScreen
 {
+    // Commands. SetCurrentItem tunnels the same three as CChoiseItemScreen.SetCurrentItem, an item
+    // button the same as CChoiseItemScreen's; the ids with no counterpart are used only here.
+    private const uint CMD_ITEM_TABLE_NAME = GlobalEventIds.EventId_UpdateWeaponCaption, CMD_UNBLINK_BUY = GlobalEventIds.EventId_UpdateWeaponBar;
+    private const uint CMD_UPDATE_INFO = GlobalEventIds.EventId_UpdateWeaponImage, CMD_CHOOSE_ITEM_DETAILED = GlobalEventIds.EventId_ItemButtonPressed;
+    private const uint CMD_CHOOSE_ITEM = GlobalEventIds.EventId_MainItemButtonPressed, CMD_ASSIGN_ITEM = GlobalEventIds.EventId_EquipButton;
+    private const uint CMD_SELECT_ITEMTYPE = 3882820344u, CMD_TUTORIAL_CHOOSE_BUTTON = 2288989188u;
+    private const uint CMD_PURCHASE_TUTORIAL_CLICKED = 776097049u, CMD_SWITCH_TO_CURRENT_PAGE = 3384046294u;
 
     private SScreenAdaptingConstant MARGIN_WEAPON_PANEL = new SScreenAdaptingConstant(2, 4);
     private SScreenAdaptingConstant MARGIN_UPGRADE_PANEL = new SScreenAdaptingConstant(7, 14);
@@ -427,7 +434,7 @@ public class CMainItemScreen : CBaseScreen
         }
 
         string itemName = manager.getItemById(weaponId).getName();
-        ImageRes img = manager.getItemById(weaponId).getShopImage();
+        ImageRes img = new ImageRes(manager.getItemById(weaponId).getShopImage());
         int id = weaponId;
 
         CDH_Weapon weapon = App.WeaponsManager().getWeaponById(id);

@@ -4,6 +4,7 @@
  */
 public class CMissionInviteNewsWindow : Window
     {
+        private const uint ACCEPT_BUTTON_COMMAND = GlobalEventIds.EventId_AcceptPressed, DECLINE_BUTTON_COMMAND = GlobalEventIds.EventId_DeclinePressed;
         /// <summary>
         /// Same value as the close command in CSaveConflictWindow, so both windows respond to the
         /// same close event.
@@ -13,7 +14,7 @@ public class CMissionInviteNewsWindow : Window
         private int m_senderId;
         private int m_missionId;
         private CNGSRemoteUser m_pSender;
-        private IDS.SMissionInviteMessage m_pMessage;
+        private SMissionInviteMessage m_pMessage;
         
         // 
         // PRIVATE METHODS
@@ -110,7 +111,7 @@ public class CMissionInviteNewsWindow : Window
         //
         // Constructor
         //
-        public CMissionInviteNewsWindow(IDS.SMissionInviteMessage pMessage)
+        public CMissionInviteNewsWindow(SMissionInviteMessage pMessage)
             : base(false)
         {
             m_pSender = null;

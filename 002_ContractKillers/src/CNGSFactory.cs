@@ -43,7 +43,7 @@ public class CNGSFactory
 		  else
 		  {
 			//we want to update its credentials in case any fields have changed
-			pCandidate.GetCredentials().mergeWith(ref remoteCredentials);
+			pCandidate.GetCredentials().mergeWith(ref remoteCredentials, true);
 		  }
 		}
 

@@ -192,7 +192,7 @@ public class CNGSMessageJSONBase : CNGSFromServerMessage
 			
 			if ( session != null && session.isValidNetworkTime() )
 			{
-                currentTimeInSecs = session.getNetworkCurrentTimeSeconds();
+                currentTimeInSecs = (long)session.getNetworkCurrentTimeSeconds();
 			}
 			
 			// The end test runs second and wins when both hold. With start 500, end 100 and now
@@ -234,7 +234,7 @@ public class CNGSMessageJSONBase : CNGSFromServerMessage
                 }
                 
 				if (startTime != null && startTime.getType() == CObjectMapValue.CObjectMapType.COM_TYPE_INT)
-					m_startTimeInSecs = ((CObjectMapInt)startTime).get();
+					m_startTimeInSecs = (long)((CObjectMapInt)startTime).get();
                 
                 CObjectMapValue endTime = ((CObjectMapObject)timeRange).getEntry(new CStrWChar("endTimeInSecs"));
 				
@@ -242,7 +242,7 @@ public class CNGSMessageJSONBase : CNGSFromServerMessage
                     endTime = ((CObjectMapObject)timeRange).getEntry(new CStrWChar("EndTimeInSecs"));
                 }				
 				if (endTime != null && endTime.getType() == CObjectMapValue.CObjectMapType.COM_TYPE_INT)
-					m_endTimeInSecs = ((CObjectMapInt)endTime).get();
+					m_endTimeInSecs = (long)((CObjectMapInt)endTime).get();
 			}
 
 			CObjectMapValue messageText = pObject.getEntry(new CStrWChar("MessageText"));
@@ -477,7 +477,7 @@ public class CNGSMessageAward : CNGSMessageJSONBase
 			pVal = pObject.getEntry(new CStrWChar("Experience"));
 			if ( pVal != null && pVal.getType() == CObjectMapValue.CObjectMapType.COM_TYPE_INT  )
 			{
-				m_experience = ((CObjectMapInt)pVal).get();
+				m_experience = (long)((CObjectMapInt)pVal).get();
 				didSucceed = true;
 			}
             
@@ -491,8 +491,8 @@ public class CNGSMessageAward : CNGSMessageJSONBase
 						itemType.getType() == CObjectMapValue.CObjectMapType.COM_TYPE_INT 
 						&& itemQuantity.getType() == CObjectMapValue.CObjectMapType.COM_TYPE_INT )
 				{
-					m_itemQuantity = ((CObjectMapInt)itemQuantity).get();
-					m_itemType = ((CObjectMapInt)itemType).get();
+					m_itemQuantity = (long)((CObjectMapInt)itemQuantity).get();
+					m_itemType = (long)((CObjectMapInt)itemType).get();
 					didSucceed = true;
 				}
 			}
@@ -500,14 +500,14 @@ public class CNGSMessageAward : CNGSMessageJSONBase
 			pVal = pObject.getEntry(new CStrWChar("CurrencyRare"));
 			if ( pVal != null && pVal.getType() == CObjectMapValue.CObjectMapType.COM_TYPE_INT  )
 			{
-				m_hardCurrency = ((CObjectMapInt)pVal).get();
+				m_hardCurrency = (long)((CObjectMapInt)pVal).get();
 				didSucceed = true;
 			}
 
 			pVal = pObject.getEntry(new CStrWChar("CurrencyCommon"));
 			if ( pVal != null && pVal.getType() == CObjectMapValue.CObjectMapType.COM_TYPE_INT  )
 			{
-				m_softCurrency = ((CObjectMapInt)pVal).get();
+				m_softCurrency = (long)((CObjectMapInt)pVal).get();
 				didSucceed = true;
 			}
 		}

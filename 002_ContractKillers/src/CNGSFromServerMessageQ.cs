@@ -447,7 +447,7 @@ public class CNGSFromServerMessageQ : CNGSServerObject
         if (pMessage != null)
         {
             m_messageTable.Remove((uint)((CNGSFromServerMessage)pMessage).GetId());
-            m_msgVector.Remove((CNGSFromServerMessage)pMessage);
+            m_msgVector.RemoveElement((CNGSFromServerMessage)pMessage);
             AckMessageById(((CNGSFromServerMessage)pMessage).GetId());
             bSuccess = true;
         }

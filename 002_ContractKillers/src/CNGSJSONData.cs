@@ -455,6 +455,21 @@ public partial class CNGSJSONData : CNGSServerObject
 		return !entryIsExpired(pItemObj);
 	}
 
+	/// <summary>
+	/// Seconds from the given date until now, so positive once the date has passed. A date that
+	/// does not parse counts as now.
+	/// </summary>
+	protected double convertDateToSecondsFromNow(CStrWChar date)
+	{
+		DateTime when;
+		if (!DateTime.TryParse(date.ToString(), System.Globalization.CultureInfo.InvariantCulture,
+			System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal, out when))
+		{
+			return 0;
+		}
+		return (DateTime.UtcNow - when).TotalSeconds;
+	}
+
 	protected bool entryIsExpired(CObjectMapObject pItemObj)
 	{
 		string[] timeAspect = { "expiration", "start", "end" }; // these are the keys used by sale and availability checks

@@ -233,7 +233,7 @@ public abstract class CNGSUser : CNGSServerObject
                 // entry.
                 if (pIdFound.getType() == CObjectMapValue.CObjectMapType.COM_TYPE_INT)
                 {
-                    long avatarId = ((CObjectMapInt)pIdFound).get();
+                    long avatarId = (long)((CObjectMapInt)pIdFound).get();
                     SetAvatarID((int)avatarId);
                     SetIsValid(true);
                 }

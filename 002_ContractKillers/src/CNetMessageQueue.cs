@@ -292,7 +292,7 @@ public class CNetMessageQueue_gServe : CSingleton
             rslt = batch.Size();
             // Only JSON over HTTP is sent; for other servers the collected messages are already
             // out of the queue and are not sent or restored.
-            if (rslt > 0 && server.getEncoding() == CNetMessageServer.JSON && server.getTransport() == CNetMessageServer.HTTP)
+            if (rslt > 0 && server.getEncoding() == CNetMessageServer.EncodingType.ENCODING_JSON && server.getTransport() == CNetMessageServer.TransportType.TRANSPORT_TCP)
             {
                 flushBatch(ref batch, ref server);
             }

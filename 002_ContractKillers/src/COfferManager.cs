@@ -556,7 +556,7 @@ public class COfferManager : CSingleton
 		return null;
 	}
 	
-	public int getFeaturedInstallImage(ref char[] image)
+	public int getFeaturedInstallImage(ref byte[] image)
 	{
 		// Like featuredGameSelected, this needs a valid current offer index. For non-featured
 		// offers it clears the image and returns length 0.
@@ -1097,6 +1097,36 @@ public class COfferManager : CSingleton
 	/// featureType, or an unknown one, are skipped. Missing string fields become empty strings,
 	/// except effectiveDate, which becomes "0". Missing numbers become 0.
 	/// </summary>
+	/// <summary>
+	/// Reads the "incentives" array of the reply's content with the entry names an offer's incentives
+	/// use (extractOffersFromResponse). A missing entry gets the same default as there.
+	/// </summary>
+	void extractIncentivesFromResponse(CObjectMap pResponseMessage, CVector<CDataIncentive> incentives)
+	{
+		CObjectMapObject content = (pResponseMessage != null) ? (CObjectMapObject)pResponseMessage.getDataAt("content") : null;
+		CObjectMapArray array = (content != null) ? (CObjectMapArray)content.getEntry("incentives") : null;
+		for (int j = 0; array != null && j < array.getLength(); ++j)
+		{
+			CObjectMapObject incentiveJson = (CObjectMapObject)array.getElementAt(j);
+			if (incentiveJson == null)
+				continue;
+			CObjectMapInt quantity = (CObjectMapInt)incentiveJson.getEntry("quantity");
+			CObjectMapString unitOfMeasurement = (CObjectMapString)incentiveJson.getEntry("unitOfMeasurement");
+			CObjectMapInt userGameRewardId = (CObjectMapInt)incentiveJson.getEntry("userGameRewardId");
+			CObjectMapString offeredGameName = (CObjectMapString)incentiveJson.getEntry("offeredGameName");
+			CObjectMapInt offerCategoryId = (CObjectMapInt)incentiveJson.getEntry("offerCategoryId");
+			CObjectMapString offerCategoryName = (CObjectMapString)incentiveJson.getEntry("offerCategoryName");
+			CDataIncentive incentive = new CDataIncentive();
+			incentive.quantity = (quantity != null) ? (int)quantity.get() : 0;
+			incentive.unitOfMeasurement = (unitOfMeasurement != null) ? unitOfMeasurement.get() : new CStrWChar("");
+			incentive.gameRewardedId = (userGameRewardId != null) ? (int)userGameRewardId.get() : 0;
+			incentive.offeredGameName = (offeredGameName != null) ? offeredGameName.get() : new CStrWChar("");
+			incentive.offerCategoryId = (offerCategoryId != null) ? (int)offerCategoryId.get() : 0;
+			incentive.offerCategoryName = (offerCategoryName != null) ? offerCategoryName.get() : new CStrWChar("");
+			incentives.Add(incentive);
+		}
+	}
+
 	bool extractOffersFromResponse(CObjectMap pResponseMessage)
 	{
         bool ret = false;

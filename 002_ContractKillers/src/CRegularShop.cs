@@ -7,6 +7,8 @@ using com.zenmetor.shared;
 /// </summary>
 public class CRegularShop : CShopWindow
 {
+    // Commands of the shop's own buttons: the GlobalEventIds ids of the filter and AdColony buttons.
+    public const uint SWITCH_WEAPON_FILTER = GlobalEventIds.EventId_WeaponFilterPressed, CADCOLONY_BUTTON = GlobalEventIds.EventId_ShowAdColonyVideo;
     public static SScreenAdaptingConstant OTHER_CAPTION_OUTSET_BOTTOM = new SScreenAdaptingConstant(10, 20, 60);
     public static SScreenAdaptingConstant ARRANGED_WINDOW_HEIGHT = new SScreenAdaptingConstant(200, 370, 550);
 
@@ -602,7 +604,7 @@ public class CRegularShop : CShopWindow
                     SwitchWeaponFilter((int)e.ParamsUint(0));
                     break;
                 }
-            case CRegularShop.SWITCH_OTHER_FILTER:
+            case CShop.SWITCH_OTHER_FILTER:
                 {
                     // As with weapons, the old pages are flushed before the filter bit is toggled
                     // and the page is rebuilt.
@@ -625,7 +627,7 @@ public class CRegularShop : CShopWindow
                     UpdateTabLock();
                     break;
                 }
-            case CRegularShop.CSHOPWINDOW_CLOSE_BUTTON:
+            case Commands.CMD_BACK:
                 {
                     WindowApp.HandleTunnelCommand(CZenmetorMenuScreen.ANALYTICS_BUTTON_EXIT_SHOP, null);
                     // The exit analytics command is sent even when the tutorial blocks closing.

@@ -16,6 +16,7 @@ public class CScrollWindow : Window{
 	public static SScreenAdaptingConstant PAGER_OUTSET_BOTTOM = new SScreenAdaptingConstant(7, 15, -1);
 	
 	const uint	EVT_REACH_LAST_PAGE				= 594053606u;
+	public const uint	EVENT_RELAYOUT_SCROLLBAR	= 76100034u;	// nothing sends it yet
 	const uint	EVT_ON_SCROLL_LEFT_TO_RIGHT		= 141824676u;
 	const uint	EVT_ON_SCROLL_RIGHT_TO_LEFT		= 4272296613u;
 	const uint	EVT_ON_LEFT_BUTTON_DOWN			= 1142659624u;

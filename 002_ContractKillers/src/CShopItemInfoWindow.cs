@@ -38,7 +38,7 @@ public class CShopItemInfoWindow : CBloodWindow
     {
         ImageWindow imageWinBg = new ImageWindow();
 
-        imageWinBg.SetLayoutType(LayoutType.LT_SIMPLE);
+        imageWinBg.SetLayoutType(ELayoutType.LT_SIMPLE);
         imageWinBg.SetFillType(ImageWindow.EFillType.FT_SINGLE);
         imageWinBg.SetImage(new ImageRes(resId));
         return imageWinBg;
@@ -102,7 +102,7 @@ public class CShopItemInfoWindow : CBloodWindow
         m_lastAmmoCount = -1;
 
         setDebugBorders(true);
-        SetLayoutType(LayoutType.LT_SIMPLE);
+        SetLayoutType(ELayoutType.LT_SIMPLE);
         SetAlign(0);
         // Centers the window horizontally: the left edge is half the screen width minus half the
         // window width.
@@ -118,13 +118,13 @@ public class CShopItemInfoWindow : CBloodWindow
         Window imageWin = new Window(false);
         imageWin.SetAlign(12);
         ImageWindow imageWinBg = new ImageWindow();
-        imageWinBg.SetLayoutType(LayoutType.LT_ALIGN);
+        imageWinBg.SetLayoutType(ELayoutType.LT_ALIGN);
         imageWinBg.SetAlign(12);
         imageWinBg.SetFillType(ImageWindow.EFillType.FT_SINGLE);
         imageWinBg.SetImage(m_imgBgRed);
         imageWin.AddToFront(imageWinBg);
         ImageWindow imageWithHand = new ImageWindow();
-        imageWithHand.SetLayoutType(LayoutType.LT_ALIGN);
+        imageWithHand.SetLayoutType(ELayoutType.LT_ALIGN);
         imageWithHand.SetAlign(12);
         imageWithHand.SetFillType(ImageWindow.EFillType.FT_SINGLE);
         imageWithHand.SetImage(m_weaponImage);
@@ -142,7 +142,7 @@ public class CShopItemInfoWindow : CBloodWindow
         CImageButton backBtn = new CImageButton();
         backBtn.AddImage("IDB_SHOP_BACK_BUTTON", 0, 0);
         backBtn.SetText(ResString("IDS_MENU_BACK"), 12, fontNumbers, 5*App.Scale(), 0);
-        backBtn.SetLayoutType(LayoutType.LT_ALIGN);
+        backBtn.SetLayoutType(ELayoutType.LT_ALIGN);
         backBtn.SetAlign(ALIGN_LEFT_BOTTOM);
         backBtn.SetOutsetSpacing(0, 0, 0, new SScreenAdaptingConstant(12, 25));	// part of top sizers
         backBtn.setCommand(EventIDs.EVENT_BACK, null, null, null);
@@ -163,7 +163,7 @@ public class CShopItemInfoWindow : CBloodWindow
             }
 
             m_buyButton.SetText(buyButtonTxt, 12, fontNumbers, 5*App.Scale(), 0);
-            m_buyButton.SetLayoutType(LayoutType.LT_ALIGN);
+            m_buyButton.SetLayoutType(ELayoutType.LT_ALIGN);
             m_buyButton.SetAlign(18);
             // The command comes from the constructor's type argument, not from the type read off
             // the item.
@@ -177,7 +177,7 @@ public class CShopItemInfoWindow : CBloodWindow
             CImageButton equipButton = new CImageButton();
             equipButton.AddImage("IDB_SHOP_BACK_BUTTON", 0, 0);
             equipButton.SetText(ResString("IDS_EQUIP"), 12, fontNumbers, 5*App.Scale(), 0);
-            equipButton.SetLayoutType(LayoutType.LT_ALIGN);
+            equipButton.SetLayoutType(ELayoutType.LT_ALIGN);
             equipButton.SetAlign(18);
             equipButton.setCommand(EventIDs.EVENT_EQUIP, null, null, null);
             equipButton.SetOutsetSpacing(0, new SScreenAdaptingConstant(12, 25), 0, 0);
@@ -229,7 +229,7 @@ public class CShopItemInfoWindow : CBloodWindow
                 Window priceWin = CreatePriceLabel();
                 priceWin.SetHeightByContent(0, 0);
                 priceWin.SetWidthByContent(0, 0);
-                priceWin.SetLayoutType(LayoutType.LT_ALIGN);
+                priceWin.SetLayoutType(ELayoutType.LT_ALIGN);
                 priceWin.SetAlign(20);
                 priceHolder.AddToFront(priceWin);
 
@@ -527,7 +527,7 @@ public class CShopItemInfoWindow : CBloodWindow
         CEquipWeaponWindow eqW = new CEquipWeaponWindow(m_itemId);
         eqW.SetPercentHeight(100, 0, 0);
         eqW.SetPercentWidth(80, 0, 0);
-        eqW.SetLayoutType(LayoutType.LT_ALIGN);
+        eqW.SetLayoutType(ELayoutType.LT_ALIGN);
         eqW.SetAlign(36);
 
         Parent().AddModal(eqW);
@@ -696,7 +696,7 @@ public class CShopItemInfoWindow : CBloodWindow
         textMask.SetOutsetSpacing(10, 10, 10, 10);
         TextWindow textWindow = new TextWindow(text, CFontMgr.GetInstance().GetFont(eGameFont.FONT_ITEMS_22_WHITE));
         textWindow.SetPercentWidth(100, 0, 0);
-        textWindow.SetLayoutType(LayoutType.LT_SIMPLE);
+        textWindow.SetLayoutType(ELayoutType.LT_SIMPLE);
 
         textMask.AddToFront(textWindow);
         scrollBarWin.AddToFront(textMask);

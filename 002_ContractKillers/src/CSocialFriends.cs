@@ -34,7 +34,7 @@ public class CSocialFriends : CBaseScreen
 		m_gcWindow = new TextWindow(MenuFont);
 		m_gcWindow.SetLayoutType(ELayoutType.LT_SIMPLE);
 		m_gcWindow.SetRect((int)GC_NAME_LEFT, 10, (int)GC_NAME_WIDTH, 20, false);
-		if (localUser.isValid() && localUser.isAuthenticated(eSocialNetworkType.SOCIAL_NETWORK_GAMECENTER))
+		if (localUser.isValid() && localUser.isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_GAMECENTER))
 		{
 			m_gcWindow.SetText(localUser.GetCredentials().getAliasForSocialNetwork(eSocialNetworkType.SOCIAL_NETWORK_GAMECENTER).ToString());
 		}
@@ -47,7 +47,7 @@ public class CSocialFriends : CBaseScreen
 		m_fbWindow = new TextWindow(MenuFont);
 		m_fbWindow.SetLayoutType(ELayoutType.LT_SIMPLE);
 		m_fbWindow.SetRect((int)FB_NAME_LEFT, 10, (int)FB_NAME_WIDTH, 20, false);
-		if (localUser.isValid() && localUser.isAuthenticated(eSocialNetworkType.SOCIAL_NETWORK_FACEBOOK))
+		if (localUser.isValid() && localUser.isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_FACEBOOK))
 		{
 			m_fbWindow.SetText(localUser.GetCredentials().getAliasForSocialNetwork(eSocialNetworkType.SOCIAL_NETWORK_FACEBOOK).ToString());
 		}
@@ -60,7 +60,7 @@ public class CSocialFriends : CBaseScreen
 		// Tabs and the friends list exist only for an internal-network login; otherwise
 		// m_friendsTabsWindow and m_friendsListWindow stay null and only the offline text is
 		// shown.
-		if (localUser.isValid() && localUser.isAuthenticated(eSocialNetworkType.SOCIAL_NETWORK_ZENMETOR))
+		if (localUser.isValid() && localUser.isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_ZENMETOR))
 		{
 			m_friendsTabsWindow = new CTabWindow(false);
 			m_friendsTabsWindow.SetPercentHeight(100);
@@ -131,11 +131,11 @@ public class CSocialFriends : CBaseScreen
 			com.zenmetor.shared.CStrWChar name = friend.GetNickName();
 
 			// A friend on both networks gets both suffixes, on separate lines.
-			if (friend.IsFromSocialNetwork(eSocialNetworkType.SOCIAL_NETWORK_FACEBOOK))
+			if (friend.IsFromSocialNetwork((int)eSocialNetworkType.SOCIAL_NETWORK_FACEBOOK))
 			{
 				name = name+(com.zenmetor.shared.CStrWChar)"\n(fb)";
 			}
-			if (friend.IsFromSocialNetwork(eSocialNetworkType.SOCIAL_NETWORK_GAMECENTER))
+			if (friend.IsFromSocialNetwork((int)eSocialNetworkType.SOCIAL_NETWORK_GAMECENTER))
 			{
 				name = name+(com.zenmetor.shared.CStrWChar)"\n(gc)";
 			}

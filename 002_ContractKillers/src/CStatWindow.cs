@@ -50,7 +50,7 @@ public class CStatWindow : CBaseScreen
         : base(false, false, true, false, true)
     {
         SetTitleText(ResString("IDS_TITLE_INFO"));
-        m_backgroundImage.Create(CBloodWindow.BACKGROUND_ID);
+        m_backgroundImage.Create(BACKGROUND_ID);
         m_backgroundImageLine.Create("SUR_BG_BORDER");
 
 

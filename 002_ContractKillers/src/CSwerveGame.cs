@@ -1548,7 +1548,7 @@ public partial class CSwerveGame : Window
         // excludes loading.
         case (int)game_states_type_t.GAMEPLAY_STATE_LOADING_ON_START:
 			{
-				int gameType = App.DGH().GetGamePlayManager().GetGameType();
+				int gameType = (int)App.DGH().GetGamePlayManager().GetGameType();
 				initHunting();
 				m_sceneStartTime = ICStdUtil.GetTimeSeconds();
 				break;
@@ -4365,6 +4365,21 @@ public partial class CSwerveGame : Window
                         ApplyFog(mesh, fog);
                     }
                 }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Sets the fog on every appearance of the mesh; submeshes without an appearance are skipped.
+    /// </summary>
+    void ApplyFog(Mesh mesh, Fog fog)
+    {
+        for (int i = 0; i < mesh.getSubmeshCount(); ++i)
+        {
+            Appearance appearance = mesh.getAppearance(i);
+            if (null != appearance)
+            {
+                appearance.setFog(fog);
             }
         }
     }

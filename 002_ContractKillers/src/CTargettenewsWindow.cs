@@ -98,14 +98,14 @@ public class CTargettenewsWindow : Window
             // revenge button
             Window button_holder = new Window(false);
 
-            CImageButton revenge_btn = new StretchImageButton(ResString("IDS_REVENGE"), "IDB_HUD_TRANSPARENT_BLACK_LEFT", "IDB_HUD_TRANSPARENT_BLACK_TILE", "IDB_HUD_TRANSPARENT_BLACK_RIGHT");
+            StretchImageButton revenge_btn = new StretchImageButton(ResString("IDS_REVENGE"), "IDB_HUD_TRANSPARENT_BLACK_LEFT", "IDB_HUD_TRANSPARENT_BLACK_TILE", "IDB_HUD_TRANSPARENT_BLACK_RIGHT");
             revenge_btn.SetAlign(Window.EJust.JUST_CENTER);
             revenge_btn.setCommand(CMD_REVENGE_FROM_NEWS_FEED, null);
             revenge_btn.ForceSetWidth((int)new SScreenAdaptingConstant(90, 180, -1));
             button_holder.AddToFront(revenge_btn, 0, 0);
 
             // forgive button
-            CImageButton forgive_btn = new StretchImageButton(ResString("IDS_FORGIVE"), "IDB_HUD_TRANSPARENT_BLACK_LEFT", "IDB_HUD_TRANSPARENT_BLACK_TILE", "IDB_HUD_TRANSPARENT_BLACK_RIGHT");
+            StretchImageButton forgive_btn = new StretchImageButton(ResString("IDS_FORGIVE"), "IDB_HUD_TRANSPARENT_BLACK_LEFT", "IDB_HUD_TRANSPARENT_BLACK_TILE", "IDB_HUD_TRANSPARENT_BLACK_RIGHT");
             forgive_btn.SetAlign(Window.EJust.JUST_CENTER);
             forgive_btn.setCommand(CMD_FORGIVE_FROM_NEWS_FEED, null);
             forgive_btn.ForceSetWidth((int)new SScreenAdaptingConstant(90, 180, -1));

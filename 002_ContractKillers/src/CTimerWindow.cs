@@ -20,7 +20,7 @@ public class CTimerWindow : TextWindow
 	public override void Update()
 	{
         string s;
-        long timeLeft = m_time - App.GetTime();
+        long timeLeft = m_time - (long)App.GetTime();
 
         // An expired timer shows 00:00:00 instead of negative values.
         if (timeLeft < 0) 

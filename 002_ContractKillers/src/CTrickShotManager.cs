@@ -1,4 +1,3 @@
-using KlugeSoft.Json;
 using com.zenmetor.shared;
 
 /// <summary>

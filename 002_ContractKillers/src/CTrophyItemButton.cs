@@ -31,25 +31,25 @@ public class CTrophyItemButton : DRADARIA_Button
 		mainWindow.SetInsetSpacing(2, 6, 2, 0);
 
 		Window mainWindowPart1 = new WindowTransparent();
-		mainWindowPart1.SetAlign(Window.Align.MIDDLE_CENTER);
+		mainWindowPart1.SetAlign(Window.ALIGN_CENTER);
 		mainWindowPart1.SetCellPos(0, 0, 1, 1);		
 		mainWindowPart1.SetPercentHeight(40);		
 
 		Window nameWin = new TextWindow(trophy.targetName.Upper(), nameFont);
 		nameWin.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-		nameWin.SetAlign(Window.Align.MIDDLE_CENTER);
+		nameWin.SetAlign(Window.ALIGN_CENTER);
 		mainWindowPart1.AddToFront(nameWin);
 
 		Window lvlWin = new TextWindow("LVL " + new XString(trophy.lvl), greyFont);
 		lvlWin.SetOutsetSpacing(8, 0, 0, 0);
 		lvlWin.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-		lvlWin.SetAlign(Window.Align.MIDDLE_LEFT);
+		lvlWin.SetAlign(Window.ALIGN_CENTER_LEFT);
 		mainWindowPart1.AddToFront(lvlWin);		
 
 		mainWindow.AddToFront(mainWindowPart1);		
 
 		Window mainWindowPart2 = new SeparateLineRed();
-		mainWindowPart2.SetAlign(Window.Align.MIDDLE_CENTER);
+		mainWindowPart2.SetAlign(Window.ALIGN_CENTER);
 		mainWindowPart2.SetPercentWidth(80);
 		mainWindowPart2.SetPercentHeight(2);
 		mainWindowPart2.SetCellPos(0, 1, 1, 1);
@@ -57,7 +57,7 @@ public class CTrophyItemButton : DRADARIA_Button
 		mainWindow.AddToFront(mainWindowPart2);
 
 		Window mainWindowPart3 = new WindowTransparent();
-		mainWindowPart3.SetAlign(Window.Align.MIDDLE_CENTER);
+		mainWindowPart3.SetAlign(Window.ALIGN_CENTER);
 		mainWindowPart3.SetCellPos(0, 2, 1, 1);
 		mainWindowPart3.SetPercentHeight(26);
 
@@ -65,7 +65,7 @@ public class CTrophyItemButton : DRADARIA_Button
 
 		Window statusWin = new TextWindow(statusString, redFont);
 		statusWin.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-		statusWin.SetAlign(Window.Align.MIDDLE_CENTER);
+		statusWin.SetAlign(Window.ALIGN_CENTER);
 		mainWindowPart3.AddToFront(statusWin);
 
 		Window expWin = new TextWindow(new XString(trophy.exp), redFont);
@@ -76,7 +76,7 @@ public class CTrophyItemButton : DRADARIA_Button
 		mainWindow.AddToFront(mainWindowPart3);
 
 		Window mainWindowPart4 = new SeparateLineRed();
-		mainWindowPart4.SetAlign(Window.Align.MIDDLE_CENTER);
+		mainWindowPart4.SetAlign(Window.ALIGN_CENTER);
 		mainWindowPart4.SetPercentWidth(80);
 		mainWindowPart4.SetPercentHeight(2);
 		mainWindowPart4.SetCellPos(0, 3, 1, 1);
@@ -84,7 +84,7 @@ public class CTrophyItemButton : DRADARIA_Button
 		mainWindow.AddToFront(mainWindowPart4);
 
 		Window mainWindowPart5 = new WindowTransparent();
-		mainWindowPart5.SetAlign(Window.Align.MIDDLE_CENTER);
+		mainWindowPart5.SetAlign(Window.ALIGN_CENTER);
 		mainWindowPart5.SetCellPos(0, 4, 1, 1);
 		mainWindowPart5.SetPercentHeight(26);
 
@@ -94,7 +94,7 @@ public class CTrophyItemButton : DRADARIA_Button
 
 		Window ownerWin = new TextWindow(ownerString, redFont);
 		ownerWin.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-		ownerWin.SetAlign(Window.Align.MIDDLE_CENTER);
+		ownerWin.SetAlign(Window.ALIGN_CENTER);
 		mainWindowPart5.AddToFront(ownerWin);
 
 		mainWindow.AddToFront(mainWindowPart5);

@@ -25,6 +25,9 @@ public class CTutorialManager : WindowTransparent
     public static int TUTORIAL_MISSION_2 = 2;
 
     public static int TUTORIAL_INSTANT_INFORMANT_ID = 0;
+    // Tutorial states at which closing the shop completes the ammo and the weapon purchase steps.
+    public static int mBeforeStartTutorialCloseShopID = (int)ETutorialStateId.TSTATE_AMMO_SHOP_AMMO_BOUGHT;
+    public static int mFifthLevelCompleted = (int)ETutorialStateId.TSTATE_WEAPON_SHOP_RIFLE_BOUGHT;
     #endregion
 
     #region Vars

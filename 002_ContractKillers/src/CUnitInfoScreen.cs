@@ -165,9 +165,9 @@ public class CUnitInfoScreen : Window
             XString distanceLabel = CUtility.GetString("IDS_GAME_PLAY_DISTANCE");
             XString distanceAllert = CUtility.GetString("IDS_GAME_PLAY_DISTANCE_TOO_FAR");
             XString functionResult = XString.Format("{0} {1}", distanceLabel.ToChar(), distanceAllert.ToChar());
-            TextWindow pTextWindow1 = new TextWindow(functionResult, pGreenFont);
-            pTextWindow1.SetAlign(Window.EAlignment.ALIGN_CENTER);
-            curWindow.AddToFront(pTextWindow1, 0, 1);
+            TextWindow pDistanceWindow = new TextWindow(functionResult, pGreenFont);
+            pDistanceWindow.SetAlign(Window.EAlignment.ALIGN_CENTER);
+            curWindow.AddToFront(pDistanceWindow, 0, 1);
             curWindow.SetHeightByContent(0, 0);
             AddToFront(curWindow);
             return;

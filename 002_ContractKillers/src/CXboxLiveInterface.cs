@@ -100,7 +100,7 @@ internal class CXboxLiveInterface : CNGSSocialInterface
                 // change that follows issues a new user id.
                 cngsUser.SetNickName(getPlayerAlias());                
                 // This call starts a network transaction to get new NetGame userID
-                cngsUser.CNGSHandlePrimaryUserChange(eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE, "finishLogin");
+                cngsUser.CNGSHandlePrimaryUserChange((int)eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE, "finishLogin");
                                 
             }
             else
@@ -111,12 +111,12 @@ internal class CXboxLiveInterface : CNGSSocialInterface
                 cngsUser.SetAliasForSocialNetwork(eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE, getPlayerAlias());
                 // lastPlayerID is passed in its pre-login value, or empty when no id was stored
                 // before.
-                this.handlePostUserLogin( eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE, ref lastPlayerID);
+                this.handlePostUserLogin( (int)eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE, ref lastPlayerID);
             }
 
         }
         else {
-            cngsUser.CNGSHandleUserLogin(CNGSApplet.eLoginStages.STAGE_USER_LOGIN_FAILED, eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE, null /*sessionInfo*/  );
+            cngsUser.CNGSHandleUserLogin(CNGSApplet.eLoginStages.STAGE_USER_LOGIN_FAILED, (int)eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE, null /*sessionInfo*/  );
         }
 
         // Set lifecycle flag to false now that we are done with this session
@@ -141,7 +141,7 @@ internal class CXboxLiveInterface : CNGSSocialInterface
             CNGS.GetInstance().SetNetworkConnectionState(eNetworkConnectionState.NETWORK_CONNECTION_ERROR_XBOXLIVE, "finishLoadFriends");
         }
 
-        CNGS.GetInstance().GetLocalUser().HandleLoadFriendListFromServerResponse(eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE);
+        CNGS.GetInstance().GetLocalUser().HandleLoadFriendListFromServerResponse((int)eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE);
     }
 
     //-------------------------------------------------------------------------------------
@@ -175,7 +175,7 @@ internal class CXboxLiveInterface : CNGSSocialInterface
         else
         {
             CNGSLocalUser cngsUser = CNGS.GetInstance().GetLocalUser();            
-            cngsUser.CNGSHandleUserLogin(CNGSApplet.eLoginStages.STAGE_USER_TOKEN_ISSUED, eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE, null);
+            cngsUser.CNGSHandleUserLogin(CNGSApplet.eLoginStages.STAGE_USER_TOKEN_ISSUED, (int)eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE, null);
         }
     }
 
@@ -217,7 +217,7 @@ internal class CXboxLiveInterface : CNGSSocialInterface
         // finishes.
         cngsUser.CompleteReadRequest(); // From C version of this code
 
-        cngsUser.CNGSHandleUserLogout(true, eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE);
+        cngsUser.CNGSHandleUserLogout(true, (int)eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE);
     }
     //-------------------------------------------------------------------------------------
     // loadFriends()

@@ -28,6 +28,22 @@ public class MenuButtonDesc
 
 public class DRADARIA_MainMenuBar : Window
 {
+    /// <summary>
+    /// Commands of the menu bar buttons: the button ids of GlobalEventIds. Nothing else uses the
+    /// leaderboard value.
+    /// </summary>
+    public enum EMainMenuBarEvent : uint
+    {
+        MMB_EVENT_PRESSED_SHOP = GlobalEventIds.EventId_ShopButton,
+        MMB_EVENT_PRESSED_FACTIONS = GlobalEventIds.EventId_FactionsButton,
+        MMB_EVENT_PRESSED_FRIENDS = GlobalEventIds.EventId_FriendsButton,
+        MMB_EVENT_PRESSED_AVATARS = GlobalEventIds.EventId_BadgesButton,
+        MMB_EVENT_PRESSED_PROFILE = GlobalEventIds.EventId_CareerButton,
+        MMB_EVENT_PRESSED_ITEMS1 = GlobalEventIds.EventId_WeaponSlot1,
+        MMB_EVENT_PRESSED_ITEMS = GlobalEventIds.EventId_WeaponSlot2,
+        MMB_EVENT_PRESSED_LEADERBOARD = 3965878866u,
+    }
+
     CVector<DRADARIA_MenuButton> m_buttons = new CVector<DRADARIA_MenuButton>();
 
     // coordinates on parent image; (0,0) by default

@@ -21,6 +21,7 @@ public class TButtonDescpription
 */
 public class DRADARIA_MenuButton : DRADARIA_Button
 {
+	public enum EMBEvent : uint { MB_EVENT_AVATAR_PRESSED = GlobalEventIds.EventId_ChangeAvatarButton }
 	public const int CAPTION_SPACING = 0;
 	private ICRenderSurface m_image;
 	private ICRenderSurface m_pressedImage;

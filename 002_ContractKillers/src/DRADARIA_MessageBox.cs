@@ -58,7 +58,7 @@ public class DRADARIA_MessageBox : CDH_BaseScreen
         // Text wider than 400 wraps instead of widening the box.
         m_maxWidth = 400;
         m_fontID = (int)eGameFont.FONT_WHITE;
-        m_textAlign = Window.Align.MIDDLE_CENTER;
+        m_textAlign = Window.ALIGN_CENTER;
     }
 
     public override void Init()
@@ -108,12 +108,12 @@ public class DRADARIA_MessageBox : CDH_BaseScreen
     {        
         switch (e.m_cmd)
         {
-            case CMD_INTERUPT_YES:
-                SetInterrupt(INTERRUPT_YES);
+            case ButtonMappingHelper.RightButton:
+                SetInterrupt(IResult.ACCEPTED);
                 e.Clear();
                 break;
-            case CMD_INTERUPT_NO:
-                SetInterrupt(INTERRUPT_NO);
+            case ButtonMappingHelper.LeftButton:
+                SetInterrupt(IResult.CANCELED);
                 e.Clear();
                 break;
         }

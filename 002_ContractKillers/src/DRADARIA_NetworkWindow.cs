@@ -46,7 +46,7 @@ public class DRADARIA_NetworkWindow : CBaseScreen {
         pInfo.SetPercentHeight(100, 0, 0);
         pInfo.SetPercentWidth(100, 0, 0);
         pInfo.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-        pInfo.SetAlign((uint)(Window.EAlign.LEFT | Window.EAlign.BOTTOM));
+        pInfo.SetAlign((int)(Window.EAlign.LEFT | Window.EAlign.BOTTOM));
         pMidWnd.AddToFront(pInfo);
         pTopWnd.AddToFront(pMidWnd);
         
@@ -70,7 +70,7 @@ public class DRADARIA_NetworkWindow : CBaseScreen {
         pWeaponSlot1Wnd.SetWidthByContent(0, 0);
         pWeaponSlot1Wnd.SetHeightByContent(0, 0);
         pWeaponSlot1Wnd.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-        pWeaponSlot1Wnd.SetAlign((uint)(Window.EAlign.VCENTER | Window.EAlign.TOP));
+        pWeaponSlot1Wnd.SetAlign((int)(Window.EAlign.VCENTER | Window.EAlign.TOP));
         pMidTopLeftWnd.AddToFront(pWeaponSlot1Wnd);
         pMidTopWnd.AddToFront(pMidTopLeftWnd, 0, 0);
         
@@ -92,7 +92,7 @@ public class DRADARIA_NetworkWindow : CBaseScreen {
         pWeaponSlot2Wnd.SetWidthByContent(0, 0);
         pWeaponSlot2Wnd.SetHeightByContent(0, 0);
         pWeaponSlot2Wnd.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-        pWeaponSlot2Wnd.SetAlign((uint)(Window.EAlign.HCENTER | Window.EAlign.TOP));
+        pWeaponSlot2Wnd.SetAlign((int)(Window.EAlign.HCENTER | Window.EAlign.TOP));
         pMidTopRightWnd.AddToFront(pWeaponSlot2Wnd);
         pMidTopWnd.AddToFront(pMidTopRightWnd, 2, 0);
         
@@ -174,7 +174,7 @@ public class DRADARIA_NetworkWindow : CBaseScreen {
         wnd.SetHeightByContent(0, 0);
         wnd.SetPercentWidth(100, 0, 0);
         wnd.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-        wnd.SetAlign((uint)(Window.EAlign.LEFT | Window.EAlign.BOTTOM));
+        wnd.SetAlign((int)(Window.EAlign.LEFT | Window.EAlign.BOTTOM));
         
         m_avatarButton = new DRADARIA_MenuButton();
         // The image is looked up from the avatar's image id here and again in OnGetFocus, so a new
@@ -194,23 +194,23 @@ public class DRADARIA_NetworkWindow : CBaseScreen {
         
         TextWindow playerName = new TextWindow(((DRADARIA_Player)DRADARIA_Player.GetInstance()).GetName(), CFontMgr.GetInstance().GetFont(eGameFont.FONT_STATUS_17_GREY));
         playerName.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-        playerName.SetAlign((uint)(Window.EAlign.HCENTER | Window.EAlign.TOP));
+        playerName.SetAlign((int)(Window.EAlign.HCENTER | Window.EAlign.TOP));
         wnd.AddToFront(playerName, 0, 0);
         
         TextWindow playerLvl = new TextWindow(string.Format(Window.ResString("IDS_DIALOG_LEVEL").ToUpper() + " {0}", ((DRADARIA_Player)DRADARIA_Player.GetInstance()).GetLvl()), CFontMgr.GetInstance().GetFont(eGameFont.FONT_STATUS_17_GREY));
         playerLvl.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-        playerLvl.SetAlign((uint)Window.EAlign.HCENTER);
+        playerLvl.SetAlign((int)Window.EAlign.HCENTER);
         wnd.AddToFront(playerLvl, 0, 1);
 
         TextWindow playerBounty = new TextWindow(XString.Format(Window.ResString("IDS_MENU_FRIEND_BOUNTIES"), ((DRADARIA_Player)DRADARIA_Player.GetInstance()).GetGameStats().GetSuccessBounties()), CFontMgr.GetInstance().GetFont(eGameFont.FONT_STATUS_17_RED));
         playerBounty.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-        playerBounty.SetAlign((uint)(Window.EAlign.HCENTER | Window.EAlign.RIGHT));
+        playerBounty.SetAlign((int)(Window.EAlign.HCENTER | Window.EAlign.RIGHT));
         wnd.AddToFront(playerBounty, 0, 2);
 
         m_medictsText = new TextWindow();
         m_medictsText.SetFont(CFontMgr.GetInstance().GetFont(eGameFont.FONT_STATUS_17_RED));
         m_medictsText.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-        m_medictsText.SetAlign((uint)(Window.EAlign.HCENTER | Window.EAlign.RIGHT));
+        m_medictsText.SetAlign((int)(Window.EAlign.HCENTER | Window.EAlign.RIGHT));
         wnd.AddToFront(m_medictsText, 0, 3);
 
         UpdateMedkitsCount();
@@ -226,10 +226,10 @@ public class DRADARIA_NetworkWindow : CBaseScreen {
         Window wnd = new Window(false);
 
         TextWindow text = new TextWindow(Window.ResString(textId), CFontMgr.GetInstance().GetFont(eGameFont.FONT_NAMES_28_WHITE));
-        text.SetAlign((uint)(Window.EAlign.LEFT | Window.EAlign.BOTTOM));
+        text.SetAlign((int)(Window.EAlign.LEFT | Window.EAlign.BOTTOM));
         wnd.AddToFront(text, 0, 0);
 
-        DRADARIA_WeaponButton wpButton = new DRADARIA_WeaponButton(DRADARIA_WeaponButton.EType.WEAPON_BUTTON, slotId, true, false, 0);
+        DRADARIA_WeaponButton wpButton = new DRADARIA_WeaponButton(DRADARIA_WeaponButton.BUTTON_TYPE_WEAPON, slotId, true, false, 0);
         wpButton.setCommand(command, null, null, null);
         wpButton.ShowName();
         wnd.AddToFront(wpButton, 0, 1);
@@ -245,7 +245,7 @@ public class DRADARIA_NetworkWindow : CBaseScreen {
         // slots are always filled.
         TextWindow wpName = new TextWindow(curWeapon.getName(), CFontMgr.GetInstance().GetFont(eGameFont.FONT_ITEMS_22_WHITE));
         wpName.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-        wpName.SetAlign((uint)(Window.EAlign.LEFT | Window.EAlign.TOP));
+        wpName.SetAlign((int)(Window.EAlign.LEFT | Window.EAlign.TOP));
         wpButton.AddToFront(wpName);
 
         if (slotId == 0) {
@@ -279,7 +279,7 @@ public class DRADARIA_NetworkWindow : CBaseScreen {
         menuBar.SetPercentHeight(100, 0, 0);
         menuBar.SetPercentWidth(100, 0, 0);
         menuBar.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-        menuBar.SetAlign((uint)Window.EAlign.RIGHT);
+        menuBar.SetAlign((int)Window.EAlign.RIGHT);
 
         CVector<MenuButtonDesc> buttonsDescriptions = new CVector<MenuButtonDesc>();
         for (int i = 0; i < MENU_BUTTON_COUNT; i++) {
@@ -296,7 +296,7 @@ public class DRADARIA_NetworkWindow : CBaseScreen {
         DGHelper.SAFE_DELETE_VECTOR(ref buttonsDescriptions);
 
         wnd.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-        wnd.SetAlign((uint)Window.EAlign.RIGHT);
+        wnd.SetAlign((int)Window.EAlign.RIGHT);
         wnd.AddToFront(menuBar);
 
         return wnd;
@@ -348,7 +348,7 @@ public class DRADARIA_NetworkWindow : CBaseScreen {
     public override void OnGetFocus() {
         m_avatarButton.setImage(App.RM().getResourceID(((DRADARIA_Player)DRADARIA_Player.GetInstance()).GetAvatar().GetImageId()));
         m_avatarButton.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-        m_avatarButton.SetAlign((uint)(Window.EAlign.LEFT | Window.EAlign.RIGHT));
+        m_avatarButton.SetAlign((int)(Window.EAlign.LEFT | Window.EAlign.RIGHT));
         if (m_playerInShop) {
             m_playerInShop = false;
             CGameAnalytics.logSafehouseEnter();

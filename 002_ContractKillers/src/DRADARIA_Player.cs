@@ -4,6 +4,7 @@ using com.zenmetor.shared;
 
 public class DRADARIA_Player
 {
+	public const int MAX_FIVE_DAYS_BONUS = 5;	// bonus days 0..4
 	private static DRADARIA_Player m_instance = null;
 
 	/// <summary>

@@ -29,6 +29,14 @@ public class DRADARIA_ProgressBar : DRADARIA_Button
 	public const int PB_MODE_JUST_BAR = 1 << 3;
 	public const int PB_MODE_TEXT = 1 << 4;
 	public const int PB_MODE_USE_SPECIAL_PERCENTS = 1 << 5;
+	// Other names the screens use for the modes above and for the bar colours.
+	public const int CURR_SLASH_MAX = PB_MODE_CURRVALUE | PB_MODE_MAX_VALUE, DISPLAY_RANGE = PB_MODE_JUST_BAR;
+	public static class eDisplayMode { public const int CURR_FRACTION = CURR_SLASH_MAX; }
+	public static class EDisplayMode { public const int DM_PER_FULL = CURR_SLASH_MAX; }
+	public static class DisplayMode { public const int MONEY = PB_MODE_CURRVALUE; }
+	public const int BAR_HEALTH = (int)BarColors.COL_DARK_RED, BAR_ARMOR = (int)BarColors.COL_BLUE, BAR_COUNTDOWN = (int)BarColors.COL_ORANGE;
+	public static class EIndicatorType { public const int IT_PROGRESS_BAR = (int)BarColors.COL_GREEN; }
+	public const int BUTTON_HEIGHT = 100;	// start width of a stats bar, as in CMainItemScreen
 
 	public const float PROGRESS_DECREASE_TIME_MS = 400.0f;
 	/// <summary>

@@ -7,6 +7,8 @@ using System.Linq;
 /// </summary>
 public class EasyParams
 {
+	// Indexes of clearFlags and setFlags: applied when the easing starts and when it ends.
+	public const int POSITION_OPEN = 0, POSITION_CLOSE = 1;
 	public float horizDelayTime;
 	public float vertDelayTime;
 	public float horizBackParam;

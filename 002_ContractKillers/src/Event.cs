@@ -119,6 +119,15 @@ public class Event
         POINTER_REPEATED = NOT_USED_VALUE + 1, // nothing raises it
     }
 
+    /// <summary>
+    /// Interrupt codes a state window ends with: 1 to go on, 2 to go back (as eNodeInterrupt).
+    /// </summary>
+    public enum EInterrupt { INTERRUPT_OK = 1, INTERRUPT_CANCEL = 2 }
+
+    // Commands of the GPS map screen; nothing else uses these ids.
+    public const uint BH_COMMAND_BUTTON_RETURN = 3424066383u, BH_COMMAND_EXIT_GAME = 3424066384u, BH_COMMAND_OPEN_MENU = 3424066385u;
+    public const uint BH_COMMAND_CLOSE_MENU = 3424066386u, BH_COMMAND_OPEN_NETWORK_WINDOW = 3424066387u, BH_COMMAND_OPEN_HELP_SCREEN = 3424066388u;
+
     public enum ECommand : uint
     {
         SYS_COMMAND_DUMMY = 2147483547u,

@@ -277,6 +277,11 @@ public class CFeaturedInstallOffer : CDataOffer
         return length;
     }
 
+    public byte[] getImage()
+    {
+        return m_Image;
+    }
+
     private void freeImage()
     {
         m_Image = null;

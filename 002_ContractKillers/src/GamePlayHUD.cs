@@ -60,7 +60,7 @@ public partial class GamePlayHUD : Window
 	public GamePlayHUD():base(false)
 	{
 		m_pPauseButton = new CDH_GameSofkeyWidget();
-		m_pPauseButton.SetAlign(eUIAlignment.eTopLeft);
+		m_pPauseButton.SetAlign(ALIGN_LEFT_TOP);
 		m_pPauseButton.SetOutsetSpacing((int)(5 * App.Scale()), 0);
 		AddToFront(m_pPauseButton);
 		m_pZoomWindow = new CZoomedScopeWindow();
@@ -914,7 +914,7 @@ public partial class GamePlayHUD : Window
 		ImageRes hide_img = new ImageRes("SUR_DOCKCOVER_HIDE");
 		ImageRes unhide_img = new ImageRes("SUR_DOCKCOVER_UNHIDE");
 		m_pDockCoverButton = new DRADARIA_TriggerButton(unhide_img, hide_img);
-		m_pDockCoverButton.SetAlign(eUIAlignment.eCenter);
+		m_pDockCoverButton.SetAlign(ALIGN_CENTER);
 
 		App.DGH().GetScreenHeight();
 

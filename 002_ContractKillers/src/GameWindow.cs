@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using com.zenmetor.m3g;
 using com.zenmetor.shared;
-using D = com.zenmetor.shared.Debug;
 using W = Window;
 using Microsoft.Xna.Framework.GamerServices;
 using dg = System.Diagnostics;
@@ -142,7 +141,7 @@ public class GameWindow : Window
             	// keeps a second copy from stacking on an open one.
             	if (WindowApp.HandleTunnelCommand(2774777021u) == null)
             	{
-                	Parent().AddModal(new MenuWindow.MenuMain());
+                	Parent().AddModal(new MenuWindow.MenuMain(null));
             	}
             	e.Clear();
             	break;
@@ -244,7 +243,7 @@ public class GameWindow : Window
                 XString demoMsg = CDemoMgr.GetInstance().GetInfoText();
                 // Example: a limit of 5 with 3 plays used gives "2", with the plural play text; 1
                 // or less uses the singular text.
-                int playsLeft = CDemoMgr.GetInstance().GetPlayLimit() - App.Settings().DemoPlays();
+                int playsLeft = CDemoMgr.GetInstance().GetPlayLimit() - (int)App.Settings().DemoPlays();
                 demoMsg = demoMsg.Replace(":demoplays:", XString.ToString(playsLeft), true);
                 demoMsg = demoMsg.Replace(":play:", (playsLeft > 1) ? Window.ResString("IDS_DEMO_PLAY_MULTIPLE") : Window.ResString("IDS_DEMO_PLAY_SINGLE"), true);
 

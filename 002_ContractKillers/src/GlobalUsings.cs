@@ -4,17 +4,17 @@
 // (a global using of a namespace nothing compiled defines is an error).
 global using DorreVan;
 global using com.zenmetor.shared;
-#if ALL_FILES
 global using ContractKillers;
-global using PXNA;
 global using DLCFramework;
 global using com.zenmetor.swerve;
-global using com.zenmetor.ngs;
 global using com.zenmetor.games.cw;
-global using com.zenmetor.ContractKillers;
 global using Zenmetor.Plugins.AENativeTemplate.NGS;
 global using Zenmetor.Plugins.AExternal.NGS;
 global using Belvefen.GARRENOR.XNA;
 global using Pumpkin;
 global using luabridge;
+#if ALL_FILES
+global using PXNA;
+global using com.zenmetor.ngs;
+global using com.zenmetor.ContractKillers;
 #endif

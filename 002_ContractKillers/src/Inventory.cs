@@ -112,6 +112,18 @@ public class CVehicleType
 /// </summary>
 public abstract class CItem : ICDisposable
 {
+    /// <summary>
+    /// Shop filter bits: the weapon category values of CDH_Weapon.GetCategory.
+    /// </summary>
+    public enum EWeaponCategoryBit
+    {
+        BIT_HANDGUN = (int)CDH_Weapon.EWeaponCategory.CATEGORY_HANDGUN,
+        BIT_ASSAULT = (int)CDH_Weapon.EWeaponCategory.CATEGORY_AUTOMATIC,
+        BIT_SNIPER = (int)CDH_Weapon.EWeaponCategory.CATEGORY_SNIPER,
+        BIT_SHOTGUN = (int)CDH_Weapon.EWeaponCategory.CATEGORY_SHOTGUN,
+        BIT_SPECIAL = (int)CDH_Weapon.EWeaponCategory.CATEGORY_EXOTIC,
+    }
+
     public enum EItemTypes
     {
         TYPE_WEAPON,

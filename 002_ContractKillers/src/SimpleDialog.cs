@@ -2,6 +2,8 @@ using com.zenmetor.shared;
 
 public class SimpleDialog : CDH_SoftkeysScreen
 {
+	// DrawFontText alignments (ItemsWindow uses them too).
+	public enum eDrawTextAlign { DT_LEFT = ALIGN_LEFT, DT_TOP = ALIGN_TOP, DT_CENTER = ALIGN_HORIZ_CENTER, DT_VCENTER = ALIGN_VERT_CENTER }
 //////////////////////////////////
 #region STATICS
 //////////////////////////////////

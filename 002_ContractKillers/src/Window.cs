@@ -97,7 +97,7 @@ public class Window
         public const int ALIGN_CENTER = Window.ALIGN_CENTER, ALIGN_CENTER_BOTTOM = Window.ALIGN_CENTER_BOTTOM;
     }
     public static class EJust { public const int JUST_LEFT = ALIGN_LEFT, JUST_BOTTOM = ALIGN_BOTTOM, JUST_CENTER = ALIGN_CENTER; }
-    public static class EWindowAlign { public const int WA_LEFT = ALIGN_LEFT, WA_RIGHT = ALIGN_RIGHT, WA_TOP = ALIGN_TOP, WA_CENTER = ALIGN_HORIZ_CENTER; }
+    public static class EWindowAlign { public const int WA_LEFT = ALIGN_LEFT, WA_RIGHT = ALIGN_RIGHT, WA_TOP = ALIGN_TOP, WA_CENTER = ALIGN_HORIZ_CENTER, WA_VCENTER = ALIGN_VERT_CENTER; }
     public static class CAlign {
         public const int LEFT = ALIGN_LEFT, RIGHT = ALIGN_RIGHT, TOP = ALIGN_TOP, BOTTOM = ALIGN_BOTTOM, HVCENTER = ALIGN_CENTER;
         public const int CENTER_HORIZONTAL = ALIGN_HORIZ_CENTER, CENTER_VERTICAL = ALIGN_VERT_CENTER;

@@ -7,6 +7,10 @@ public class WindowApp
     public const int COLLECT_NUMBER = (1 << COLLECT_NUMBER_BIT);
     public const int CACHE_EVENTS_NUMBER = 4;
     public const int MAX_POINTERS_NUMBER = 10;
+    // Commands of the dialog buttons (CDialogWindow), the GPS map dialog ids of GlobalEventIds; a
+    // dialog is closed by the back command.
+    public const uint WINDOW_COMMAND_ACCEPT = GlobalEventIds.EventId_GPSMapDialogOk, WINDOW_COMMAND_REJECT = GlobalEventIds.EventId_GPSMapDialogCancel;
+    public const uint WINDOW_COMMAND_EXTRA = GlobalEventIds.EventId_GPSMapDialogExtra, WINDOW_COMMAND_CLOSEDIALOG = (uint)Event.ECommand.COMMAND_INPUT_BACK;
 
     protected static WindowApp m_instance;
 

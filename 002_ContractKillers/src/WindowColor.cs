@@ -25,7 +25,7 @@ public class WindowColor : Window
 
     public override void Paint(ref ICGraphics2d g)
     {
-        FillRect(ref g, 0, 0, ClientWidth(), ClientHeight(), m_color);
+        FillRect(ref g, 0, 0, Width(), Height(), m_color);
     }
 
     protected Color_A8R8G8B8 m_color = new Color_A8R8G8B8();

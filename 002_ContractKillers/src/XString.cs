@@ -739,7 +739,7 @@ public partial class XString
 
     public int Hash()
     {
-        return HashData((byte[])this, Size());
+        return (int)CStringToKey.Call(ToChar());
     }
 
     /// <summary>

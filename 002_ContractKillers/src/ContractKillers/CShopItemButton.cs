@@ -6,6 +6,8 @@ namespace ContractKillers
 {
 	public class CShopItemButton : DRADARIA_Button
 	{
+		public const uint CLICK = 4167107484u;	// command of a shop item press; nothing else uses this id
+
 		// Type
 		//  0 - weapon
 		//  2 - ammo

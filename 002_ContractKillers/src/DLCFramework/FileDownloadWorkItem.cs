@@ -41,6 +41,7 @@ namespace DLCFramework
 			ErroredDownloading,
 			Aborted,
 			COUNT,
+			NotStarted = NotStartedWithoutUserPermission,	// still waiting for the user's permission
 		}
 
 		// This no-size data constant needs to have at least as many bits as 

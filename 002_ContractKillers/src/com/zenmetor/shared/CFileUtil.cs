@@ -34,7 +34,7 @@ namespace com.zenmetor.shared
                 ICFileMgr.GetInstance().Close(file);
                 return true;
             }
-            catch (IOException)
+            catch (System.Exception e) when (e is IOException || e is System.IO.IsolatedStorage.IsolatedStorageException)
             {
                 return false;
             }
@@ -52,7 +52,7 @@ namespace com.zenmetor.shared
                 ICFileMgr.GetInstance().Close(file);
                 return true;
             }
-            catch (IOException)
+            catch (System.Exception e) when (e is IOException || e is System.IO.IsolatedStorage.IsolatedStorageException)
             {
                 return false;
             }

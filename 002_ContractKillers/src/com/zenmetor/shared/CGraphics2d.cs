@@ -11,7 +11,8 @@ namespace com.zenmetor.shared
     /// draw is its own batch, so it lands at once and keeps its order with 3D drawing in between.
     /// Colours are drawn premultiplied. The colour set by SetColor: its alpha fades draws while
     /// blending is enabled, and its red, green and blue tint them while m_useColorState is set.
-    /// Images keep their own transparency while blending or transparency is enabled.
+    /// Images keep their own transparency while blending or transparency is enabled. COLOR_ENABLED
+    /// and State_DepthBufferWrites are kept for the callers but change nothing in 2D drawing.
     /// </summary>
     public class CGraphics2d : ICGraphics2d
     {

@@ -8,7 +8,6 @@ namespace com.zenmetor.shared
     {
         public enum Format
         {
-            A8R8G8B8,
             X8R8G8B8
         }
 

@@ -14,7 +14,7 @@ namespace Zenmetor.Plugins.AExternal.NGS
 		public CVector<int> m_guildFriendsIds = new CVector<int>();
 
 		public CPublicData1()
-			: base((int)COLLECTION_TYPE, PUBLICDATA1_CURRENT_VERSION, CSaveRestoreInterface.BackingStoreType.BST_ATTRIBUTE)
+			: base((int)COLLECTION_TYPE, PUBLICDATA1_CURRENT_VERSION, BackingStoreType.BST_ATTRIBUTE)
 		{
 			resetData();
 		}
