@@ -31,7 +31,7 @@ public class CDH_ResourceManager
     // Set Filtering Option for loading image
     App.DGH().setBilinearFiltering(useBilinearFilteringForImage);
 
-    CInputStream is1 = new CInputStream();
+    CArrayInputStream is1 = new CArrayInputStream();
     uint resType = 0;
     switch (resType)
     {
@@ -112,7 +112,7 @@ public class CDH_ResourceManager
     ICGraphics.Abstraction apiAbstraction = ICGraphics.GetInstance().GetDefaultActiveAbstractionLayer();
     surface = ICRenderSurface.CreateInstance(apiAbstraction, ICRenderSurface.Type.Static, ICRenderSurface.Targetability.Colorable);
 
-    CInputStream is1 = new CInputStream();
+    CArrayInputStream is1 = new CArrayInputStream();
     uint resType = 3525031026u;
 
     int arraysize = 3;

@@ -51,7 +51,7 @@ public class CNGSSharedData
     {
         // The hashed text is name, user id and game id joined by underscores. For example, name
         // "x", user 5 and game 7 give "x_5_7". Unset ids show up as "-1".
-        uint a = (uint)new CStringToKey(m_lockedResourceName.ToWCharPtr() + "_" + m_userId + "_" + m_gameId);
+        uint a = (uint)new CStringToKey(m_lockedResourceName.ToString() + "_" + m_userId + "_" + m_gameId);
         return a;
     }
 };

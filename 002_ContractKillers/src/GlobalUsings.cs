@@ -1,7 +1,5 @@
 // The game's files use each other's classes across these namespaces without a using line.
 // Not com.zenmetor.m3g or Support: they would make Texture2D and Group ambiguous.
-// A namespace moves above the #if once a file of the normal build defines it
-// (a global using of a namespace nothing compiled defines is an error).
 global using DorreVan;
 global using com.zenmetor.shared;
 global using ContractKillers;
@@ -13,8 +11,6 @@ global using Zenmetor.Plugins.AExternal.NGS;
 global using Belvefen.GARRENOR.XNA;
 global using Pumpkin;
 global using luabridge;
-#if ALL_FILES
 global using PXNA;
 global using com.zenmetor.ngs;
 global using com.zenmetor.ContractKillers;
-#endif

@@ -6,6 +6,7 @@ using Microsoft.Phone.Marketplace;
 using com.zenmetor.shared;
 
 using DLCFramework;
+using static DLCFramework.IsoStorageHelpers;
 
 
 public class MyOffer

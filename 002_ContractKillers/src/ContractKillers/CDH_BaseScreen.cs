@@ -178,12 +178,12 @@ namespace ContractKillers
         /// </summary>
         public override void OnGetFocus()
         {
-            SetFlags(CWidget.FLAG_VISIBLE);
+            SetFlags(FLAG_VISIBLE);
         }
 
         public override void OnLostFocus()
         {
-            ClearFlags(CWidget.FLAG_VISIBLE);
+            ClearFlags(FLAG_VISIBLE);
         }
     }
 }

@@ -318,8 +318,8 @@ namespace PXNA
 
         void Instance_AssetBalancesChanged()
         {
-            int goldBalance = DLCManager.Instance.GetAssetBalance((uint)CDLCMoneyTypes.ASSET_ID_GOLD);
-            int moneyBalance = DLCManager.Instance.GetAssetBalance((uint)CDLCMoneyTypes.ASSET_ID_MONEY);
+            int goldBalance = DLCManager.Instance.GetAssetBalance((int)CDLCMoneyTypes.ASSET_ID_GOLD);
+            int moneyBalance = DLCManager.Instance.GetAssetBalance((int)CDLCMoneyTypes.ASSET_ID_MONEY);
 
             // Only positive balances are copied into the player; a zero balance leaves the local
             // value unchanged, but the shop still receives both raw values.

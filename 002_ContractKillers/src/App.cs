@@ -101,7 +101,7 @@ public class App : WindowApp
     private static CScriptManager s_scriptManager;
     private static CTipManager s_tipManager;
     private static CTrickShotManager s_trickShotManager;
-    private static NewsFeedManager s_newsFeedManager;
+    private static CNewsFeedManager s_newsFeedManager;
     private static CSocialGiftManager s_socialGiftManager;
     private static CVirtualFriendManager s_virtualFriendManager;
     private static COverrideManager s_overrideManager;
@@ -149,11 +149,13 @@ public class App : WindowApp
     /// <summary>
     /// Layers from back to front: the tutorial (it only listens to commands), the game layer, and
     /// the popups, which take no input. The start delay then opens the splash on the game layer.
+    /// The tutorial's update reads the player, so it waits for InitGameData.
     /// </summary>
     public override void Start()
     {
         Window display = Display();
         display.AddToFront(TutorialManager());
+        TutorialManager().ClearFlags(Window.FLAG_ENABLE_UPDATE);
         s_gameLayer = new WindowTransparent();
         display.AddToFront(s_gameLayer);
         display.AddToFront(PopupController());
@@ -456,6 +458,7 @@ public class App : WindowApp
         DRADARIA_Player.GetInstance();
         ChallengeManager();
         VirtualFriendManager();
+        TutorialManager().SetFlags(Window.FLAG_ENABLE_UPDATE);
         s_gameDataInitialized = true;
     }
 
@@ -865,7 +868,7 @@ public class App : WindowApp
     public static CScriptManager ScriptManager() { return s_scriptManager ?? (s_scriptManager = new CScriptManager()); }
     public static CTipManager TipManager() { return s_tipManager ?? (s_tipManager = new CTipManager()); }
     public static CTrickShotManager TrickShotManager() { return s_trickShotManager ?? (s_trickShotManager = new CTrickShotManager()); }
-    public static NewsFeedManager NewsFeedManager() { return s_newsFeedManager ?? (s_newsFeedManager = new NewsFeedManager()); }
+    public static CNewsFeedManager NewsFeedManager() { return s_newsFeedManager ?? (s_newsFeedManager = new CNewsFeedManager()); }
     public static CSocialGiftManager SocialGiftManager() { return s_socialGiftManager ?? (s_socialGiftManager = new CSocialGiftManager()); }
 
 

@@ -1,0 +1,73 @@
+#!/usr/bin/env python3
+"""Writes the placeholder content under Content/ (run from Content/): solid-colour PNGs, the city map's
+description and tiles, res_map, and the resource databases of images, sounds and strings. The string and image
+ids are those the start path uses (string_ids.txt, image_ids.txt); a string's text is its id."""
+import struct, zlib
+
+def png(path, w, h, rgb):
+    row = b'\0' + bytes(rgb) * w
+    def chunk(kind, data):
+        return struct.pack('>I', len(data)) + kind + data + struct.pack('>I', zlib.crc32(kind + data))
+    with open(path, 'wb') as f:
+        f.write(b'\x89PNG\r\n\x1a\n' + chunk(b'IHDR', struct.pack('>IIBBBBB', w, h, 8, 2, 0, 0, 0))
+                + chunk(b'IDAT', zlib.compress(row * h, 9)) + chunk(b'IEND', b''))
+
+def lines(path):
+    return [l.strip() for l in open(path) if l.strip()]
+
+# Placeholder images: (file, width, height, colour)
+images = {
+    'blank': ('res/images/blank.png', 32, 32, (128, 128, 128)),      # buttons, bars, small art
+    'icon': ('res/images/icon.png', 48, 48, (230, 140, 30)),         # map icons
+    'title': ('res/images/title.png', 800, 480, (20, 30, 60)),       # loading backgrounds
+    'logo': ('res/images/logo.png', 256, 128, (230, 230, 230)),      # splash logo
+    'dialog': ('res/images/dialog.png', 400, 240, (50, 50, 50)),     # dialog background
+}
+for f, w, h, c in images.values():
+    png(f, w, h, c)
+special = {'IDB_TITLE': 'title', 'IDB_LOADING_SCREEN_1': 'title', 'IDB_ZENMETOR_LOGO': 'logo',
+           'IDB_DIALOG_WINDOW_BG': 'dialog', 'IDB_HAUNT': 'icon', 'IDB_INFORMANT': 'icon', 'IDB_SHOP': 'icon',
+           'IDB_HOME': 'icon', 'IDB_BAR': 'icon', 'IDB_COOPERATION': 'icon', 'IDB_CAMERA_UNLOCKED': 'icon',
+           'IDB_CAMERA_OPEN': 'icon', 'IDB_CAMERA_STORY_MISSION': 'icon', 'IDB_CAMERA_RANDOM_MISSION': 'icon'}
+ids = sorted(set(lines('build/image_ids.txt')) | set(special) | {'IDB_TIP_1', 'IDB_AVATAR_01', 'IDB_ACHIEVEMENT'})
+with open('resource_images.txt', 'w') as f:
+    f.write('# Images: every one is a placeholder (see build/placeholders.py)\n')
+    f.write('keyset KEYSET_LOADING_SCREENS=IDB_LOADING_SCREEN_1\n')
+    for i in ids:
+        f.write('file %s=%s\n' % (i, images[special.get(i, 'blank')][0]))
+
+# The city map: 2x2 tiles of 256x256, drawn at twice their size
+tiles = [(90, 110, 80), (100, 120, 90), (100, 120, 90), (90, 110, 80)]
+res_map = ['GPS_MAP_DESCRIPTION=res/gps/map.xml']
+with open('res/gps/map.xml', 'w') as f:
+    f.write('<?xml version="1.0" encoding="utf-8"?>\n<!-- City map (DRADARIA_GPSMap, CLoadingGPSMap): size in screen pixels, tiles row by row -->\n')
+    f.write('<maps>\n  <map width="1024" height="1024" tiles_count_x="2" tiles_count_y="2">\n')
+    for n, c in enumerate(tiles):
+        png('res/gps/tile_%d.png' % n, 256, 256, c)
+        f.write('    <tile path="res/gps/tile_%d.png" />\n' % n)
+        res_map.append('GPS_TILE_%d=res/gps/tile_%d.png' % (n, n))
+    f.write('  </map>\n</maps>\n')
+
+# res_map: "id=path" a line, LF ends, no comments (its parser takes every line). Paths that the configs name
+# (weapon art and sounds, the location's ambient sound) must be here: ResMap.getResourceID looks them up.
+res_map += ['IDB_WEAPON_PLACEHOLDER=res/images/blank.png', 'M3G_WEAPON_PISTOL=res/m3g/weapon_pistol.m3g',
+            'IDM_SILENCE=res/sounds/silence.wav']
+open('build/blobs/res_map', 'w', newline='\n').write('\n'.join(res_map) + '\n')
+
+# Sounds: all are one silent SoundEffect, res/sounds/silence.xnb, written at build time (CKSilentSound)
+with open('resource_sounds.txt', 'w') as f:
+    f.write('# Sounds: every one is silence (res/sounds/silence.xnb, written at build time)\n')
+    for s in ['IDM_MENU_MUSIC', 'IDM_MENU_WINDOW_BUTTON', 'IDM_MENU_WINDOW_OPEN_CLOSE', 'IDM_MAP_INFO_POPUP',
+              'IDM_SUBCONTRACTING_COLLECT']:
+        f.write('sound %s=res/sounds/silence.wav\n' % s)
+
+# Strings: the text of each id is the id
+extra = ['IDS_WEAPON_PISTOL_NAME', 'IDS_WEAPON_PISTOL_DESC', 'IDS_WEAPON_PISTOL_STATS', 'IDS_AMMO_PISTOL_NAME',
+         'IDS_AMMO_PISTOL_DESC', 'IDS_TIP_1', 'IDS_LOCATION_MONUMENT_SQ', 'IDS_MISSION_1_NAME',
+         'IDS_MISSION_1_OBJECTIVE_TITLE', 'IDS_MISSION_1_OBJECTIVE_GOAL', 'IDS_MISSION_1_BOSS', 'IDS_HAUNT_MONUMENT_SQ',
+         'IDS_HAUNT_MONUMENT_SQ_DESC', 'IDS_INFORMANT_1_NAME', 'IDS_INFORMANT_1_START', 'IDS_ACHIEVEMENT_NAME',
+         'IDS_ACHIEVEMENT_DESCRIPTION', 'IDS_ACHIEVEMENT_COMPLETED']
+with open('res/common/text/en.txt', 'w') as f:
+    f.write('# Strings: the text of each id is the id itself\n')
+    for s in sorted(set(lines('build/string_ids.txt')) | set(extra)):
+        f.write('text %s=%s\n' % (s, s))
