@@ -331,6 +331,10 @@ public class App : WindowApp
         ngs.SetServerURL(ReadSetting(SETTINGS_FILE, "ServicesURL"));
         int version = DRADARIA_Player.GAME_VERSION;
         ngs.setVersion(new CStrWChar((version / 100).ToString()), new CStrWChar((version / 10 % 10).ToString()), new CStrWChar((version % 10).ToString()));
+        // The service's and the offers' answers come to the game through one notification handler.
+        CNotificationHandler notificationHandler = new CNotificationHandler();
+        ngs.GetLocalUser().registerNotificationHandler(notificationHandler);
+        COfferManager.GetInstance().registerNotificationHandler(notificationHandler);
 
         app.m_pPublicData = new CPublicData1();
         app.m_pPlayerProgress = new CPrivateData1();

@@ -54,7 +54,7 @@ public class CGServeHandler
 	public void Init()
 	{
 		m_isOffline = false;
-		CNGS_Platform.GetInstance().getSocialInterface((int)SocialInterfaceIDs.NGS_SOCIAL_INTERFACE_GSERVE).setAppID(new CStrWChar("ID"), new CStrWChar("SECRET"));		
+		CNGS_Platform.GetInstance().getSocialInterface((int)SocialInterfaceIDs.NGS_SOCIAL_INTERFACE_GSERVE)?.setAppID(new CStrWChar("ID"), new CStrWChar("SECRET"));		
 		m_accountConflict = null;
 		m_status = GSERVE_NONE;
 	}

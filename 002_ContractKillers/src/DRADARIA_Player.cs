@@ -89,6 +89,8 @@ public class DRADARIA_Player
 		m_PlayerName = m_PlayerName.Upper();
 		m_pChallengeStats = new CChallengeStats();
 		// Init loads the saved profile, so values set above are only defaults for a fresh profile.
+		// The instance is set first: what Init reaches (e.g. CDH_Weapon.setAvailable) calls GetInstance.
+		m_instance = this;
 		Init();
 	}
 	

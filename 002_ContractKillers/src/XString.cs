@@ -48,6 +48,12 @@ public partial class XString
         return m_str;
     }
 
+    // Callers read the text with ToString() too (e.g. a resource's file name).
+    public override string ToString()
+    {
+        return m_str;
+    }
+
     public byte[] ToMemory()
     {
         return Encoding.Unicode.GetBytes(m_str);

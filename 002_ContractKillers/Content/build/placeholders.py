@@ -21,7 +21,7 @@ images = {
     'icon': ('res/images/icon.png', 48, 48, (230, 140, 30)),         # map icons
     'title': ('res/images/title.png', 800, 480, (20, 30, 60)),       # loading backgrounds
     'logo': ('res/images/logo.png', 256, 128, (230, 230, 230)),      # splash logo
-    'dialog': ('res/images/dialog.png', 400, 240, (50, 50, 50)),     # dialog background
+    'dialog': ('res/images/dialog.png', 400, 240, (200, 195, 180)),     # dialog background
 }
 for f, w, h, c in images.values():
     png(f, w, h, c)
@@ -50,7 +50,7 @@ with open('res/gps/map.xml', 'w') as f:
 
 # res_map: "id=path" a line, LF ends, no comments (its parser takes every line). Paths that the configs name
 # (weapon art and sounds, the location's ambient sound) must be here: ResMap.getResourceID looks them up.
-res_map += ['IDB_WEAPON_PLACEHOLDER=res/images/blank.png', 'M3G_WEAPON_PISTOL=res/m3g/weapon_pistol.m3g',
+res_map += ['IDB_PLACEHOLDER=res/images/blank.png', 'IDB_TIP_1=res/images/dialog.png', 'M3G_WEAPON_PISTOL=res/m3g/weapon_pistol.m3g',
             'IDM_SILENCE=res/sounds/silence.wav']
 open('build/blobs/res_map', 'w', newline='\n').write('\n'.join(res_map) + '\n')
 

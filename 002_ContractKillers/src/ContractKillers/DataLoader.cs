@@ -82,7 +82,7 @@ namespace ContractKillers
 
         public XDictionary LoadFromStaticData(string filename, string rootnode)
         {
-            return LoadDict("Content\\" + filename, rootnode);
+            return LoadDict("Content/" + filename, rootnode);
         }
 
         public XDictionary LoadFromIsolatedStorage(string filename, string rootnode)

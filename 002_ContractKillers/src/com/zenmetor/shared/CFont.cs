@@ -38,6 +38,9 @@ namespace com.zenmetor.shared
 
         private static string Cut(string text, int length)
         {
+            // An empty XString gives null (XString()), which measures and paints as "".
+            if (text == null)
+                return "";
             if (length >= 0 && length < text.Length)
                 text = text.Substring(0, length);
             int end = text.IndexOf('\0');
