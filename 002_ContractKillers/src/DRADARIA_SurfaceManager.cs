@@ -175,7 +175,6 @@ public class DRADARIA_SurfaceManager
 
         if (string.IsNullOrEmpty(path))
             path = (string)App.RM().getFilename(imageId);
-        if (string.IsNullOrEmpty(path) && System.Environment.GetEnvironmentVariable("CK_PROBE") != null) { System.IO.File.AppendAllText("/tmp/start-probe.log", "PROBE-MISSING-IMAGE " + imageId + " @ " + new System.Diagnostics.StackTrace(1).GetFrame(0).GetMethod().DeclaringType + "." + new System.Diagnostics.StackTrace(1).GetFrame(0).GetMethod().Name + "\n"); path = "res/images/blank.png"; } // PROBE-TEMP
 
         return CreateSurfaceFromPath(path, imageId, cache);
     }

@@ -2,7 +2,7 @@
 """Writes the placeholder content under Content/ (run from Content/): solid-colour PNGs, the city map's
 description and tiles, res_map, and the resource databases of images, sounds and strings. The string and image
 ids are those the start path uses (string_ids.txt, image_ids.txt); a string's text is its id."""
-import struct, zlib
+import os, struct, zlib
 
 def png(path, w, h, rgb):
     row = b'\0' + bytes(rgb) * w
@@ -21,10 +21,12 @@ images = {
     'icon': ('res/images/icon.png', 48, 48, (230, 140, 30)),         # map icons
     'title': ('res/images/title.png', 800, 480, (20, 30, 60)),       # loading backgrounds
     'logo': ('res/images/logo.png', 256, 128, (230, 230, 230)),      # splash logo
-    'dialog': ('res/images/dialog.png', 400, 240, (200, 195, 180)),     # dialog background
+    'dialog': ('res/images/dialog.png', 400, 240, (60, 60, 70)),     # dialog background
 }
 for f, w, h, c in images.values():
     png(f, w, h, c)
+os.makedirs('res/common/wvga_hiend/shop', exist_ok=True)
+png('res/common/wvga_hiend/shop/ex_250_icon.png', 48, 48, (230, 140, 30))  # named in CIAPCurrencyManager
 special = {'IDB_TITLE': 'title', 'IDB_LOADING_SCREEN_1': 'title', 'IDB_ZENMETOR_LOGO': 'logo',
            'IDB_DIALOG_WINDOW_BG': 'dialog', 'IDB_HAUNT': 'icon', 'IDB_INFORMANT': 'icon', 'IDB_SHOP': 'icon',
            'IDB_HOME': 'icon', 'IDB_BAR': 'icon', 'IDB_COOPERATION': 'icon', 'IDB_CAMERA_UNLOCKED': 'icon',
@@ -63,7 +65,7 @@ with open('resource_sounds.txt', 'w') as f:
 
 # Strings: the text of each id is the id
 extra = ['IDS_WEAPON_PISTOL_NAME', 'IDS_WEAPON_PISTOL_DESC', 'IDS_WEAPON_PISTOL_STATS', 'IDS_AMMO_PISTOL_NAME',
-         'IDS_AMMO_PISTOL_DESC', 'IDS_TIP_1', 'IDS_LOCATION_MONUMENT_SQ', 'IDS_MISSION_1_NAME',
+         'IDS_AMMO_PISTOL_DESC', 'IDS_AMMO_RIFLE_NAME', 'IDS_AMMO_RIFLE_DESC', 'IDS_TIP_1', 'IDS_LOCATION_MONUMENT_SQ', 'IDS_MISSION_1_NAME',
          'IDS_MISSION_1_OBJECTIVE_TITLE', 'IDS_MISSION_1_OBJECTIVE_GOAL', 'IDS_MISSION_1_BOSS', 'IDS_HAUNT_MONUMENT_SQ',
          'IDS_HAUNT_MONUMENT_SQ_DESC', 'IDS_INFORMANT_1_NAME', 'IDS_INFORMANT_1_START', 'IDS_ACHIEVEMENT_NAME',
          'IDS_ACHIEVEMENT_DESCRIPTION', 'IDS_ACHIEVEMENT_COMPLETED']
