@@ -25,6 +25,7 @@ public class CAchievementsWindow : CBaseScreen
 
     private Window m_scrollWindow;
     private Window m_contentLayer;
+    private IconTextArea m_list;
 
 
     public CAchievementsWindow()
@@ -59,7 +60,8 @@ public class CAchievementsWindow : CBaseScreen
         // compare by target and method, so other window instances keep their own subscriptions.
         XNAConnect.AchievementsChanged -= new XNAConnect.AchievementsChangedEvent(XNAConnect_AchievementsChanged);
         XNAConnect.AchievementsChanged += new XNAConnect.AchievementsChangedEvent(XNAConnect_AchievementsChanged);
-        // The list is filled when AchievementsChanged fires, not in the constructor.
+        // The list is filled now from the local progress, and again when AchievementsChanged fires.
+        PopulateContentLayer();
         XNAConnect.GetAchievementsAsync();
     }
 
@@ -110,7 +112,9 @@ public class CAchievementsWindow : CBaseScreen
             achievementsList.Add(line);
         }
 
-        IconTextArea iconsWithText = new IconTextArea(entryFont);
+        // A refill replaces the list shown before.
+        if (m_list != null) m_list.Close();
+        IconTextArea iconsWithText = m_list = new IconTextArea(entryFont);
         iconsWithText.SetIconsAndText(achievementsList);
         iconsWithText.SetPercentWidth(100, 0, 0);
         iconsWithText.SetPercentHeight(100, 0, 0);

@@ -1028,11 +1028,13 @@ public class CRegularShop : CShopWindow
 
 
     /// <summary>
-    /// Each call builds a new shop and replaces the stored instance, as CreateInstance does.
+    /// The shop on screen, or a new one when none is shown (its callers add it only when it has no
+    /// parent). CreateInstance always builds a new one.
     /// </summary>
     public static CRegularShop GetInstance()
     {
-        m_instance = new CRegularShop();
+        if (m_instance == null || m_instance.Parent() == null)
+            m_instance = new CRegularShop();
         return m_instance;
     }
 

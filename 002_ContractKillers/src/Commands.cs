@@ -16,7 +16,7 @@ public static class Commands
     public const uint Objective = 1286719036u;                      // GlobalEventIds.EventId_ShowObjective
     public const uint ResetProgress = 1947494242u;                  // GlobalEventIds.EventId_ResetProgress
     public const uint RestartGame = 914112787u;                     // DisplayWindow shows the restart dialog for it
-    public const uint PauseClosed = 1010303115u;
+    public const uint PauseClosed = 320311367u;                     // GlobalEventIds.EVentId_WidgetUnpause (CDH_PauseScreen resumes on it)
     public const uint FactionsClosed = 2470049666u;
     public const uint ShowInviteFriends = 340644356u;
 

@@ -36,8 +36,7 @@ public class LeaderboardItem
 	{
 		GamerTag = entry.Gamer.Gamertag;
 		Rating = entry.Rating; 
-		// Reads "BestScore", but WriteEntry writes "Score". The two column names differ.
-		Score = entry.Columns.GetValueInt32("BestScore");
+		Score = entry.Columns.GetValueInt32("Score");
 	}
 
 	internal void WriteEntry(LeaderboardWriter writer)

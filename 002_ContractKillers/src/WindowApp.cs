@@ -9,7 +9,7 @@ public class WindowApp
     public const int MAX_POINTERS_NUMBER = 10;
     // Commands of the dialog buttons (CDialogWindow), the GPS map dialog ids of GlobalEventIds; a
     // dialog is closed by the back command.
-    public const uint WINDOW_COMMAND_ACCEPT = GlobalEventIds.EventId_GPSMapDialogOk, WINDOW_COMMAND_REJECT = GlobalEventIds.EventId_GPSMapDialogCancel;
+    public const uint WINDOW_COMMAND_ACCEPT = GlobalEventIds.EventId_OkButton, WINDOW_COMMAND_REJECT = GlobalEventIds.EventId_CancelButton; // CSwerveGame takes both (with back) as "dialog closed"
     public const uint WINDOW_COMMAND_EXTRA = GlobalEventIds.EventId_GPSMapDialogExtra, WINDOW_COMMAND_CLOSEDIALOG = (uint)Event.ECommand.COMMAND_INPUT_BACK;
 
     protected static WindowApp m_instance;

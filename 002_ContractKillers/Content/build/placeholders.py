@@ -28,6 +28,7 @@ for f, w, h, c in images.values():
 os.makedirs('res/common/wvga_hiend/shop', exist_ok=True)
 png('res/common/wvga_hiend/shop/ex_250_icon.png', 48, 48, (230, 140, 30))  # named in CIAPCurrencyManager
 special = {'IDB_TITLE': 'title', 'IDB_LOADING_SCREEN_1': 'title', 'IDB_ZENMETOR_LOGO': 'logo',
+           'IDB_AWARDS_BG': 'title', 'IDB_ACHIEVEMENT_BG': 'dialog',
            'IDB_DIALOG_WINDOW_BG': 'dialog', 'IDB_HAUNT': 'icon', 'IDB_INFORMANT': 'icon', 'IDB_SHOP': 'icon',
            'IDB_HOME': 'icon', 'IDB_BAR': 'icon', 'IDB_COOPERATION': 'icon', 'IDB_CAMERA_UNLOCKED': 'icon',
            'IDB_CAMERA_OPEN': 'icon', 'IDB_CAMERA_STORY_MISSION': 'icon', 'IDB_CAMERA_RANDOM_MISSION': 'icon'}
@@ -53,6 +54,7 @@ with open('res/gps/map.xml', 'w') as f:
 # res_map: "id=path" a line, LF ends, no comments (its parser takes every line). Paths that the configs name
 # (weapon art and sounds, the location's ambient sound) must be here: ResMap.getResourceID looks them up.
 res_map += ['IDB_PLACEHOLDER=res/images/blank.png', 'IDB_TIP_1=res/images/dialog.png', 'M3G_WEAPON_PISTOL=res/m3g/weapon_pistol.m3g',
+            'M3G_WEAPON_ROCKET_LAUNCHER=res/m3g/weapon_rocket_launcher.m3g',
             'IDM_SILENCE=res/sounds/silence.wav']
 open('build/blobs/res_map', 'w', newline='\n').write('\n'.join(res_map) + '\n')
 
@@ -65,7 +67,8 @@ with open('resource_sounds.txt', 'w') as f:
 
 # Strings: the text of each id is the id
 extra = ['IDS_WEAPON_PISTOL_NAME', 'IDS_WEAPON_PISTOL_DESC', 'IDS_WEAPON_PISTOL_STATS', 'IDS_AMMO_PISTOL_NAME',
-         'IDS_AMMO_PISTOL_DESC', 'IDS_AMMO_RIFLE_NAME', 'IDS_AMMO_RIFLE_DESC', 'IDS_TIP_1', 'IDS_LOCATION_MONUMENT_SQ', 'IDS_MISSION_1_NAME',
+         'IDS_AMMO_PISTOL_DESC', 'IDS_AMMO_RIFLE_NAME', 'IDS_AMMO_RIFLE_DESC', 'IDS_WEAPON_ROCKET_LAUNCHER_NAME',
+         'IDS_WEAPON_ROCKET_LAUNCHER_DESC', 'IDS_WEAPON_ROCKET_LAUNCHER_STATS', 'IDS_AMMO_ROCKET_NAME', 'IDS_AMMO_ROCKET_DESC', 'IDS_TIP_1', 'IDS_LOCATION_MONUMENT_SQ', 'IDS_MISSION_1_NAME',
          'IDS_MISSION_1_OBJECTIVE_TITLE', 'IDS_MISSION_1_OBJECTIVE_GOAL', 'IDS_MISSION_1_BOSS', 'IDS_HAUNT_MONUMENT_SQ',
          'IDS_HAUNT_MONUMENT_SQ_DESC', 'IDS_INFORMANT_1_NAME', 'IDS_INFORMANT_1_START', 'IDS_ACHIEVEMENT_NAME',
          'IDS_ACHIEVEMENT_DESCRIPTION', 'IDS_ACHIEVEMENT_COMPLETED']

@@ -1,0 +1,143 @@
+using System;
+using System.Globalization;
+using com.zenmetor.shared;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Xunit;
+using XnaColor = Microsoft.Xna.Framework.Color;
+
+namespace Tests.Jobs
+{
+    /// <summary>
+    /// The real game, started once for every job test as Program.Main starts it, with a paid copy (a test's own call
+    /// to the store stand-in), driven frame by frame to the city map. Each job test goes from the map and back to it.
+    /// </summary>
+    public sealed class GameAtMap : IDisposable
+    {
+        public readonly PXNA.CGameApplet Applet;
+        public DRADARIA_GPSMap Map;
+
+        public GameAtMap()
+        {
+            Environment.CurrentDirectory = AppContext.BaseDirectory;
+            if (CultureInfo.CurrentCulture.Name == "") CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            Guide.SimulateTrialMode = false;
+            Applet = new PXNA.CGameApplet();
+            // The game counts a fixed 33 ms step per update (CAppExecutor), so frames need not wait for the clock
+            // while the version check to the unanswered ServicesURL runs out.
+            Applet.IsFixedTimeStep = false;
+            bool tapped = false, pastTutorial = false;
+            int shown = 0;
+            for (int frame = 0; frame < 1500 && Map == null; frame++)
+            {
+                Applet.RunOneFrame();
+                Window layer = App.GameLayer();
+                if (layer == null) continue;
+                DRADARIA_MenuButton offline = tapped ? null : Find<DRADARIA_MenuButton>(layer, b => b.GetButtonType() == (int)CDialogWindow.EDialogButton.PLAY_OFFLINE);
+                if (offline != null)
+                {
+                    // Windows slide on the real clock (Window.EasyTime): from here frames take real time, one update each.
+                    Applet.IsFixedTimeStep = true;
+                    Applet.MaxElapsedTime = Applet.TargetElapsedTime;
+                    if (++shown < 3 || offline.Parent().IsEasyRunning()) continue;
+                    Tap(offline);
+                    tapped = true;
+                    continue;
+                }
+                // A new player's first map auto-starts the tutorial's hunt: this is a player past the tutorial, set once
+                // the game data is loaded (App.InitGameData enables the tutorial manager).
+                if (!pastTutorial && App.TutorialManager().Flag(Window.FLAG_ENABLE_UPDATE))
+                {
+                    DRADARIA_Player.GetInstance().SetTutorialState((int)ETutorialStateId.TSTATE_FINISHED);
+                    pastTutorial = true;
+                }
+                Map = TopMap();
+            }
+            Assert.True(tapped, "no connection dialog with PLAY OFFLINE");
+            Assert.True(Map != null, "the city map never came to the front: " + Chain(App.GameLayer()));
+        }
+
+        /// <summary>The map when it is the top screen and has come in, else null.</summary>
+        public static DRADARIA_GPSMap TopMap()
+        {
+            DRADARIA_GPSMap map = Find<DRADARIA_GPSMap>(App.GameLayer(), m => true);
+            if (map == null || map.IsEasyRunning()) return null;
+            Window a = map;
+            while (a.Parent() != App.GameLayer() && a.Parent().FrontChild() == a) a = a.Parent();
+            return a.Parent() == App.GameLayer() ? map : null;
+        }
+
+        /// <summary>The first visible window of type T under w (front to back, depth first) that fits.</summary>
+        public static T Find<T>(Window w, Func<T, bool> fits) where T : Window
+        {
+            for (Window c = w.FrontChild(); c != null; c = c.Next())
+            {
+                if (c is T t && c.Flag(Window.FLAG_VISIBLE) && fits(t)) return t;
+                T inner = Find(c, fits);
+                if (inner != null) return inner;
+            }
+            return null;
+        }
+
+        public static string Chain(Window w)
+        {
+            string s = "";
+            for (; w != null; w = w.FrontChild()) s += w.GetType().Name + " > ";
+            return s;
+        }
+
+        /// <summary>A tap at the window's centre, sent as CApplet sends a touch.</summary>
+        public void Tap(Window w)
+        {
+            uint at = TouchUtil.TOUCH_EVENT_PARAM(w.LocalToGlobalX(w.Width() / 2), w.LocalToGlobalY(w.Height() / 2));
+            CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_BEGAN, 1, at);
+            Applet.RunOneFrame();
+            CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_ENDED, 1, at);
+            Applet.RunOneFrame();
+        }
+
+        /// <summary>Runs frames until the condition holds (true) or the frames run out (false).</summary>
+        public bool RunUntil(Func<bool> condition, int frames = 300)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                if (condition()) return true;
+                Applet.RunOneFrame();
+            }
+            return condition();
+        }
+
+        /// <summary>The back buffer's pixels; saved as PNG when CK_SCREENSHOT names a folder.</summary>
+        public XnaColor[] BackBuffer(string name)
+        {
+            GraphicsDevice device = Applet.GraphicsDevice;
+            int width = device.PresentationParameters.BackBufferWidth, height = device.PresentationParameters.BackBufferHeight;
+            XnaColor[] pixels = new XnaColor[width * height];
+            device.GetBackBufferData(pixels);
+            if (Environment.GetEnvironmentVariable("CK_SCREENSHOT") is string folder)
+            {
+                using (Texture2D shot = new Texture2D(device, width, height))
+                using (System.IO.Stream file = System.IO.File.Create(System.IO.Path.Combine(folder, name + ".png")))
+                {
+                    shot.SetData(pixels);
+                    shot.SaveAsPng(file, width, height);
+                }
+            }
+            return pixels;
+        }
+
+        public void Dispose()
+        {
+            Applet.Dispose();
+            Guide.SimulateTrialMode = true;
+            // Drop the game's managers as its own restart does, so a later game in this process starts afresh.
+            if (App.Instance() != null) App.ClearGameData();
+            // The game bound the m3g engine and Graphics3D to its device; free them for a later device (as Tests.M3G does).
+            com.zenmetor.m3g.impl.engine.Engine.Destroy();
+            typeof(com.zenmetor.m3g.Graphics3D).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        }
+    }
+
+    [CollectionDefinition("Game")]
+    public sealed class GameCollection : ICollectionFixture<GameAtMap> { }
+}
