@@ -79,6 +79,7 @@ public class CGameScreen : Window
 		{
 		case 303465383://MainMenuWidget.kPAUSE_GAME_COMMAND
 		case 2535475076:
+		case Commands.CMD_OPTIONS:	// the map's title-bar options button (CBaseScreen)
 		{
 			// Cleared first, so the pause command is never passed on, whichever branch runs below.
 			e.Clear();

@@ -4,6 +4,8 @@ using Xunit;
 
 namespace Tests.Graphics
 {
+    // Runs beside the game's tests: MonoGame shuts OpenAL down for the whole process when a game ends.
+    [Collection("Game")]
     public class MediaPlayerTest
     {
         // Sound events end with Stop or the sound switch; a vibration runs down with HandleUpdate.

@@ -1,0 +1,101 @@
+using System.Reflection;
+using com.zenmetor.shared;
+using Xunit;
+
+namespace Tests.Jobs
+{
+    /// <summary>Achievements and leaderboards from the city map's icons, and back.</summary>
+    [Collection("Game")]
+    public sealed class AchievementsTests
+    {
+        private readonly GameAtMap game;
+
+        public AchievementsTests(GameAtMap game) { this.game = game; }
+
+        [Fact]
+        public void AchievementsAndLeaderboardsFromTheMap()
+        {
+            Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 600));
+
+            // Achievements: the list shows the entry of res/common/configs/achievements.xml, from local progress (no LIVE).
+            TapIcon<CGPSAchievements>();
+            CAchievementsWindow achievements = null;
+            Assert.True(game.RunUntil(() => (achievements = Top<CAchievementsWindow>()) != null, 300), GameAtMap.Chain(App.GameLayer()));
+            game.BackBuffer("achievements");
+            DorreVan.CAchievement entry = App.AchievementManager().GetAchievementByName("BOUNTY_ACHIEVE_EXTERMINATOR");
+            Assert.NotNull(entry);
+            IconTextArea list = GameAtMap.Find<IconTextArea>(achievements, a => true);
+            Assert.NotNull(list);
+            var lines = (System.Collections.Generic.List<IconTextLine>)Field(list, typeof(IconTextArea), "m_iconTextLines");
+            Assert.Equal(App.AchievementManager().GetAchievementTypes().Size(), lines.Count);
+            Assert.Contains(lines, l => l.Name == entry.screenName && l.Description == (entry.IsEarned() ? entry.completedDescription : entry.description));
+            game.Tap((Window)Field(achievements, typeof(CBaseScreen), "m_pBackButton"));
+            Assert.True(game.RunUntil(() => AtMap(), 300), GameAtMap.Chain(App.GameLayer()));
+
+            // Leaderboards: no LIVE board can be read, and the dialog says so instead of rows.
+            TapIcon<CGPSLeaderboards>();
+            LeaderboardWindow board = null;
+            Assert.True(game.RunUntil(() => (board = GameAtMap.Find<LeaderboardWindow>(App.GameLayer(), w => !w.IsEasyRunning())) != null, 300), GameAtMap.Chain(App.GameLayer()));
+            Assert.Null(GameAtMap.Find<ScoreTextArea>(board, a => true));
+            Assert.NotNull(GameAtMap.Find<SimpleTextArea>(board, a => (string)a.Text() == Window.ResString("IDS_LIVE_CONNECT_FAIL")));
+            game.RunUntil(() => false, 30);
+            game.BackBuffer("leaderboards");
+            game.Tap((Window)Field(board, typeof(BaseDialog), "closeButton"));
+            Assert.True(game.RunUntil(() => AtMap(), 300), GameAtMap.Chain(App.GameLayer()));
+        }
+
+        /// <summary>Taps the map icon of type T where the map draws it, once the map is idle.</summary>
+        private void TapIcon<T>() where T : CGPSItem
+        {
+            Settle();
+            DRADARIA_GPSMap map = GameAtMap.TopMap();
+            CVector<CGPSItem> items = (CVector<CGPSItem>)Field(map, typeof(DRADARIA_GPSMap), "m_items");
+            T icon = null;
+            for (int i = 0; i < items.Size(); i++) if (items.ElementAt(i) is T t) icon = t;
+            Assert.NotNull(icon);
+            uint at = TouchUtil.TOUCH_EVENT_PARAM(map.LocalToGlobalX(map.GetX() + icon.GetX() + icon.GetWidth() / 2), map.LocalToGlobalY(map.GetY() + icon.GetY() + icon.GetHeight() / 2));
+            CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_BEGAN, 1, at);
+            game.Applet.RunOneFrame();
+            CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_ENDED, 1, at);
+            game.Applet.RunOneFrame();
+        }
+
+        /// <summary>
+        /// The map opens windows on its own once it is idle (what's new, item intros, bonuses): a person closes each,
+        /// with the back key, until the map has stayed idle for 3 s with none.
+        /// </summary>
+        private void Settle()
+        {
+            int quiet = 0, wait = 0;
+            for (int frame = 0; frame < 1500 && quiet < 90; frame++)
+            {
+                game.Applet.RunOneFrame();
+                quiet = AtMap() ? quiet + 1 : 0;
+                if (quiet > 0 || ++wait < 15) continue;
+                wait = 0;
+                // The back key, as WindowApp sends it when CApplet saw Back (the map's item intro answers it with the shop).
+                Window top = App.GameLayer().FrontChild();
+                if (top != null && !top.IsEasyRunning() && !HoldsMap(top)) WindowApp.HandleCommand(0x97204784);
+            }
+            Assert.True(quiet >= 90, "the map never came to rest: " + GameAtMap.Chain(App.GameLayer()));
+        }
+
+        /// <summary>The map is top and the game layer's front window holds it (GameAtMap.TopMap looks only at the map's own chain).</summary>
+        private static bool AtMap()
+        {
+            Window front = App.GameLayer().FrontChild();
+            return front != null && GameAtMap.TopMap() != null && HoldsMap(front);
+        }
+
+        private static bool HoldsMap(Window w) => w is DRADARIA_GPSMap || GameAtMap.Find<DRADARIA_GPSMap>(w, m => true) != null;
+
+        private static T Top<T>() where T : Window
+        {
+            Window front = App.GameLayer().FrontChild();
+            return front is T t && !t.IsEasyRunning() ? t : null;
+        }
+
+        private static object Field(object o, System.Type type, string name) =>
+            type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+    }
+}

@@ -1,0 +1,137 @@
+using System.Reflection;
+using com.zenmetor.shared;
+using ContractKillers;
+using Xunit;
+
+namespace Tests.Jobs
+{
+    [Collection("Game")]
+    public sealed class ShopTests
+    {
+        private readonly GameAtMap game;
+
+        public ShopTests(GameAtMap game) { this.game = game; }
+
+        [Fact]
+        public void ShopFromMapBuysAmmoWithMoney()
+        {
+            Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 600));
+            QuietMap();
+            DRADARIA_GPSMap map = GameAtMap.TopMap();
+
+            // The shop icon, tapped where the map draws it.
+            CVector<CGPSItem> items = (CVector<CGPSItem>)Field(map, typeof(DRADARIA_GPSMap), "m_items");
+            CGPSShop icon = null;
+            for (int i = 0; i < items.Size(); i++) if (items.ElementAt(i) is CGPSShop s) icon = s;
+            Assert.NotNull(icon);
+            TapAt(map.LocalToGlobalX(map.GetX() + icon.GetX() + icon.GetWidth() / 2), map.LocalToGlobalY(map.GetY() + icon.GetY() + icon.GetHeight() / 2));
+            CRegularShop shop = Shown<CRegularShop>(App.GameLayer());
+            game.BackBuffer("shop");
+            // The shop on screen is the one its other openers (low money, HUD bars) switch to, not a second shop.
+            Assert.Same(shop, CRegularShop.GetInstance());
+
+            // The ammo tab, by its caption.
+            Tab(shop, CShopWindow.ETab.TAB_AMMO);
+            game.BackBuffer("shop-ammo");
+
+            // The pistol ammo the start weapon fires: its button opens the item window.
+            CAmmo ammo = App.AmmoManager().GetAmmoByType(new XString("pistol"));
+            CShopItemButton button = null;
+            Assert.True(game.RunUntil(() => (button = GameAtMap.Find<CShopItemButton>(shop, b => (int)Field(b, typeof(CShopItemButton), "m_type") == (int)CItem.EItemTypes.TYPE_AMMO
+                && (int)Field(b, typeof(CShopItemButton), "m_id") == ammo.getId())) != null, 30));
+            game.Tap(button);
+            CShopItemInfoWindow info = Shown<CShopItemInfoWindow>(shop);
+            game.BackBuffer("ammo-info");
+
+            DRADARIA_Player player = DRADARIA_Player.GetInstance();
+            int money = player.GetMoney(), count = player.GetAvailableAmmo(ammo);
+            Assert.True(money >= ammo.getPricePoints());
+            game.Tap((Window)Field(info, typeof(CShopItemInfoWindow), "m_buyButton"));
+            Assert.Equal(money - ammo.getPricePoints(), player.GetMoney());
+            Assert.Equal(count + ammo.getCountInPack(), player.GetAvailableAmmo(ammo));
+            game.BackBuffer("ammo-bought");
+
+            // The item window's back; every tab opens. The bank lists the store's offers: the store stand-in has
+            // none (no LIVE account, unpaid), so nothing there can be bought and the credits stay as they were.
+            int credits = player.GetCredits();
+            CloseInfo(info);
+            foreach (CShopWindow.ETab tab in new[] { CShopWindow.ETab.TAB_WEAPONS, CShopWindow.ETab.TAB_ENERGY, CShopWindow.ETab.TAB_MEDCITS, CShopWindow.ETab.TAB_CREDITS })
+                Tab(shop, tab);
+            game.RunUntil(() => false, 30);
+            game.BackBuffer("shop-bank");
+            Assert.Equal(0, App.IAPCurrencyManager().GetAvailableItemsCount());
+            Assert.Equal(credits, player.GetCredits());
+            Assert.Null(GameAtMap.Find<CShopItemButton>(shop, b => b.GetType() == (int)CItem.EItemTypes.TYPE_IAPCURRENCY));
+            CloseShop(shop);
+        }
+
+        /// <summary>
+        /// After 2 s on the map, the map shows its one-time dialogs (what's new, the rocket launcher's introduction,
+        /// whose one button opens the shop on it). A person answers them with their first button and goes on.
+        /// </summary>
+        private void QuietMap()
+        {
+            for (int round = 0; round < 5; round++)
+            {
+                CDialogWindow dialog = null;
+                if (!game.RunUntil(() => (dialog = GameAtMap.Find<CDialogWindow>(App.GameLayer(), d => true)) != null, 90)) return;
+                Window ok = (Window)Field(dialog, typeof(CDialogWindow), "m_positiveButton");
+                Assert.True(game.RunUntil(() => !dialog.IsOpeningOrClosing() && !dialog.IsEasyRunning() && ok.Flag(Window.FLAG_VISIBLE), 300));
+                game.Tap(ok);
+                if (dialog is CIntroduceItemWindow)
+                {
+                    CloseInfo(Shown<CShopItemInfoWindow>(App.GameLayer()));
+                    CloseShop(GameAtMap.Find<CRegularShop>(App.GameLayer(), w => true));
+                }
+                Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 300), GameAtMap.Chain(App.GameLayer()));
+            }
+        }
+
+        /// <summary>A tab of the shop, tapped at its caption (CTabWindow keeps caption rects in its own coordinates).</summary>
+        private void Tab(CRegularShop shop, CShopWindow.ETab tab)
+        {
+            CTabWindow tabs = (CTabWindow)Field(shop, typeof(CShopWindow), "m_tab");
+            CRectangle caption = tabs.GetCaptionRectangle((int)tab);
+            TapAt(tabs.LocalToGlobalX(caption.m_x + caption.m_dx / 2), tabs.LocalToGlobalY(caption.m_y + caption.m_dy / 2));
+            Assert.True(game.RunUntil(() => tabs.GetCurrTab() == (int)tab, 30), tab.ToString());
+            Assert.True(game.RunUntil(() => { for (Window c = tabs.FrontChild(); c != null; c = c.Next()) if (c.IsOpening()) return false; return true; }, 300));
+        }
+
+        private void CloseInfo(CShopItemInfoWindow info)
+        {
+            Window shop = info.Parent();
+            game.Tap(GameAtMap.Find<CImageButton>(info, b => Command(b) == EventIDs.EVENT_BACK));
+            Assert.True(game.RunUntil(() => GameAtMap.Find<CShopItemInfoWindow>(shop, w => true) == null, 300), GameAtMap.Chain(App.GameLayer()));
+        }
+
+        private void CloseShop(CRegularShop shop)
+        {
+            Assert.True(game.RunUntil(() => !shop.IsEasyRunning(), 300));
+            game.Tap((Window)Field(shop, typeof(CBaseScreen), "m_pBackButton"));
+            Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 300), GameAtMap.Chain(App.GameLayer()));
+        }
+
+        /// <summary>The first window of type T under w once it has come in (it takes no events while it slides in).</summary>
+        private T Shown<T>(Window under) where T : Window
+        {
+            T w = null;
+            Assert.True(game.RunUntil(() => (w = GameAtMap.Find<T>(under, t => t.IsEasyExist() && !t.IsEasyRunning() && !t.IsOpeningOrClosing())) != null, 300),
+                typeof(T).Name + ": " + GameAtMap.Chain(App.GameLayer()));
+            return w;
+        }
+
+        private void TapAt(int x, int y)
+        {
+            uint at = TouchUtil.TOUCH_EVENT_PARAM(x, y);
+            CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_BEGAN, 1, at);
+            game.Applet.RunOneFrame();
+            CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_ENDED, 1, at);
+            game.Applet.RunOneFrame();
+        }
+
+        private static uint Command(DRADARIA_Button b) => (uint)Field(b, typeof(DRADARIA_Button), "m_command");
+
+        private static object Field(object o, System.Type type, string name) =>
+            type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+    }
+}
