@@ -1,4 +1,3 @@
-using System.Reflection;
 using com.zenmetor.shared;
 using Xunit;
 
@@ -20,16 +19,16 @@ namespace Tests.Jobs
             // Achievements: the list shows the entry of res/common/configs/achievements.xml, from local progress (no LIVE).
             TapIcon<CGPSAchievements>();
             CAchievementsWindow achievements = null;
-            Assert.True(game.RunUntil(() => (achievements = Top<CAchievementsWindow>()) != null, 300), GameAtMap.Chain(App.GameLayer()));
+            Assert.True(game.RunUntil(() => (achievements = GameAtMap.Top<CAchievementsWindow>()) != null, 300), GameAtMap.Chain(App.GameLayer()));
             game.BackBuffer("achievements");
             DorreVan.CAchievement entry = App.AchievementManager().GetAchievementByName("BOUNTY_ACHIEVE_EXTERMINATOR");
             Assert.NotNull(entry);
             IconTextArea list = GameAtMap.Find<IconTextArea>(achievements, a => true);
             Assert.NotNull(list);
-            var lines = (System.Collections.Generic.List<IconTextLine>)Field(list, typeof(IconTextArea), "m_iconTextLines");
+            var lines = (System.Collections.Generic.List<IconTextLine>)GameAtMap.Field(list, typeof(IconTextArea), "m_iconTextLines");
             Assert.Equal(App.AchievementManager().GetAchievementTypes().Size(), lines.Count);
             Assert.Contains(lines, l => l.Name == entry.screenName && l.Description == (entry.IsEarned() ? entry.completedDescription : entry.description));
-            game.Tap((Window)Field(achievements, typeof(CBaseScreen), "m_pBackButton"));
+            game.Tap((Window)GameAtMap.Field(achievements, typeof(CBaseScreen), "m_pBackButton"));
             Assert.True(game.RunUntil(() => AtMap(), 300), GameAtMap.Chain(App.GameLayer()));
 
             // Leaderboards: no LIVE board can be read, and the dialog says so instead of rows.
@@ -40,7 +39,7 @@ namespace Tests.Jobs
             Assert.NotNull(GameAtMap.Find<SimpleTextArea>(board, a => (string)a.Text() == Window.ResString("IDS_LIVE_CONNECT_FAIL")));
             game.RunUntil(() => false, 30);
             game.BackBuffer("leaderboards");
-            game.Tap((Window)Field(board, typeof(BaseDialog), "closeButton"));
+            game.Tap((Window)GameAtMap.Field(board, typeof(BaseDialog), "closeButton"));
             Assert.True(game.RunUntil(() => AtMap(), 300), GameAtMap.Chain(App.GameLayer()));
         }
 
@@ -49,7 +48,7 @@ namespace Tests.Jobs
         {
             Settle();
             DRADARIA_GPSMap map = GameAtMap.TopMap();
-            CVector<CGPSItem> items = (CVector<CGPSItem>)Field(map, typeof(DRADARIA_GPSMap), "m_items");
+            CVector<CGPSItem> items = (CVector<CGPSItem>)GameAtMap.Field(map, typeof(DRADARIA_GPSMap), "m_items");
             T icon = null;
             for (int i = 0; i < items.Size(); i++) if (items.ElementAt(i) is T t) icon = t;
             Assert.NotNull(icon);
@@ -88,14 +87,5 @@ namespace Tests.Jobs
         }
 
         private static bool HoldsMap(Window w) => w is DRADARIA_GPSMap || GameAtMap.Find<DRADARIA_GPSMap>(w, m => true) != null;
-
-        private static T Top<T>() where T : Window
-        {
-            Window front = App.GameLayer().FrontChild();
-            return front is T t && !t.IsEasyRunning() ? t : null;
-        }
-
-        private static object Field(object o, System.Type type, string name) =>
-            type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
     }
 }

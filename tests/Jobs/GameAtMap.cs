@@ -57,7 +57,8 @@ namespace Tests.Jobs
             Assert.True(Map != null, "the city map never came to the front: " + Chain(App.GameLayer()));
         }
 
-        /// <summary>The map when it is the top screen and has come in, else null.</summary>
+        /// <summary>The map when its chain of screens is in front and has come in, else null (windows that the map
+        /// opens itself, such as its one-time introductions, may still stand in front of it).</summary>
         public static DRADARIA_GPSMap TopMap()
         {
             DRADARIA_GPSMap map = Find<DRADARIA_GPSMap>(App.GameLayer(), m => true);
@@ -86,10 +87,28 @@ namespace Tests.Jobs
             return s;
         }
 
+        /// <summary>The game layer's front window when it is a T that has come in, else null.</summary>
+        public static T Top<T>() where T : Window
+        {
+            Window front = App.GameLayer().FrontChild();
+            return front is T t && !t.IsEasyRunning() ? t : null;
+        }
+
+        public static object Field(object o, Type type, string name) =>
+            type.GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
+
+        public static uint Command(DRADARIA_Button b) => (uint)Field(b, typeof(DRADARIA_Button), "m_command");
+
         /// <summary>A tap at the window's centre, sent as CApplet sends a touch.</summary>
         public void Tap(Window w)
         {
-            uint at = TouchUtil.TOUCH_EVENT_PARAM(w.LocalToGlobalX(w.Width() / 2), w.LocalToGlobalY(w.Height() / 2));
+            TapAt(w.LocalToGlobalX(w.Width() / 2), w.LocalToGlobalY(w.Height() / 2));
+        }
+
+        /// <summary>A tap at a screen point, sent as CApplet sends a touch.</summary>
+        public void TapAt(int x, int y)
+        {
+            uint at = TouchUtil.TOUCH_EVENT_PARAM(x, y);
             CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_BEGAN, 1, at);
             Applet.RunOneFrame();
             CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_ENDED, 1, at);

@@ -1,4 +1,3 @@
-using System.Reflection;
 using com.zenmetor.shared;
 using Xunit;
 
@@ -19,41 +18,41 @@ namespace Tests.Jobs
             DRADARIA_GPSMap map = GameAtMap.TopMap();
 
             // The home icon, tapped where the map draws it.
-            CVector<CGPSItem> items = (CVector<CGPSItem>)Field(map, typeof(DRADARIA_GPSMap), "m_items");
+            CVector<CGPSItem> items = (CVector<CGPSItem>)GameAtMap.Field(map, typeof(DRADARIA_GPSMap), "m_items");
             CGPSNetwork home = null;
             for (int i = 0; i < items.Size(); i++) if (items.ElementAt(i) is CGPSNetwork n) home = n;
             Assert.NotNull(home);
-            TapAt(map.LocalToGlobalX(map.GetX() + home.GetX() + home.GetWidth() / 2), map.LocalToGlobalY(map.GetY() + home.GetY() + home.GetHeight() / 2));
+            game.TapAt(map.LocalToGlobalX(map.GetX() + home.GetX() + home.GetWidth() / 2), map.LocalToGlobalY(map.GetY() + home.GetY() + home.GetHeight() / 2));
             DRADARIA_NetworkWindow safehouse = null;
-            Assert.True(game.RunUntil(() => (safehouse = Top<DRADARIA_NetworkWindow>()) != null, 300), GameAtMap.Chain(App.GameLayer()));
+            Assert.True(game.RunUntil(() => (safehouse = GameAtMap.Top<DRADARIA_NetworkWindow>()) != null, 300), GameAtMap.Chain(App.GameLayer()));
             game.BackBuffer("safehouse");
 
             // Career, from the menu bar.
-            DRADARIA_MenuButton career = GameAtMap.Find<DRADARIA_MenuButton>(safehouse, b => Command(b) == (uint)DRADARIA_MainMenuBar.EMainMenuBarEvent.MMB_EVENT_PRESSED_PROFILE);
+            DRADARIA_MenuButton career = GameAtMap.Find<DRADARIA_MenuButton>(safehouse, b => GameAtMap.Command(b) == (uint)DRADARIA_MainMenuBar.EMainMenuBarEvent.MMB_EVENT_PRESSED_PROFILE);
             Assert.NotNull(career);
             game.Tap(career);
             CCareerWindow careerWindow = null;
-            Assert.True(game.RunUntil(() => (careerWindow = Top<CCareerWindow>()) != null, 300), GameAtMap.Chain(App.GameLayer()));
+            Assert.True(game.RunUntil(() => (careerWindow = GameAtMap.Top<CCareerWindow>()) != null, 300), GameAtMap.Chain(App.GameLayer()));
             Assert.NotNull(GameAtMap.Find<StatItem>(careerWindow, s => true));
             game.BackBuffer("career");
             Back(careerWindow);
-            Assert.True(game.RunUntil(() => Top<DRADARIA_NetworkWindow>() == safehouse, 300), GameAtMap.Chain(App.GameLayer()));
+            Assert.True(game.RunUntil(() => GameAtMap.Top<DRADARIA_NetworkWindow>() == safehouse, 300), GameAtMap.Chain(App.GameLayer()));
 
             // The avatar: pick any other unlocked one.
-            game.Tap((Window)Field(safehouse, typeof(DRADARIA_NetworkWindow), "m_avatarButton"));
+            game.Tap((Window)GameAtMap.Field(safehouse, typeof(DRADARIA_NetworkWindow), "m_avatarButton"));
             CChangeAvatarWindow avatars = null;
-            Assert.True(game.RunUntil(() => (avatars = Top<CChangeAvatarWindow>()) != null, 300), GameAtMap.Chain(App.GameLayer()));
+            Assert.True(game.RunUntil(() => (avatars = GameAtMap.Top<CChangeAvatarWindow>()) != null, 300), GameAtMap.Chain(App.GameLayer()));
             game.BackBuffer("avatars");
             CAvatar before = DRADARIA_Player.GetInstance().GetAvatar();
-            CImageButton other = GameAtMap.Find<CImageButton>(avatars, b => Command(b) == 1716654844u && b.FrontChild().Flag(Window.FLAG_VISIBLE));
+            CImageButton other = GameAtMap.Find<CImageButton>(avatars, b => GameAtMap.Command(b) == 1716654844u && b.FrontChild().Flag(Window.FLAG_VISIBLE));
             if (other != null)
             {
                 // Its lower right corner: the back button's extra touch area reaches over the first row under the low placeholder title bar.
-                TapAt(other.LocalToGlobalX(other.Width() - 3), other.LocalToGlobalY(other.Height() - 3));
+                game.TapAt(other.LocalToGlobalX(other.Width() - 3), other.LocalToGlobalY(other.Height() - 3));
                 Assert.True(game.RunUntil(() => DRADARIA_Player.GetInstance().GetAvatar() != before, 30));
             }
             Back(avatars);
-            Assert.True(game.RunUntil(() => Top<DRADARIA_NetworkWindow>() == safehouse, 300), GameAtMap.Chain(App.GameLayer()));
+            Assert.True(game.RunUntil(() => GameAtMap.Top<DRADARIA_NetworkWindow>() == safehouse, 300), GameAtMap.Chain(App.GameLayer()));
 
             Back(safehouse);
             Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 300), GameAtMap.Chain(App.GameLayer()));
@@ -68,14 +67,14 @@ namespace Tests.Jobs
                 CDialogWindow dialog = null;
                 Window ok = null;
                 if (!game.RunUntil(() => (dialog = GameAtMap.Find<CDialogWindow>(App.GameLayer(), w => !w.IsEasyRunning() && !w.IsOpening())) != null
-                    && (ok = (Window)Field(dialog, typeof(CDialogWindow), "m_positiveButton")).Flag(Window.FLAG_VISIBLE), 400)) return;
+                    && (ok = (Window)GameAtMap.Field(dialog, typeof(CDialogWindow), "m_positiveButton")).Flag(Window.FLAG_VISIBLE), 400)) return;
                 game.Tap(ok);
                 if (!(dialog is CIntroduceItemWindow)) continue;
                 CShopItemInfoWindow info = null;
                 Assert.True(game.RunUntil(() => (info = GameAtMap.Find<CShopItemInfoWindow>(App.GameLayer(), w => true)) != null, 300));
                 CRegularShop shop = GameAtMap.Find<CRegularShop>(App.GameLayer(), w => true);
                 Assert.True(game.RunUntil(() => !info.IsOpening() && !info.IsEasyRunning() && !shop.IsOpening(), 300));
-                game.Tap(GameAtMap.Find<CImageButton>(info, b => Command(b) == EventIDs.EVENT_BACK));
+                game.Tap(GameAtMap.Find<CImageButton>(info, b => GameAtMap.Command(b) == EventIDs.EVENT_BACK));
                 Assert.True(game.RunUntil(() => GameAtMap.Find<CShopItemInfoWindow>(shop, w => true) == null, 300));
                 Back(shop);
                 Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 300), GameAtMap.Chain(App.GameLayer()));
@@ -85,28 +84,9 @@ namespace Tests.Jobs
         private void Back(CBaseScreen screen)
         {
             Assert.True(game.RunUntil(() => !screen.IsEasyRunning(), 300));
-            game.Tap((Window)Field(screen, typeof(CBaseScreen), "m_pBackButton"));
-        }
-
-        private void TapAt(int x, int y)
-        {
-            uint at = TouchUtil.TOUCH_EVENT_PARAM(x, y);
-            CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_BEGAN, 1, at);
-            game.Applet.RunOneFrame();
-            CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_ENDED, 1, at);
-            game.Applet.RunOneFrame();
+            game.Tap((Window)GameAtMap.Field(screen, typeof(CBaseScreen), "m_pBackButton"));
         }
 
         /// <summary>The screen of type T when it is the game layer's front window and has come in, else null.</summary>
-        private static T Top<T>() where T : Window
-        {
-            Window front = App.GameLayer().FrontChild();
-            return front is T t && !t.IsEasyRunning() ? t : null;
-        }
-
-        private static uint Command(DRADARIA_Button b) => (uint)Field(b, typeof(DRADARIA_Button), "m_command");
-
-        private static object Field(object o, System.Type type, string name) =>
-            type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
     }
 }

@@ -1,6 +1,5 @@
 using System.IO;
 using System.IO.IsolatedStorage;
-using System.Reflection;
 using System.Xml.Linq;
 using com.zenmetor.shared;
 using Xunit;
@@ -19,7 +18,7 @@ namespace Tests.Jobs
 
         private static CDH_RadioButtonWidget Off(CSettingsWindow settings, string group)
         {
-            var rg = (CDH_RadioGroupWidget)typeof(CSettingsWindow).GetField(group, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(settings);
+            var rg = (CDH_RadioGroupWidget)GameAtMap.Field(settings, typeof(CSettingsWindow), group);
             return GameAtMap.Find<CDH_RadioButtonWidget>(rg, b => b.getWindowID() == 1);
         }
 

@@ -1,4 +1,3 @@
-using System.Reflection;
 using com.zenmetor.shared;
 using ContractKillers;
 using Xunit;
@@ -20,11 +19,11 @@ namespace Tests.Jobs
             DRADARIA_GPSMap map = GameAtMap.TopMap();
 
             // The shop icon, tapped where the map draws it.
-            CVector<CGPSItem> items = (CVector<CGPSItem>)Field(map, typeof(DRADARIA_GPSMap), "m_items");
+            CVector<CGPSItem> items = (CVector<CGPSItem>)GameAtMap.Field(map, typeof(DRADARIA_GPSMap), "m_items");
             CGPSShop icon = null;
             for (int i = 0; i < items.Size(); i++) if (items.ElementAt(i) is CGPSShop s) icon = s;
             Assert.NotNull(icon);
-            TapAt(map.LocalToGlobalX(map.GetX() + icon.GetX() + icon.GetWidth() / 2), map.LocalToGlobalY(map.GetY() + icon.GetY() + icon.GetHeight() / 2));
+            game.TapAt(map.LocalToGlobalX(map.GetX() + icon.GetX() + icon.GetWidth() / 2), map.LocalToGlobalY(map.GetY() + icon.GetY() + icon.GetHeight() / 2));
             CRegularShop shop = Shown<CRegularShop>(App.GameLayer());
             game.BackBuffer("shop");
             // The shop on screen is the one its other openers (low money, HUD bars) switch to, not a second shop.
@@ -37,8 +36,8 @@ namespace Tests.Jobs
             // The pistol ammo the start weapon fires: its button opens the item window.
             CAmmo ammo = App.AmmoManager().GetAmmoByType(new XString("pistol"));
             CShopItemButton button = null;
-            Assert.True(game.RunUntil(() => (button = GameAtMap.Find<CShopItemButton>(shop, b => (int)Field(b, typeof(CShopItemButton), "m_type") == (int)CItem.EItemTypes.TYPE_AMMO
-                && (int)Field(b, typeof(CShopItemButton), "m_id") == ammo.getId())) != null, 30));
+            Assert.True(game.RunUntil(() => (button = GameAtMap.Find<CShopItemButton>(shop, b => (int)GameAtMap.Field(b, typeof(CShopItemButton), "m_type") == (int)CItem.EItemTypes.TYPE_AMMO
+                && (int)GameAtMap.Field(b, typeof(CShopItemButton), "m_id") == ammo.getId())) != null, 30));
             game.Tap(button);
             CShopItemInfoWindow info = Shown<CShopItemInfoWindow>(shop);
             game.BackBuffer("ammo-info");
@@ -46,7 +45,7 @@ namespace Tests.Jobs
             DRADARIA_Player player = DRADARIA_Player.GetInstance();
             int money = player.GetMoney(), count = player.GetAvailableAmmo(ammo);
             Assert.True(money >= ammo.getPricePoints());
-            game.Tap((Window)Field(info, typeof(CShopItemInfoWindow), "m_buyButton"));
+            game.Tap((Window)GameAtMap.Field(info, typeof(CShopItemInfoWindow), "m_buyButton"));
             Assert.Equal(money - ammo.getPricePoints(), player.GetMoney());
             Assert.Equal(count + ammo.getCountInPack(), player.GetAvailableAmmo(ammo));
             game.BackBuffer("ammo-bought");
@@ -75,7 +74,7 @@ namespace Tests.Jobs
             {
                 CDialogWindow dialog = null;
                 if (!game.RunUntil(() => (dialog = GameAtMap.Find<CDialogWindow>(App.GameLayer(), d => true)) != null, 90)) return;
-                Window ok = (Window)Field(dialog, typeof(CDialogWindow), "m_positiveButton");
+                Window ok = (Window)GameAtMap.Field(dialog, typeof(CDialogWindow), "m_positiveButton");
                 Assert.True(game.RunUntil(() => !dialog.IsOpeningOrClosing() && !dialog.IsEasyRunning() && ok.Flag(Window.FLAG_VISIBLE), 300));
                 game.Tap(ok);
                 if (dialog is CIntroduceItemWindow)
@@ -90,9 +89,9 @@ namespace Tests.Jobs
         /// <summary>A tab of the shop, tapped at its caption (CTabWindow keeps caption rects in its own coordinates).</summary>
         private void Tab(CRegularShop shop, CShopWindow.ETab tab)
         {
-            CTabWindow tabs = (CTabWindow)Field(shop, typeof(CShopWindow), "m_tab");
+            CTabWindow tabs = (CTabWindow)GameAtMap.Field(shop, typeof(CShopWindow), "m_tab");
             CRectangle caption = tabs.GetCaptionRectangle((int)tab);
-            TapAt(tabs.LocalToGlobalX(caption.m_x + caption.m_dx / 2), tabs.LocalToGlobalY(caption.m_y + caption.m_dy / 2));
+            game.TapAt(tabs.LocalToGlobalX(caption.m_x + caption.m_dx / 2), tabs.LocalToGlobalY(caption.m_y + caption.m_dy / 2));
             Assert.True(game.RunUntil(() => tabs.GetCurrTab() == (int)tab, 30), tab.ToString());
             Assert.True(game.RunUntil(() => { for (Window c = tabs.FrontChild(); c != null; c = c.Next()) if (c.IsOpening()) return false; return true; }, 300));
         }
@@ -100,14 +99,14 @@ namespace Tests.Jobs
         private void CloseInfo(CShopItemInfoWindow info)
         {
             Window shop = info.Parent();
-            game.Tap(GameAtMap.Find<CImageButton>(info, b => Command(b) == EventIDs.EVENT_BACK));
+            game.Tap(GameAtMap.Find<CImageButton>(info, b => GameAtMap.Command(b) == EventIDs.EVENT_BACK));
             Assert.True(game.RunUntil(() => GameAtMap.Find<CShopItemInfoWindow>(shop, w => true) == null, 300), GameAtMap.Chain(App.GameLayer()));
         }
 
         private void CloseShop(CRegularShop shop)
         {
             Assert.True(game.RunUntil(() => !shop.IsEasyRunning(), 300));
-            game.Tap((Window)Field(shop, typeof(CBaseScreen), "m_pBackButton"));
+            game.Tap((Window)GameAtMap.Field(shop, typeof(CBaseScreen), "m_pBackButton"));
             Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 300), GameAtMap.Chain(App.GameLayer()));
         }
 
@@ -119,19 +118,5 @@ namespace Tests.Jobs
                 typeof(T).Name + ": " + GameAtMap.Chain(App.GameLayer()));
             return w;
         }
-
-        private void TapAt(int x, int y)
-        {
-            uint at = TouchUtil.TOUCH_EVENT_PARAM(x, y);
-            CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_BEGAN, 1, at);
-            game.Applet.RunOneFrame();
-            CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_ENDED, 1, at);
-            game.Applet.RunOneFrame();
-        }
-
-        private static uint Command(DRADARIA_Button b) => (uint)Field(b, typeof(DRADARIA_Button), "m_command");
-
-        private static object Field(object o, System.Type type, string name) =>
-            type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
     }
 }
