@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests.Graphics
 {
-    // Runs beside the game's tests: MonoGame shuts OpenAL down for the whole process when a game ends.
+    // Runs beside the game's tests, which come first (GameFirst): MonoGame shuts OpenAL down when a game ends.
     [Collection("Game")]
     public class MediaPlayerTest
     {
