@@ -200,7 +200,7 @@ public abstract class CGPSHuntingItem
 
 	public CStrWChar GetTargetFBUser()
 	{
-		return (CStrWChar)m_targetFBUser.ToChar();
+		return (CStrWChar)(m_targetFBUser.ToChar() ?? "");
 	}
 
 	// Return if the target id should be taken from native code
