@@ -56,6 +56,8 @@ with open('res/gps/map.xml', 'w') as f:
 res_map += ['IDB_PLACEHOLDER=res/images/blank.png', 'IDB_TIP_1=res/images/dialog.png', 'M3G_WEAPON_PISTOL=res/m3g/weapon_pistol.m3g',
             'M3G_WEAPON_ROCKET_LAUNCHER=res/m3g/weapon_rocket_launcher.m3g',
             'IDM_SILENCE=res/sounds/silence.wav']
+# 3D placeholders, written at build time from build/m3g/ (CKWriteXnb); Loader.load drops the .m3g
+res_map += ['M3G_LOCATION_MONUMENT_SQ=res/m3g/location_monument_sq.m3g']
 open('build/blobs/res_map', 'w', newline='\n').write('\n'.join(res_map) + '\n')
 
 # Sounds: all are one silent SoundEffect, res/sounds/silence.xnb, written at build time (CKSilentSound)
