@@ -56,16 +56,45 @@ with open('res/gps/map.xml', 'w') as f:
 res_map += ['IDB_PLACEHOLDER=res/images/blank.png', 'IDB_TIP_1=res/images/dialog.png', 'M3G_WEAPON_PISTOL=res/m3g/weapon_pistol.m3g',
             'M3G_WEAPON_ROCKET_LAUNCHER=res/m3g/weapon_rocket_launcher.m3g',
             'IDM_SILENCE=res/sounds/silence.wav']
-# 3D placeholders, written at build time from build/m3g/ (CKWriteXnb); Loader.load drops the .m3g
-res_map += ['M3G_LOCATION_MONUMENT_SQ=res/m3g/location_monument_sq.m3g']
+# 3D placeholders, written at build time from build/m3g/ (CKWriteXnb); Loader.load drops the .m3g. The raw binaries
+# below are read through the resource_dh3d database.
+res_map += ['M3G_LOCATION_MONUMENT_SQ=res/m3g/location_monument_sq.m3g', 'M3G_CHARACTER_GUY_BODY=res/m3g/guy_body.m3g',
+            'M3G_CHARACTER_GUY_HEAD=res/m3g/guy_head.m3g', 'IDB_CHARACTER_GUY_SKIN=res/m3g/guy_skin']
+raw = {'ANM_COMMON': 'res/m3g/common_animation.anm', 'MAP_COMMON': 'res/m3g/common_animation.map', 'SG_DEFAULT': 'res/m3g/SG_DEFAULT.bin'}
+res_map += ['%s=%s' % i for i in sorted(raw.items())]
+os.makedirs('res/m3g', exist_ok=True)
+# The characters' animation clips (AnimationImpl.load, big endian): type, bytes a packed value, clip count; each clip
+# its zero-ended name, start and end ms, no events, no channels. The clips' channel map (AnimatableSwerveObject): none.
+clips = ['idle_01', 'walk_01', 'wound_01', 'affride01', 'death_shoot_front_01', 'death_shoot_back_01', 'run_simple',
+         'girl_walk', 'girl_run', 'run_crouch', 'run_wound', 'tranquilise', 'fire_stand_mashinegun_front', 'get_pistol',
+         'get_rifle', 'get_shotgun', 'get_mashinegun']
+anm = struct.pack('>iBh', 0, 1, len(clips))
+for c in clips:
+    anm += c.encode() + b'\0' + struct.pack('>iiHh', 0, 1000, 0, 0)
+open(raw['ANM_COMMON'], 'wb').write(anm)
+open(raw['MAP_COMMON'], 'wb').write(struct.pack('>h', 0))
+# The default sprite set (SG_Instance, little endian): no palettes, tints or sprites; one archetype with one character
+# (sprite map 0) and two animations of one empty 100 ms frame (the hunt's cursor).
+open(raw['SG_DEFAULT'], 'wb').write(struct.pack('<5HHbH', 0, 0, 0, 0, 1, 1, 0, 2) + struct.pack('<HHB', 1, 100, 0) * 2)
+with open('resource_dh3d.txt', 'w') as f:
+    f.write('# 3D data read raw (see build/placeholders.py)\n')
+    for i in sorted(raw):
+        f.write('file %s=%s\n' % (i, raw[i]))
 open('build/blobs/res_map', 'w', newline='\n').write('\n'.join(res_map) + '\n')
 
 # Sounds: all are one silent SoundEffect, res/sounds/silence.xnb, written at build time (CKSilentSound)
 with open('resource_sounds.txt', 'w') as f:
     f.write('# Sounds: every one is silence (res/sounds/silence.xnb, written at build time)\n')
     for s in ['IDM_MENU_MUSIC', 'IDM_MENU_WINDOW_BUTTON', 'IDM_MENU_WINDOW_OPEN_CLOSE', 'IDM_MAP_INFO_POPUP',
-              'IDM_SUBCONTRACTING_COLLECT']:
+              'IDM_SUBCONTRACTING_COLLECT', 'IDM_CHARACTER_BULLET_CLOSE', 'IDM_CHARACTER_ENEMY_WOUND_MAN_01', 'IDM_HEADSHOT',
+              'IDM_MEN_HIT1_37', 'IDM_SPECIAL_AP_MEDKIT', 'IDM_SPECIAL_DUCK', 'IDM_ARMOR_HIT', 'IDM_SLOW_START', 'IDM_SLOW_END',
+              'IDM_SLOW_GUNSHOT', 'IDM_HEART_BEAT', 'IDM_BARREL_EXPLOSION', 'IDM_GRENADE_EXPLOSION', 'IDM_FIRE_EMPTY',
+              'IDM_SCOPE_ON', 'IDM_SCOPE_OFF', 'IDM_LEVEL_UP', 'IDM_MISSION_COMPLETE']:
         f.write('sound %s=res/sounds/silence.wav\n' % s)
+    # The hunt's random sounds (PlayRandomSound) pick from these
+    for k in ['BAD_GUY_ALERT', 'CIVIC_ALERT', 'MEN_HIT_FULL_HEALTH', 'MEN_HIT_LOW_HEALTH', 'WOMEN_ALERT',
+              'WOMEN_HIT_FULL_HEALTH', 'WOMEN_HIT_LOW_HEALTH', 'TRICKSHOT_ACHIEVED']:
+        f.write('keyset KEYSET_SOUND_%s=IDM_MEN_HIT1_37\n' % k)
 
 # Strings: the text of each id is the id
 extra = ['IDS_WEAPON_PISTOL_NAME', 'IDS_WEAPON_PISTOL_DESC', 'IDS_WEAPON_PISTOL_STATS', 'IDS_AMMO_PISTOL_NAME',
@@ -73,7 +102,7 @@ extra = ['IDS_WEAPON_PISTOL_NAME', 'IDS_WEAPON_PISTOL_DESC', 'IDS_WEAPON_PISTOL_
          'IDS_WEAPON_ROCKET_LAUNCHER_DESC', 'IDS_WEAPON_ROCKET_LAUNCHER_STATS', 'IDS_AMMO_ROCKET_NAME', 'IDS_AMMO_ROCKET_DESC', 'IDS_TIP_1', 'IDS_LOCATION_MONUMENT_SQ', 'IDS_MISSION_1_NAME',
          'IDS_MISSION_1_OBJECTIVE_TITLE', 'IDS_MISSION_1_OBJECTIVE_GOAL', 'IDS_MISSION_1_BOSS', 'IDS_HAUNT_MONUMENT_SQ',
          'IDS_HAUNT_MONUMENT_SQ_DESC', 'IDS_INFORMANT_1_NAME', 'IDS_INFORMANT_1_START', 'IDS_ACHIEVEMENT_NAME',
-         'IDS_ACHIEVEMENT_DESCRIPTION', 'IDS_ACHIEVEMENT_COMPLETED']
+         'IDS_ACHIEVEMENT_DESCRIPTION', 'IDS_ACHIEVEMENT_COMPLETED', 'IDS_SCOPE_NONE']
 with open('res/common/text/en.txt', 'w') as f:
     f.write('# Strings: the text of each id is the id itself\n')
     for s in sorted(set(lines('build/string_ids.txt')) | set(extra)):
