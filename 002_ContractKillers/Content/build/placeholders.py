@@ -59,7 +59,11 @@ res_map += ['IDB_PLACEHOLDER=res/images/blank.png', 'IDB_TIP_1=res/images/dialog
 # 3D placeholders, written at build time from build/m3g/ (CKWriteXnb); Loader.load drops the .m3g. The raw binaries
 # below are read through the resource_dh3d database.
 res_map += ['M3G_LOCATION_MONUMENT_SQ=res/m3g/location_monument_sq.m3g', 'M3G_CHARACTER_GUY_BODY=res/m3g/guy_body.m3g',
-            'M3G_CHARACTER_GUY_HEAD=res/m3g/guy_head.m3g', 'IDB_CHARACTER_GUY_SKIN=res/m3g/guy_skin']
+            'M3G_CHARACTER_GUY_HEAD=res/m3g/guy_head.m3g', 'IDB_CHARACTER_GUY_SKIN=res/m3g/guy_skin',
+            'BIN_WOUNDING=res/m3g/hud_hit.m3g', 'BIN_ARMOR_HIT=res/m3g/hud_hit.m3g', 'BIN_SKYBOX=res/m3g/skybox.m3g',
+            'BIN_M3G_GRENADE=res/m3g/grenade.m3g', 'BIN_M3G_EFFECT_SMOKE_SYSTEM=res/m3g/smoke.m3g',
+            'BIN_M3G_HIT_EFFECT_BLAST=res/m3g/blast.m3g', 'BIN_M3G_HIT_EFFECT_BLOOD=res/m3g/blood.m3g']
+res_map += ['BIN_CHARACTER_MARK_%s_M3G=res/m3g/mark.m3g' % m for m in ['MIND_BOSS', 'MIND_MINION', 'MIND_CIVILIAN', 'SIDE_UNKNOWN']]
 raw = {'ANM_COMMON': 'res/m3g/common_animation.anm', 'MAP_COMMON': 'res/m3g/common_animation.map', 'SG_DEFAULT': 'res/m3g/SG_DEFAULT.bin'}
 res_map += ['%s=%s' % i for i in sorted(raw.items())]
 os.makedirs('res/m3g', exist_ok=True)
