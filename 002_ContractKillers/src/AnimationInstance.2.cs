@@ -24,7 +24,7 @@ public abstract class AnimationListener
         /// </summary>
         EVENT_ANIMATION_STARTED = 0x7FFFFFFF,   ///< indicates the animation of instance has started.
         EVENT_ANIMATION_FINISHED = EVENT_ANIMATION_STARTED - 1, ///< indicates the animation of instance has finished.
-        STOP_MOVEMENT_ANIMATION = EVENT_ANIMATION_FINISHED - 1, ///< unit body events (CUnitBody); nothing here fires them.
+        STOP_MOVEMENT_ANIMATION = EVENT_ANIMATION_FINISHED, ///< unit body events (CUnitBody): a body animation has finished.
         STOP_IDLE_ANIMATION_WITH_BONES = STOP_MOVEMENT_ANIMATION - 1,
     };
     /// notify event to listener.

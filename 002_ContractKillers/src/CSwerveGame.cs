@@ -3214,7 +3214,7 @@ public partial class CSwerveGame : Window
             {
                 continue;
             }
-            world_node.addChild(m_effectsModels[i]);
+            SwerveHelper.SetParent(m_effectsModels[i], world_node);
             m_pExplosionAnimation[i] = new CDH_Animation(m_effectsModels[i]);
             m_pExplosionAnimation[i].addController((XString)"blast");
         }

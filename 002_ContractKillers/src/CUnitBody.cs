@@ -674,7 +674,7 @@ public class CUnitBody : AnimationListener {
         }
 
         m_headIconMindType.setPickingEnable( false );
-        transfBodyGround.addChild(m_headIconMindType);
+        SwerveHelper.SetParent(m_headIconMindType, transfBodyGround);
 
         SetIconTransparencyParameters();
     }
@@ -707,7 +707,7 @@ public class CUnitBody : AnimationListener {
 
         m_headIconMindType.setPickingEnable( false );
         try {
-            transfBodyGround.addChild(m_headIconMindType);
+            SwerveHelper.SetParent(m_headIconMindType, transfBodyGround);
         } catch(Exception) {
         }
         SetIconTransparencyParameters();
@@ -1074,6 +1074,7 @@ public class CUnitBody : AnimationListener {
     }
 
     private float GetMovementDirAngle() {
+        if( m_movementDir.x == 0 && m_movementDir.y == 0 ) return m_bodyAngle; // not moved yet: keep the body angle
         return GetYawAngle( ref m_movementDir );
     }
 
@@ -1156,7 +1157,7 @@ public class CUnitBody : AnimationListener {
     /// <summary>
     /// Returns the signed yaw in degrees measured from -Y, with the sign taken from the Z part of
     /// the cross product. For example, +X gives 90 and -X gives -90. A zero 2D direction normalises
-    /// to something undefined and can yield NaN, which UpdatePosition then guards against.
+    /// to something undefined and yields NaN, so GetMovementDirAngle keeps the body angle for it.
     /// </summary>
     private float GetYawAngle( ref vec3 dir ) {
         vec3 dir2D = new vec3( dir.x, dir.y, 0 );
@@ -1372,8 +1373,8 @@ public class CUnitBody : AnimationListener {
     private void UpdateHealthBar() {
     }
     public void DrawHitEffect() {
-        if(m_hitEffectNode.getParent() == null) {
-            m_skin.addChild(m_hitEffectNode);
+        if(m_hitEffectNode.getParent() != m_skin) {
+            SwerveHelper.SetParent(m_hitEffectNode, m_skin);
         }
 
         m_hitPointTransform = SwerveHelper.NewTransform();

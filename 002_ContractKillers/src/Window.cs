@@ -3913,9 +3913,7 @@ public class Window
 		
         Point translation = app.Translation();
 
-		// 2D batching ends before 3D drawing, and the scissor is reset to the whole viewport.
-		g.RenderEnd();
-		
+		// The scissor is reset to the whole viewport before 3D drawing (each 2D draw is its own batch).
 		Microsoft.Xna.Framework.Graphics.GraphicsDevice device = ((com.zenmetor.shared.CGraphics)com.zenmetor.shared.ICGraphics.GetInstance()).GetGraphicsDeviceXNA();
 		device.ScissorRectangle = device.Viewport.Bounds;
 		
@@ -4883,6 +4881,7 @@ public class Window
 				break;
 			case eStateTransitionType.STATE_CHANGE_PREVIOUS:
 				PopState();
+				if( id != 0 ) AddNewState( id );
 				break;
 			case eStateTransitionType.STATE_CHANGE_GOTO:
 				GoToState( id );
