@@ -159,6 +159,7 @@ public class CNGS : CSingleton
 		CNGSServerRequest.HandleUpdate(timeElapsedMS);
 		
 		CNGSContentManager.GetInstance().HandleUpdate(timeElapsedMS);
+		App.OverrideManager().HandleUpdate(timeElapsedMS);
 		
 		CNGSLocalUser localUser = GetLocalUser();
 		if (localUser != null)

@@ -329,11 +329,7 @@ public class CNGSContentManager : CNGSServerObject
                 m_pContentHTTPtransport = null;
                 // A failed or empty response reaches the download handler with success false and a
                 // null buffer.
-                if (length > 0 && error == 0)
-                {
-                    return;
-                }
-                CNGSHandleContentDownloadResponse(false, byteResponseBuffer, length);
+                CNGSHandleContentDownloadResponse(length > 0 && error == 0, byteResponseBuffer, length);
             }
         }
     }

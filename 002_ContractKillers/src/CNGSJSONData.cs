@@ -20,7 +20,7 @@ public partial class CNGSJSONData : CNGSServerObject
 		Free();
 		bool retVal = LoadFromDisk(m_filename);
 		LoadFromServer(retVal);
-		if (CNGSLoginFlow.GetInstance().IsRunning() && CNGSLoginFlow.GetInstance().GetCurrentStep().GetClassId() == 3577265875u)
+		if (CNGSLoginFlow.GetInstance().IsRunning() && CNGSLoginFlow.GetInstance().GetCurrentStep().GetClassId() == CNGSLoginStep.ClassId_CNGSLoginStep_CheckOverrideData)
 		{
             CNGSLoginFlow.GetInstance().OnEvent(eLoginFlowEvent.LFW_Success, "Override");
 		}
@@ -271,7 +271,7 @@ public partial class CNGSJSONData : CNGSServerObject
 			}
 		}
 		m_isBusy = false;
-        if (CNGSLoginFlow.GetInstance().IsRunning() && CNGSLoginFlow.GetInstance().GetCurrentStep().GetClassId() == 3577265875u)
+        if (CNGSLoginFlow.GetInstance().IsRunning() && CNGSLoginFlow.GetInstance().GetCurrentStep().GetClassId() == CNGSLoginStep.ClassId_CNGSLoginStep_CheckOverrideData)
 		{
             CNGSLoginFlow.GetInstance().OnEvent(eLoginFlowEvent.LFW_Success, "Override");
 		}

@@ -162,6 +162,7 @@ internal class CXboxLiveInterface : CNGSSocialInterface
             CNGSLocalUser cngsUser = CNGS.GetInstance().GetLocalUser();
             // Counted as a pending read; finishLogin releases it through CompleteReadRequest.
             cngsUser.AddReadRequest();
+            isLoginCalled = true;
             
             // Login fails straight away when the player is not signed in to the gaming network or
             // when an update is available.

@@ -258,7 +258,7 @@ class XNAConnect
 
         // Only one request is tracked at a time; starting another before this one answers
         // overwrites mRequest and mRequestState.
-        mRequest = (HttpWebRequest)WebRequest.Create(urlServices + "/users/me/id");
+        mRequest = (HttpWebRequest)WebRequest.Create(urlServices + "users/me/id");
         mRequest.Method = "GET";
         mRequest.Headers["Authorization"] = "XBL2.0 x="+token;
         mRequest.Headers["x-xbl-contract-version"] = "1";
@@ -294,7 +294,7 @@ class XNAConnect
         String token = GetToken();
         // Uses the xuid stored by Login, so Login must have succeeded first or the path holds an
         // empty xuid.
-        mRequest = (HttpWebRequest)WebRequest.Create(urlServices+"/users/xuid("+ gamerData.uid +")/people/friends");
+        mRequest = (HttpWebRequest)WebRequest.Create(urlServices+"users/xuid("+ gamerData.uid +")/people/friends");
         mRequest.Method = "GET";
         mRequest.Headers["Authorization"] = "XBL2.0 x="+token;
         mRequest.Headers["x-xbl-contract-version"] = "1";
@@ -385,7 +385,8 @@ class XNAConnect
             rs.resultsData = "";
         }
 
-        rs.callBack();
+        // The parse callbacks reach the game, so they run on the game's thread.
+        System.Windows.Deployment.Current.Dispatcher.BeginInvoke(() => rs.callBack());
     }
 
     //==================================================================================

@@ -1,8 +1,13 @@
-// Stands in for XNA's Microsoft.Xna.Framework.GamerServices gamers: no Xbox LIVE account exists here, so nobody ever signs in.
+// Stands in for XNA's Microsoft.Xna.Framework.GamerServices gamers: one local gamer is signed in to LIVE, as the phone's
+// account is. The gamertag is the Gamertag item of XboxLIVESettings.xml (in the working directory), else "Player"; the
+// partner token carries it for the game's server stand-in (stubs/Server) to read back.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml.Linq;
 
 namespace Microsoft.Xna.Framework.GamerServices
 {
@@ -16,18 +21,27 @@ namespace Microsoft.Xna.Framework.GamerServices
     {
     }
 
+    // Signs the local gamer in at the first update of a game in this process, as the phone's gamer services did once
+    // the game ran.
     public class GamerServicesComponent : GameComponent
     {
         public GamerServicesComponent(Game game)
             : base(game)
         {
         }
+
+        public override void Update(GameTime gameTime)
+        {
+            base.Update(gameTime);
+            SignedInGamer.SignIn();
+        }
     }
 
     public abstract class Gamer
     {
-        // Always empty: SignedInGamer.SignedIn never fires.
-        public static SignedInGamerCollection SignedInGamers { get; } = new SignedInGamerCollection(new List<SignedInGamer>());
+        static readonly List<SignedInGamer> signedIn = new List<SignedInGamer>();
+
+        public static SignedInGamerCollection SignedInGamers { get; } = new SignedInGamerCollection(signedIn);
 
         public string Gamertag { get; protected set; }
 
@@ -36,44 +50,74 @@ namespace Microsoft.Xna.Framework.GamerServices
             throw GuideAsyncResult.NoLive();
         }
 
+        // The token is an EncryptedData element whose content is the gamertag in base 64.
         public static string GetPartnerToken(string audienceUri)
         {
-            throw GuideAsyncResult.NoLive();
+            if (signedIn.Count == 0)
+                throw GuideAsyncResult.NoLive();
+            return "<EncryptedData>" + Convert.ToBase64String(Encoding.UTF8.GetBytes(signedIn[0].Gamertag)) + "</EncryptedData>";
         }
 
         public GamerProfile GetProfile()
         {
             throw GuideAsyncResult.NoLive();
         }
+
+        internal static void Add(SignedInGamer gamer)
+        {
+            signedIn.Add(gamer);
+        }
     }
 
     public sealed class SignedInGamer : Gamer
     {
-        // Never fires: nobody can sign in here.
-        public static event EventHandler<SignedInEventArgs> SignedIn { add { } remove { } }
+        public static event EventHandler<SignedInEventArgs> SignedIn;
 
-        SignedInGamer()
+        // What LIVE keeps for this gamer: the awarded achievement keys.
+        readonly List<string> awarded = new List<string>();
+
+        SignedInGamer(string gamertag)
         {
+            Gamertag = gamertag;
+        }
+
+        // The local gamer signs in, once a process, and SignedIn is raised for it.
+        internal static void SignIn()
+        {
+            if (SignedInGamers.Count > 0)
+                return;
+            Add(new SignedInGamer(SettingsGamertag()));
+            if (SignedIn != null)
+                SignedIn(null, new SignedInEventArgs(SignedInGamers[0]));
+        }
+
+        static string SettingsGamertag()
+        {
+            if (File.Exists("XboxLIVESettings.xml"))
+            {
+                XElement item = XElement.Load("XboxLIVESettings.xml").Descendants("Item").FirstOrDefault(i => (string)i.Element("Key") == "Gamertag");
+                if (item != null)
+                    return (string)item.Element("Value");
+            }
+            return "Player";
         }
 
         public bool IsSignedInToLive
         {
-            get { return false; }
+            get { return true; }
         }
 
-        public LeaderboardWriter LeaderboardWriter
-        {
-            get { throw GuideAsyncResult.NoLive(); }
-        }
+        public LeaderboardWriter LeaderboardWriter { get { return new LeaderboardWriter(this); } }
 
         public IAsyncResult BeginAwardAchievement(string achievementKey, AsyncCallback callback, object state)
         {
+            if (!awarded.Contains(achievementKey))
+                awarded.Add(achievementKey);
             return GuideAsyncResult.Complete(callback, state);
         }
 
         public void EndAwardAchievement(IAsyncResult result)
         {
-            throw GuideAsyncResult.NoLive();
         }
 
         public IAsyncResult BeginGetAchievements(AsyncCallback callback, object state)
@@ -83,7 +127,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public AchievementCollection EndGetAchievements(IAsyncResult result)
         {
-            throw GuideAsyncResult.NoLive();
+            return new AchievementCollection(awarded);
         }
     }
 

@@ -47,18 +47,21 @@ namespace Microsoft.Xna.Framework.GamerServices
         public bool CompletedSynchronously { get { return false; } }
         public bool IsCompleted { get { return true; } }
 
-        internal static IAsyncResult Complete(AsyncCallback callback, object state)
+        // What the matching End call returns.
+        internal object Result { get; private set; }
+
+        internal static IAsyncResult Complete(AsyncCallback callback, object state, object value = null)
         {
-            GuideAsyncResult result = new GuideAsyncResult { AsyncState = state };
+            GuideAsyncResult result = new GuideAsyncResult { AsyncState = state, Result = value };
             if (callback != null)
                 Deployment.Current.Dispatcher.BeginInvoke(() => callback(result));
             return result;
         }
 
-        // What an End call throws: nobody is signed in to Xbox LIVE here.
+        // What a call throws that LIVE cannot answer here (other gamers, pictures).
         internal static Exception NoLive()
         {
-            return new InvalidOperationException("No gamer is signed in to Xbox LIVE.");
+            return new InvalidOperationException("Xbox LIVE cannot answer this here.");
         }
     }
 }

@@ -1,7 +1,9 @@
-// Stands in for XNA's Microsoft.Xna.Framework.GamerServices leaderboards: with no Xbox LIVE here, a read ends in failure.
+// Stands in for XNA's Microsoft.Xna.Framework.GamerServices leaderboards: the entries written in this process are kept,
+// one per gamer and board, and a read returns a board's entries, highest rating first.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 
 namespace Microsoft.Xna.Framework.GamerServices
 {
@@ -23,40 +25,62 @@ namespace Microsoft.Xna.Framework.GamerServices
 
     public sealed class LeaderboardReader
     {
+        // Every board's entries, each entry the last one its gamer wrote.
+        internal static readonly Dictionary<LeaderboardIdentity, List<LeaderboardEntry>> Boards = new Dictionary<LeaderboardIdentity, List<LeaderboardEntry>>();
+
         LeaderboardReader()
         {
         }
 
         public ReadOnlyCollection<LeaderboardEntry> Entries { get; private set; }
 
-        // The read finishes at once; EndRead then throws, as no board can be reached.
         public static IAsyncResult BeginRead(LeaderboardIdentity leaderboardId, Gamer pivotGamer, int pageSize, AsyncCallback callback, object state)
         {
-            return GuideAsyncResult.Complete(callback, state);
+            List<LeaderboardEntry> board;
+            lock (Boards)
+            {
+                Boards.TryGetValue(leaderboardId, out board);
+                board = board == null ? new List<LeaderboardEntry>() : board.OrderByDescending(e => e.Rating).Take(pageSize).ToList();
+            }
+            return GuideAsyncResult.Complete(callback, state, new LeaderboardReader { Entries = board.AsReadOnly() });
         }
 
         public static LeaderboardReader EndRead(IAsyncResult result)
         {
-            throw GuideAsyncResult.NoLive();
+            return (LeaderboardReader)((GuideAsyncResult)result).Result;
         }
     }
 
     public sealed class LeaderboardWriter
     {
-        LeaderboardWriter()
+        readonly Gamer gamer;
+
+        internal LeaderboardWriter(Gamer gamer)
         {
+            this.gamer = gamer;
         }
 
+        // A fresh entry of this gamer that replaces the one it had on the board.
         public LeaderboardEntry GetLeaderboard(LeaderboardIdentity leaderboardId)
         {
-            throw GuideAsyncResult.NoLive();
+            LeaderboardEntry entry = new LeaderboardEntry(gamer);
+            lock (LeaderboardReader.Boards)
+            {
+                List<LeaderboardEntry> board;
+                if (!LeaderboardReader.Boards.TryGetValue(leaderboardId, out board))
+                    LeaderboardReader.Boards[leaderboardId] = board = new List<LeaderboardEntry>();
+                board.RemoveAll(e => e.Gamer == gamer);
+                board.Add(entry);
+            }
+            return entry;
         }
     }
 
     public sealed class LeaderboardEntry
     {
-        LeaderboardEntry()
+        internal LeaderboardEntry(Gamer gamer)
         {
+            Gamer = gamer;
         }
 
         public Gamer Gamer { get; private set; }

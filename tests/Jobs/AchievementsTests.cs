@@ -16,7 +16,7 @@ namespace Tests.Jobs
         {
             Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 600));
 
-            // Achievements: the list shows the entry of res/common/configs/achievements.xml, from local progress (no LIVE).
+            // Achievements: the list shows the entry of res/common/configs/achievements.xml, from local progress (LIVE holds no awards yet).
             TapIcon<CGPSAchievements>();
             CAchievementsWindow achievements = null;
             Assert.True(game.RunUntil(() => (achievements = GameAtMap.Top<CAchievementsWindow>()) != null, 300), GameAtMap.Chain(App.GameLayer()));
@@ -31,12 +31,12 @@ namespace Tests.Jobs
             game.Tap((Window)GameAtMap.Field(achievements, typeof(CBaseScreen), "m_pBackButton"));
             Assert.True(game.RunUntil(() => AtMap(), 300), GameAtMap.Chain(App.GameLayer()));
 
-            // Leaderboards: no LIVE board can be read, and the dialog says so instead of rows.
+            // Leaderboards: the LIVE stand-in holds no rows for a board nobody wrote, and the dialog says so.
             TapIcon<CGPSLeaderboards>();
             LeaderboardWindow board = null;
             Assert.True(game.RunUntil(() => (board = GameAtMap.Find<LeaderboardWindow>(App.GameLayer(), w => !w.IsEasyRunning())) != null, 300), GameAtMap.Chain(App.GameLayer()));
+            Assert.True(game.RunUntil(() => GameAtMap.Find<SimpleTextArea>(board, a => (string)a.Text() == Window.ResString("IDS_LEADERBOARD_EMPTY")) != null, 30));
             Assert.Null(GameAtMap.Find<ScoreTextArea>(board, a => true));
-            Assert.NotNull(GameAtMap.Find<SimpleTextArea>(board, a => (string)a.Text() == Window.ResString("IDS_LIVE_CONNECT_FAIL")));
             game.RunUntil(() => false, 30);
             game.BackBuffer("leaderboards");
             game.Tap((Window)GameAtMap.Field(board, typeof(BaseDialog), "closeButton"));

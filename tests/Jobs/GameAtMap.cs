@@ -147,7 +147,13 @@ namespace Tests.Jobs
 
         public void Dispose()
         {
-            Applet.Dispose();
+            Release(Applet);
+        }
+
+        /// <summary>Ends a game started in this process, so that a later one starts afresh.</summary>
+        public static void Release(PXNA.CGameApplet applet)
+        {
+            applet.Dispose();
             Guide.SimulateTrialMode = true;
             // Drop the game's managers as its own restart does, so a later game in this process starts afresh.
             if (App.Instance() != null) App.ClearGameData();

@@ -5,8 +5,8 @@ namespace com.zenmetor.ngs {
 	/// or zero defaults, so each network subclass overrides only what it supports.
 	/// </summary>
 	public class CNGSSocialInterface {
-		// getConnectionState values: 2 is connected (CNGSLocalUser), 1 is waiting.
-		public static class CNGSSocialInterfaceState { public const int INTERFACE_STATE_WAITING = 1; }
+		// getConnectionState value of a signed-in interface waiting for requests, which CNGSLocalUser reads as 2.
+		public static class CNGSSocialInterfaceState { public const int INTERFACE_STATE_WAITING = 2; }
 		public object m_socialManager;
 		public eCNGSLoadFriendState m_loadFriendState;
 		private com.zenmetor.shared.CHash m_friends;

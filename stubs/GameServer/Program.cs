@@ -1,0 +1,31 @@
+// A plain stand-in of the game's online server and of the two Xbox LIVE REST calls the game sends to the same root.
+// Started by the README's command; it listens at ServicesURL of XboxLIVESettings.xml until Enter is pressed.
+using System;
+using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+
+namespace GameServer
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            string settings = args.Length > 0 ? args[0] : "002_ContractKillers/XboxLIVESettings.xml";
+            Server server = new Server(ServicesUrl(settings));
+            server.Log = Console.Out;
+            server.Start();
+            Console.WriteLine("Listening at " + server.Url + "; Enter stops.");
+            // With no input to read (started in the background) it runs until it is ended.
+            if (Console.ReadLine() == null)
+                Thread.Sleep(Timeout.Infinite);
+            server.Stop();
+        }
+
+        // The ServicesURL item of the game's settings file.
+        public static string ServicesUrl(string settingsFile)
+        {
+            return XElement.Load(settingsFile).Descendants("Item").First(i => (string)i.Element("Key") == "ServicesURL").Element("Value").Value;
+        }
+    }
+}
