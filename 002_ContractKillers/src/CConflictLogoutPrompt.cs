@@ -19,8 +19,9 @@ public class CConflictLogoutPrompt : CBloodWindow
 		window.AddToFront(textWindow);
 		WindowTransparent windowTransparent = new WindowTransparent();
 		CFont font = CFontMgr.GetInstance().GetFont(eGameFont.FONT_ITEMS_22_WHITE);
-		CStrWChar playerAlias = CNGS_Platform.GetInstance().getSocialInterface(2).getPlayerAlias();
-		CStrWChar playerAlias2 = CNGS_Platform.GetInstance().getSocialInterface(1).getPlayerAlias();
+		// A network this platform has no interface for has no alias.
+		CStrWChar playerAlias = CNGS_Platform.GetInstance().getSocialInterface(2)?.getPlayerAlias() ?? (CStrWChar)"";
+		CStrWChar playerAlias2 = CNGS_Platform.GetInstance().getSocialInterface(1)?.getPlayerAlias() ?? (CStrWChar)"";
 		XString xstring = new XString();
 		XString xstring2 = new XString();
 		// The name is converted only when the alias is non-empty. Otherwise the empty XString

@@ -43,10 +43,12 @@ namespace Tests.Jobs
             Assert.True(game.RunUntil(() => AtMap(), 300), GameAtMap.Chain(App.GameLayer()));
         }
 
+        private void TapIcon<T>() where T : CGPSItem => TapIcon<T>(game.Applet);
+
         /// <summary>Taps the map icon of type T where the map draws it, once the map is idle.</summary>
-        private void TapIcon<T>() where T : CGPSItem
+        internal static void TapIcon<T>(PXNA.CGameApplet applet) where T : CGPSItem
         {
-            Settle();
+            Settle(applet);
             DRADARIA_GPSMap map = GameAtMap.TopMap();
             CVector<CGPSItem> items = (CVector<CGPSItem>)GameAtMap.Field(map, typeof(DRADARIA_GPSMap), "m_items");
             T icon = null;
@@ -54,21 +56,21 @@ namespace Tests.Jobs
             Assert.NotNull(icon);
             uint at = TouchUtil.TOUCH_EVENT_PARAM(map.LocalToGlobalX(map.GetX() + icon.GetX() + icon.GetWidth() / 2), map.LocalToGlobalY(map.GetY() + icon.GetY() + icon.GetHeight() / 2));
             CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_BEGAN, 1, at);
-            game.Applet.RunOneFrame();
+            applet.RunOneFrame();
             CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_ENDED, 1, at);
-            game.Applet.RunOneFrame();
+            applet.RunOneFrame();
         }
 
         /// <summary>
         /// The map opens windows on its own once it is idle (what's new, item intros, bonuses): a person closes each,
         /// with the back key, until the map has stayed idle for 3 s with none.
         /// </summary>
-        private void Settle()
+        private static void Settle(PXNA.CGameApplet applet)
         {
             int quiet = 0, wait = 0;
             for (int frame = 0; frame < 1500 && quiet < 90; frame++)
             {
-                game.Applet.RunOneFrame();
+                applet.RunOneFrame();
                 quiet = AtMap() ? quiet + 1 : 0;
                 if (quiet > 0 || ++wait < 15) continue;
                 wait = 0;
@@ -80,7 +82,7 @@ namespace Tests.Jobs
         }
 
         /// <summary>The map is top and the game layer's front window holds it (GameAtMap.TopMap looks only at the map's own chain).</summary>
-        private static bool AtMap()
+        internal static bool AtMap()
         {
             Window front = App.GameLayer().FrontChild();
             return front != null && GameAtMap.TopMap() != null && HoldsMap(front);

@@ -106,13 +106,15 @@ namespace Tests.Jobs
         }
 
         /// <summary>A tap at a screen point, sent as CApplet sends a touch.</summary>
-        public void TapAt(int x, int y)
+        public void TapAt(int x, int y) => TapAt(Applet, x, y);
+
+        public static void TapAt(Microsoft.Xna.Framework.Game applet, int x, int y)
         {
             uint at = TouchUtil.TOUCH_EVENT_PARAM(x, y);
             CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_BEGAN, 1, at);
-            Applet.RunOneFrame();
+            applet.RunOneFrame();
             CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_ENDED, 1, at);
-            Applet.RunOneFrame();
+            applet.RunOneFrame();
         }
 
         /// <summary>Runs frames until the condition holds (true) or the frames run out (false).</summary>
@@ -127,9 +129,11 @@ namespace Tests.Jobs
         }
 
         /// <summary>The back buffer's pixels; saved as PNG when CK_SCREENSHOT names a folder.</summary>
-        public XnaColor[] BackBuffer(string name)
+        public XnaColor[] BackBuffer(string name) => BackBuffer(Applet, name);
+
+        public static XnaColor[] BackBuffer(Microsoft.Xna.Framework.Game applet, string name)
         {
-            GraphicsDevice device = Applet.GraphicsDevice;
+            GraphicsDevice device = applet.GraphicsDevice;
             int width = device.PresentationParameters.BackBufferWidth, height = device.PresentationParameters.BackBufferHeight;
             XnaColor[] pixels = new XnaColor[width * height];
             device.GetBackBufferData(pixels);

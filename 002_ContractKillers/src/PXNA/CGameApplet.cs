@@ -173,6 +173,11 @@ namespace PXNA
                 PhoneApplicationService.Current.State.Remove("BugVillage_State");
             }
 
+            // Back from the background, the online service resyncs its network time.
+            if (m_paused)
+            {
+                CNGS.GetInstance().Resume();
+            }
             m_paused = false;
 
 
@@ -198,6 +203,8 @@ namespace PXNA
                 // this to one entry per cycle.
                 PhoneApplicationService.Current.State.Add("BugVillage_State", "1");
                 m_paused = true;
+                CNGS.GetInstance().Pause();
+                PhoneApplicationService.Current.RaiseDeactivated();
             }
             else
             {
@@ -233,6 +240,7 @@ namespace PXNA
         protected override void OnExiting(object sender, ExitingEventArgs args)
         {
             App.Instance().Shutdown();
+            PhoneApplicationService.Current.RaiseClosing();
 
             base.OnExiting(sender, args);
         }
