@@ -16,7 +16,7 @@ namespace Tests.Jobs
         {
             Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 600));
 
-            // Achievements: the list shows the entry of res/common/configs/achievements.xml, from local progress (no LIVE).
+            // Achievements: the list shows the entry of res/common/configs/achievements.xml, from local progress (LIVE holds no awards yet).
             TapIcon<CGPSAchievements>();
             CAchievementsWindow achievements = null;
             Assert.True(game.RunUntil(() => (achievements = GameAtMap.Top<CAchievementsWindow>()) != null, 300), GameAtMap.Chain(App.GameLayer()));
@@ -31,22 +31,24 @@ namespace Tests.Jobs
             game.Tap((Window)GameAtMap.Field(achievements, typeof(CBaseScreen), "m_pBackButton"));
             Assert.True(game.RunUntil(() => AtMap(), 300), GameAtMap.Chain(App.GameLayer()));
 
-            // Leaderboards: no LIVE board can be read, and the dialog says so instead of rows.
+            // Leaderboards: the LIVE stand-in holds no rows for a board nobody wrote, and the dialog says so.
             TapIcon<CGPSLeaderboards>();
             LeaderboardWindow board = null;
             Assert.True(game.RunUntil(() => (board = GameAtMap.Find<LeaderboardWindow>(App.GameLayer(), w => !w.IsEasyRunning())) != null, 300), GameAtMap.Chain(App.GameLayer()));
+            Assert.True(game.RunUntil(() => GameAtMap.Find<SimpleTextArea>(board, a => (string)a.Text() == Window.ResString("IDS_LEADERBOARD_EMPTY")) != null, 30));
             Assert.Null(GameAtMap.Find<ScoreTextArea>(board, a => true));
-            Assert.NotNull(GameAtMap.Find<SimpleTextArea>(board, a => (string)a.Text() == Window.ResString("IDS_LIVE_CONNECT_FAIL")));
             game.RunUntil(() => false, 30);
             game.BackBuffer("leaderboards");
             game.Tap((Window)GameAtMap.Field(board, typeof(BaseDialog), "closeButton"));
             Assert.True(game.RunUntil(() => AtMap(), 300), GameAtMap.Chain(App.GameLayer()));
         }
 
+        private void TapIcon<T>() where T : CGPSItem => TapIcon<T>(game.Applet);
+
         /// <summary>Taps the map icon of type T where the map draws it, once the map is idle.</summary>
-        private void TapIcon<T>() where T : CGPSItem
+        internal static void TapIcon<T>(PXNA.CGameApplet applet) where T : CGPSItem
         {
-            Settle();
+            Settle(applet);
             DRADARIA_GPSMap map = GameAtMap.TopMap();
             CVector<CGPSItem> items = (CVector<CGPSItem>)GameAtMap.Field(map, typeof(DRADARIA_GPSMap), "m_items");
             T icon = null;
@@ -54,21 +56,21 @@ namespace Tests.Jobs
             Assert.NotNull(icon);
             uint at = TouchUtil.TOUCH_EVENT_PARAM(map.LocalToGlobalX(map.GetX() + icon.GetX() + icon.GetWidth() / 2), map.LocalToGlobalY(map.GetY() + icon.GetY() + icon.GetHeight() / 2));
             CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_BEGAN, 1, at);
-            game.Applet.RunOneFrame();
+            applet.RunOneFrame();
             CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_ENDED, 1, at);
-            game.Applet.RunOneFrame();
+            applet.RunOneFrame();
         }
 
         /// <summary>
         /// The map opens windows on its own once it is idle (what's new, item intros, bonuses): a person closes each,
         /// with the back key, until the map has stayed idle for 3 s with none.
         /// </summary>
-        private void Settle()
+        private static void Settle(PXNA.CGameApplet applet)
         {
             int quiet = 0, wait = 0;
             for (int frame = 0; frame < 1500 && quiet < 90; frame++)
             {
-                game.Applet.RunOneFrame();
+                applet.RunOneFrame();
                 quiet = AtMap() ? quiet + 1 : 0;
                 if (quiet > 0 || ++wait < 15) continue;
                 wait = 0;
@@ -80,7 +82,7 @@ namespace Tests.Jobs
         }
 
         /// <summary>The map is top and the game layer's front window holds it (GameAtMap.TopMap looks only at the map's own chain).</summary>
-        private static bool AtMap()
+        internal static bool AtMap()
         {
             Window front = App.GameLayer().FrontChild();
             return front != null && GameAtMap.TopMap() != null && HoldsMap(front);
