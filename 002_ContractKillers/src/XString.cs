@@ -287,8 +287,9 @@ public partial class XString
             else
             {
                 int lineWidth = font.MeasureTextWidth(line);
-                // A line fits only when it is strictly narrower than width.
-                if (lineWidth < width)
+                // A line fits only when it is strictly narrower than width; a single word is never
+                // wrapped, however wide.
+                if (lineWidth < width || line.IndexOf(' ') < 0)
                 {
                     @out.Add(new XString(line));
                 }
