@@ -133,12 +133,13 @@ public class App : WindowApp
     //==================================//
 
     /// <summary>
-    /// Runs after the graphics are up and before the display exists.
+    /// Runs after the graphics are up and before the display exists. The game asks no sound question
+    /// at start (GameStartSoundDialog), so the media player follows the settings from here on.
     /// </summary>
     public override void Init()
     {
         SurfaceManager();
-        Media();
+        Media().SetActivated(true);
     }
 
     public override Window NewDisplayWindow()

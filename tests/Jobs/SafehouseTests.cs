@@ -47,8 +47,7 @@ namespace Tests.Jobs
             CImageButton other = GameAtMap.Find<CImageButton>(avatars, b => GameAtMap.Command(b) == 1716654844u && b.FrontChild().Flag(Window.FLAG_VISIBLE));
             if (other != null)
             {
-                // Its lower right corner: the back button's extra touch area reaches over the first row under the low placeholder title bar.
-                game.TapAt(other.LocalToGlobalX(other.Width() - 3), other.LocalToGlobalY(other.Height() - 3));
+                game.Tap(other);
                 Assert.True(game.RunUntil(() => DRADARIA_Player.GetInstance().GetAvatar() != before, 30));
             }
             Back(avatars);

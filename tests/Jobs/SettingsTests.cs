@@ -52,6 +52,7 @@ namespace Tests.Jobs
                 Assert.Equal(0f, App.TimeSpeed());
 
                 CSettingsWindow settings = Settings();
+                Assert.True(ICMediaPlayer.GetInstance().GetSoundEnabled());
                 game.Tap(Off(settings, "m_rgSound"));
                 game.Tap(Off(settings, "m_rgMusic"));
                 game.BackBuffer("settings-off");

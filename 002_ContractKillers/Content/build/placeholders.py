@@ -22,6 +22,13 @@ images = {
     'title': ('res/images/title.png', 800, 480, (20, 30, 60)),       # loading backgrounds
     'logo': ('res/images/logo.png', 256, 128, (230, 230, 230)),      # splash logo
     'dialog': ('res/images/dialog.png', 400, 240, (60, 60, 70)),     # dialog background
+    'dialog_window': ('res/images/dialog_window.png', 600, 300, (60, 60, 70)),  # CDialogWindow: 600x300 centred
+    'back': ('res/images/back.png', 32, 32, (40, 40, 48)),          # screen backgrounds and title bar, under the art
+    'header': ('res/images/header.png', 32, 80, (40, 40, 48)),      # top strip down to the shop's tab captions at 80
+    'line': ('res/images/line.png', 32, 4, (128, 128, 128)),        # border lines under tab captions
+    'mark': ('res/images/mark.png', 32, 32, (230, 140, 30)),         # the chosen radio button
+    'avatar': ('res/images/avatar.png', 96, 96, (70, 130, 180)),     # avatars (avatars.xml)
+    'weapon_button': ('res/images/weapon_button.png', 190, 95, (90, 90, 100)),  # weapon slots: CMainItemScreen's 95-pixel row
 }
 for f, w, h, c in images.values():
     png(f, w, h, c)
@@ -29,9 +36,12 @@ os.makedirs('res/common/wvga_hiend/shop', exist_ok=True)
 png('res/common/wvga_hiend/shop/ex_250_icon.png', 48, 48, (230, 140, 30))  # named in CIAPCurrencyManager
 special = {'IDB_TITLE': 'title', 'IDB_LOADING_SCREEN_1': 'title', 'IDB_ZENMETOR_LOGO': 'logo',
            'IDB_AWARDS_BG': 'title', 'IDB_ACHIEVEMENT_BG': 'dialog',
-           'IDB_DIALOG_WINDOW_BG': 'dialog', 'IDB_HAUNT': 'icon', 'IDB_INFORMANT': 'icon', 'IDB_SHOP': 'icon',
+           'IDB_DIALOG_WINDOW_BG': 'dialog_window', 'IDB_HAUNT': 'icon', 'IDB_INFORMANT': 'icon', 'IDB_SHOP': 'icon',
            'IDB_HOME': 'icon', 'IDB_BAR': 'icon', 'IDB_COOPERATION': 'icon', 'IDB_CAMERA_UNLOCKED': 'icon',
-           'IDB_CAMERA_OPEN': 'icon', 'IDB_CAMERA_STORY_MISSION': 'icon', 'IDB_CAMERA_RANDOM_MISSION': 'icon'}
+           'IDB_CAMERA_OPEN': 'icon', 'IDB_CAMERA_STORY_MISSION': 'icon', 'IDB_CAMERA_RANDOM_MISSION': 'icon',
+           'IDB_HUD_BACKGROUND': 'back', 'IDB_MENU_HONEYCOMD_BOTTOM': 'back',
+           'IDB_MENU_HONEYCOMD_UP': 'header', 'IDB_HUD_TAB_TILE': 'back', 'IDB_BG_BORDER': 'line', 'IDB_BG_BORDER_FLIP': 'line',
+           'IDB_RADIO_BUTTON_ON': 'mark', 'IDB_BUTTON_WEAPON': 'weapon_button', 'IDB_BUTTON_GEAR': 'weapon_button'}
 ids = sorted(set(lines('build/image_ids.txt')) | set(special) | {'IDB_TIP_1', 'IDB_AVATAR_01', 'IDB_ACHIEVEMENT'})
 with open('resource_images.txt', 'w') as f:
     f.write('# Images: every one is a placeholder (see build/placeholders.py)\n')
@@ -53,7 +63,7 @@ with open('res/gps/map.xml', 'w') as f:
 
 # res_map: "id=path" a line, LF ends, no comments (its parser takes every line). Paths that the configs name
 # (weapon art and sounds, the location's ambient sound) must be here: ResMap.getResourceID looks them up.
-res_map += ['IDB_PLACEHOLDER=res/images/blank.png', 'IDB_TIP_1=res/images/dialog.png', 'M3G_WEAPON_PISTOL=res/m3g/weapon_pistol.m3g',
+res_map += ['IDB_PLACEHOLDER=res/images/blank.png', 'IDB_AVATAR_PLACEHOLDER=res/images/avatar.png', 'IDB_TIP_1=res/images/dialog.png', 'M3G_WEAPON_PISTOL=res/m3g/weapon_pistol.m3g',
             'M3G_WEAPON_ROCKET_LAUNCHER=res/m3g/weapon_rocket_launcher.m3g',
             'IDM_SILENCE=res/sounds/silence.wav']
 open('build/blobs/res_map', 'w', newline='\n').write('\n'.join(res_map) + '\n')
@@ -76,3 +86,8 @@ with open('res/common/text/en.txt', 'w') as f:
     f.write('# Strings: the text of each id is the id itself\n')
     for s in sorted(set(lines('build/string_ids.txt')) | set(extra)):
         f.write('text %s=%s\n' % (s, s))
+
+# The menus' sounds (CDH_SoundManager plays them once the media player follows the settings), silence too
+with open('resource_sounds.txt', 'a') as f:
+    for s in ['IDM_BUTTON_PRESSED', 'IDM_MENU_CLICK', 'IDM_MENU_PURCHASE_COMPLETE', 'IDM_MENU_WEAPON_SMITH', 'IDM_WINDOW_FLYOUT']:
+        f.write('sound %s=res/sounds/silence.wav\n' % s)
