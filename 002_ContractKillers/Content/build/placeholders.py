@@ -24,7 +24,7 @@ images = {
     'dialog': ('res/images/dialog.png', 400, 240, (60, 60, 70)),     # dialog background
     'dialog_window': ('res/images/dialog_window.png', 600, 300, (60, 60, 70)),  # CDialogWindow: 600x300 centred
     'back': ('res/images/back.png', 32, 32, (40, 40, 48)),          # screen backgrounds and title bar, under the art
-    'header': ('res/images/header.png', 32, 80, (40, 40, 48)),      # top strip down to the shop's tab captions at 80
+    'header': ('res/images/header.png', 32, 112, (40, 40, 48)),     # top strip behind the shop's tab captions (80-112)
     'line': ('res/images/line.png', 32, 4, (128, 128, 128)),        # border lines under tab captions
     'mark': ('res/images/mark.png', 32, 32, (230, 140, 30)),         # the chosen radio button
     'avatar': ('res/images/avatar.png', 96, 96, (70, 130, 180)),     # avatars (avatars.xml)
