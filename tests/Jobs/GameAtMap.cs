@@ -164,6 +164,8 @@ namespace Tests.Jobs
             // The game bound the m3g engine and Graphics3D to its device; free them for a later device (as Tests.M3G does).
             com.zenmetor.m3g.impl.engine.Engine.Destroy();
             typeof(com.zenmetor.m3g.Graphics3D).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            // MonoGame shut OpenAL down with the game; let the next game's first sound start it again.
+            typeof(Microsoft.Xna.Framework.Audio.SoundEffect).GetField("_systemState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
         }
     }
 
