@@ -3,5 +3,5 @@
 /// </summary>
 public static class ButtonMenuCommandIds
 {
-    public const uint CHALLENGES = 89218825u;
+    public const uint CHALLENGES = GlobalEventIds.EventId_ViewChallengesButton;
 }

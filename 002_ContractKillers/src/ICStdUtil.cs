@@ -5,9 +5,7 @@ public class ICStdUtil
 {
     public  static  uint    GetTimeSeconds()
     {
-        // Ticks count from year 1, so seconds exceed uint. The cast keeps the low 32 bits,
-        // wrapping every 2^32 s.
-        return (uint)(DateTime.Now.Ticks / TimeSpan.TicksPerSecond);
+        return (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
     }
 
     public  static  uint    GetUpTimeMS()

@@ -14,32 +14,13 @@ namespace Tests.Jobs
         [Fact]
         public void ShopFromMapBuysAmmoWithMoney()
         {
-            Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 600));
-            QuietMap();
-            DRADARIA_GPSMap map = GameAtMap.TopMap();
-
-            // The shop icon, tapped where the map draws it.
-            CVector<CGPSItem> items = (CVector<CGPSItem>)GameAtMap.Field(map, typeof(DRADARIA_GPSMap), "m_items");
-            CGPSShop icon = null;
-            for (int i = 0; i < items.Size(); i++) if (items.ElementAt(i) is CGPSShop s) icon = s;
-            Assert.NotNull(icon);
-            game.TapAt(map.LocalToGlobalX(map.GetX() + icon.GetX() + icon.GetWidth() / 2), map.LocalToGlobalY(map.GetY() + icon.GetY() + icon.GetHeight() / 2));
-            CRegularShop shop = Shown<CRegularShop>(App.GameLayer());
+            CRegularShop shop = OpenShop();
             game.BackBuffer("shop");
             // The shop on screen is the one its other openers (low money, HUD bars) switch to, not a second shop.
             Assert.Same(shop, CRegularShop.GetInstance());
 
-            // The ammo tab, by its caption.
-            Tab(shop, CShopWindow.ETab.TAB_AMMO);
-            game.BackBuffer("shop-ammo");
-
-            // The pistol ammo the start weapon fires: its button opens the item window.
             CAmmo ammo = App.AmmoManager().GetAmmoByType(new XString("pistol"));
-            CShopItemButton button = null;
-            Assert.True(game.RunUntil(() => (button = GameAtMap.Find<CShopItemButton>(shop, b => (int)GameAtMap.Field(b, typeof(CShopItemButton), "m_type") == (int)CItem.EItemTypes.TYPE_AMMO
-                && (int)GameAtMap.Field(b, typeof(CShopItemButton), "m_id") == ammo.getId())) != null, 30));
-            game.Tap(button);
-            CShopItemInfoWindow info = Shown<CShopItemInfoWindow>(shop);
+            CShopItemInfoWindow info = OpenAmmo(shop, ammo);
             game.BackBuffer("ammo-info");
 
             DRADARIA_Player player = DRADARIA_Player.GetInstance();
@@ -62,6 +43,32 @@ namespace Tests.Jobs
             Assert.Equal(credits, player.GetCredits());
             Assert.Null(GameAtMap.Find<CShopItemButton>(shop, b => b.GetType() == (int)CItem.EItemTypes.TYPE_IAPCURRENCY));
             CloseShop(shop);
+        }
+
+        /// <summary>The shop, from the map's shop icon tapped where the map draws it.</summary>
+        internal CRegularShop OpenShop()
+        {
+            Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 600));
+            QuietMap();
+            DRADARIA_GPSMap map = GameAtMap.TopMap();
+            CVector<CGPSItem> items = (CVector<CGPSItem>)GameAtMap.Field(map, typeof(DRADARIA_GPSMap), "m_items");
+            CGPSShop icon = null;
+            for (int i = 0; i < items.Size(); i++) if (items.ElementAt(i) is CGPSShop s) icon = s;
+            Assert.NotNull(icon);
+            game.TapAt(map.LocalToGlobalX(map.GetX() + icon.GetX() + icon.GetWidth() / 2), map.LocalToGlobalY(map.GetY() + icon.GetY() + icon.GetHeight() / 2));
+            return Shown<CRegularShop>(App.GameLayer());
+        }
+
+        /// <summary>The ammo tab, by its caption, then the ammo's button, which opens its item window.</summary>
+        internal CShopItemInfoWindow OpenAmmo(CRegularShop shop, CAmmo ammo)
+        {
+            Tab(shop, CShopWindow.ETab.TAB_AMMO);
+            game.BackBuffer("shop-ammo");
+            CShopItemButton button = null;
+            Assert.True(game.RunUntil(() => (button = GameAtMap.Find<CShopItemButton>(shop, b => (int)GameAtMap.Field(b, typeof(CShopItemButton), "m_type") == (int)CItem.EItemTypes.TYPE_AMMO
+                && (int)GameAtMap.Field(b, typeof(CShopItemButton), "m_id") == ammo.getId())) != null, 30));
+            game.Tap(button);
+            return Shown<CShopItemInfoWindow>(shop);
         }
 
         /// <summary>
@@ -96,14 +103,14 @@ namespace Tests.Jobs
             Assert.True(game.RunUntil(() => { for (Window c = tabs.FrontChild(); c != null; c = c.Next()) if (c.IsOpening()) return false; return true; }, 300));
         }
 
-        private void CloseInfo(CShopItemInfoWindow info)
+        internal void CloseInfo(CShopItemInfoWindow info)
         {
             Window shop = info.Parent();
             game.Tap(GameAtMap.Find<CImageButton>(info, b => GameAtMap.Command(b) == EventIDs.EVENT_BACK));
             Assert.True(game.RunUntil(() => GameAtMap.Find<CShopItemInfoWindow>(shop, w => true) == null, 300), GameAtMap.Chain(App.GameLayer()));
         }
 
-        private void CloseShop(CRegularShop shop)
+        internal void CloseShop(CRegularShop shop)
         {
             Assert.True(game.RunUntil(() => !shop.IsEasyRunning(), 300));
             game.Tap((Window)GameAtMap.Field(shop, typeof(CBaseScreen), "m_pBackButton"));
