@@ -1,7 +1,7 @@
 using com.zenmetor.shared;
 
 /// <summary>
-/// The social screen: one tab per page (news feed, friends to cooperate with, guild, gifts). The
+/// The social screen: one tab per page (news feed, the challenges to cooperate on, guild, gifts, friends). The
 /// tab order is ETabType, so a tab type is the tab's index; the news feed is tab 0, which the map
 /// reads to mark the news as read when that tab is selected.
 /// </summary>
@@ -13,6 +13,7 @@ public class CFriendsWindow : CBaseScreen
         TAB_TYPE_COOPERATION,
         TAB_TYPE_GUILD,
         TAB_TYPE_GIFTS,
+        TAB_TYPE_FRIENDS,
     }
 
     private CTabWindow m_tab;
@@ -29,9 +30,10 @@ public class CFriendsWindow : CBaseScreen
 
         // Added in ETabType order.
         AddTab("NEWS FEED", new CNewsFeedWindow());
-        AddTab("FRIENDS", new CFriendListWindow());
+        AddTab("COOPERATION", new CChallengesWindow());
         AddTab("GUILD", new CGuildWindow());
         AddTab("GIFTS", new CGiftsWindow());
+        AddTab("FRIENDS", new CFriendListWindow());
     }
 
     /// <summary>
