@@ -1181,10 +1181,7 @@ public class DGHelper
 
     static public int GetDaysFromTimestamp(uint ts)
     {
-        // Seconds are converted to milliseconds in uint; stamps above about 4.29 million seconds
-        // overflow.
-        CStdTime time = new CStdTime(ts * 1000u);
-        return GetDaysFromTimestamp(time);
+        return DateTimeOffset.FromUnixTimeSeconds(ts).Day;
     }
 
     static public int GetDaysFromTimestamp(CStdTime ts)
