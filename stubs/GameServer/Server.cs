@@ -34,6 +34,8 @@ namespace GameServer
         public readonly string Url;
         // Where each request is written, if set.
         public TextWriter Log;
+        // How far the server's clock (its network time) runs ahead of this machine's: a test's later day.
+        public TimeSpan ClockOffset;
 
         public Server(string url)
         {
@@ -117,7 +119,7 @@ namespace GameServer
             switch (path)
             {
                 case "resources/user/getnettime2":
-                    return new JsonObject { ["list"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
+                    return new JsonObject { ["list"] = (DateTimeOffset.UtcNow + ClockOffset).ToUnixTimeMilliseconds() };
                 case "resources/user/validateuser":
                     {
                         user = FindByAttribute(message["userattribute"]);
