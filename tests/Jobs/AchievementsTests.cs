@@ -65,7 +65,7 @@ namespace Tests.Jobs
         /// The map opens windows on its own once it is idle (what's new, item intros, bonuses): a person closes each,
         /// with the back key, until the map has stayed idle for 3 s with none.
         /// </summary>
-        private static void Settle(PXNA.CGameApplet applet)
+        internal static void Settle(PXNA.CGameApplet applet)
         {
             int quiet = 0, wait = 0;
             for (int frame = 0; frame < 1500 && quiet < 90; frame++)

@@ -164,6 +164,8 @@ namespace Tests.Jobs
             // The game bound the m3g engine and Graphics3D to its device; free them for a later device (as Tests.M3G does).
             com.zenmetor.m3g.impl.engine.Engine.Destroy();
             typeof(com.zenmetor.m3g.Graphics3D).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            // So are the fonts, through its content manager: a later game loads them again.
+            typeof(CFontMgr).GetField("m_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         }
     }
 

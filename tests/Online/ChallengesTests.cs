@@ -1,0 +1,119 @@
+using System;
+using com.zenmetor.shared;
+using Tests.Jobs;
+using Xunit;
+
+namespace Tests.Online
+{
+    /// <summary>
+    /// Each test has a game of its own, started online (its collection's fixture) on the application data the games
+    /// before it left: the "Game" collection's offline game, which has shown no challenges.
+    /// </summary>
+    [Collection("Challenges")]
+    public sealed class ChallengesTests
+    {
+        readonly OnlineGame game;
+
+        public ChallengesTests(OnlineGame game) { this.game = game; }
+
+        // Online from the start, the network time starts the day's challenges (challenges.xml): the map shows them
+        // in the new-challenges dialog, and its View opens the friends window on their list.
+        [Fact]
+        public void NewChallengesDialogFromTheMapAndViewOpensTheirList()
+        {
+            CChallengesDialog dialog = Shown<CChallengesDialog>(1500);
+            CVector<CChallenge> active = App.ChallengeManager().GetActiveChallenges();
+            Assert.Equal(3, active.Size());
+            XString list = XString.Format(Window.ResString("IDS_CHALLENGE_LIST_TEXT"), active[0].GetName().ToChar(), active[1].GetName().ToChar(), active[2].GetName().ToChar());
+            Assert.Equal((string)list, (string)((TextWindow)GameAtMap.Field(dialog, typeof(CChallengesDialog), "m_pChallengesText")).Text());
+            GameAtMap.BackBuffer(game.Applet, "challenges-dialog");
+
+            Tap((Window)GameAtMap.Field(dialog, typeof(CDialogWindow), "m_positiveButton"));
+            CFriendsWindow friends = Shown<CFriendsWindow>(300);
+            CChallengesWindow challenges = GameAtMap.Find<CChallengesWindow>(friends, w => true);
+            Assert.NotNull(challenges);
+            Assert.Equal(3, ((CVector<CChallengeWindow>)GameAtMap.Field(challenges, typeof(CChallengesWindow), "m_challengeWindows")).Size());
+            for (int frame = 0; frame < 30; frame++) game.Applet.RunOneFrame();
+            GameAtMap.BackBuffer(game.Applet, "challenges-list");
+            Tap((Window)GameAtMap.Field(friends, typeof(CBaseScreen), "m_pBackButton"));
+            AchievementsTests.Settle(game.Applet);
+        }
+
+        /// <summary>
+        /// The first T that comes in, once the map's other windows (what's new, item introductions and the shop they
+        /// open) are closed with the back key, as a person closes them.
+        /// </summary>
+        internal static T Shown<T>(PXNA.CGameApplet applet, int frames) where T : Window
+        {
+            T shown = null;
+            for (int frame = 0; frame < frames && shown == null; frame++)
+            {
+                applet.RunOneFrame();
+                shown = GameAtMap.Find<T>(App.GameLayer(), w => w.IsEasyExist() && !w.IsEasyRunning() && !w.IsOpeningOrClosing());
+                Window front = App.GameLayer().FrontChild();
+                if (shown == null && frame % 15 == 14 && front != null && !(front is T) && !front.IsEasyRunning() && GameAtMap.Find<DRADARIA_GPSMap>(front, m => true) == null && !(front is DRADARIA_GPSMap))
+                    WindowApp.HandleCommand(0x97204784);
+            }
+            Assert.True(shown != null, typeof(T).Name + ": " + GameAtMap.Chain(App.GameLayer()));
+            return shown;
+        }
+
+        T Shown<T>(int frames) where T : Window => Shown<T>(game.Applet, frames);
+
+        internal static void Tap(PXNA.CGameApplet applet, Window w) => GameAtMap.TapAt(applet, w.LocalToGlobalX(w.Width() / 2), w.LocalToGlobalY(w.Height() / 2));
+
+        void Tap(Window w) => Tap(game.Applet, w);
+    }
+
+    [Collection("FiveDaysBonus")]
+    public sealed class FiveDaysBonusTests
+    {
+        readonly OnlineGame game;
+
+        public FiveDaysBonusTests(OnlineGame game) { this.game = game; }
+
+        // The player's first day gives no bonus. The phone leaves the game in the background and comes back a day
+        // later by the server's clock: the online service resyncs its network time, and the map gives the first day's
+        // cash of five_days_bonus.xml in the five-day bonus dialog.
+        [Fact]
+        public void FiveDayBonusOnALaterDay()
+        {
+            AchievementsTests.Settle(game.Applet);
+            DRADARIA_Player player = DRADARIA_Player.GetInstance();
+            int money = player.GetMoney();
+            game.Server.ClockOffset = TimeSpan.FromDays(1);
+            try
+            {
+                BackgroundAndBack();
+                CFiveDaysBonusDialog bonus = ChallengesTests.Shown<CFiveDaysBonusDialog>(game.Applet, 1500);
+                Assert.Equal(0, App.FiveDaysBonus().GetDay());
+                Assert.Equal(money + 100, player.GetMoney());
+                GameAtMap.BackBuffer(game.Applet, "five-day-bonus");
+                ChallengesTests.Tap(game.Applet, (Window)GameAtMap.Field(bonus, typeof(CDialogWindow), "m_positiveButton"));
+            }
+            finally
+            {
+                game.Server.ClockOffset = TimeSpan.Zero;
+            }
+            // Today again, by the server's clock.
+            BackgroundAndBack();
+            AchievementsTests.Settle(game.Applet);
+        }
+
+        /// <summary>The phone sends the game to the background and brings it back, as the applet hears it.</summary>
+        void BackgroundAndBack()
+        {
+            foreach (string name in new[] { "OnDeactivated", "OnActivated" })
+            {
+                typeof(PXNA.CGameApplet).GetMethod(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(game.Applet, new object[] { game.Applet, EventArgs.Empty });
+                game.Applet.RunOneFrame();
+            }
+        }
+    }
+
+    [CollectionDefinition("Challenges")]
+    public sealed class ChallengesCollection : ICollectionFixture<OnlineGame> { }
+
+    [CollectionDefinition("FiveDaysBonus")]
+    public sealed class FiveDaysBonusCollection : ICollectionFixture<OnlineGame> { }
+}
