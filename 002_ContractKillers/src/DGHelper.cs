@@ -1181,7 +1181,7 @@ public class DGHelper
 
     static public int GetDaysFromTimestamp(uint ts)
     {
-        return DateTimeOffset.FromUnixTimeSeconds(ts).Day;
+        return (int)(ts / (24u * 60u * 60u));
     }
 
     static public int GetDaysFromTimestamp(CStdTime ts)
