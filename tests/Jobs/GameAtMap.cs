@@ -166,6 +166,8 @@ namespace Tests.Jobs
             typeof(com.zenmetor.m3g.Graphics3D).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             // MonoGame shut OpenAL down with the game; let the next game's first sound start it again.
             typeof(Microsoft.Xna.Framework.Audio.SoundEffect).GetField("_systemState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
+            // So are the fonts, through its content manager: a later game loads them again.
+            typeof(CFontMgr).GetField("m_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         }
     }
 
