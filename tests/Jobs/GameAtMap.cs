@@ -154,6 +154,13 @@ namespace Tests.Jobs
             // The game bound the m3g engine and Graphics3D to its device; free them for a later device (as Tests.M3G does).
             com.zenmetor.m3g.impl.engine.Engine.Destroy();
             typeof(com.zenmetor.m3g.Graphics3D).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            // m3g's Appearance keeps the render states (blend, depth, cull, sampler) it made on that device: drop them too.
+            foreach (string cache in new[] { "s_blendCache", "s_depthCache", "s_cullCache", "s_samplerCache" })
+            {
+                object states = typeof(com.zenmetor.m3g.Appearance).GetField(cache, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+                states.GetType().GetMethod("SetCount").Invoke(states, new object[] { 0 });
+            }
+            com.zenmetor.m3g.Appearance.ResetCache();
         }
     }
 

@@ -68,7 +68,7 @@ namespace Tests.Jobs
         /// After 2 s on the map, the map shows its one-time dialogs (what's new, the rocket launcher's introduction,
         /// whose one button opens the shop on it). A person answers them with their first button and goes on.
         /// </summary>
-        private void QuietMap()
+        internal void QuietMap()
         {
             for (int round = 0; round < 5; round++)
             {
