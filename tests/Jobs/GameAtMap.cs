@@ -168,6 +168,13 @@ namespace Tests.Jobs
             typeof(Microsoft.Xna.Framework.Audio.SoundEffect).GetField("_systemState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
             // So are the fonts, through its content manager: a later game loads them again.
             typeof(CFontMgr).GetField("m_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            // m3g's Appearance keeps the render states (blend, depth, cull, sampler) it made on that device: drop them too.
+            foreach (string cache in new[] { "s_blendCache", "s_depthCache", "s_cullCache", "s_samplerCache" })
+            {
+                object states = typeof(com.zenmetor.m3g.Appearance).GetField(cache, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+                states.GetType().GetMethod("SetCount").Invoke(states, new object[] { 0 });
+            }
+            com.zenmetor.m3g.Appearance.ResetCache();
         }
     }
 
