@@ -126,7 +126,7 @@ public class CSaveManager
     /// </summary>
     public ESaveResult SetData( byte[] data, int size)
     {
-        XDictionary massiveChunk = DataLoader.Instance.LoadDict(data, SERVER_ROOT_NAME);
+        XDictionary massiveChunk = DataLoader.Instance.LoadDict(data[..size], SERVER_ROOT_NAME);
 
         ESaveResult status = massiveChunk == null ? ESaveResult.SAVE_PARSING_ERROR : ESaveResult.SAVE_OK;
 

@@ -47,9 +47,10 @@ namespace GameServer
             new Thread(Listen) { IsBackground = true }.Start();
         }
 
+        // Stops answering; Start answers again with what was kept.
         public void Stop()
         {
-            listener.Close();
+            listener.Stop();
         }
 
         void Listen()

@@ -31,18 +31,25 @@ namespace Tests.Online
         }
 
         /// <summary>
-        /// Starts the game and runs it until the map is in front, or until answer (called each frame with the game
-        /// layer) returns true.
+        /// Starts the game and runs it until the map is in front; answer, if given, sees the game layer each frame and
+        /// may tap the dialogs on the way.
         /// </summary>
-        public void Start(Func<Window, bool> answer)
+        public void Start(Action<Window> answer)
         {
             // As Program.Main: the game sets the invariant culture, which has no name, at its start.
             if (CultureInfo.CurrentCulture.Name == "") CultureInfo.CurrentCulture = new CultureInfo("en-US");
             Guide.SimulateTrialMode = false;
             Applet = new PXNA.CGameApplet();
-            Applet.IsFixedTimeStep = false;
-            Map = null;
             OfferedOffline = false;
+            RunToMap(answer);
+        }
+
+        /// <summary>Runs the game until a map other than the last one is in front; answer as for Start.</summary>
+        void RunToMap(Action<Window> answer)
+        {
+            Applet.IsFixedTimeStep = false;
+            DRADARIA_GPSMap last = Map;
+            Map = null;
             bool pastTutorial = false;
             for (int frame = 0; frame < 4000 && Map == null; frame++)
             {
@@ -50,36 +57,51 @@ namespace Tests.Online
                 Window layer = App.GameLayer();
                 if (layer == null) continue;
                 OfferedOffline |= GameAtMap.Find<DRADARIA_MenuButton>(layer, b => b.GetButtonType() == (int)CDialogWindow.EDialogButton.PLAY_OFFLINE) != null;
-                if (answer != null && answer(layer)) return;
+                answer?.Invoke(layer);
                 if (!pastTutorial && App.TutorialManager().Flag(Window.FLAG_ENABLE_UPDATE))
                 {
                     DRADARIA_Player.GetInstance().SetTutorialState((int)ETutorialStateId.TSTATE_FINISHED);
                     pastTutorial = true;
                 }
-                Map = GameAtMap.TopMap();
+                Map = GameAtMap.TopMap() == last ? null : GameAtMap.TopMap();
             }
             // Windows slide on the real clock (Window.EasyTime): from here frames take real time, one update each.
             Applet.IsFixedTimeStep = true;
             Applet.MaxElapsedTime = Applet.TargetElapsedTime;
         }
 
-        /// <summary>Ends the game and deletes its application data, as a new install on the phone has none.</summary>
-        public void EndAndForget()
+        /// <summary>Taps the button when it and its dialog have come in.</summary>
+        public void TapWhenIn(Window button)
+        {
+            if (button == null || button.IsEasyRunning() || button.Parent().IsEasyRunning()) return;
+            GameAtMap.TapAt(Applet, button.LocalToGlobalX(button.Width() / 2), button.LocalToGlobalY(button.Height() / 2));
+        }
+
+        /// <summary>Ends the game, as its process ends: the player, the avatars' numbering, the flag of a save sent to the server and the online service's singletons go with it.</summary>
+        public void End()
         {
             GameAtMap.Release(Applet);
-            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
-            {
-                foreach (string file in store.GetFileNames("*")) store.DeleteFile(file);
-                foreach (string dir in store.GetDirectoryNames("*")) DeleteDirectory(store, dir);
-            }
-            typeof(IsolatedStorageSettings).GetField("applicationSettings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-            // A new process would also start the online service's singletons afresh.
             CNGSServerRequest.ClearAllMessages();
             foreach (Type type in typeof(CNGS).Assembly.GetTypes())
             {
                 System.Reflection.FieldInfo instance = type.GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
                 if (instance != null && !type.ContainsGenericParameters) instance.SetValue(null, null);
             }
+            typeof(DRADARIA_Player).GetField("m_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            CGameApp.syncServerFlag = false;
+            // Avatars number themselves from a process-wide counter as the list loads.
+            typeof(DorreVan.CAvatarContent).GetField("gUID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
+        }
+
+        /// <summary>Deletes the application data, as a new install on the phone has none.</summary>
+        public static void Forget()
+        {
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                foreach (string file in store.GetFileNames("*")) store.DeleteFile(file);
+                foreach (string dir in store.GetDirectoryNames("*")) DeleteDirectory(store, dir);
+            }
+            typeof(IsolatedStorageSettings).GetField("applicationSettings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         }
 
         static void DeleteDirectory(IsolatedStorageFile store, string dir)
