@@ -530,9 +530,6 @@ public class CTutorialManager : WindowTransparent
                 }
                 else if (GetState() == (int)ETutorialStateId.TSTATE_HOME_PRESS_WEAPON)
                 {
-                    // Clearing the last id makes the once-only hint show again each time the
-                    // network opens.
-                    m_lastMessageId = null;
                     ShowStateBaseMessage();
                 }
             }

@@ -684,6 +684,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		DRADARIA_Player.GetInstance().IncThisGameSessionBounties();
 
 		CGameAnalytics.logMissionStarted(huntingData.aa_missionId);
+		WindowApp.HandleTunnelCommand(GlobalCommands.CMD_ASSASSINATION_START, null, null, null);
 
 		if (isAmbush)
 		{

@@ -461,6 +461,7 @@ public class DRADARIA_NetworkWindow : CBaseScreen {
             CMainItemScreen itemAssignMenu = new CMainItemScreen(0, 1);
             App.GameLayer().AddModal(itemAssignMenu);
             WindowApp.HandleTunnelCommand((uint)CMainMenuScreen.eMainMenuScreenCommand.MM_cmdWeaponChoicePressed, null, null, null);
+            WindowApp.HandleTunnelCommand(GlobalCommands.CMD_HOME_PRESS_WEAPON, null, null, null);
             e.Clear();
         }
         else if (eventId == (uint)EBSEvent.BS_BUTTON_BACK_PRESSED || eventId == (uint)EBSEvent.BS_KEY_BACK_PRESSED) {

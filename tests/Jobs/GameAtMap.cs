@@ -12,12 +12,16 @@ namespace Tests.Jobs
     /// The real game, started once for every job test as Program.Main starts it, with a paid copy (a test's own call
     /// to the store stand-in), driven frame by frame to the city map. Each job test goes from the map and back to it.
     /// </summary>
-    public sealed class GameAtMap : IDisposable
+    public class GameAtMap : IDisposable
     {
         public readonly PXNA.CGameApplet Applet;
         public DRADARIA_GPSMap Map;
 
-        public GameAtMap()
+        public GameAtMap() : this((int)ETutorialStateId.TSTATE_FINISHED) { }
+
+        /// <summary>The game with the player's tutorial set to a state once the game data is loaded. The map of a player
+        /// still in the tutorial opens the step's windows over itself: the start then ends once the map is there.</summary>
+        protected GameAtMap(int tutorialState)
         {
             Environment.CurrentDirectory = AppContext.BaseDirectory;
             if (CultureInfo.CurrentCulture.Name == "") CultureInfo.CurrentCulture = new CultureInfo("en-US");
@@ -44,14 +48,14 @@ namespace Tests.Jobs
                     tapped = true;
                     continue;
                 }
-                // A new player's first map auto-starts the tutorial's hunt: this is a player past the tutorial, set once
-                // the game data is loaded (App.InitGameData enables the tutorial manager).
+                // A new player's first map auto-starts the tutorial's hunt: the job tests have a player past the tutorial,
+                // set once the game data is loaded (App.InitGameData enables the tutorial manager).
                 if (!pastTutorial && App.TutorialManager().Flag(Window.FLAG_ENABLE_UPDATE))
                 {
-                    DRADARIA_Player.GetInstance().SetTutorialState((int)ETutorialStateId.TSTATE_FINISHED);
+                    DRADARIA_Player.GetInstance().SetTutorialState(tutorialState);
                     pastTutorial = true;
                 }
-                Map = TopMap();
+                Map = tutorialState == (int)ETutorialStateId.TSTATE_FINISHED ? TopMap() : Find<DRADARIA_GPSMap>(layer, m => true);
             }
             Assert.True(tapped, "no connection dialog with PLAY OFFLINE");
             Assert.True(Map != null, "the city map never came to the front: " + Chain(App.GameLayer()));
@@ -154,6 +158,8 @@ namespace Tests.Jobs
             // The game bound the m3g engine and Graphics3D to its device; free them for a later device (as Tests.M3G does).
             com.zenmetor.m3g.impl.engine.Engine.Destroy();
             typeof(com.zenmetor.m3g.Graphics3D).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            // The fonts it loaded belong to its device too.
+            typeof(CFontMgr).GetField("m_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         }
     }
 

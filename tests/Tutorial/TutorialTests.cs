@@ -1,0 +1,175 @@
+using System;
+using System.IO.IsolatedStorage;
+using com.zenmetor.shared;
+using ContractKillers;
+using Tests.Jobs;
+using Xunit;
+
+namespace Tests.Tutorial
+{
+    /// <summary>
+    /// A new player's game: the application data that an earlier game in this process saved is removed and the player
+    /// made afresh before it starts. Until the tutorial's 3D hunts can be played here, the player starts at the step
+    /// that a tutorial hunt's start leaves (CMD_ASSASSINATION_START), as the map opens it after that hunt.
+    /// </summary>
+    public sealed class NewPlayerGame : GameAtMap
+    {
+        public NewPlayerGame(ETutorialStateId afterHunt) : base(FreshData(afterHunt)) { }
+
+        static int FreshData(ETutorialStateId state)
+        {
+            // What the tests before this game left in the process: the game's managers (as GameAtMap.Dispose drops them),
+            // the application data, the player and the online service's user and login.
+            if (App.Instance() != null) App.ClearGameData();
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication()) Empty(store, "");
+            foreach ((Type type, string field) in new[] { (typeof(DRADARIA_Player), "m_instance"), (typeof(CNGS), "mInstance"), (typeof(CNGSLoginFlow), "mInstance") })
+                type.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            return (int)state;
+        }
+
+        static void Empty(IsolatedStorageFile store, string folder)
+        {
+            foreach (string file in store.GetFileNames(folder + "*")) store.DeleteFile(folder + file);
+            foreach (string sub in store.GetDirectoryNames(folder + "*"))
+            {
+                Empty(store, folder + sub + "/");
+                store.DeleteDirectory(folder + sub);
+            }
+        }
+
+        public static int State => DRADARIA_Player.GetInstance().GetTutorialState();
+
+        /// <summary>The tutorial's message for the step: it is shown, and taken with OK (with the map's own one-time news,
+        /// if any, after it; a few dialogs at the most).</summary>
+        public void Message(string id)
+        {
+            Assert.Equal(id, Field(App.TutorialManager(), typeof(CTutorialManager), "m_lastMessageId"));
+            CDialogWindow dialog = null;
+            Window ok = null;
+            for (int shown = 0; shown < 5 && RunUntil(() => (dialog = Find<CDialogWindow>(App.GameLayer(), d => true)) != null, 90); shown++)
+            {
+                Assert.True(RunUntil(() => !dialog.IsEasyRunning() && !dialog.IsOpeningOrClosing()
+                    && (ok = (Window)Field(dialog, typeof(CDialogWindow), "m_positiveButton")).Flag(Window.FLAG_VISIBLE), 300));
+                Tap(ok);
+                RunUntil(() => false, 20);
+            }
+        }
+
+        /// <summary>The first window of type T under w once it has come in.</summary>
+        public T Shown<T>(Window under, Func<T, bool> fits = null) where T : Window
+        {
+            T w = null;
+            Assert.True(RunUntil(() => (w = Find<T>(under, t => !t.IsEasyRunning() && !t.IsOpeningOrClosing() && (fits == null || fits(t)))) != null, 300),
+                typeof(T).Name + ": " + Chain(App.GameLayer()));
+            return w;
+        }
+
+        /// <summary>A tap near a button's upper left corner: placeholder art leaves its own small buttons (a weapon's XP
+        /// badge) over its centre.</summary>
+        public void TapCorner(Window w) => TapAt(w.LocalToGlobalX(3), w.LocalToGlobalY(3));
+
+        /// <summary>An item of the map (informant, shop, home), tapped where the map draws it.</summary>
+        public void TapMapItem<T>() where T : CGPSItem
+        {
+            DRADARIA_GPSMap map = DRADARIA_GPSMap.GetInstance();
+            Assert.True(RunUntil(() => TopMap() != null, 300), Chain(App.GameLayer()));
+            CVector<CGPSItem> items = (CVector<CGPSItem>)Field(map, typeof(DRADARIA_GPSMap), "m_items");
+            CGPSItem item = null;
+            for (int i = 0; i < items.Size(); i++) if (items.ElementAt(i) is T t) item = t;
+            Assert.NotNull(item);
+            TapAt(map.LocalToGlobalX(map.GetX() + item.GetX() + item.GetWidth() / 2), map.LocalToGlobalY(map.GetY() + item.GetY() + item.GetHeight() / 2));
+        }
+
+        /// <summary>In the open shop: an item's button, its Buy, and back out of its window.</summary>
+        public void Buy(CRegularShop shop, CItem.EItemTypes type, int id)
+        {
+            Tap(Shown<CShopItemButton>(shop, b => (int)Field(b, typeof(CShopItemButton), "m_type") == (int)type && (int)Field(b, typeof(CShopItemButton), "m_id") == id));
+            CShopItemInfoWindow info = Shown<CShopItemInfoWindow>(shop);
+            Tap((Window)Field(info, typeof(CShopItemInfoWindow), "m_buyButton"));
+            RunUntil(() => false, 20);
+        }
+
+        public void Back(CBaseScreen screen)
+        {
+            Assert.True(RunUntil(() => !screen.IsEasyRunning() && !screen.IsOpeningOrClosing(), 300));
+            Tap((Window)Field(screen, typeof(CBaseScreen), "m_pBackButton"));
+            RunUntil(() => false, 30);
+        }
+    }
+
+    [CollectionDefinition("Tutorial")]
+    public sealed class TutorialCollection { }
+
+    /// <summary>Each test plays its part of the tutorial on a game of its own.</summary>
+    [Collection("Tutorial")]
+    public sealed class TutorialTests
+    {
+        // After the first hunt the map opens the shop on its ammo tab, the only tab open: the player buys bullets,
+        // closes the shop, and on the map takes the story mission from the blinking informant.
+        [Fact]
+        public void AmmoShopThenTheMapsStoryInformant()
+        {
+            using (NewPlayerGame game = new NewPlayerGame(ETutorialStateId.TSTATE_AMMO_SHOP))
+            {
+                CRegularShop shop = game.Shown<CRegularShop>(App.GameLayer());
+                game.Message("IDS_TUTORIAL_BUY_BULLETS");
+                CTabWindow tabs = (CTabWindow)GameAtMap.Field(shop, typeof(CShopWindow), "m_tab");
+                CRectangle weapons = tabs.GetCaptionRectangle((int)CShopWindow.ETab.TAB_WEAPONS);
+                game.TapAt(tabs.LocalToGlobalX(weapons.m_x + weapons.m_dx / 2), tabs.LocalToGlobalY(weapons.m_y + weapons.m_dy / 2));
+                game.Message("IDS_TUTORIAL_BUY_BULLETS_BLOCKED_ELEMENT");
+                Assert.Equal((int)CShopWindow.ETab.TAB_AMMO, tabs.GetCurrTab());
+                game.BackBuffer("tutorial-ammo-shop");
+
+                game.Buy(shop, CItem.EItemTypes.TYPE_AMMO, App.AmmoManager().GetAmmoByType(new XString("pistol")).getId());
+                Assert.Equal((int)ETutorialStateId.TSTATE_AMMO_SHOP_AMMO_BOUGHT, NewPlayerGame.State);
+                game.Message("IDS_TUTORIAL_BUY_BULLETS_COMPLETE");
+                game.Back(shop);
+                Assert.Equal((int)ETutorialStateId.TSTATE_MAP_FIRST_TIME, NewPlayerGame.State);
+                game.Message("IDS_TUTORIAL_CITY_MAP_FIRST_SEEN");
+
+                game.TapMapItem<CGPSMissionInformant>();
+                Assert.True(game.RunUntil(() => NewPlayerGame.State == (int)ETutorialStateId.TSTATE_MAP_MISSION_TAKEN, 60));
+                Assert.True(App.TutorialManager().IsCameraBlink(CTutorialManager.TUTORIAL_MISSION_1_CAMERA_ID));
+                game.BackBuffer("tutorial-mission-taken");
+            }
+        }
+
+        // After the second hunt the map opens the shop on its weapons: the player buys the tutorial's weapon, goes home,
+        // puts it in the second slot, leaves home, and the map ends the tutorial and starts the after-tutorial login.
+        [Fact]
+        public void WeaponShopHomeWeaponChoiceToTheEnd()
+        {
+            using (NewPlayerGame game = new NewPlayerGame(ETutorialStateId.TSTATE_WEAPON_SHOP))
+            {
+                CRegularShop shop = game.Shown<CRegularShop>(App.GameLayer());
+                game.Message("IDS_TUTORIAL_BUY_NEW_WEAPON");
+                game.Buy(shop, CItem.EItemTypes.TYPE_WEAPON, CTutorialManager.TUTORIAL_WEAPON_BUY_WID);
+                Assert.Equal((int)ETutorialStateId.TSTATE_WEAPON_SHOP_RIFLE_BOUGHT, NewPlayerGame.State);
+                game.Back(shop);
+                Assert.Equal((int)ETutorialStateId.TSTATE_MAP_GO_HOME, NewPlayerGame.State);
+                game.Message("IDS_TUTORIAL_GO_HOME");
+
+                game.TapMapItem<CGPSNetwork>();
+                DRADARIA_NetworkWindow home = game.Shown<DRADARIA_NetworkWindow>(App.GameLayer());
+                Assert.Equal((int)ETutorialStateId.TSTATE_HOME_PRESS_WEAPON, NewPlayerGame.State);
+                game.Message("IDS_TUTORIAL_PRESS_ON_WEAPON");
+                Assert.Null(GameAtMap.Find<CDialogWindow>(App.GameLayer(), d => true));
+                game.BackBuffer("tutorial-home");
+
+                game.TapCorner((Window)GameAtMap.Field(home, typeof(DRADARIA_NetworkWindow), "m_pWeaponSlot2"));
+                CMainItemScreen choice = game.Shown<CMainItemScreen>(App.GameLayer());
+                Assert.Equal((int)ETutorialStateId.TSTATE_WEAPON_CHOICE, NewPlayerGame.State);
+                game.Message("IDS_TUTORIAL_CHOOSE_RIFLE");
+                game.TapCorner(game.Shown<DRADARIA_WeaponButton>(choice, b => b.getWindowID() == CTutorialManager.TUTORIAL_WEAPON_BUY_WID && GameAtMap.Command(b) == GlobalEventIds.EventId_ItemButtonPressed));
+                Assert.Equal((int)ETutorialStateId.TSTATE_MAP_RANDOM_INFORMANTS, NewPlayerGame.State);
+                game.Back(choice);
+                game.Back(home);
+
+                Assert.True(game.RunUntil(() => NewPlayerGame.State == (int)ETutorialStateId.TSTATE_FINISHED, 120), GameAtMap.Chain(App.GameLayer()));
+                Assert.IsType<XboxLiveLoginStep>(CNGSLoginFlow.GetInstance().GetStep(0));
+                Assert.Equal("IDS_TUTORIAL_FINISH", GameAtMap.Field(App.TutorialManager(), typeof(CTutorialManager), "m_lastMessageId"));
+                game.BackBuffer("tutorial-finished");
+            }
+        }
+    }
+}
