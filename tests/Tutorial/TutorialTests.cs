@@ -9,12 +9,12 @@ namespace Tests.Tutorial
 {
     /// <summary>
     /// A new player's game: the application data that an earlier game in this process saved is removed and the player
-    /// made afresh before it starts. Until the tutorial's 3D hunts can be played here, the player starts at the step
-    /// that a tutorial hunt's start leaves (CMD_ASSASSINATION_START), as the map opens it after that hunt.
+    /// made afresh before it starts. The tutorial is at its start, or at the step that a tutorial hunt's start leaves
+    /// (CMD_ASSASSINATION_START), as the map opens it after that hunt.
     /// </summary>
     public sealed class NewPlayerGame : GameAtMap
     {
-        public NewPlayerGame(ETutorialStateId afterHunt) : base(FreshData(afterHunt)) { }
+        public NewPlayerGame(ETutorialStateId state) : base(FreshData(state)) { }
 
         static int FreshData(ETutorialStateId state)
         {
@@ -69,13 +69,13 @@ namespace Tests.Tutorial
         public void TapCorner(Window w) => TapAt(w.LocalToGlobalX(3), w.LocalToGlobalY(3));
 
         /// <summary>An item of the map (informant, shop, home), tapped where the map draws it.</summary>
-        public void TapMapItem<T>() where T : CGPSItem
+        public void TapMapItem<T>(Func<T, bool> fits = null) where T : CGPSItem
         {
             DRADARIA_GPSMap map = DRADARIA_GPSMap.GetInstance();
             Assert.True(RunUntil(() => TopMap() != null, 300), Chain(App.GameLayer()));
             CVector<CGPSItem> items = (CVector<CGPSItem>)Field(map, typeof(DRADARIA_GPSMap), "m_items");
             CGPSItem item = null;
-            for (int i = 0; i < items.Size(); i++) if (items.ElementAt(i) is T t) item = t;
+            for (int i = 0; i < items.Size(); i++) if (items.ElementAt(i) is T t && (fits == null || fits(t))) item = t;
             Assert.NotNull(item);
             TapAt(map.LocalToGlobalX(map.GetX() + item.GetX() + item.GetWidth() / 2), map.LocalToGlobalY(map.GetY() + item.GetY() + item.GetHeight() / 2));
         }
@@ -83,7 +83,10 @@ namespace Tests.Tutorial
         /// <summary>In the open shop: an item's button, its Buy, and back out of its window.</summary>
         public void Buy(CRegularShop shop, CItem.EItemTypes type, int id)
         {
-            Tap(Shown<CShopItemButton>(shop, b => (int)Field(b, typeof(CShopItemButton), "m_type") == (int)type && (int)Field(b, typeof(CShopItemButton), "m_id") == id));
+            CShopItemButton button = Shown<CShopItemButton>(shop, b => (int)Field(b, typeof(CShopItemButton), "m_type") == (int)type && (int)Field(b, typeof(CShopItemButton), "m_id") == id);
+            // Its tab page fades in after a tab change.
+            Assert.True(RunUntil(() => { for (Window w = button; w != shop; w = w.Parent()) if (w.IsEasyRunning() || w.IsOpeningOrClosing()) return false; return true; }, 300));
+            Tap(button);
             CShopItemInfoWindow info = Shown<CShopItemInfoWindow>(shop);
             Tap((Window)Field(info, typeof(CShopItemInfoWindow), "m_buyButton"));
             RunUntil(() => false, 20);
@@ -100,14 +103,28 @@ namespace Tests.Tutorial
     [CollectionDefinition("Tutorial")]
     public sealed class TutorialCollection { }
 
-    /// <summary>Each test plays its part of the tutorial on a game of its own.</summary>
     [Collection("Tutorial")]
     public sealed class TutorialTests
     {
-        // After the first hunt the map opens the shop on its ammo tab, the only tab open: the player buys bullets,
-        // closes the shop, and on the map takes the story mission from the blinking informant.
+        // A new player's first map opens and starts the tutorial's first hunt, which moves the tutorial on to the ammo shop
+        // that the map opens after the hunt.
         [Fact]
-        public void AmmoShopThenTheMapsStoryInformant()
+        public void FirstMapStartsTheFirstMissionsHunt()
+        {
+            using (NewPlayerGame game = new NewPlayerGame(ETutorialStateId.TSTATE_START_FIRST_MISSION))
+            {
+                Assert.Equal((int)ETutorialStateId.TSTATE_AMMO_SHOP, NewPlayerGame.State);
+                Assert.Equal(CTutorialManager.TUTORIAL_MISSION_1_MISSION_ID, App.HuntingInfo().GetMissionId());
+                Assert.True(game.RunUntil(() => GameAtMap.Find<CLoadingScreen>(App.GameLayer(), w => true) != null, 300), GameAtMap.Chain(App.GameLayer()));
+                game.BackBuffer("tutorial-first-hunt");
+            }
+        }
+
+        // The steps between and after the tutorial's two hunts, each part on a game of its own. After the first hunt the
+        // map opens the shop on its ammo tab, the only tab open: the player buys bullets, closes the shop, and on the map
+        // takes the story mission from the blinking informant.
+        [Fact]
+        public void StepsBetweenAndAfterTheTutorialsHunts()
         {
             using (NewPlayerGame game = new NewPlayerGame(ETutorialStateId.TSTATE_AMMO_SHOP))
             {
@@ -127,18 +144,15 @@ namespace Tests.Tutorial
                 Assert.Equal((int)ETutorialStateId.TSTATE_MAP_FIRST_TIME, NewPlayerGame.State);
                 game.Message("IDS_TUTORIAL_CITY_MAP_FIRST_SEEN");
 
-                game.TapMapItem<CGPSMissionInformant>();
+                game.TapMapItem<CGPSMissionInformant>(i => i.GetMissionId() == CTutorialManager.TUTORIAL_MISSION_1_MISSION_ID);
                 Assert.True(game.RunUntil(() => NewPlayerGame.State == (int)ETutorialStateId.TSTATE_MAP_MISSION_TAKEN, 60));
                 Assert.True(App.TutorialManager().IsCameraBlink(CTutorialManager.TUTORIAL_MISSION_1_CAMERA_ID));
                 game.BackBuffer("tutorial-mission-taken");
             }
-        }
 
-        // After the second hunt the map opens the shop on its weapons: the player buys the tutorial's weapon, goes home,
-        // puts it in the second slot, leaves home, and the map ends the tutorial and starts the after-tutorial login.
-        [Fact]
-        public void WeaponShopHomeWeaponChoiceToTheEnd()
-        {
+            // After the second hunt the map opens the shop on its weapons: the player buys the tutorial's weapon, goes
+            // home, puts it in the second slot, leaves home, and the map ends the tutorial and starts the after-tutorial
+            // login.
             using (NewPlayerGame game = new NewPlayerGame(ETutorialStateId.TSTATE_WEAPON_SHOP))
             {
                 CRegularShop shop = game.Shown<CRegularShop>(App.GameLayer());
