@@ -69,13 +69,13 @@ namespace Tests.Tutorial
         public void TapCorner(Window w) => TapAt(w.LocalToGlobalX(3), w.LocalToGlobalY(3));
 
         /// <summary>An item of the map (informant, shop, home), tapped where the map draws it.</summary>
-        public void TapMapItem<T>(Func<T, bool> fits = null) where T : CGPSItem
+        public void TapMapItem<T>(Func<T, bool> fits = null, Func<T, CGPSItem> part = null) where T : CGPSItem
         {
             DRADARIA_GPSMap map = DRADARIA_GPSMap.GetInstance();
             Assert.True(RunUntil(() => TopMap() != null, 300), Chain(App.GameLayer()));
             CVector<CGPSItem> items = (CVector<CGPSItem>)Field(map, typeof(DRADARIA_GPSMap), "m_items");
             CGPSItem item = null;
-            for (int i = 0; i < items.Size(); i++) if (items.ElementAt(i) is T t && (fits == null || fits(t))) item = t;
+            for (int i = 0; i < items.Size(); i++) if (items.ElementAt(i) is T t && (fits == null || fits(t))) item = part == null ? t : part(t);
             Assert.NotNull(item);
             TapAt(map.LocalToGlobalX(map.GetX() + item.GetX() + item.GetWidth() / 2), map.LocalToGlobalY(map.GetY() + item.GetY() + item.GetHeight() / 2));
         }
@@ -92,6 +92,35 @@ namespace Tests.Tutorial
             RunUntil(() => false, 20);
         }
 
+        /// <summary>The hunt the map has started, played as a person does: a tap once it has loaded, the scope button, the
+        /// fire button (the aim rests on the boss's head), OK on a level-up, then OK on the result, back to the map.</summary>
+        public void WinHunt()
+        {
+            CLoadingScreen loading = null;
+            Assert.True(RunUntil(() => (loading = Find<CLoadingScreen>(App.GameLayer(), w => true)) != null
+                && (bool)Field(loading, typeof(CLoadingScreen), "m_bIsLoadingFinished"), 900), Chain(App.GameLayer()));
+            TapAt(400, 240);
+            CSwerveGame hunt = App.DGH().getCSwerveGame();
+            RunUntil(() => hunt.GetCurState() == (int)CSwerveGame.game_states_type_t.GAMEPLAY_STATE_HUNTING
+                && App.DGH().GetGamePlayManager().GetActiveWeapon().IsReadyForUse(), 600);
+            GamePlayHUD hud = (GamePlayHUD)Field(hunt, typeof(CSwerveGame), "m_gp_hud");
+            Collision scope = (Collision)Field(hud, typeof(GamePlayHUD), "scopeButtonCol"), fire = (Collision)Field(hud, typeof(GamePlayHUD), "fireButtonCol");
+            TapAt(scope.GetCenterX(), scope.GetCenterY());
+            RunUntil(() => hud.isScopeMode() && !hud.isAnimatingModel(), 300);
+            TapAt(fire.GetCenterX(), fire.GetCenterY());
+            CBountyResultScreen result = null;
+            Assert.True(RunUntil(() =>
+            {
+                CDialogWindow levelUp = Find<PXNA.CLevelUpWindow>(App.GameLayer(), w => !w.IsOpeningOrClosing() && !w.IsEasyRunning());
+                if (levelUp != null) Tap((Window)Field(levelUp, typeof(CDialogWindow), "m_positiveButton"));
+                return (result = Find<CBountyResultScreen>(App.GameLayer(), w => !w.IsEasyRunning())) != null;
+            }, 900), "no result screen: " + Chain(App.GameLayer()));
+            Assert.True(App.HuntingInfo().IsPlayerWin());
+            BackBuffer("tutorial-hunt-won");
+            RunUntil(() => false, 60);
+            Tap(Find<StretchImageButton>(result, b => Command(b) == CEventIDHash.EVENT_CLOSE_RESULT_MISSION_SCREEN));
+        }
+
         public void Back(CBaseScreen screen)
         {
             Assert.True(RunUntil(() => !screen.IsEasyRunning() && !screen.IsOpeningOrClosing(), 300));
@@ -106,28 +135,19 @@ namespace Tests.Tutorial
     [Collection("Tutorial")]
     public sealed class TutorialTests
     {
-        // A new player's first map opens and starts the tutorial's first hunt, which moves the tutorial on to the ammo shop
-        // that the map opens after the hunt.
+        // A new player, from the start: the first map starts the first mission's hunt, which the player wins; the map
+        // opens the shop on its ammo tab, the only tab open: the player buys bullets, closes the shop, takes the second
+        // story mission from the blinking informant and starts its hunt at the blinking camera. Then, on a game started
+        // at the step that hunt's start leaves, the rest of the tutorial.
         [Fact]
-        public void FirstMapStartsTheFirstMissionsHunt()
+        public void NewPlayerFromTheStartThroughTheTutorial()
         {
             using (NewPlayerGame game = new NewPlayerGame(ETutorialStateId.TSTATE_START_FIRST_MISSION))
             {
                 Assert.Equal((int)ETutorialStateId.TSTATE_AMMO_SHOP, NewPlayerGame.State);
                 Assert.Equal(CTutorialManager.TUTORIAL_MISSION_1_MISSION_ID, App.HuntingInfo().GetMissionId());
-                Assert.True(game.RunUntil(() => GameAtMap.Find<CLoadingScreen>(App.GameLayer(), w => true) != null, 300), GameAtMap.Chain(App.GameLayer()));
-                game.BackBuffer("tutorial-first-hunt");
-            }
-        }
+                game.WinHunt();
 
-        // The steps between and after the tutorial's two hunts, each part on a game of its own. After the first hunt the
-        // map opens the shop on its ammo tab, the only tab open: the player buys bullets, closes the shop, and on the map
-        // takes the story mission from the blinking informant.
-        [Fact]
-        public void StepsBetweenAndAfterTheTutorialsHunts()
-        {
-            using (NewPlayerGame game = new NewPlayerGame(ETutorialStateId.TSTATE_AMMO_SHOP))
-            {
                 CRegularShop shop = game.Shown<CRegularShop>(App.GameLayer());
                 game.Message("IDS_TUTORIAL_BUY_BULLETS");
                 CTabWindow tabs = (CTabWindow)GameAtMap.Field(shop, typeof(CShopWindow), "m_tab");
@@ -144,10 +164,15 @@ namespace Tests.Tutorial
                 Assert.Equal((int)ETutorialStateId.TSTATE_MAP_FIRST_TIME, NewPlayerGame.State);
                 game.Message("IDS_TUTORIAL_CITY_MAP_FIRST_SEEN");
 
-                game.TapMapItem<CGPSMissionInformant>(i => i.GetMissionId() == CTutorialManager.TUTORIAL_MISSION_1_MISSION_ID);
+                game.TapMapItem<CGPSMissionInformant>(i => (bool)GameAtMap.Field(i, typeof(CGPSItem), "m_visible"));
                 Assert.True(game.RunUntil(() => NewPlayerGame.State == (int)ETutorialStateId.TSTATE_MAP_MISSION_TAKEN, 60));
-                Assert.True(App.TutorialManager().IsCameraBlink(CTutorialManager.TUTORIAL_MISSION_1_CAMERA_ID));
+                game.Message("IDS_TUTORIAL_CITY_MAP_FIRST_SEEN");
                 game.BackBuffer("tutorial-mission-taken");
+                game.TapMapItem<CGPSHaunt>(h => h.GetCameras().ElementAt(0).HasHuntingItem(), h => h.GetCameras().ElementAt(0));
+                CBeforeHuntDialog before = game.Shown<CBeforeHuntDialog>(App.GameLayer());
+                game.Tap((Window)GameAtMap.Field(before, typeof(CDialogWindow), "m_positiveButton"));
+                Assert.True(game.RunUntil(() => NewPlayerGame.State == (int)ETutorialStateId.TSTATE_WEAPON_SHOP, 60));
+                Assert.Equal(CTutorialManager.TUTORIAL_MISSION_2, App.HuntingInfo().GetMissionId());
             }
 
             // After the second hunt the map opens the shop on its weapons: the player buys the tutorial's weapon, goes
