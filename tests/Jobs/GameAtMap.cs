@@ -12,12 +12,16 @@ namespace Tests.Jobs
     /// The real game, started once for every job test as Program.Main starts it, with a paid copy (a test's own call
     /// to the store stand-in), driven frame by frame to the city map. Each job test goes from the map and back to it.
     /// </summary>
-    public sealed class GameAtMap : IDisposable
+    public class GameAtMap : IDisposable
     {
         public readonly PXNA.CGameApplet Applet;
         public DRADARIA_GPSMap Map;
 
-        public GameAtMap()
+        public GameAtMap() : this((int)ETutorialStateId.TSTATE_FINISHED) { }
+
+        /// <summary>The game with the player's tutorial set to a state once the game data is loaded. The map of a player
+        /// still in the tutorial opens the step's windows over itself: the start then ends once the map is there.</summary>
+        protected GameAtMap(int tutorialState)
         {
             Environment.CurrentDirectory = AppContext.BaseDirectory;
             if (CultureInfo.CurrentCulture.Name == "") CultureInfo.CurrentCulture = new CultureInfo("en-US");
@@ -28,7 +32,7 @@ namespace Tests.Jobs
             Applet.IsFixedTimeStep = false;
             bool tapped = false, pastTutorial = false;
             int shown = 0;
-            for (int frame = 0; frame < 1500 && Map == null; frame++)
+            for (int frame = 0; frame < 1500 && Map == null && !LeftTutorialState(pastTutorial, tutorialState); frame++)
             {
                 Applet.RunOneFrame();
                 Window layer = App.GameLayer();
@@ -44,18 +48,21 @@ namespace Tests.Jobs
                     tapped = true;
                     continue;
                 }
-                // A new player's first map auto-starts the tutorial's hunt: this is a player past the tutorial, set once
-                // the game data is loaded (App.InitGameData enables the tutorial manager).
+                // A new player's first map auto-starts the tutorial's hunt: the job tests have a player past the tutorial,
+                // set once the game data is loaded (App.InitGameData enables the tutorial manager).
                 if (!pastTutorial && App.TutorialManager().Flag(Window.FLAG_ENABLE_UPDATE))
                 {
-                    DRADARIA_Player.GetInstance().SetTutorialState((int)ETutorialStateId.TSTATE_FINISHED);
+                    DRADARIA_Player.GetInstance().SetTutorialState(tutorialState);
                     pastTutorial = true;
                 }
-                Map = TopMap();
+                Map = tutorialState == (int)ETutorialStateId.TSTATE_FINISHED ? TopMap() : Find<DRADARIA_GPSMap>(layer, m => true);
             }
             Assert.True(tapped, "no connection dialog with PLAY OFFLINE");
-            Assert.True(Map != null, "the city map never came to the front: " + Chain(App.GameLayer()));
+            Assert.True(Map != null || LeftTutorialState(pastTutorial, tutorialState), "the city map never came to the front: " + Chain(App.GameLayer()));
         }
+
+        /// <summary>A new player's first map is gone as soon as it opens: it starts the tutorial's hunt, the next step.</summary>
+        static bool LeftTutorialState(bool set, int state) => set && DRADARIA_Player.GetInstance().GetTutorialState() != state;
 
         /// <summary>The map when its chain of screens is in front and has come in, else null (windows that the map
         /// opens itself, such as its one-time introductions, may still stand in front of it).</summary>
