@@ -31,12 +31,12 @@ namespace Tests.Jobs
             game.Tap((Window)GameAtMap.Field(achievements, typeof(CBaseScreen), "m_pBackButton"));
             Assert.True(game.RunUntil(() => AtMap(), 300), GameAtMap.Chain(App.GameLayer()));
 
-            // Leaderboards: the LIVE stand-in holds no rows for a board nobody wrote, and the dialog says so.
+            // Leaderboards: the LIVE stand-in's rows (a hunt writes them), or for a board nobody wrote, the dialog says so.
             TapIcon<CGPSLeaderboards>();
             LeaderboardWindow board = null;
             Assert.True(game.RunUntil(() => (board = GameAtMap.Find<LeaderboardWindow>(App.GameLayer(), w => !w.IsEasyRunning())) != null, 300), GameAtMap.Chain(App.GameLayer()));
-            Assert.True(game.RunUntil(() => GameAtMap.Find<SimpleTextArea>(board, a => (string)a.Text() == Window.ResString("IDS_LEADERBOARD_EMPTY")) != null, 30));
-            Assert.Null(GameAtMap.Find<ScoreTextArea>(board, a => true));
+            Assert.True(game.RunUntil(() => GameAtMap.Find<ScoreTextArea>(board, a => true) != null
+                || GameAtMap.Find<SimpleTextArea>(board, a => (string)a.Text() == Window.ResString("IDS_LEADERBOARD_EMPTY")) != null, 30));
             game.RunUntil(() => false, 30);
             game.BackBuffer("leaderboards");
             game.Tap((Window)GameAtMap.Field(board, typeof(BaseDialog), "closeButton"));

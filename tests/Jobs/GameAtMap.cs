@@ -182,6 +182,17 @@ namespace Tests.Jobs
                 states.GetType().GetMethod("SetCount").Invoke(states, new object[] { 0 });
             }
             com.zenmetor.m3g.Appearance.ResetCache();
+            // A new process starts the player, the avatars' numbering, the flag of a save sent to the server and the online
+            // service's singletons afresh.
+            CNGSServerRequest.ClearAllMessages();
+            foreach (Type type in typeof(CNGS).Assembly.GetTypes())
+            {
+                System.Reflection.FieldInfo instance = type.GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+                if (instance != null && !type.ContainsGenericParameters) instance.SetValue(null, null);
+            }
+            typeof(DRADARIA_Player).GetField("m_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            CGameApp.syncServerFlag = false;
+            typeof(DorreVan.CAvatarContent).GetField("gUID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
         }
     }
 

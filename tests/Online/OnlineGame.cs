@@ -13,7 +13,7 @@ namespace Tests.Online
     /// started on it as Program.Main starts it (a paid copy), driven frame by frame through the online login to the map.
     /// A test may end that game and start another on the same server.
     /// </summary>
-    public sealed class OnlineGame : IDisposable
+    public class OnlineGame : IDisposable
     {
         public readonly GameServer.Server Server;
         public PXNA.CGameApplet Applet;
@@ -21,9 +21,13 @@ namespace Tests.Online
         // Whether the game offered to play offline on its way to the map.
         public bool OfferedOffline;
 
-        public OnlineGame()
+        public OnlineGame() : this(true) { }
+
+        /// <summary>Starts a new install (fresh), or the install that the game before it left.</summary>
+        protected OnlineGame(bool fresh)
         {
             Environment.CurrentDirectory = AppContext.BaseDirectory;
+            if (fresh) Forget();
             Server = new GameServer.Server(GameServer.Program.ServicesUrl("XboxLIVESettings.xml"));
             Server.Start();
             Start(null);
@@ -77,20 +81,10 @@ namespace Tests.Online
             GameAtMap.TapAt(Applet, button.LocalToGlobalX(button.Width() / 2), button.LocalToGlobalY(button.Height() / 2));
         }
 
-        /// <summary>Ends the game, as its process ends: the player, the avatars' numbering, the flag of a save sent to the server and the online service's singletons go with it.</summary>
+        /// <summary>Ends the game, as its process ends.</summary>
         public void End()
         {
             GameAtMap.Release(Applet);
-            CNGSServerRequest.ClearAllMessages();
-            foreach (Type type in typeof(CNGS).Assembly.GetTypes())
-            {
-                System.Reflection.FieldInfo instance = type.GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-                if (instance != null && !type.ContainsGenericParameters) instance.SetValue(null, null);
-            }
-            typeof(DRADARIA_Player).GetField("m_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-            CGameApp.syncServerFlag = false;
-            // Avatars number themselves from a process-wide counter as the list loads.
-            typeof(DorreVan.CAvatarContent).GetField("gUID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
         }
 
         /// <summary>Deletes the application data, as a new install on the phone has none.</summary>
