@@ -9,14 +9,13 @@ namespace Tests.Tutorial
 {
     /// <summary>
     /// A new player's game: the application data that an earlier game in this process saved is removed and the player
-    /// made afresh before it starts. The tutorial is at its start, or at the step that a tutorial hunt's start leaves
-    /// (CMD_ASSASSINATION_START), as the map opens it after that hunt.
+    /// made afresh before it starts, with the tutorial at its start.
     /// </summary>
     public sealed class NewPlayerGame : GameAtMap
     {
-        public NewPlayerGame(ETutorialStateId state) : base(FreshData(state)) { }
+        public NewPlayerGame() : base(FreshData()) { }
 
-        static int FreshData(ETutorialStateId state)
+        static int FreshData()
         {
             // What the tests before this game left in the process: the game's managers (as GameAtMap.Dispose drops them),
             // the application data, the player and the online service's user and login.
@@ -24,7 +23,7 @@ namespace Tests.Tutorial
             using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication()) Empty(store, "");
             foreach ((Type type, string field) in new[] { (typeof(DRADARIA_Player), "m_instance"), (typeof(CNGS), "mInstance"), (typeof(CNGSLoginFlow), "mInstance") })
                 type.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-            return (int)state;
+            return (int)ETutorialStateId.TSTATE_START_FIRST_MISSION;
         }
 
         static void Empty(IsolatedStorageFile store, string folder)
@@ -137,12 +136,11 @@ namespace Tests.Tutorial
     {
         // A new player, from the start: the first map starts the first mission's hunt, which the player wins; the map
         // opens the shop on its ammo tab, the only tab open: the player buys bullets, closes the shop, takes the second
-        // story mission from the blinking informant and starts its hunt at the blinking camera. Then, on a game started
-        // at the step that hunt's start leaves, the rest of the tutorial.
+        // story mission from the blinking informant and wins its hunt at the blinking camera; then the rest of the tutorial.
         [Fact]
         public void NewPlayerFromTheStartThroughTheTutorial()
         {
-            using (NewPlayerGame game = new NewPlayerGame(ETutorialStateId.TSTATE_START_FIRST_MISSION))
+            using (NewPlayerGame game = new NewPlayerGame())
             {
                 Assert.Equal((int)ETutorialStateId.TSTATE_AMMO_SHOP, NewPlayerGame.State);
                 Assert.Equal(CTutorialManager.TUTORIAL_MISSION_1_MISSION_ID, App.HuntingInfo().GetMissionId());
@@ -173,14 +171,11 @@ namespace Tests.Tutorial
                 game.Tap((Window)GameAtMap.Field(before, typeof(CDialogWindow), "m_positiveButton"));
                 Assert.True(game.RunUntil(() => NewPlayerGame.State == (int)ETutorialStateId.TSTATE_WEAPON_SHOP, 60));
                 Assert.Equal(CTutorialManager.TUTORIAL_MISSION_2, App.HuntingInfo().GetMissionId());
-            }
+                game.WinHunt();
 
-            // After the second hunt the map opens the shop on its weapons: the player buys the tutorial's weapon, goes
-            // home, puts it in the second slot, leaves home, and the map ends the tutorial and starts the after-tutorial
-            // login.
-            using (NewPlayerGame game = new NewPlayerGame(ETutorialStateId.TSTATE_WEAPON_SHOP))
-            {
-                CRegularShop shop = game.Shown<CRegularShop>(App.GameLayer());
+                // The map opens the shop on its weapons: the player buys the tutorial's weapon, goes home, puts it in the
+                // second slot, leaves home, and the map ends the tutorial and starts the after-tutorial login.
+                shop = game.Shown<CRegularShop>(App.GameLayer());
                 game.Message("IDS_TUTORIAL_BUY_NEW_WEAPON");
                 game.Buy(shop, CItem.EItemTypes.TYPE_WEAPON, CTutorialManager.TUTORIAL_WEAPON_BUY_WID);
                 Assert.Equal((int)ETutorialStateId.TSTATE_WEAPON_SHOP_RIFLE_BOUGHT, NewPlayerGame.State);
