@@ -109,15 +109,15 @@ public class CNGSTime : CNGSServerObject
 	{
 		if ( pResponseMessage != null )
 		{
-			// The state starts as connected and nothing here changes it, so the version-error
-			// branch below is never taken.
+			// The state starts as connected; the server's invalid-version error takes the
+			// version-error branch below.
 			eNetworkConnectionState state = eNetworkConnectionState.NETWORK_CONNECTION_CONNECTED;
 
 			
 			CStrWChar configError = CNGSUtil.GetMessageDataString( pResponseMessage, (CStrWChar)"errorcode" );
-			if ( configError.GetLength() > 0 )
+			if ( configError.GetLength() > 0 && GetErrorCodeInResponse( pResponseMessage ) == ErrorCodes.NETWORK_ERROR_INVALID_VERSION )
 			{    
-				//Do nothing.
+				state = eNetworkConnectionState.NETWORK_CONNECTION_ERROR_VERSION;
 			}
 			CNGSLocalUser user = CNGS.GetInstance().GetLocalUser();
 

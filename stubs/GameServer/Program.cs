@@ -1,5 +1,6 @@
 // A plain stand-in of the game's online server and of the two Xbox LIVE REST calls the game sends to the same root.
-// Started by the README's command; it listens at ServicesURL of XboxLIVESettings.xml until Enter is pressed.
+// Started by the README's command; it listens at ServicesURL of XboxLIVESettings.xml until Enter is pressed. A second
+// argument is the game version it holds (an older game is told to update).
 using System;
 using System.Linq;
 using System.Threading;
@@ -14,6 +15,7 @@ namespace GameServer
             string settings = args.Length > 0 ? args[0] : "002_ContractKillers/XboxLIVESettings.xml";
             Server server = new Server(ServicesUrl(settings));
             server.Log = Console.Out;
+            if (args.Length > 1) server.GameVersion = Version.Parse(args[1]);
             server.Start();
             Console.WriteLine("Listening at " + server.Url + "; Enter stops.");
             // With no input to read (started in the background) it runs until it is ended.

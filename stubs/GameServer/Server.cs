@@ -9,6 +9,8 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.Encodings.Web;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -36,6 +38,9 @@ namespace GameServer
         public TextWriter Log;
         // How far the server's clock (its network time) runs ahead of this machine's: a test's later day.
         public TimeSpan ClockOffset;
+        // The game version the server holds: a game older than it gets the invalid-version error (1008) on every request,
+        // as a server answers a game that must be updated. By default the game's own (DRADARIA_Player.GAME_VERSION 130).
+        public Version GameVersion = new Version(1, 3, 0);
 
         public Server(string url)
         {
@@ -86,6 +91,8 @@ namespace GameServer
                 reply = Live(path, request.Headers["Authorization"]);
             else if (path == "resources/content/get")
                 reply = Content(JsonNode.Parse(body)["payload"][0]["message"].AsObject());
+            else if (path.StartsWith("award/"))
+                reply = Award(path.Substring("award/".Length), body);
             else
                 reply = Encoding.UTF8.GetBytes(Envelope(path, JsonNode.Parse(body).AsObject()));
             if (reply == null)
@@ -106,7 +113,7 @@ namespace GameServer
                 JsonObject message = Reply(path.TrimEnd('/'), item["message"].AsObject());
                 payload.Add(new JsonObject { ["version"] = 1, ["sequenceId"] = item["sequenceId"].GetValue<long>(), ["message"] = message });
             }
-            return new JsonObject { ["payload"] = payload }.ToJsonString();
+            return new JsonObject { ["payload"] = payload }.ToJsonString(new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
         }
 
         static JsonObject Error(int code)
@@ -116,6 +123,8 @@ namespace GameServer
 
         JsonObject Reply(string path, JsonObject message)
         {
+            if (Version.TryParse((string)message["header"]?["game"]?["version"], out Version version) && version < GameVersion)
+                return Error(1008);
             User user = UserOf(message);
             switch (path)
             {
@@ -220,6 +229,17 @@ namespace GameServer
             queued["senderid"] = sender == null ? 0 : sender.Id;
             queued["senderGamertag"] = sender == null ? "" : sender.Gamertag;
             recipient.Inbox.Add(queued);
+        }
+
+        // The operator's award for a gamer (PUT award/<gamertag>, the body the award's JSON text, such as
+        // {"Award":{"CurrencyCommon":100}}): queued as a server award message (type 41) from no sender.
+        byte[] Award(string gamertag, string text)
+        {
+            User user = users.Find(u => u.Gamertag == Uri.UnescapeDataString(gamertag));
+            if (user == null)
+                return null;
+            Queue(user, null, new JsonObject { ["type"] = 41, ["recipientid"] = user.Id, ["message"] = text });
+            return Encoding.UTF8.GetBytes("{}");
         }
 
         // A saved file's bytes as they were uploaded; nothing (a failed download) for a file never uploaded.

@@ -168,6 +168,8 @@ namespace Tests.Jobs
             Guide.SimulateTrialMode = true;
             // Drop the game's managers as its own restart does, so a later game in this process starts afresh.
             if (App.Instance() != null) App.ClearGameData();
+            // A modal dialog may have stopped the game's time (App.SetTimeSpeed(0)); a new process runs it at 1.
+            App.SetTimeSpeed(1);
             // The game bound the m3g engine and Graphics3D to its device; free them for a later device (as Tests.M3G does).
             com.zenmetor.m3g.impl.engine.Engine.Destroy();
             typeof(com.zenmetor.m3g.Graphics3D).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
@@ -183,8 +185,9 @@ namespace Tests.Jobs
             }
             com.zenmetor.m3g.Appearance.ResetCache();
             // A new process starts the player, the avatars' numbering, the flag of a save sent to the server and the online
-            // service's singletons afresh.
+            // service's message poll clock and singletons afresh.
             CNGSServerRequest.ClearAllMessages();
+            typeof(CNGS).GetField("timeSinceLastMessagePoll", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0u);
             foreach (Type type in typeof(CNGS).Assembly.GetTypes())
             {
                 System.Reflection.FieldInfo instance = type.GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
