@@ -3392,7 +3392,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			return;
 		}
 		CNGSLocalUser localUser = CNGS.GetInstance().GetLocalUser();
-		if (!localUser.isAuthenticated(2))
+		if (!localUser.isAuthenticated(6))
 		{
 			App.Instance().StartLogin(App.EGServeLoginType.GServe_LoginType_AfterTutorial);
 			return;
