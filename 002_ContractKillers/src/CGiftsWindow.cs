@@ -3,7 +3,7 @@ using com.zenmetor.shared;
 //-----------------------
 public class CGiftsWindow : Window
 {
-    private enum eGameCommand : uint { CMD_USE_GIFT = 3122616409u }    // nothing else uses this id
+    private enum eGameCommand : uint { CMD_USE_GIFT = 3122616409u }    // CFriendsWindow sends the gift
     // members
     public static string GIFTS_CONFIG = "res/common/configs/gserve_gifts.xml";
     /// <summary>
