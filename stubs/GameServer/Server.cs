@@ -9,6 +9,8 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.Encodings.Web;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -106,7 +108,8 @@ namespace GameServer
                 JsonObject message = Reply(path.TrimEnd('/'), item["message"].AsObject());
                 payload.Add(new JsonObject { ["version"] = 1, ["sequenceId"] = item["sequenceId"].GetValue<long>(), ["message"] = message });
             }
-            return new JsonObject { ["payload"] = payload }.ToJsonString();
+            // Quotes in strings (a message's text is JSON itself) are escaped as \", which the game's parser reads.
+            return new JsonObject { ["payload"] = payload }.ToJsonString(new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
         }
 
         static JsonObject Error(int code)
