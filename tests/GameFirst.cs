@@ -18,6 +18,6 @@ namespace Tests
 
         // The tutorial's and the online service's games each expect no other game's online state before them; the five-day
         // bonus's game goes on with the install of the challenges' game.
-        static readonly string[] First = { "Game", "Tutorial", "Online", "Challenges", "FiveDaysBonus" };
+        static readonly string[] First = { "Game", "Tutorial", "Online", "Challenges", "FiveDaysBonus", "Social" };
     }
 }

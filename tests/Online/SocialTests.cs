@@ -1,0 +1,142 @@
+using com.zenmetor.shared;
+using Microsoft.Xna.Framework.GamerServices;
+using Tests.Jobs;
+using Xunit;
+
+namespace Tests.Online
+{
+    /// <summary>
+    /// Two gamers known to the server stand-in, each on a new install of their own: the settings' gamer (Player) and
+    /// Friend, whose game runs first (the collection's fixture). Each is the other's LIVE friend.
+    /// </summary>
+    [Collection("Social")]
+    public sealed class SocialTests
+    {
+        readonly OnlineGame game;
+
+        public SocialTests(SocialGame game) { this.game = game; }
+
+        // The Bar opens the friends window on its guild page; every tab opens, the friends page with the other gamer,
+        // whose level and contracts come from the server.
+        [Fact]
+        public void FriendsWindowFromTheBarWithItsTabs()
+        {
+            CFriendsWindow friends = OpenFromTheBar(out CTabWindow tabs);
+            Assert.Equal((int)CFriendsWindow.ETabType.TAB_TYPE_GUILD, tabs.GetCurrTab());
+            Tab(tabs, CFriendsWindow.ETabType.TAB_TYPE_NEWS_FEED);
+            Tab(tabs, CFriendsWindow.ETabType.TAB_TYPE_COOPERATION);
+            Assert.NotNull(GameAtMap.Find<CChallengesWindow>(friends, w => true));
+            Tab(tabs, CFriendsWindow.ETabType.TAB_TYPE_GIFTS);
+            Assert.NotNull(GameAtMap.Find<CGiftsWindow>(friends, w => true));
+            Tab(tabs, CFriendsWindow.ETabType.TAB_TYPE_FRIENDS);
+            CFriendWindow friend = GameAtMap.Find<CFriendWindow>(friends, w => true);
+            Assert.NotNull(friend);
+            for (int frame = 0; frame < 300 && (byte)GameAtMap.Field(friend, typeof(CFriendWindow), "m_isPopulated") == 0; frame++) game.Applet.RunOneFrame();
+            Assert.Equal(1, (byte)GameAtMap.Field(friend, typeof(CFriendWindow), "m_isPopulated"));
+            GameAtMap.BackBuffer(game.Applet, "friends-page");
+            Back(friends);
+        }
+
+        // A gift sent by one gamer from the gifts page reaches the other on their next map (the login polls the
+        // server's messages): the map gives its item (gserve_gifts.xml: a pack of pistol ammo) and says so, and the
+        // news page shows it.
+        [Fact]
+        public void GiftSentByOneGamerReachesTheOther()
+        {
+            // What a new player has of the gift's ammo, as the other gamer has too.
+            int before = DRADARIA_Player.GetInstance().GetAvailableAmmo((CAmmo)App.AmmoManager().getItemById(1));
+            string sender = CNGS.GetInstance().GetLocalUser().GetNickName().ToString(), recipient = sender == "Player" ? "Friend" : "Player";
+            CFriendsWindow friends = OpenFromTheBar(out CTabWindow tabs);
+            Tab(tabs, CFriendsWindow.ETabType.TAB_TYPE_GIFTS);
+            ChallengesTests.Tap(game.Applet, GameAtMap.Find<CImageButton>(friends, b => GameAtMap.Command(b) == 3122616409u));
+            CIncentivizedWindow choice = ChallengesTests.Shown<CIncentivizedWindow>(game.Applet, 100);
+            ChallengesTests.Tap(game.Applet, GameAtMap.Find<CCheckBox>(choice, b => true));
+            ChallengesTests.Tap(game.Applet, GameAtMap.Find<CImageButton>(choice, b => GameAtMap.Command(b) == 121813968u));
+            for (int frame = 0; frame < 300 && CNGS.GetInstance().GetLocalUser().GetMessageQueue().isBusyWriting(); frame++) game.Applet.RunOneFrame();
+            Back(friends);
+
+            game.End();
+            SocialGame.Gamertag(recipient);
+            OnlineGame.Forget();
+            game.Start(null);
+            Assert.True(game.Map != null, GameAtMap.Chain(App.GameLayer()));
+            CTextDialog said = Continue<CTextDialog>(w => w.GetType() == typeof(CTextDialog), 600);
+            Assert.NotNull(said);
+            GameAtMap.BackBuffer(game.Applet, "gift-received");
+            CAmmo ammo = (CAmmo)App.AmmoManager().getItemById(1);
+            Assert.Equal(before + ammo.getCountInPack(), DRADARIA_Player.GetInstance().GetAvailableAmmo(ammo));
+            ChallengesTests.Tap(game.Applet, (Window)GameAtMap.Field(said, typeof(CDialogWindow), "m_positiveButton"));
+            friends = OpenFromTheBar(out tabs);
+            Tab(tabs, CFriendsWindow.ETabType.TAB_TYPE_NEWS_FEED);
+            Assert.NotNull(GameAtMap.Find<CGiftRecievenewsWindow>(friends, w => true));
+            Back(friends);
+        }
+
+        CFriendsWindow OpenFromTheBar(out CTabWindow tabs)
+        {
+            Continue<Window>(w => false, 150);
+            AchievementsTests.TapIcon<CGPSBar>(game.Applet);
+            CFriendsWindow friends = ChallengesTests.Shown<CFriendsWindow>(game.Applet, 300);
+            tabs = (CTabWindow)GameAtMap.Field(friends, typeof(CFriendsWindow), "m_tab");
+            return friends;
+        }
+
+        /// <summary>
+        /// The first T that fits and has come in, within the frames; the day's new challenges, which the map shows on
+        /// an online start, are put off with their Continue button meanwhile.
+        /// </summary>
+        T Continue<T>(System.Func<T, bool> fits, int frames) where T : Window
+        {
+            T shown = null;
+            for (int frame = 0; frame < frames && shown == null; frame++)
+            {
+                game.Applet.RunOneFrame();
+                CChallengesDialog challenges = GameAtMap.Find<CChallengesDialog>(App.GameLayer(), w => !w.IsEasyRunning() && !w.IsOpeningOrClosing());
+                if (challenges != null) ChallengesTests.Tap(game.Applet, (Window)GameAtMap.Field(challenges, typeof(CDialogWindow), "m_negativeButton"));
+                shown = GameAtMap.Find<T>(App.GameLayer(), w => fits(w) && !w.IsEasyRunning());
+            }
+            return shown;
+        }
+
+        void Back(CFriendsWindow friends)
+        {
+            ChallengesTests.Tap(game.Applet, (Window)GameAtMap.Field(friends, typeof(CBaseScreen), "m_pBackButton"));
+            AchievementsTests.Settle(game.Applet);
+        }
+
+        /// <summary>A tab tapped at its caption, as ShopTests taps the shop's.</summary>
+        void Tab(CTabWindow tabs, CFriendsWindow.ETabType tab)
+        {
+            CRectangle caption = tabs.GetCaptionRectangle((int)tab);
+            GameAtMap.TapAt(game.Applet, tabs.LocalToGlobalX(caption.m_x + caption.m_dx / 2), tabs.LocalToGlobalY(caption.m_y + caption.m_dy / 2));
+            for (int frame = 0; frame < 30; frame++) game.Applet.RunOneFrame();
+            Assert.Equal((int)tab, tabs.GetCurrTab());
+            GameAtMap.BackBuffer(game.Applet, "friends-" + tab);
+        }
+    }
+
+    public sealed class SocialGame : OnlineGame, System.IDisposable
+    {
+        public SocialGame()
+        {
+            End();
+            Gamertag("Friend");
+            Forget();
+            Start(null);
+            Assert.True(Map != null, "the city map never came to the front: " + GameAtMap.Chain(App.GameLayer()));
+        }
+
+        /// <summary>Another gamer signs in to the phone's LIVE account.</summary>
+        public static void Gamertag(string gamertag) => typeof(Gamer).GetProperty("Gamertag").SetValue(Gamer.SignedInGamers[0], gamertag);
+
+        // The settings' gamer again, for the games after this collection.
+        public new void Dispose()
+        {
+            Gamertag("Player");
+            base.Dispose();
+        }
+    }
+
+    [CollectionDefinition("Social")]
+    public sealed class SocialCollection : ICollectionFixture<SocialGame> { }
+}
