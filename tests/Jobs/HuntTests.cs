@@ -22,21 +22,7 @@ namespace Tests.Jobs
             DRADARIA_Player player = DRADARIA_Player.GetInstance();
             int money = player.GetMoney(), xp = player.GetXp(), headshots = player.GetGameStats().GetHeadshotsNumber();
 
-            // The scope button, then the fire button: the aim rests on the boss's head.
-            GamePlayHUD hud = (GamePlayHUD)GameAtMap.Field(hunt, typeof(CSwerveGame), "m_gp_hud");
-            TapCentre((Collision)GameAtMap.Field(hud, typeof(GamePlayHUD), "scopeButtonCol"));
-            Assert.True(game.RunUntil(() => hud.isScopeMode() && !hud.isAnimatingModel(), 300), "the scope never came up");
-            game.BackBuffer("hunt-scope");
-            TapCentre((Collision)GameAtMap.Field(hud, typeof(GamePlayHUD), "fireButtonCol"));
-
-            // The boss's death, then the result (a level-up window, if any, comes first and is answered with OK).
-            CBountyResultScreen result = null;
-            Assert.True(game.RunUntil(() =>
-            {
-                PXNA.CLevelUpWindow levelUp = GameAtMap.Find<PXNA.CLevelUpWindow>(App.GameLayer(), w => !w.IsOpeningOrClosing() && !w.IsEasyRunning());
-                if (levelUp != null) game.Tap(GameAtMap.Find<StretchImageButton>(levelUp, b => GameAtMap.Command(b) == (uint)Widget_command.CMD_CLOSE_ACK_DIALOG));
-                return (result = GameAtMap.Find<CBountyResultScreen>(App.GameLayer(), w => !w.IsEasyRunning())) != null;
-            }, 900), "no result screen: " + GameAtMap.Chain(App.GameLayer()));
+            CBountyResultScreen result = HeadShot(hunt);
             Assert.Equal(headshots + 1, player.GetGameStats().GetHeadshotsNumber());
             Assert.True(App.HuntingInfo().IsPlayerWin());
             game.RunUntil(() => false, 60);
@@ -111,6 +97,12 @@ namespace Tests.Jobs
                 if (items.ElementAt(i) is CGPSHaunt h)
                     for (int c = 0; c < h.GetCameraCount(); c++)
                         if (h.GetCameras().ElementAt(c).HasHuntingItem()) camera = h.GetCameras().ElementAt(c);
+            return StartHunt(map, camera);
+        }
+
+        /// <summary>From the map: the camera, OK in the before-hunt dialog, the hunt's load, a tap, the hunt with its HUD ready.</summary>
+        internal CSwerveGame StartHunt(DRADARIA_GPSMap map, CGPSHauntCamera camera)
+        {
             TapItem(map, camera);
             CBeforeHuntDialog dialog = null;
             Assert.True(game.RunUntil(() => (dialog = GameAtMap.Find<CBeforeHuntDialog>(App.GameLayer(), d => !d.IsOpeningOrClosing() && !d.IsEasyRunning())) != null, 300), GameAtMap.Chain(App.GameLayer()));
@@ -129,7 +121,29 @@ namespace Tests.Jobs
             return hunt;
         }
 
-        private void TapItem(DRADARIA_GPSMap map, CGPSItem item)
+        /// <summary>
+        /// The scope button, then the fire button: the aim rests on the boss's head. Then the boss's death and the result
+        /// (a level-up window, if any, comes first and is answered with OK).
+        /// </summary>
+        internal CBountyResultScreen HeadShot(CSwerveGame hunt)
+        {
+            GamePlayHUD hud = (GamePlayHUD)GameAtMap.Field(hunt, typeof(CSwerveGame), "m_gp_hud");
+            TapCentre((Collision)GameAtMap.Field(hud, typeof(GamePlayHUD), "scopeButtonCol"));
+            Assert.True(game.RunUntil(() => hud.isScopeMode() && !hud.isAnimatingModel(), 300), "the scope never came up");
+            game.BackBuffer("hunt-scope");
+            TapCentre((Collision)GameAtMap.Field(hud, typeof(GamePlayHUD), "fireButtonCol"));
+
+            CBountyResultScreen result = null;
+            Assert.True(game.RunUntil(() =>
+            {
+                PXNA.CLevelUpWindow levelUp = GameAtMap.Find<PXNA.CLevelUpWindow>(App.GameLayer(), w => !w.IsOpeningOrClosing() && !w.IsEasyRunning());
+                if (levelUp != null) game.Tap(GameAtMap.Find<StretchImageButton>(levelUp, b => GameAtMap.Command(b) == (uint)Widget_command.CMD_CLOSE_ACK_DIALOG));
+                return (result = GameAtMap.Find<CBountyResultScreen>(App.GameLayer(), w => !w.IsEasyRunning())) != null;
+            }, 900), "no result screen: " + GameAtMap.Chain(App.GameLayer()));
+            return result;
+        }
+
+        internal void TapItem(DRADARIA_GPSMap map, CGPSItem item)
         {
             Assert.NotNull(item);
             game.TapAt(map.LocalToGlobalX(map.GetX() + item.GetX() + item.GetWidth() / 2), map.LocalToGlobalY(map.GetY() + item.GetY() + item.GetHeight() / 2));
@@ -139,14 +153,14 @@ namespace Tests.Jobs
         private void TapCentre(Collision button) => game.TapAt(button.GetCenterX(), button.GetCenterY());
 
         /// <summary>The HUD's pause button.</summary>
-        private void Pause()
+        internal void Pause()
         {
             game.Tap(GameAtMap.Find<CDH_GameSofkeyWidget>(App.GameLayer(), w => true));
             Assert.True(game.RunUntil(() => GameAtMap.Find<CSettingsWindow>(App.GameLayer(), w => !w.IsEasyRunning()) != null, 300), GameAtMap.Chain(App.GameLayer()));
         }
 
         /// <summary>A button of the pause menu, by its command, once it has come in.</summary>
-        private void Press(uint command)
+        internal void Press(uint command)
         {
             CImageButton button = null;
             Assert.True(game.RunUntil(() => (button = GameAtMap.Find<CImageButton>(App.GameLayer(), b => GameAtMap.Command(b) == command && !b.IsEasyRunning())) != null, 300), "no button " + command);
@@ -155,7 +169,7 @@ namespace Tests.Jobs
         }
 
         /// <summary>The confirmation dialog's OK or CANCEL.</summary>
-        private void Answer(bool ok)
+        internal void Answer(bool ok)
         {
             CDialogWindow dialog = null;
             Assert.True(game.RunUntil(() => (dialog = GameAtMap.Find<CTextDialog>(App.GameLayer(), d => !d.IsOpeningOrClosing() && !d.IsEasyRunning())) != null, 300), GameAtMap.Chain(App.GameLayer()));
