@@ -378,6 +378,10 @@ public class CNotificationHandler
         if (success)
         {
             App.SaveManager().SetData(pData, size);
+            // The server's save is written past the login's pauses: the restart that follows reads the saves afresh.
+            CNGSLoginFlow.GetInstance().Reset();
+            App.Instance().m_disableSave = 0;
+            App.SaveManager().PauseByGServe(false);
             App.SaveManager().SaveAll(true);
             CGameApp.syncServerFlag = false;
             App.Instance().m_pPlayerProgress.setContentFileConflictStatus(ContentManagerConflict.CMC_NO_CONFLICT);

@@ -12,7 +12,7 @@ namespace Tests.Online
 
         // The same gamer on a new install plays offline first; the online start that follows finds the server's save
         // and the offline one differ, and the game asks which to keep: the local answer keeps the offline progress,
-        // the server answer fetches the server's save.
+        // the server answer fetches the server's save and the game restarts on it.
         [Fact]
         public void SaveConflictAnsweredEachWay()
         {
@@ -22,12 +22,15 @@ namespace Tests.Online
             Assert.NotEqual(serverXp, localXp);
             StartOnlineAnswering(CDialogWindow.EDialogButton.BUTTON_OK, useLocal: true);
             Assert.Equal(localXp, DRADARIA_Player.GetInstance().GetXp());
+            // As the game saves when it leaves.
+            App.SaveManager().SaveAll();
 
+            // The local answer kept the local save, which went to the server: the server answer on the next new install
+            // brings it back.
             Assert.Equal(50, PlayOfflineOnANewInstall(50));
             StartOnlineAnswering(CDialogWindow.EDialogButton.BUTTON_OK, useLocal: false);
-            // The server's save is asked for (CNGSContentManager) and handled when it comes.
-            for (int frame = 0; frame < 1000 && CGameApp.syncServerFlag; frame++) game.Applet.RunOneFrame();
-            Assert.False(CGameApp.syncServerFlag);
+            Assert.Equal(localXp, DRADARIA_Player.GetInstance().GetXp());
+            GameAtMap.BackBuffer(game.Applet, "server-save-map");
         }
 
         /// <summary>With the server out of reach, a new install's start offers to play offline; the player does, earns xp
@@ -49,14 +52,18 @@ namespace Tests.Online
 
         void StartOnlineAnswering(CDialogWindow.EDialogButton confirm, bool useLocal)
         {
-            bool asked = false;
+            bool asked = false, slid = false;
             game.Start(layer =>
             {
                 CSaveConflictWindow conflict = GameAtMap.Find<CSaveConflictWindow>(layer, w => true);
                 asked |= conflict != null;
-                if (conflict != null)
-                    game.TapWhenIn(GameAtMap.Find<StretchImageButton>(conflict, b => GameAtMap.Command(b) == (useLocal ? 2071676913u : 3058662389u)));
-                else
+                slid |= conflict != null && conflict.IsEasyRunning();
+                // Once the window has slid in, a tap near the button's left end: the captions (string ids) are wider than
+                // their columns, so the server button lies over the right part of the local one.
+                StretchImageButton button = conflict == null ? null : GameAtMap.Find<StretchImageButton>(conflict, b => GameAtMap.Command(b) == (useLocal ? 2071676913u : 3058662389u));
+                if (conflict != null && slid && !conflict.IsEasyRunning())
+                    GameAtMap.TapAt(game.Applet, button.LocalToGlobalX(button.Height() / 2), button.LocalToGlobalY(button.Height() / 2));
+                else if (conflict == null)
                     game.TapWhenIn(GameAtMap.Find<DRADARIA_MenuButton>(layer, b => b.GetButtonType() == (int)confirm && GameAtMap.Find<CSaveConflictWindow>(layer, w => true) == null));
             });
             Assert.True(asked, "no save conflict");
