@@ -113,6 +113,7 @@ namespace GameServer
                 JsonObject message = Reply(path.TrimEnd('/'), item["message"].AsObject());
                 payload.Add(new JsonObject { ["version"] = 1, ["sequenceId"] = item["sequenceId"].GetValue<long>(), ["message"] = message });
             }
+            // Quotes in strings (a message's text is JSON itself) are escaped as \", which the game's parser reads.
             return new JsonObject { ["payload"] = payload }.ToJsonString(new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
         }
 
