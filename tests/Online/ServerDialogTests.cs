@@ -57,9 +57,9 @@ namespace Tests.Online
         // The server's operator queues an award for the gamer (the stand-in's award route); the game's next message poll
         // (made the next frame's, through the game's own poll period) brings it: the award notifier comes up and its OK
         // lets the game's time run again, and the award waits in the news with its money, where the news feed's award
-        // dialog (CNewsFeedWindow.ReceiveAward, CServerGiftDialog) gives it.
+        // dialog (CNewsFeedWindow.ReceiveAward, CServerGiftDialog), on the Bar's friends window, gives it.
         [Fact]
-        public void AServerAwardShowsTheNotifierAndReachesTheNews()
+        public void AServerAwardShowsTheNotifierAndIsGivenFromTheNews()
         {
             using (HttpClient client = new HttpClient())
                 Assert.True(client.Send(new HttpRequestMessage(HttpMethod.Put, game.Server.Url + "award/Player") { Content = new StringContent("{\"Award\":{\"CurrencyCommon\":100}}") }).IsSuccessStatusCode);
@@ -81,6 +81,13 @@ namespace Tests.Online
             CVector<SMessage> news = new CVector<SMessage>();
             Assert.Equal(1, App.NewsFeedManager().GetNewsByType(ENewsType.MESSAGE_TYPE_SERVER_AWARD_RECEIVED, ref news));
             Assert.Equal(100, ((SServerAwardMessage)news[0]).money);
+
+            // The Bar's friends window opens on its news page, whose award dialog gives the award.
+            int money = DRADARIA_Player.GetInstance().GetMoney();
+            for (int f = 0; f < 150; f++) game.Applet.RunOneFrame();
+            AchievementsTests.TapIcon<CGPSBar>(game.Applet);
+            Tap((Window)GameAtMap.Field(Shown<CDialogWindow>(d => d.GetType().Name == "CServerGiftDialog", 300), typeof(CDialogWindow), "m_positiveButton"));
+            Assert.Equal(money + 100, DRADARIA_Player.GetInstance().GetMoney());
         }
 
         static string TitleOf(CDialogWindow d) => (string)((TextWindow)GameAtMap.Field(d, typeof(CDialogWindow), "m_titleTextWindow")).Text();
