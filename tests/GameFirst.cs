@@ -16,8 +16,7 @@ namespace Tests
         public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections) =>
             collections.OrderBy(c => System.Array.IndexOf(First, c.DisplayName) is int i && i >= 0 ? i : First.Length).ThenBy(c => c.DisplayName);
 
-        // The tutorial's and the online service's games each expect no other game's online state before them; the five-day
-        // bonus's game goes on with the install of the challenges' game.
+        // The tutorial's and the online service's games each expect no other game's online state before them.
         static readonly string[] First = { "Game", "Tutorial", "Online", "Challenges", "FiveDaysBonus" };
     }
 }

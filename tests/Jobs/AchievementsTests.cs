@@ -74,9 +74,10 @@ namespace Tests.Jobs
                 quiet = AtMap() ? quiet + 1 : 0;
                 if (quiet > 0 || ++wait < 15) continue;
                 wait = 0;
-                // The back key, as WindowApp sends it when CApplet saw Back (the map's item intro answers it with the shop).
+                // The back key, as WindowApp sends it when CApplet saw Back (the map's item intro answers it with the shop); not
+                // to a window closed but not yet removed, which passes it on to the map, and the map's back quits the game.
                 Window top = App.GameLayer().FrontChild();
-                if (top != null && !top.IsEasyRunning() && !HoldsMap(top)) WindowApp.HandleCommand(0x97204784);
+                if (top != null && !top.IsEasyRunning() && !top.IsClosed() && !HoldsMap(top)) WindowApp.HandleCommand(0x97204784);
             }
             Assert.True(quiet >= 90, "the map never came to rest: " + GameAtMap.Chain(App.GameLayer()));
         }

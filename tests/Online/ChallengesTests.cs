@@ -6,8 +6,8 @@ using Xunit;
 namespace Tests.Online
 {
     /// <summary>
-    /// Each test has a game of its own, started online (its collection's fixture) on the application data the games
-    /// before it left: the "Game" collection's offline game, which has shown no challenges.
+    /// Each test has a game of its own, started online on a new install (its collection's fixture): a fresh server stand-in
+    /// knows no user of an install that an earlier game left.
     /// </summary>
     [Collection("Challenges")]
     public sealed class ChallengesTests
@@ -51,7 +51,7 @@ namespace Tests.Online
                 applet.RunOneFrame();
                 shown = GameAtMap.Find<T>(App.GameLayer(), w => w.IsEasyExist() && !w.IsEasyRunning() && !w.IsOpeningOrClosing());
                 Window front = App.GameLayer().FrontChild();
-                if (shown == null && frame % 15 == 14 && front != null && !(front is T) && !front.IsEasyRunning() && GameAtMap.Find<DRADARIA_GPSMap>(front, m => true) == null && !(front is DRADARIA_GPSMap))
+                if (shown == null && frame % 15 == 14 && front != null && !(front is T) && !front.IsEasyRunning() && !front.IsClosed() && GameAtMap.Find<DRADARIA_GPSMap>(front, m => true) == null && !(front is DRADARIA_GPSMap))
                     WindowApp.HandleCommand(0x97204784);
             }
             Assert.True(shown != null, typeof(T).Name + ": " + GameAtMap.Chain(App.GameLayer()));
@@ -70,12 +70,12 @@ namespace Tests.Online
     {
         readonly OnlineGame game;
 
-        public FiveDaysBonusTests(LaterOnlineGame game) { this.game = game; }
+        public FiveDaysBonusTests(OnlineGame game) { this.game = game; }
 
         // The player's first day gives no bonus. The phone leaves the game in the background and comes back a day
         // later by the server's clock: the online service resyncs its network time, and the map gives the first day's
         // cash of five_days_bonus.xml in the five-day bonus dialog.
-        [Fact(Skip = "fails on main after the merges: no bonus dialog on the later day (issue #19 stays open)")]
+        [Fact]
         public void FiveDayBonusOnALaterDay()
         {
             AchievementsTests.Settle(game.Applet);
@@ -114,12 +114,6 @@ namespace Tests.Online
     [CollectionDefinition("Challenges")]
     public sealed class ChallengesCollection : ICollectionFixture<OnlineGame> { }
 
-    /// <summary>The install that the challenges' game left, whose new challenges have been shown.</summary>
-    public sealed class LaterOnlineGame : OnlineGame
-    {
-        public LaterOnlineGame() : base(false) { }
-    }
-
     [CollectionDefinition("FiveDaysBonus")]
-    public sealed class FiveDaysBonusCollection : ICollectionFixture<LaterOnlineGame> { }
+    public sealed class FiveDaysBonusCollection : ICollectionFixture<OnlineGame> { }
 }
