@@ -78,8 +78,8 @@ public class CGuildInviteNewsWindow : Window
     {
         switch (e.m_cmd)
         {
-            // Ignore, accept and dismiss all run the same code. Each sends the same reply type,
-            // 1007, and logs the same analytics call.
+            // Ignore, accept and dismiss all run the same code. Accept replies 1006 (accepted),
+            // the others 1007 (declined); each logs the same analytics call.
             case CMD_INVITE_TO_GUILD_IGNORE:
             case CMD_INVITE_TO_GUILD_ACCEPT:
             case CMD_INVITE_TO_GUILD_DISMISS:
@@ -95,7 +95,7 @@ public class CGuildInviteNewsWindow : Window
                         {
                             CObjectMapString message_data = new CObjectMapString(new CStrWChar("gid"));
                             // The reply lifetime is 604800 seconds, which is 7 days.
-                            user.SendMessage(message_data, GUILD_INVITE_REPLY_LIFETIME, SERVER_MSG_GUILD_INVITE_ACCEPT, false, null);
+                            user.SendMessage(message_data, GUILD_INVITE_REPLY_LIFETIME, e.m_cmd == CMD_INVITE_TO_GUILD_ACCEPT ? SERVER_MSG_GUILD_INVITE_ACCEPT : SERVER_MSG_GUILD_INVITE_DECLINE, false, null);
                             CNGS.GetInstance().GetLocalUser().getNotificationHandler().RemoveGameSpecificMessage(m_gserv_message_id);
 
                             // send analytics
@@ -117,7 +117,8 @@ public class CGuildInviteNewsWindow : Window
     private const uint CMD_INVITE_TO_GUILD_IGNORE = 224468940;
     private const uint CMD_INVITE_TO_GUILD_DISMISS = 2535475076;
     private const uint GUILD_INVITE_REPLY_LIFETIME = 604800;
-    private const long SERVER_MSG_GUILD_INVITE_ACCEPT = 1007;
+    private const long SERVER_MSG_GUILD_INVITE_ACCEPT = 1006;
+    private const long SERVER_MSG_GUILD_INVITE_DECLINE = 1007;
 
     private int m_senderId;
     private CNGSRemoteUser m_pSender = null;
