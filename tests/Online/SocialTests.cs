@@ -37,29 +37,23 @@ namespace Tests.Online
             Back(friends);
         }
 
-        // A gift sent by one gamer from the gifts page reaches the other on their next map (the login polls the
-        // server's messages): the map gives its item (gserve_gifts.xml: a pack of pistol ammo) and says so, and the
-        // news page shows it.
+        // One gamer asks the other into the guild (the guild page's RECRUIT) and sends a gift from the gifts page; both
+        // reach the other gamer on their next map (the login polls the server's messages): the map gives the gift's item
+        // (gserve_gifts.xml: a pack of pistol ammo) and says so, the news page shows the gift and the invitation, whose
+        // Accept reaches the first gamer's news as accepted.
         [Fact]
-        public void GiftSentByOneGamerReachesTheOther()
+        public void GiftAndGuildInvitationReachTheOtherGamer()
         {
             // What a new player has of the gift's ammo, as the other gamer has too.
             int before = DRADARIA_Player.GetInstance().GetAvailableAmmo((CAmmo)App.AmmoManager().getItemById(1));
             string sender = CNGS.GetInstance().GetLocalUser().GetNickName().ToString(), recipient = sender == "Player" ? "Friend" : "Player";
             CFriendsWindow friends = OpenFromTheBar(out CTabWindow tabs);
+            SendToTheFriend(GameAtMap.Find<StretchImageButton>(friends, b => GameAtMap.Command(b) == 469827594u));
             Tab(tabs, CFriendsWindow.ETabType.TAB_TYPE_GIFTS);
-            ChallengesTests.Tap(game.Applet, GameAtMap.Find<CImageButton>(friends, b => GameAtMap.Command(b) == 3122616409u));
-            CIncentivizedWindow choice = ChallengesTests.Shown<CIncentivizedWindow>(game.Applet, 100);
-            ChallengesTests.Tap(game.Applet, GameAtMap.Find<CCheckBox>(choice, b => true));
-            ChallengesTests.Tap(game.Applet, GameAtMap.Find<CImageButton>(choice, b => GameAtMap.Command(b) == 121813968u));
-            for (int frame = 0; frame < 300 && CNGS.GetInstance().GetLocalUser().GetMessageQueue().isBusyWriting(); frame++) game.Applet.RunOneFrame();
+            SendToTheFriend(GameAtMap.Find<CImageButton>(friends, b => GameAtMap.Command(b) == 3122616409u));
             Back(friends);
 
-            game.End();
-            SocialGame.Gamertag(recipient);
-            OnlineGame.Forget();
-            game.Start(null);
-            Assert.True(game.Map != null, GameAtMap.Chain(App.GameLayer()));
+            Restart(recipient);
             CTextDialog said = Continue<CTextDialog>(w => w.GetType() == typeof(CTextDialog), 600);
             Assert.NotNull(said);
             GameAtMap.BackBuffer(game.Applet, "gift-received");
@@ -69,7 +63,41 @@ namespace Tests.Online
             friends = OpenFromTheBar(out tabs);
             Tab(tabs, CFriendsWindow.ETabType.TAB_TYPE_NEWS_FEED);
             Assert.NotNull(GameAtMap.Find<CGiftRecievenewsWindow>(friends, w => true));
+            CGuildInviteNewsWindow invitation = GameAtMap.Find<CGuildInviteNewsWindow>(friends, w => true);
+            ChallengesTests.Tap(game.Applet, GameAtMap.Find<StretchImageButton>(invitation, b => GameAtMap.Command(b) == 2100762434u));
+            Sent();
             Back(friends);
+
+            Restart(sender);
+            Continue<Window>(w => false, 150);
+            Assert.Equal(1, App.NewsFeedManager().GetNewsCount(ENewsType.MESSAGE_TYPE_GUILD_INVITE_ACCEPTED));
+        }
+
+        /// <summary>The button asks which friends to send to; the one friend is chosen and it is sent.</summary>
+        void SendToTheFriend(Window button)
+        {
+            ChallengesTests.Tap(game.Applet, button);
+            CIncentivizedWindow choice = ChallengesTests.Shown<CIncentivizedWindow>(game.Applet, 100);
+            ChallengesTests.Tap(game.Applet, GameAtMap.Find<CCheckBox>(choice, b => true));
+            // Tapped at its left edge: Ignore's button, as wide as its placeholder caption, lies over Accept's right part.
+            CImageButton accept = GameAtMap.Find<CImageButton>(choice, b => GameAtMap.Command(b) == 121813968u);
+            GameAtMap.TapAt(game.Applet, accept.LocalToGlobalX(4), accept.LocalToGlobalY(accept.Height() / 2));
+            Sent();
+        }
+
+        void Sent()
+        {
+            for (int frame = 0; frame < 300 && CNGS.GetInstance().GetLocalUser().GetMessageQueue().isBusyWriting(); frame++) game.Applet.RunOneFrame();
+        }
+
+        /// <summary>The gamer's game on a new install of their own, to the map.</summary>
+        void Restart(string gamertag)
+        {
+            game.End();
+            SocialGame.Gamertag(gamertag);
+            OnlineGame.Forget();
+            game.Start(null);
+            Assert.True(game.Map != null, GameAtMap.Chain(App.GameLayer()));
         }
 
         CFriendsWindow OpenFromTheBar(out CTabWindow tabs)
@@ -115,6 +143,7 @@ namespace Tests.Online
         }
     }
 
+    /// <summary>Friend's game, after the settings' gamer has played once: both are known to the server.</summary>
     public sealed class SocialGame : OnlineGame, System.IDisposable
     {
         public SocialGame()
