@@ -21,13 +21,11 @@ namespace Tests.Online
         // Whether the game offered to play offline on its way to the map.
         public bool OfferedOffline;
 
-        public OnlineGame() : this(true) { }
-
-        /// <summary>Starts a new install (fresh), or the install that the game before it left.</summary>
-        protected OnlineGame(bool fresh)
+        /// <summary>Starts a new install.</summary>
+        public OnlineGame()
         {
             Environment.CurrentDirectory = AppContext.BaseDirectory;
-            if (fresh) Forget();
+            Forget();
             Server = new GameServer.Server(GameServer.Program.ServicesUrl("XboxLIVESettings.xml"));
             Server.Start();
             Start(null);
