@@ -76,7 +76,7 @@ namespace Tests.Jobs
                 wait = 0;
                 // The back key, as WindowApp sends it when CApplet saw Back (the map's item intro answers it with the shop).
                 Window top = App.GameLayer().FrontChild();
-                if (top != null && !top.IsEasyRunning() && !HoldsMap(top)) WindowApp.HandleCommand(0x97204784);
+                if (top != null && !top.IsEasyRunning() && !top.IsOpeningOrClosing() && !HoldsMap(top)) WindowApp.HandleCommand(0x97204784);
             }
             Assert.True(quiet >= 90, "the map never came to rest: " + GameAtMap.Chain(App.GameLayer()));
         }

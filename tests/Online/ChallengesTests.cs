@@ -51,7 +51,7 @@ namespace Tests.Online
                 applet.RunOneFrame();
                 shown = GameAtMap.Find<T>(App.GameLayer(), w => w.IsEasyExist() && !w.IsEasyRunning() && !w.IsOpeningOrClosing());
                 Window front = App.GameLayer().FrontChild();
-                if (shown == null && frame % 15 == 14 && front != null && !(front is T) && !front.IsEasyRunning() && GameAtMap.Find<DRADARIA_GPSMap>(front, m => true) == null && !(front is DRADARIA_GPSMap))
+                if (shown == null && frame % 15 == 14 && front != null && !(front is T) && !front.IsEasyRunning() && !front.IsOpeningOrClosing() && GameAtMap.Find<DRADARIA_GPSMap>(front, m => true) == null && !(front is DRADARIA_GPSMap))
                     WindowApp.HandleCommand(0x97204784);
             }
             Assert.True(shown != null, typeof(T).Name + ": " + GameAtMap.Chain(App.GameLayer()));
