@@ -182,8 +182,8 @@ namespace Tests.Jobs
                 states.GetType().GetMethod("SetCount").Invoke(states, new object[] { 0 });
             }
             com.zenmetor.m3g.Appearance.ResetCache();
-            // A new process starts the player, the avatars' numbering, the flag of a save sent to the server and the online
-            // service's singletons afresh.
+            // A new process starts the player, the message poll's timer, the avatars' numbering, the flag of a save sent to the
+            // server and the online service's singletons afresh.
             CNGSServerRequest.ClearAllMessages();
             foreach (Type type in typeof(CNGS).Assembly.GetTypes())
             {
@@ -191,6 +191,7 @@ namespace Tests.Jobs
                 if (instance != null && !type.ContainsGenericParameters) instance.SetValue(null, null);
             }
             typeof(DRADARIA_Player).GetField("m_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            typeof(CNGS).GetField("timeSinceLastMessagePoll", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0u);
             CGameApp.syncServerFlag = false;
             typeof(DorreVan.CAvatarContent).GetField("gUID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
         }
