@@ -9,5 +9,5 @@ public static class CEventIDHash
     public const uint EVENT_ON_SEND_TARGETTING = 1853706757u;       // GlobalEventIds.EventId_GServeFacebookPostMessageTargetted
     public const uint EVENT_ON_SEND_REVENGE = 1853706758u;          // GlobalEventIds.EventId_GServeFacebookPostMessageAvenged
     public const uint EVENT_CLOSE_RESULT_MISSION_SCREEN = 3708819864u;
-    public const uint EVENT_EXIT_TO_BEFORE_HUNT_SCREEN = 1644467025u;
+    public const uint EVENT_EXIT_TO_BEFORE_HUNT_SCREEN = 555763780u;     // GlobalEventIds.EventId_WidgetBack: CSwerveGame tunnels it once a targetting or revenge result is sent
 }
