@@ -138,7 +138,7 @@ namespace Tests.Jobs
         }
 
         /// <summary>The head shot, the result's OK, and the shop that the rebuilt map may open, closed.</summary>
-        private void Win(CSwerveGame hunt)
+        internal void Win(CSwerveGame hunt)
         {
             CBountyResultScreen result = hunts.HeadShot(hunt);
             Assert.True(App.HuntingInfo().IsPlayerWin());
@@ -155,7 +155,7 @@ namespace Tests.Jobs
         }
 
         /// <summary>The positive button of the dialog in front of the map, once it has come in.</summary>
-        private void Ok()
+        internal void Ok()
         {
             CDialogWindow dialog = null;
             Assert.True(game.RunUntil(() => (dialog = GameAtMap.Find<CDialogWindow>(App.GameLayer(), d => !d.IsOpeningOrClosing() && !d.IsEasyRunning())) != null, 300), GameAtMap.Chain(App.GameLayer()));
@@ -168,7 +168,7 @@ namespace Tests.Jobs
             Assert.True(game.RunUntil(() => GameAtMap.Field(GameAtMap.TopMap(), typeof(DRADARIA_GPSMap), "m_scrollState").ToString() == "SCROLL_NONE", 300));
         }
 
-        private static T Item<T>() where T : CGPSItem
+        internal static T Item<T>() where T : CGPSItem
         {
             CVector<CGPSItem> items = (CVector<CGPSItem>)GameAtMap.Field(GameAtMap.TopMap(), typeof(DRADARIA_GPSMap), "m_items");
             for (int i = 0; i < items.Size(); i++)
@@ -177,6 +177,6 @@ namespace Tests.Jobs
         }
 
         /// <summary>The map's one camera.</summary>
-        private static CGPSHauntCamera Camera() => Item<CGPSHaunt>().GetCameras().ElementAt(0);
+        internal static CGPSHauntCamera Camera() => Item<CGPSHaunt>().GetCameras().ElementAt(0);
     }
 }

@@ -19,6 +19,9 @@ namespace Tests.Jobs
 
         public GameAtMap() : this((int)ETutorialStateId.TSTATE_FINISHED) { }
 
+        /// <summary>The helpers over a game already started (an online one).</summary>
+        internal GameAtMap(PXNA.CGameApplet applet) { Applet = applet; }
+
         /// <summary>The game with the player's tutorial set to a state once the game data is loaded. The map of a player
         /// still in the tutorial opens the step's windows over itself: the start then ends once the map is there.</summary>
         protected GameAtMap(int tutorialState)

@@ -107,6 +107,12 @@ namespace Tests.Jobs
             CBeforeHuntDialog dialog = null;
             Assert.True(game.RunUntil(() => (dialog = GameAtMap.Find<CBeforeHuntDialog>(App.GameLayer(), d => !d.IsOpeningOrClosing() && !d.IsEasyRunning())) != null, 300), GameAtMap.Chain(App.GameLayer()));
             game.BackBuffer("hunt-before");
+            return LoadHunt(dialog);
+        }
+
+        /// <summary>OK in the dialog before the hunt, the hunt's load, a tap, the hunt with its HUD ready.</summary>
+        internal CSwerveGame LoadHunt(CDialogWindow dialog)
+        {
             game.Tap((Window)GameAtMap.Field(dialog, typeof(CDialogWindow), "m_positiveButton"));
 
             CLoadingScreen loading = null;

@@ -77,7 +77,13 @@ namespace Tests.Online
         void SendToTheFriend(Window button)
         {
             ChallengesTests.Tap(game.Applet, button);
-            CIncentivizedWindow choice = ChallengesTests.Shown<CIncentivizedWindow>(game.Applet, 100);
+            ChooseTheFriend(100);
+        }
+
+        /// <summary>The friend chosen in the friend picker, when it has come in within the frames, and accepted.</summary>
+        internal void ChooseTheFriend(int frames)
+        {
+            CIncentivizedWindow choice = ChallengesTests.Shown<CIncentivizedWindow>(game.Applet, frames);
             ChallengesTests.Tap(game.Applet, GameAtMap.Find<CCheckBox>(choice, b => true));
             // Tapped at its left edge: Ignore's button, as wide as its placeholder caption, lies over Accept's right part.
             CImageButton accept = GameAtMap.Find<CImageButton>(choice, b => GameAtMap.Command(b) == 121813968u);
@@ -91,7 +97,7 @@ namespace Tests.Online
         }
 
         /// <summary>The gamer's game on a new install of their own, to the map.</summary>
-        void Restart(string gamertag)
+        internal void Restart(string gamertag)
         {
             game.End();
             SocialGame.Gamertag(gamertag);
@@ -100,7 +106,7 @@ namespace Tests.Online
             Assert.True(game.Map != null, GameAtMap.Chain(App.GameLayer()));
         }
 
-        CFriendsWindow OpenFromTheBar(out CTabWindow tabs)
+        internal CFriendsWindow OpenFromTheBar(out CTabWindow tabs)
         {
             Continue<Window>(w => false, 150);
             AchievementsTests.TapIcon<CGPSBar>(game.Applet);
@@ -113,7 +119,7 @@ namespace Tests.Online
         /// The first T that fits and has come in, within the frames; the day's new challenges, which the map shows on
         /// an online start, are put off with their Continue button meanwhile.
         /// </summary>
-        T Continue<T>(System.Func<T, bool> fits, int frames) where T : Window
+        internal T Continue<T>(System.Func<T, bool> fits, int frames) where T : Window
         {
             T shown = null;
             for (int frame = 0; frame < frames && shown == null; frame++)
