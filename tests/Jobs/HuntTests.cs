@@ -144,6 +144,9 @@ namespace Tests.Jobs
             {
                 PXNA.CLevelUpWindow levelUp = GameAtMap.Find<PXNA.CLevelUpWindow>(App.GameLayer(), w => !w.IsOpeningOrClosing() && !w.IsEasyRunning());
                 if (levelUp != null) game.Tap(GameAtMap.Find<StretchImageButton>(levelUp, b => GameAtMap.Command(b) == (uint)Widget_command.CMD_CLOSE_ACK_DIALOG));
+                // Online, a day's challenge completed in the hunt says so first (a CTextDialog), answered with OK.
+                CTextDialog said = GameAtMap.Find<CTextDialog>(App.GameLayer(), w => w.GetType() == typeof(CTextDialog) && !w.IsOpeningOrClosing() && !w.IsEasyRunning());
+                if (said != null) game.Tap((Window)GameAtMap.Field(said, typeof(CDialogWindow), "m_positiveButton"));
                 return (result = GameAtMap.Find<CBountyResultScreen>(App.GameLayer(), w => !w.IsEasyRunning())) != null;
             }, 900), "no result screen: " + GameAtMap.Chain(App.GameLayer()));
             return result;
