@@ -107,6 +107,12 @@ namespace Tests.Jobs
             CBeforeHuntDialog dialog = null;
             Assert.True(game.RunUntil(() => (dialog = GameAtMap.Find<CBeforeHuntDialog>(App.GameLayer(), d => !d.IsOpeningOrClosing() && !d.IsEasyRunning())) != null, 300), GameAtMap.Chain(App.GameLayer()));
             game.BackBuffer("hunt-before");
+            return LoadHunt(dialog);
+        }
+
+        /// <summary>OK in the dialog before the hunt, the hunt's load, a tap, the hunt with its HUD ready.</summary>
+        internal CSwerveGame LoadHunt(CDialogWindow dialog)
+        {
             game.Tap((Window)GameAtMap.Field(dialog, typeof(CDialogWindow), "m_positiveButton"));
 
             CLoadingScreen loading = null;
@@ -138,6 +144,9 @@ namespace Tests.Jobs
             {
                 PXNA.CLevelUpWindow levelUp = GameAtMap.Find<PXNA.CLevelUpWindow>(App.GameLayer(), w => !w.IsOpeningOrClosing() && !w.IsEasyRunning());
                 if (levelUp != null) game.Tap(GameAtMap.Find<StretchImageButton>(levelUp, b => GameAtMap.Command(b) == (uint)Widget_command.CMD_CLOSE_ACK_DIALOG));
+                // Online, a day's challenge completed in the hunt says so first (a CTextDialog), answered with OK.
+                CTextDialog said = GameAtMap.Find<CTextDialog>(App.GameLayer(), w => w.GetType() == typeof(CTextDialog) && !w.IsOpeningOrClosing() && !w.IsEasyRunning());
+                if (said != null) game.Tap((Window)GameAtMap.Field(said, typeof(CDialogWindow), "m_positiveButton"));
                 return (result = GameAtMap.Find<CBountyResultScreen>(App.GameLayer(), w => !w.IsEasyRunning())) != null;
             }, 900), "no result screen: " + GameAtMap.Chain(App.GameLayer()));
             return result;
