@@ -110,8 +110,9 @@ namespace Tests.Tutorial
             CBountyResultScreen result = null;
             Assert.True(RunUntil(() =>
             {
-                CDialogWindow levelUp = Find<PXNA.CLevelUpWindow>(App.GameLayer(), w => !w.IsOpeningOrClosing() && !w.IsEasyRunning());
-                if (levelUp != null) Tap((Window)Field(levelUp, typeof(CDialogWindow), "m_positiveButton"));
+                // The level-up window's OK is its own button (the dialog's inherited positive button stays hidden).
+                PXNA.CLevelUpWindow levelUp = Find<PXNA.CLevelUpWindow>(App.GameLayer(), w => !w.IsOpeningOrClosing() && !w.IsEasyRunning());
+                if (levelUp != null) Tap(Find<StretchImageButton>(levelUp, b => Command(b) == (uint)Widget_command.CMD_CLOSE_ACK_DIALOG));
                 return (result = Find<CBountyResultScreen>(App.GameLayer(), w => !w.IsEasyRunning())) != null;
             }, 900), "no result screen: " + Chain(App.GameLayer()));
             Assert.True(App.HuntingInfo().IsPlayerWin());
