@@ -45,7 +45,7 @@ namespace Tests.Online
 
         // The targetting informant, bought, asks which friend to target (after the login it starts); the bounty on the
         // camera targets the friend, whose before-targetting dialog leads to the hunt; the result's OK sends the friend
-        // the news of it, which the friend's next game shows.
+        // the news of it, which the friend's next game shows; its Revenge sets a revenge on the sender.
         [Fact]
         public void TargettedFriendFromTheInformant()
         {
@@ -78,6 +78,16 @@ namespace Tests.Online
             social.Restart(friend);
             social.Continue<Window>(w => false, 150);
             Assert.Equal(1, App.NewsFeedManager().GetNewsCount(ENewsType.MESSAGE_TYPE_TARGETTED));
+
+            // The friend's news page: the entry's Revenge puts a revenge mission against the sender on the (freed) camera.
+            camera = BountyTests.Camera();
+            camera.SetMissionOnCamera(1);
+            camera.OnCameraBountyComplete();
+            CFriendsWindow news = social.OpenFromTheBar(out CTabWindow tabs);
+            social.Tab(tabs, CFriendsWindow.ETabType.TAB_TYPE_NEWS_FEED);
+            ChallengesTests.Tap(game.Applet, GameAtMap.Find<StretchImageButton>(GameAtMap.Find<CTargettenewsWindow>(news, w => true), b => GameAtMap.Command(b) == 253788090u));
+            Assert.True(camera.HasTargettingMission() && camera.GetGPSHuntingItem().IsRevengeMode());
+            Assert.Equal(0, App.NewsFeedManager().GetNewsCount(ENewsType.MESSAGE_TYPE_TARGETTED));
         }
     }
 

@@ -139,7 +139,7 @@ namespace Tests.Online
         }
 
         /// <summary>A tab tapped at its caption, as ShopTests taps the shop's.</summary>
-        void Tab(CTabWindow tabs, CFriendsWindow.ETabType tab)
+        internal void Tab(CTabWindow tabs, CFriendsWindow.ETabType tab)
         {
             CRectangle caption = tabs.GetCaptionRectangle((int)tab);
             GameAtMap.TapAt(game.Applet, tabs.LocalToGlobalX(caption.m_x + caption.m_dx / 2), tabs.LocalToGlobalY(caption.m_y + caption.m_dy / 2));
