@@ -85,6 +85,7 @@ namespace Tests.Online
             camera.OnCameraBountyComplete();
             CFriendsWindow news = social.OpenFromTheBar(out CTabWindow tabs);
             social.Tab(tabs, CFriendsWindow.ETabType.TAB_TYPE_NEWS_FEED);
+            GameAtMap.BackBuffer(game.Applet, "revenge-news");
             ChallengesTests.Tap(game.Applet, GameAtMap.Find<StretchImageButton>(GameAtMap.Find<CTargettenewsWindow>(news, w => true), b => GameAtMap.Command(b) == 253788090u));
             Assert.True(camera.HasTargettingMission() && camera.GetGPSHuntingItem().IsRevengeMode());
             Assert.Equal(0, App.NewsFeedManager().GetNewsCount(ENewsType.MESSAGE_TYPE_TARGETTED));
