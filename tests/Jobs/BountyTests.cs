@@ -168,11 +168,11 @@ namespace Tests.Jobs
             Assert.True(game.RunUntil(() => GameAtMap.Field(GameAtMap.TopMap(), typeof(DRADARIA_GPSMap), "m_scrollState").ToString() == "SCROLL_NONE", 300));
         }
 
-        internal static T Item<T>() where T : CGPSItem
+        internal static T Item<T>(System.Func<T, bool> fits = null) where T : CGPSItem
         {
             CVector<CGPSItem> items = (CVector<CGPSItem>)GameAtMap.Field(GameAtMap.TopMap(), typeof(DRADARIA_GPSMap), "m_items");
             for (int i = 0; i < items.Size(); i++)
-                if (items.ElementAt(i) is T t) return t;
+                if (items.ElementAt(i) is T t && (fits == null || fits(t))) return t;
             return null;
         }
 

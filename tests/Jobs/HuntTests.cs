@@ -128,8 +128,7 @@ namespace Tests.Jobs
         }
 
         /// <summary>
-        /// The scope button, then the fire button: the aim rests on the boss's head. Then the boss's death and the result
-        /// (a level-up window, if any, comes first and is answered with OK).
+        /// The scope button, then the fire button: the aim rests on the boss's head. Then the boss's death and the result.
         /// </summary>
         internal CBountyResultScreen HeadShot(CSwerveGame hunt)
         {
@@ -138,7 +137,13 @@ namespace Tests.Jobs
             Assert.True(game.RunUntil(() => hud.isScopeMode() && !hud.isAnimatingModel(), 300), "the scope never came up");
             game.BackBuffer("hunt-scope");
             TapCentre((Collision)GameAtMap.Field(hud, typeof(GamePlayHUD), "fireButtonCol"));
+            return Result();
+        }
 
+        /// <summary>The result of the hunt, once it has come in; a level-up window or a challenge's dialog before it is
+        /// answered with OK.</summary>
+        internal CBountyResultScreen Result()
+        {
             CBountyResultScreen result = null;
             Assert.True(game.RunUntil(() =>
             {

@@ -54,10 +54,7 @@ namespace Tests.Online
             CGPSHauntCamera camera = BountyTests.Camera();
             camera.SetMissionOnCamera(1);
             camera.OnCameraBountyComplete();
-            CGPSInstantInformant informant = null;
-            CVector<CGPSItem> items = (CVector<CGPSItem>)GameAtMap.Field(GameAtMap.TopMap(), typeof(DRADARIA_GPSMap), "m_items");
-            for (int i = 0; i < items.Size(); i++)
-                if (items.ElementAt(i) is CGPSInstantInformant t && t.GetType() == CGPSInstantInformant.EType.TYPE_TARGETTING) informant = t;
+            CGPSInstantInformant informant = BountyTests.Item<CGPSInstantInformant>(t => t.GetType() == CGPSInstantInformant.EType.TYPE_TARGETTING);
             DRADARIA_Player.GetInstance().AddMoney(informant.GetMoneyCost());
             hunts.TapItem(GameAtMap.TopMap(), informant);
             bounties.Ok();

@@ -92,7 +92,7 @@ namespace Tests.Tutorial
         }
 
         /// <summary>The hunt the map has started, played as a person does: a tap once it has loaded, the scope button, the
-        /// fire button (the aim rests on the boss's head), OK on a level-up, then OK on the result, back to the map.</summary>
+        /// fire button (the aim rests on the boss's head), the result (HuntTests.Result), then its OK, back to the map.</summary>
         public void WinHunt()
         {
             CLoadingScreen loading = null;
@@ -107,14 +107,7 @@ namespace Tests.Tutorial
             TapAt(scope.GetCenterX(), scope.GetCenterY());
             RunUntil(() => hud.isScopeMode() && !hud.isAnimatingModel(), 300);
             TapAt(fire.GetCenterX(), fire.GetCenterY());
-            CBountyResultScreen result = null;
-            Assert.True(RunUntil(() =>
-            {
-                // The level-up window's OK is its own button (the dialog's inherited positive button stays hidden).
-                PXNA.CLevelUpWindow levelUp = Find<PXNA.CLevelUpWindow>(App.GameLayer(), w => !w.IsOpeningOrClosing() && !w.IsEasyRunning());
-                if (levelUp != null) Tap(Find<StretchImageButton>(levelUp, b => Command(b) == (uint)Widget_command.CMD_CLOSE_ACK_DIALOG));
-                return (result = Find<CBountyResultScreen>(App.GameLayer(), w => !w.IsEasyRunning())) != null;
-            }, 900), "no result screen: " + Chain(App.GameLayer()));
+            CBountyResultScreen result = new HuntTests(this).Result();
             Assert.True(App.HuntingInfo().IsPlayerWin());
             BackBuffer("tutorial-hunt-won");
             RunUntil(() => false, 60);
