@@ -635,6 +635,7 @@ public class CRegularShop : CShopWindow
                     // sees the event.
                     if (App.TutorialManager().CanCloseShop() == false)
                     {
+                        e.Clear();
                         return;
                     }
 

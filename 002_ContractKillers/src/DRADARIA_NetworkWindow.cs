@@ -469,6 +469,7 @@ public class DRADARIA_NetworkWindow : CBaseScreen {
             // tutorial sees it even when closing is refused.
             WindowApp.HandleTunnelCommand((uint)CMainMenuScreen.eMainMenuScreenCommand.MM_cmdNetworkBack, null, null, null);
             if (!App.TutorialManager().CanCloseNetwork()) {
+                e.Clear();
                 return;
             }
             // Tutorial state 11 is the point at which leaving this screen counts as finishing

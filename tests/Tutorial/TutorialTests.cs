@@ -148,6 +148,10 @@ namespace Tests.Tutorial
                 game.Message("IDS_TUTORIAL_BUY_BULLETS_BLOCKED_ELEMENT");
                 Assert.Equal((int)CShopWindow.ETab.TAB_AMMO, tabs.GetCurrTab());
                 game.BackBuffer("tutorial-ammo-shop");
+                // The shop's own back button is refused there as the back key is: the shop stays and the game goes on.
+                game.Back(shop);
+                Assert.True(!game.Applet.backKeyExit && game.Shown<CRegularShop>(App.GameLayer()) == shop && NewPlayerGame.State == (int)ETutorialStateId.TSTATE_AMMO_SHOP);
+                game.Message("IDS_TUTORIAL_BUY_BULLETS_BLOCKED_ELEMENT");
 
                 game.Buy(shop, CItem.EItemTypes.TYPE_AMMO, App.AmmoManager().GetAmmoByType(new XString("pistol")).getId());
                 Assert.Equal((int)ETutorialStateId.TSTATE_AMMO_SHOP_AMMO_BOUGHT, NewPlayerGame.State);
@@ -183,6 +187,8 @@ namespace Tests.Tutorial
                 game.Message("IDS_TUTORIAL_PRESS_ON_WEAPON");
                 Assert.Null(GameAtMap.Find<CDialogWindow>(App.GameLayer(), d => true));
                 game.BackBuffer("tutorial-home");
+                game.Back(home);
+                Assert.True(!game.Applet.backKeyExit && game.Shown<DRADARIA_NetworkWindow>(App.GameLayer()) == home && NewPlayerGame.State == (int)ETutorialStateId.TSTATE_HOME_PRESS_WEAPON);
 
                 game.TapCorner((Window)GameAtMap.Field(home, typeof(DRADARIA_NetworkWindow), "m_pWeaponSlot2"));
                 CMainItemScreen choice = game.Shown<CMainItemScreen>(App.GameLayer());
