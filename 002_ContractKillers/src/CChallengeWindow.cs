@@ -533,6 +533,7 @@ public class CChallengeWindow : Window
                     CVector<int> checkedIds = notifWindow.GetSelectedIds();
 
                     HandleShareChallengePressed(ref checkedIds, m_challengeId);
+                    notifWindow.Close();
                 }
                 break;                
             }

@@ -21,6 +21,7 @@ public class LeaderboardItem
 	{
 		LeaderboardId = id;
 		Rating = rating;
+		Score = rating;
 	}
 
 	/// <summary>

@@ -111,6 +111,36 @@ namespace Tests.Online
         }
     }
 
+    /// <summary>A day's challenge shared with the friend, on two gamers' games as SocialTests plays them.</summary>
+    [Collection("ChallengeShare")]
+    public sealed class ChallengeShareTests
+    {
+        readonly SocialGame game;
+        readonly SocialTests social;
+
+        public ChallengeShareTests(SocialGame game) { this.game = game; social = new SocialTests(game); }
+
+        // The cooperation page's SHARE on a challenge opens the friend picker; with the friend ticked, its SHARE sends
+        // the invitation and closes the picker, and the friend's next game has the challenge invitation in its news.
+        [Fact]
+        public void SharedChallengeClosesThePickerAndReachesTheFriend()
+        {
+            string friend = CNGS.GetInstance().GetLocalUser().GetNickName().ToString() == "Player" ? "Friend" : "Player";
+            CFriendsWindow friends = social.OpenFromTheBar(out CTabWindow tabs);
+            social.Tab(tabs, CFriendsWindow.ETabType.TAB_TYPE_COOPERATION);
+            ChallengesTests.Tap(game.Applet, GameAtMap.Find<StretchImageButton>(friends, b => GameAtMap.Command(b) == GlobalEventIds.EventId_ShowShareChallengeDialog));
+            social.ChooseTheFriend(100);
+            Assert.True(new GameAtMap(game.Applet).RunUntil(() => GameAtMap.Find<CIncentivizedWindow>(App.GameLayer(), w => true) == null, 300), GameAtMap.Chain(App.GameLayer()));
+
+            social.Restart(friend);
+            social.Continue<Window>(w => false, 150);
+            Assert.Equal(1, App.NewsFeedManager().GetNewsCount(ENewsType.MESSAGE_TYPE_CHALLENGE_INVITE));
+        }
+    }
+
+    [CollectionDefinition("ChallengeShare")]
+    public sealed class ChallengeShareCollection : ICollectionFixture<SocialGame> { }
+
     [CollectionDefinition("Challenges")]
     public sealed class ChallengesCollection : ICollectionFixture<OnlineGame> { }
 

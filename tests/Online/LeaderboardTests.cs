@@ -11,12 +11,16 @@ namespace Tests.Online
 
         public LeaderboardTests(OnlineGame game) { this.game = game; }
 
-        // A hunt's end writes the player's scores to the LIVE boards (CHuntingInfo); the leaderboard window opened from
-        // the map reads the XP board back and shows the signed-in gamer's row.
+        // A won hunt (the story mission's) writes the player's scores to the LIVE boards (CHuntingInfo); the leaderboard
+        // window opened from the map reads the XP board back and shows the signed-in gamer's row with the player's xp.
         [Fact]
         public void LeaderboardWindowShowsAWrittenRow()
         {
-            Assert.True((bool)typeof(CHuntingInfo).GetMethod("UpdateLeaderboards", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(App.HuntingInfo(), null));
+            AchievementsTests.Settle(game.Applet);
+            GameAtMap at = new GameAtMap(game.Applet);
+            HuntTests hunts = new HuntTests(at);
+            hunts.TapItem(GameAtMap.TopMap(), BountyTests.Item<CGPSMissionInformant>(m => m.GetMissionId() == 1));
+            new BountyTests(at).Win(hunts.StartHunt(GameAtMap.TopMap(), BountyTests.Camera()));
             AchievementsTests.TapIcon<CGPSLeaderboards>(game.Applet);
             LeaderboardWindow board = null;
             ScoreTextArea rows = null;
@@ -28,7 +32,7 @@ namespace Tests.Online
             }
             Assert.NotNull(rows);
             var lines = (List<ScoreTextLine>)GameAtMap.Field(rows, typeof(ScoreTextArea), "m_scoreTextLines");
-            Assert.Contains(lines, l => l.Rank == 1 && l.Name == "Player");
+            Assert.Contains(lines, l => l.Rank == 1 && l.Name == "Player" && l.Score == DRADARIA_Player.GetInstance().GetXp() && l.Score > 0);
             for (int frame = 0; frame < 30; frame++) game.Applet.RunOneFrame();
             GameAtMap.BackBuffer(game.Applet, "online-leaderboard");
             Window close = (Window)GameAtMap.Field(board, typeof(BaseDialog), "closeButton");
