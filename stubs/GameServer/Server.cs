@@ -32,7 +32,7 @@ namespace GameServer
         readonly List<User> users = new List<User>();
         readonly Dictionary<string, long> xuids = new Dictionary<string, long>();
         readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
-        int lastMessageId;
+        long lastMessageId;
         public readonly string Url;
         // Where each request is written, if set.
         public TextWriter Log;

@@ -40,7 +40,7 @@ namespace Tests.Online
         // One gamer asks the other into the guild (the guild page's RECRUIT) and sends a gift from the gifts page; both
         // reach the other gamer on their next map (the login polls the server's messages): the map gives the gift's item
         // (gserve_gifts.xml: a pack of pistol ammo) and says so, the news page shows the gift and the invitation, whose
-        // Accept reaches the first gamer's news as accepted.
+        // Accept reaches the first gamer's news as accepted. The other gamer's next game brings neither again.
         [Fact]
         public void GiftAndGuildInvitationReachTheOtherGamer()
         {
@@ -67,6 +67,13 @@ namespace Tests.Online
             ChallengesTests.Tap(game.Applet, GameAtMap.Find<StretchImageButton>(invitation, b => GameAtMap.Command(b) == 2100762434u));
             Sent();
             Back(friends);
+
+            // Its next game on the same install: the messages it acknowledged left the server's queue, none comes again.
+            game.End();
+            game.Start(null);
+            Continue<Window>(w => false, 150);
+            Assert.Equal(before + ammo.getCountInPack(), DRADARIA_Player.GetInstance().GetAvailableAmmo((CAmmo)App.AmmoManager().getItemById(1)));
+            Assert.Equal(0, App.NewsFeedManager().GetNewsCount(ENewsType.MESSAGE_TYPE_GIFT_RECEIVED) + App.NewsFeedManager().GetNewsCount(ENewsType.MESSAGE_TYPE_GUILD_INVITE));
 
             Restart(sender);
             Continue<Window>(w => false, 150);
