@@ -116,7 +116,7 @@ public class CAdColonyWindow : Window
     private void ShowCreditsEarnedDialog(int creditsEarned)
     {
         CTextDialog dlg = new CTextDialog();
-        dlg.SetTitleText(ResString("IDS_ADCOLONY_VIDEO_SHOWED_TITLE"));        
+        dlg.SetTitleText("IDS_ADCOLONY_VIDEO_SHOWED_TITLE");        
 
         XString creditsText = new XString();
 
@@ -141,7 +141,7 @@ public class CAdColonyWindow : Window
     private void ShowErrorDialog()
     {
         CTextDialog dlg = new CTextDialog();
-        dlg.SetTitleText( ResString("IDS_ADCOLONY_ERROR_TITLE") );
+        dlg.SetTitleText( "IDS_ADCOLONY_ERROR_TITLE" );
         dlg.SetMessageText( ResString("IDS_ADCOLONY_ERROR_TEXT"), null );
         dlg.SetButtons( CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.BUTTON_NONE, CDialogWindow.EDialogButton.BUTTON_NONE );
 

@@ -454,7 +454,7 @@ public class CChallengeWindow : Window
             if (notifWindow != null)
             {
                 notifWindow.SetCommand(SHOW_CHALLENGE_NOTIFICATION_WINDOW);
-                notifWindow.SetTitleText(Window.ResString("IDS_CHALLENGE_INVITE_TITLE"));
+                notifWindow.SetTitleText("IDS_CHALLENGE_INVITE_TITLE");
                 notifWindow.ShowSelectAllButton();
                 App.GameLayer().AddModal(notifWindow);
             }
@@ -463,7 +463,7 @@ public class CChallengeWindow : Window
                 // Inform player that there is no friends to invite
                 CTextDialog infoWindow = new CTextDialog();
                 infoWindow.SetMessageText(Window.ResString("IDS_CHALLENGE_NO_FRIENDS_TO_INVITE"));
-                infoWindow.SetTitleText(Window.ResString("IDS_CHALLENGE_INVITE_TITLE"));
+                infoWindow.SetTitleText("IDS_CHALLENGE_INVITE_TITLE");
                 infoWindow.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.BUTTON_NONE, CDialogWindow.EDialogButton.BUTTON_NONE);
                 App.GameLayer().AddModal(infoWindow);
             }

@@ -204,7 +204,7 @@ public class CGPSSubContract : CGPSItem {
     /// </summary>
     void ShowInactiveInfo() {
         CTextDialog dialog = new CTextDialog();
-        dialog.SetTitleText(Window.ResString("IDS_DIALOG_SUB_CONTRACT_INACTIVE_TITLE"));
+        dialog.SetTitleText("IDS_DIALOG_SUB_CONTRACT_INACTIVE_TITLE");
         dialog.SetMessageText(Window.ResString("IDS_DIALOG_SUB_CONTRACT_INACTIVE_MESSAGE"));
 
         CGPSHuntingItem huntingItem = m_hauntCamera.GetGPSHuntingItem();

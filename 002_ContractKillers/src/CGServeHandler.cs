@@ -256,15 +256,15 @@ public class CGServeHandler
 		
 		if (snType == (int)SocialInterfaceIDs.NGS_SOCIAL_INTERFACE_FACEBOOK)
 		{
-			window.SetTitleText(Window.ResString("IDS_FB"));
+			window.SetTitleText("IDS_FB");
 		}
 		else if (snType == (int)SocialInterfaceIDs.NGS_SOCIAL_INTERFACE_GAMECENTER)
 		{
-			window.SetTitleText(Window.ResString("IDS_GC"));
+			window.SetTitleText("IDS_GC");
 		}
 		else if (snType == -1)
 		{
-			window.SetTitleText(Window.ResString("IDS_CONNECTING"));
+			window.SetTitleText("IDS_CONNECTING");
 		}
 		
 		App.GameLayer().AddModal(window);
@@ -372,7 +372,7 @@ public class CGServeHandler
 		CDialogWindow window = new CDialogWindow(true /*last added window to stack*/);
 		window.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.CANCEL, CDialogWindow.EDialogButton.BUTTON_NONE);
 		window.SetMessageText(Window.ResString("IDS_USE_LOCAL_SAVE_CONFIRMATION"));
-		window.SetTitleText(Window.ResString("IDS_ARE_YOU_SURE"));
+		window.SetTitleText("IDS_ARE_YOU_SURE");
 		// Cancel goes back to the conflict window instead of closing the flow.
 		window.SetButtonsCommands(BUTTON_LOGIN_PROFILE_USE_LOCAL, GSERVE_PROFILE_DATA_CONFLICT, uint.MaxValue);
 		App.GameLayer().AddModal(window);
@@ -385,7 +385,7 @@ public class CGServeHandler
 		CDialogWindow window = new CDialogWindow(true /*last added window to stack*/);
 		window.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.CANCEL, CDialogWindow.EDialogButton.BUTTON_NONE);
 		window.SetMessageText(Window.ResString("IDS_USE_SERVER_SAVE_CONFIRMATION"));
-		window.SetTitleText(Window.ResString("IDS_ARE_YOU_SURE"));
+		window.SetTitleText("IDS_ARE_YOU_SURE");
 		window.SetButtonsCommands(BUTTON_LOGIN_PROFILE_USE_SERVER, GSERVE_PROFILE_DATA_CONFLICT, uint.MaxValue);
 		App.GameLayer().AddModal(window);
 		App.Instance().m_CurrLoginFlowDialog = window;
@@ -443,7 +443,7 @@ public class CGServeHandler
 		
 		CDialogWindow window = new CDialogWindow(true /*last added window to stack*/);
 		window.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.BUTTON_NONE, CDialogWindow.EDialogButton.BUTTON_NONE);
-		window.SetTitleText(Window.ResString("IDS_ACCOUNT_OFFLINE_TITLE"));
+		window.SetTitleText("IDS_ACCOUNT_OFFLINE_TITLE");
 		window.SetMessageText(Window.ResString("IDS_ACCOUNT_OFFLINE_DESC"));
 		window.SetButtonsCommands(GSERVE_OFFLINE_USER, uint.MaxValue, uint.MaxValue);
 		App.GameLayer().AddModal(window);

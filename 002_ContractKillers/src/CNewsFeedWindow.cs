@@ -82,7 +82,7 @@ public class CNewsFeedWindow : Window
         if (message.credits > 0 || message.money > 0 || message.xp > 0 || message.item_id >= 0)
         {
             CServerGiftDialog giftDialog = new CServerGiftDialog(message);
-            giftDialog.SetTitleText(ResString("IDS_AWARD_FROM_SERVER_TITLE"));
+            giftDialog.SetTitleText("IDS_AWARD_FROM_SERVER_TITLE");
             
             // A non-empty server text replaces the built reward list.
             if (message.MessageString != null && message.MessageString.GetLength() > 0) // If not null then use the server message.

@@ -883,7 +883,7 @@ public class CRegularShop : CShopWindow
                     // The error dialog goes onto the game layer, not this window. Then any wait
                     // window is closed.
                     CDialogWindow window = new CDialogWindow(true);
-                    window.SetTitleText(Window.ResString("IDS_SHOP_IAP_ERROR_TITLE"));
+                    window.SetTitleText("IDS_SHOP_IAP_ERROR_TITLE");
                     window.SetMessageText(Window.ResString("IDS_SHOP_IAP_ERROR"), null);
                     window.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK,
                         CDialogWindow.EDialogButton.BUTTON_NONE,

@@ -1931,7 +1931,7 @@ public partial class CSwerveGame : Window
         ChangeState((int)game_states_type_t.GAMEPLAY_STATE_DIALOG, eStateTransitionType.STATE_CHANGE_REPLACE);
 
         CDialogWindow pDialog = new CDialogWindow(true);
-        pDialog.SetTitleText(ResString("IDS_DIALOG_TITLE_AMBUSH"));
+        pDialog.SetTitleText("IDS_DIALOG_TITLE_AMBUSH");
         pDialog.SetMessageText(App.HuntingInfo().GetAmbushStartText(), null);
         pDialog.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.BUTTON_NONE, CDialogWindow.EDialogButton.BUTTON_NONE);
         AddDialogInQueue(pDialog);
@@ -3987,7 +3987,7 @@ public partial class CSwerveGame : Window
                     m_pWaitWindow = null;
 
                     CTextDialog pSuccessMsg = new CTextDialog();
-                    pSuccessMsg.SetTitleText(ResString("IDS_FACEBOOK_POST_SUCCESS_TITLE"));
+                    pSuccessMsg.SetTitleText("IDS_FACEBOOK_POST_SUCCESS_TITLE");
                     pSuccessMsg.SetMessageText((XString)ResString("IDS_FACEBOOK_POST_SUCCESS_MESSAGE"), null);
                     pSuccessMsg.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.BUTTON_NONE, CDialogWindow.EDialogButton.BUTTON_NONE);
                     pSuccessMsg.SetButtonsCommands(m_commandOnPostSuccess);
@@ -4003,7 +4003,7 @@ public partial class CSwerveGame : Window
                     m_pWaitWindow = null;
 
                     CTextDialog pFailMsg = new CTextDialog();
-                    pFailMsg.SetTitleText(ResString("IDS_FACEBOOK_POST_FAIL_TITLE"));
+                    pFailMsg.SetTitleText("IDS_FACEBOOK_POST_FAIL_TITLE");
                     pFailMsg.SetMessageText((XString)ResString("IDS_FACEBOOK_POST_FAIL_MESSAGE"), null);
                     pFailMsg.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.BUTTON_NONE, CDialogWindow.EDialogButton.BUTTON_NONE);
                     pFailMsg.SetButtonsCommands(m_commandOnPostFail);

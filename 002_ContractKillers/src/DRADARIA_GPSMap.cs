@@ -1204,7 +1204,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 	{
 		int tutorialShowDelayMs = 4000;
 		CDialogWithDelayedButtons dlg = new CDialogWithDelayedButtons(tutorialShowDelayMs);
-		dlg.SetTitleText(ResString("IDS_WHATS_NEW_TITLE"));
+		dlg.SetTitleText("IDS_WHATS_NEW_TITLE");
 		dlg.SetMessageText(ResString("IDS_WHATS_NEW_TEXT"), null);
 		dlg.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.BUTTON_NONE, CDialogWindow.EDialogButton.BUTTON_NONE);
 		dlg.SetButtonsCommands(0x255FE8FF, 0xFFFFFFFF, 0xFFFFFFFF);
@@ -1579,7 +1579,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		{
 			CTextDialog dialog = new CTextDialog();
 			dialog.SetMessageText(ResString("IDS_FRIENDS_NO_FRIENDS_TO_TARGET_TEXT"), null);
-			dialog.SetTitleText(ResString("IDS_FRIENDS_NO_FRIENDS_TO_TARGET_TITLE"));
+			dialog.SetTitleText("IDS_FRIENDS_NO_FRIENDS_TO_TARGET_TITLE");
 			dialog.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.BUTTON_NONE, CDialogWindow.EDialogButton.BUTTON_NONE);
 
 			App.GameLayer().AddModal(dialog);
@@ -1587,7 +1587,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		}
 		CIncentivizedWindow dialog2= new CIncentivizedWindow(ResString("IDS_FRIENDS_TARGET"));
 		dialog2.SetSingleChoiceMode(true);
-		dialog2.SetTitleText(ResString("IDS_FRIENDS_TARGET_TITLE"));
+		dialog2.SetTitleText("IDS_FRIENDS_TARGET_TITLE");
 		dialog2.SetCommand(0x93E847D9);
 		for (int i = 0; i < pFriends.size(); ++i)
 		{
@@ -2091,7 +2091,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 					{
 						SetState(AnonymousEnum.STATE_BUY_INFORMANT_FREE_DIALOG);
 						m_selectedInstantInformant.BuyFree();
-						ShowMessage(ResString("IDS_TUTORIAL_TITLE"), ResString("IDS_TUTORIAL_INFORMANT_NO_MONEY"), "IDB_DIALOG_TELEPHONE", null);
+						ShowMessage("IDS_TUTORIAL_TITLE", ResString("IDS_TUTORIAL_INFORMANT_NO_MONEY"), "IDB_DIALOG_TELEPHONE", null);
 						WindowApp.HandleTunnelCommand(2368862010u, null, null, null);
 						Save();
 						return;
@@ -3217,7 +3217,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		CGPSHauntCamera busyCamera = GetCameraById(pInformant.GetCameraId());
 		if (busyCamera.HasBlueBounty())
 		{
-			ShowMessage(ResString("IDS_DIALOG_TITLE_WARNING"), ResString("IDS_MESSAGE_CAN_NOT_TAKE_RED_MISSION_BECAUSE_OF_BLUE"), null, null);
+			ShowMessage("IDS_DIALOG_TITLE_WARNING", ResString("IDS_MESSAGE_CAN_NOT_TAKE_RED_MISSION_BECAUSE_OF_BLUE"), null, null);
 			busyCamera.SetAttractSpeed(CAMERA_ATTRACTION_SPEED);
 			return;
 		}
@@ -3330,7 +3330,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			}
 			else
 			{
-				ShowMessage(ResString("IDS_DIALOG_TITLE_WARNING"), ResString("IDS_MESSAGE_NO_FREE_CAMERAS"), null, null);
+				ShowMessage("IDS_DIALOG_TITLE_WARNING", ResString("IDS_MESSAGE_NO_FREE_CAMERAS"), null, null);
 			}
 		}
 		else if (pInformant.GetBountyCameraId() >= 0)
@@ -3606,7 +3606,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			m_selectedCamera.SetAttractSpeed(CAMERA_ATTRACTION_SPEED);
 			return true;
 		}
-		ShowMessage(ResString("IDS_DIALOG_TITLE_WARNING"), ResString("IDS_MESSAGE_NO_FREE_CAMERAS"), null, null);
+		ShowMessage("IDS_DIALOG_TITLE_WARNING", ResString("IDS_MESSAGE_NO_FREE_CAMERAS"), null, null);
 		return false;
 	}
 
@@ -3806,7 +3806,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			}
 
 			CChallengesDialog dlg = new CChallengesDialog();
-			dlg.SetTitleText(ResString("IDS_CHALLENGE_NEW_CHALLENGES_TITLE"));
+			dlg.SetTitleText("IDS_CHALLENGE_NEW_CHALLENGES_TITLE");
 			XString message = XString.Format(ResString("IDS_CHALLENGE_LIST_TEXT"),
 				activeChallenges[0].GetName().ToChar(),
 				activeChallenges[1].GetName().ToChar(),
@@ -3932,7 +3932,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			CFont font = null;
 			CTextDialog dialog = new CTextDialog();
 			dialog.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.BUTTON_NONE, CDialogWindow.EDialogButton.BUTTON_NONE);
-			dialog.SetTitleText(title);
+			dialog.SetTitleText(new XString(title));
 			dialog.SetMessageText(text, font);
 			m_pWindowQueue.Add(dialog);
 		}
@@ -4046,7 +4046,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			}
 
 			dialog.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.BUTTON_NONE, CDialogWindow.EDialogButton.BUTTON_NONE);
-			dialog.SetTitleText(title);
+			dialog.SetTitleText(new XString(title));
 			dialog.SetMessageText(text, font);
 			m_pWindowQueue.Add(dialog);
 		}

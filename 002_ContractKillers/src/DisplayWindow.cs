@@ -82,7 +82,7 @@ public class DisplayWindow : WindowColor {
 			{
 				CDialogWindow dialog2 = new CDialogWindow(true);
 
-				dialog2.SetTitleText(ResString("IDS_ACCOUNT_CHANGE_TITLE"));
+				dialog2.SetTitleText("IDS_ACCOUNT_CHANGE_TITLE");
 				dialog2.SetMessageText(ResString("IDS_ACCOUNT_CHANGE_DESC"), null);
 
 				dialog2.SetButtons( CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.BUTTON_NONE, CDialogWindow.EDialogButton.BUTTON_NONE );
@@ -100,7 +100,7 @@ public class DisplayWindow : WindowColor {
 			{
 				CDialogWindow dialog5 = new CDialogWindow(true);
 
-				dialog5.SetTitleText(ResString("IDS_SESSION_CHANGE_TITLE"));
+				dialog5.SetTitleText("IDS_SESSION_CHANGE_TITLE");
 				dialog5.SetMessageText(ResString("IDS_SESSION_CHANGE_DESC"), null);
 
 				dialog5.SetButtons( CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.BUTTON_NONE, CDialogWindow.EDialogButton.BUTTON_NONE );
@@ -115,7 +115,7 @@ public class DisplayWindow : WindowColor {
 			{
 				CDialogWindow dialog1 = new CDialogWindow(true);
 				dialog1.SetButtons( CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.BUTTON_NONE, CDialogWindow.EDialogButton.BUTTON_NONE );
-				dialog1.SetTitleText(ResString("IDS_VERSION_CHANGE_TITLE"));
+				dialog1.SetTitleText("IDS_VERSION_CHANGE_TITLE");
 				dialog1.SetMessageText(ResString("IDS_VERSION_CHANGE_DESC"), null);
 
 				// OK sends 41302003, which opens the store link handled above.
@@ -201,7 +201,7 @@ public class DisplayWindow : WindowColor {
 			{
 				CServerGiftNotifierDialog dialog = new CServerGiftNotifierDialog();
 				dialog.SetButtons( CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.BUTTON_NONE, CDialogWindow.EDialogButton.BUTTON_NONE );
-				dialog.SetTitleText( ResString("IDS_AWARD_FROM_SERVER_TITLE") );
+				dialog.SetTitleText( "IDS_AWARD_FROM_SERVER_TITLE" );
 				dialog.SetMessageText( ResString("IDS_AWARD_FROM_SERVER_NOTIFIER"), null );
 				AddToFront( dialog );
 				break;

@@ -37,8 +37,8 @@ namespace Tests.Online
                 Guide.SimulateTrialMode = false;
                 game.Applet = new PXNA.CGameApplet();
                 game.Applet.IsFixedTimeStep = false;
-                CDialogWindow dialog = Shown<CDialogWindow>(d => TitleOf(d) == "IDS_VERSION_CHANGE_TITLE", 1500);
-                Assert.Equal("IDS_VERSION_CHANGE_DESC", (string)((TextWindow)GameAtMap.Field(dialog, typeof(CDialogWindow), "m_messageTextWindow")).Text());
+                CDialogWindow dialog = Shown<CDialogWindow>(d => TitleOf(d) == Window.ResString("IDS_VERSION_CHANGE_TITLE").ToUpper(), 1500);
+                Assert.Equal(Window.ResString("IDS_VERSION_CHANGE_DESC"), (string)((TextWindow)GameAtMap.Field(dialog, typeof(CDialogWindow), "m_messageTextWindow")).Text());
                 GameAtMap.BackBuffer(game.Applet, "version-change");
                 Tap((Window)GameAtMap.Field(dialog, typeof(CDialogWindow), "m_positiveButton"));
                 Assert.True(SpinWait.SpinUntil(() => File.Exists(opened) && File.ReadAllText(opened).EndsWith("\n"), 10000), "the store page was not opened");
