@@ -1,4 +1,5 @@
 using com.zenmetor.shared;
+using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 
 namespace Tests.Jobs
@@ -73,6 +74,73 @@ namespace Tests.Jobs
             Assert.Equal(money, DRADARIA_Player.GetInstance().GetMoney());
         }
 
+        [Fact]
+        public void RifleScopeZoomsDrawsItsWorldAndItsShotKillsTheBoss()
+        {
+            // The rifle (weapon 0, the one with a scope) in the first slot, with two packs of its ammo (a full load); the slot put back after.
+            GamePlayManager weapons = App.DGH().GetGamePlayManager();
+            int first = weapons.GetWeapon01().getId();
+            try
+            {
+                weapons.SetWeapon01(0);
+                DRADARIA_Player.GetInstance().SetAmmoForWeaponId(0, 2);
+                CSwerveGame hunt = StartMission();
+                CDH_Weapon rifle = weapons.GetActiveWeapon();
+                Assert.Equal(0, rifle.getId());
+                Assert.Equal(0, ScopeFrame(game.BackBuffer("rifle-hunt")));
+
+                // The scope button narrows the hunt camera's view into the rifle's range and draws the scope's world over it;
+                // the player takes a second's aim through it.
+                Scope(hunt);
+                game.RunUntil(() => false, 30);
+                Assert.InRange(hunt.m_pCamera.GetFOV(), rifle.GetZoomFovMin(), rifle.GetZoomFovMax());
+                Assert.True(hunt.m_pCamera.GetFOV() < hunt.m_pCamera.GetOriginalFOV());
+                Assert.True(ScopeFrame(game.BackBuffer("rifle-scope")) > 0);
+
+                new BountyTests(game).Win(hunt);
+                Assert.Equal(EBountyResult.BOUNTY_RESULT_PLAYER_WIN_BY_KILLING_BOSS, App.HuntingInfo().GetBountyResult());
+            }
+            finally { weapons.SetWeapon01(first); }
+        }
+
+        /// <summary>Pixels of the colour of the scope world's frame (build/m3g/res/m3g/scope_mp5.txt).</summary>
+        private static int ScopeFrame(Microsoft.Xna.Framework.Color[] pixels) => System.Array.FindAll(pixels, p => p.R == 20 && p.G == 20 && p.B == 24).Length;
+
+        [Fact]
+        public void LevelTenFromAHuntAwardsTheAchievement()
+        {
+            // The player one xp short of level 10 (put back after, as ambushes come from a level on).
+            DRADARIA_Player player = DRADARIA_Player.GetInstance();
+            int level = player.GetLvl(), xp = player.GetXp();
+            try
+            {
+                SetLevel(9, App.ProgressSystem().GetMaxXPForLevel(10) - 1);
+                new BountyTests(game).Win(StartMission());
+                Assert.Equal(10, player.GetLvl());
+
+                // The award reached LIVE, and the achievements list, opened from the map, shows it completed.
+                SignedInGamer gamer = Gamer.SignedInGamers[Microsoft.Xna.Framework.PlayerIndex.One];
+                Assert.True(gamer.EndGetAchievements(gamer.BeginGetAchievements(null, null))["BOUNTY_ACHIEVE_EXTERMINATOR"].IsEarned);
+                AchievementsTests.TapIcon<CGPSAchievements>(game.Applet);
+                CAchievementsWindow achievements = null;
+                Assert.True(game.RunUntil(() => (achievements = GameAtMap.Top<CAchievementsWindow>()) != null, 300), GameAtMap.Chain(App.GameLayer()));
+                game.BackBuffer("achievement-earned");
+                DorreVan.CAchievement entry = App.AchievementManager().GetAchievementByName("BOUNTY_ACHIEVE_EXTERMINATOR");
+                Assert.True(entry.IsEarned());
+                var lines = (System.Collections.Generic.List<IconTextLine>)GameAtMap.Field(GameAtMap.Find<IconTextArea>(achievements, a => true), typeof(IconTextArea), "m_iconTextLines");
+                Assert.Contains(lines, l => l.Name == entry.screenName && l.Description == entry.completedDescription);
+                game.Tap((Window)GameAtMap.Field(achievements, typeof(CBaseScreen), "m_pBackButton"));
+                Assert.True(game.RunUntil(() => AchievementsTests.AtMap(), 300), GameAtMap.Chain(App.GameLayer()));
+            }
+            finally { SetLevel(level, xp); }
+        }
+
+        private static void SetLevel(int level, int xp)
+        {
+            foreach (var (name, value) in new[] { ("m_level", level), ("m_xp", xp) })
+                typeof(DRADARIA_Player).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(DRADARIA_Player.GetInstance(), value);
+        }
+
         /// <summary>
         /// From the map: the mission's informant, its camera, OK in the before-hunt dialog, the hunt's load, a tap, the
         /// hunt with its HUD ready. The player has mission 1 open (a test before may have completed it).
@@ -128,16 +196,22 @@ namespace Tests.Jobs
         }
 
         /// <summary>
-        /// The scope button, then the fire button: the aim rests on the boss's head. Then the boss's death and the result.
+        /// The scope (unless it is up already), then the fire button: the aim rests on the boss's head. Then the boss's death and the result.
         /// </summary>
         internal CBountyResultScreen HeadShot(CSwerveGame hunt)
         {
+            TapCentre((Collision)GameAtMap.Field(Scope(hunt), typeof(GamePlayHUD), "fireButtonCol"));
+            return Result();
+        }
+
+        /// <summary>The scope button, unless the scope is up already; the HUD once the scope is up.</summary>
+        private GamePlayHUD Scope(CSwerveGame hunt)
+        {
             GamePlayHUD hud = (GamePlayHUD)GameAtMap.Field(hunt, typeof(CSwerveGame), "m_gp_hud");
-            TapCentre((Collision)GameAtMap.Field(hud, typeof(GamePlayHUD), "scopeButtonCol"));
+            if (!hud.isScopeMode()) TapCentre((Collision)GameAtMap.Field(hud, typeof(GamePlayHUD), "scopeButtonCol"));
             Assert.True(game.RunUntil(() => hud.isScopeMode() && !hud.isAnimatingModel(), 300), "the scope never came up");
             game.BackBuffer("hunt-scope");
-            TapCentre((Collision)GameAtMap.Field(hud, typeof(GamePlayHUD), "fireButtonCol"));
-            return Result();
+            return hud;
         }
 
         /// <summary>The result of the hunt, once it has come in; a level-up window or a challenge's dialog before it is
