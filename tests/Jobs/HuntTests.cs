@@ -23,18 +23,10 @@ namespace Tests.Jobs
             DRADARIA_Player player = DRADARIA_Player.GetInstance();
             int money = player.GetMoney(), xp = player.GetXp(), headshots = player.GetGameStats().GetHeadshotsNumber();
 
-            CBountyResultScreen result = HeadShot(hunt);
+            // The head shot, the result's OK, and the shop that the rebuilt map opens (on its ammo; on the weapon a level-up
+            // unlocks, or none after a level-up that unlocks none), closed.
+            new BountyTests(game).Win(hunt);
             Assert.Equal(headshots + 1, player.GetGameStats().GetHeadshotsNumber());
-            Assert.True(App.HuntingInfo().IsPlayerWin());
-            game.RunUntil(() => false, 60);
-            game.BackBuffer("hunt-result");
-            game.Tap(GameAtMap.Find<StretchImageButton>(result, b => GameAtMap.Command(b) == CEventIDHash.EVENT_CLOSE_RESULT_MISSION_SCREEN));
-
-            // The map, rebuilt, opens the shop on its ammo after a won hunt; its back button returns to the map.
-            CRegularShop shop = null;
-            Assert.True(game.RunUntil(() => (shop = GameAtMap.Find<CRegularShop>(App.GameLayer(), w => !w.IsEasyRunning())) != null, 900), GameAtMap.Chain(App.GameLayer()));
-            game.Tap((Window)GameAtMap.Field(shop, typeof(CBaseScreen), "m_pBackButton"));
-            Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 300), GameAtMap.Chain(App.GameLayer()));
             game.RunUntil(() => false, 30);
             game.BackBuffer("hunt-map-after");
 
@@ -75,9 +67,10 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void RifleScopeZoomsDrawsItsWorldAndItsShotKillsTheBoss()
+        public void RifleScopeZoomsDrawsItsWorldAndItsShotKillsTheBoss() => KeepingLevel(() =>
         {
-            // The rifle (weapon 0, the one with a scope) in the first slot, with two packs of its ammo (a full load); the slot put back after.
+            // The rifle (weapon 0, the one with a scope) in the first slot, with two packs of its ammo (a full load); the slot
+            // put back after.
             GamePlayManager weapons = App.DGH().GetGamePlayManager();
             int first = weapons.GetWeapon01().getId();
             try
@@ -101,37 +94,40 @@ namespace Tests.Jobs
                 Assert.Equal(EBountyResult.BOUNTY_RESULT_PLAYER_WIN_BY_KILLING_BOSS, App.HuntingInfo().GetBountyResult());
             }
             finally { weapons.SetWeapon01(first); }
-        }
+        });
 
         /// <summary>Pixels of the colour of the scope world's frame (build/m3g/res/m3g/scope_mp5.txt).</summary>
         private static int ScopeFrame(Microsoft.Xna.Framework.Color[] pixels) => System.Array.FindAll(pixels, p => p.R == 20 && p.G == 20 && p.B == 24).Length;
 
         [Fact]
-        public void LevelTenFromAHuntAwardsTheAchievement()
+        public void LevelTenFromAHuntAwardsTheAchievement() => KeepingLevel(() =>
         {
-            // The player one xp short of level 10 (put back after, as ambushes come from a level on).
-            DRADARIA_Player player = DRADARIA_Player.GetInstance();
-            int level = player.GetLvl(), xp = player.GetXp();
-            try
-            {
-                SetLevel(9, App.ProgressSystem().GetMaxXPForLevel(10) - 1);
-                new BountyTests(game).Win(StartMission());
-                Assert.Equal(10, player.GetLvl());
+            // In the hunt, the player one xp short of level 10 (set there: the map greets a new level with windows of its own).
+            CSwerveGame hunt = StartMission();
+            SetLevel(9, App.ProgressSystem().GetMaxXPForLevel(10) - 1);
+            new BountyTests(game).Win(hunt);
+            Assert.Equal(10, DRADARIA_Player.GetInstance().GetLvl());
 
-                // The award reached LIVE, and the achievements list, opened from the map, shows it completed.
-                SignedInGamer gamer = Gamer.SignedInGamers[Microsoft.Xna.Framework.PlayerIndex.One];
-                Assert.True(gamer.EndGetAchievements(gamer.BeginGetAchievements(null, null))["BOUNTY_ACHIEVE_EXTERMINATOR"].IsEarned);
-                AchievementsTests.TapIcon<CGPSAchievements>(game.Applet);
-                CAchievementsWindow achievements = null;
-                Assert.True(game.RunUntil(() => (achievements = GameAtMap.Top<CAchievementsWindow>()) != null, 300), GameAtMap.Chain(App.GameLayer()));
-                game.BackBuffer("achievement-earned");
-                DorreVan.CAchievement entry = App.AchievementManager().GetAchievementByName("BOUNTY_ACHIEVE_EXTERMINATOR");
-                Assert.True(entry.IsEarned());
-                var lines = (System.Collections.Generic.List<IconTextLine>)GameAtMap.Field(GameAtMap.Find<IconTextArea>(achievements, a => true), typeof(IconTextArea), "m_iconTextLines");
-                Assert.Contains(lines, l => l.Name == entry.screenName && l.Description == entry.completedDescription);
-                game.Tap((Window)GameAtMap.Field(achievements, typeof(CBaseScreen), "m_pBackButton"));
-                Assert.True(game.RunUntil(() => AchievementsTests.AtMap(), 300), GameAtMap.Chain(App.GameLayer()));
-            }
+            // The award reached LIVE, and the achievements list, opened from the map, shows it completed.
+            SignedInGamer gamer = Gamer.SignedInGamers[Microsoft.Xna.Framework.PlayerIndex.One];
+            Assert.True(gamer.EndGetAchievements(gamer.BeginGetAchievements(null, null))["BOUNTY_ACHIEVE_EXTERMINATOR"].IsEarned);
+            AchievementsTests.TapIcon<CGPSAchievements>(game.Applet);
+            CAchievementsWindow achievements = null;
+            Assert.True(game.RunUntil(() => (achievements = GameAtMap.Top<CAchievementsWindow>()) != null, 300), GameAtMap.Chain(App.GameLayer()));
+            game.BackBuffer("achievement-earned");
+            DorreVan.CAchievement entry = App.AchievementManager().GetAchievementByName("BOUNTY_ACHIEVE_EXTERMINATOR");
+            Assert.True(entry.IsEarned());
+            var lines = (System.Collections.Generic.List<IconTextLine>)GameAtMap.Field(GameAtMap.Find<IconTextArea>(achievements, a => true), typeof(IconTextArea), "m_iconTextLines");
+            Assert.Contains(lines, l => l.Name == entry.screenName && l.Description == entry.completedDescription);
+            game.Tap((Window)GameAtMap.Field(achievements, typeof(CBaseScreen), "m_pBackButton"));
+            Assert.True(game.RunUntil(() => AchievementsTests.AtMap(), 300), GameAtMap.Chain(App.GameLayer()));
+        });
+
+        /// <summary>A job, and the player's level and xp put back after it (ambushes and the shop after a hunt depend on them).</summary>
+        private static void KeepingLevel(System.Action job)
+        {
+            int level = DRADARIA_Player.GetInstance().GetLvl(), xp = DRADARIA_Player.GetInstance().GetXp();
+            try { job(); }
             finally { SetLevel(level, xp); }
         }
 
