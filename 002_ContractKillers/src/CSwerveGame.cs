@@ -4206,7 +4206,7 @@ public partial class CSwerveGame : Window
         }
         m_gp_hud.SetZoomSliderEnable(true);
 
-        m_scope.setPosition(m_reticul.GetAimX(), m_reticul.GetAimY(), true);
+        m_scope.setPosition((float)m_reticul.GetAimX(), (float)m_reticul.GetAimY(), true);
         setCursorScope();
     }
 
