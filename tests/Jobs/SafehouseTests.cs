@@ -33,8 +33,19 @@ namespace Tests.Jobs
             game.Tap(career);
             CCareerWindow careerWindow = null;
             Assert.True(game.RunUntil(() => (careerWindow = GameAtMap.Top<CCareerWindow>()) != null, 300), GameAtMap.Chain(App.GameLayer()));
-            Assert.NotNull(GameAtMap.Find<StatItem>(careerWindow, s => true));
+            Assert.True(game.RunUntil(() => GameAtMap.Find<StatItem>(careerWindow, s => s.IsEasyRunning()) == null, 300));
             game.BackBuffer("career");
+            // Each statistic's row shows its name and its value, inside the row on the screen.
+            var stats = (CVector<CCareerWindow.StatItemInfo>)GameAtMap.Field(careerWindow, typeof(CCareerWindow), "m_stats");
+            for (int i = 0; i < stats.Size(); i++)
+            {
+                StatItem item = GameAtMap.Find<StatItem>(careerWindow, s => (int)GameAtMap.Field(s, typeof(StatItem), "m_num") == i);
+                foreach (string text in new[] { Window.ResString(stats[i].textResId).ToUpper(), stats[i].val + (stats[i].showBar ? " %" : "") })
+                {
+                    TextWindow t = GameAtMap.Find<TextWindow>(item, w => (string)w.Text() == text);
+                    Assert.True(item.LocalToGlobalX(0) >= 0 && item.LocalToGlobalX(item.Width()) <= 800 && Within(t, item), text);
+                }
+            }
             Back(careerWindow);
             Assert.True(game.RunUntil(() => GameAtMap.Top<DRADARIA_NetworkWindow>() == safehouse, 300), GameAtMap.Chain(App.GameLayer()));
 
@@ -79,6 +90,9 @@ namespace Tests.Jobs
                 Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 300), GameAtMap.Chain(App.GameLayer()));
             }
         }
+
+        private static bool Within(Window w, Window r) => w.LocalToGlobalX(0) >= r.LocalToGlobalX(0) && w.LocalToGlobalX(w.Width()) <= r.LocalToGlobalX(r.Width())
+            && w.LocalToGlobalY(0) >= r.LocalToGlobalY(0) && w.LocalToGlobalY(w.Height()) <= r.LocalToGlobalY(r.Height());
 
         private void Back(CBaseScreen screen)
         {

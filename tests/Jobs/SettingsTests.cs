@@ -62,6 +62,16 @@ namespace Tests.Jobs
                 Assert.True(game.RunUntil(() => GameAtMap.Find<CHelpScreen>(App.GameLayer(), w => !w.IsEasyRunning()) != null, 300));
                 CHelpScreen help = GameAtMap.Find<CHelpScreen>(App.GameLayer(), w => true);
                 game.BackBuffer("help");
+                // Its tabs open by a tap on their captions' centres, on the screen (the first one's lies in the back button's touch area).
+                CTabWindow tabs = (CTabWindow)GameAtMap.Field(help, typeof(CHelpScreen), "m_tabWindow");
+                for (int i = 4; i >= 1; i--)
+                {
+                    CRectangle c = tabs.GetCaptionRectangle(i);
+                    int x = tabs.LocalToGlobalX(c.m_x + c.m_dx / 2);
+                    Assert.InRange(x, 0, 799);
+                    game.TapAt(x, tabs.LocalToGlobalY(c.m_y + c.m_dy / 2));
+                    Assert.True(game.RunUntil(() => tabs.GetCurrTab() == i, 30), "help tab " + i);
+                }
                 game.Tap(GameAtMap.Find<DRADARIA_MenuButton>(help, b => b.GetCommand() == Commands.CMD_BACK));
                 Assert.True(game.RunUntil(() => GameAtMap.Find<CHelpScreen>(App.GameLayer(), w => true) == null, 300));
 

@@ -1,7 +1,8 @@
 #!/usr/bin/env python3
 """Writes the placeholder content under Content/ (run from Content/): solid-colour PNGs, the city map's
 description and tiles, res_map, and the resource databases of images, sounds and strings. The string and image
-ids are those the start path uses (string_ids.txt, image_ids.txt); a string's text is its id."""
+ids are those the code and the configs name (string_ids.txt, image_ids.txt); a string's text is its id's words,
+lower case, without "IDS_" (IDS_CONTRACTS_COMPLETED_STRING: "contracts completed string")."""
 import os, struct, zlib
 
 def png(path, w, h, rgb):
@@ -29,6 +30,7 @@ images = {
     'mark': ('res/images/mark.png', 32, 32, (230, 140, 30)),         # the chosen radio button
     'avatar': ('res/images/avatar.png', 96, 96, (70, 130, 180)),     # avatars (avatars.xml)
     'weapon_button': ('res/images/weapon_button.png', 190, 95, (90, 90, 100)),  # weapon slots: CMainItemScreen's 95-pixel row
+    'career_frame': ('res/images/career_frame.png', 760, 48, (60, 60, 70)),  # career rows (StatItem), as wide as their list: with its 13-px scroll bar, 13-px margins; 36-px names, 4-px insets
 }
 for f, w, h, c in images.values():
     png(f, w, h, c)
@@ -41,7 +43,8 @@ special = {'IDB_TITLE': 'title', 'IDB_LOADING_SCREEN_1': 'title', 'IDB_ZENMETOR_
            'IDB_CAMERA_OPEN': 'icon', 'IDB_CAMERA_STORY_MISSION': 'icon', 'IDB_CAMERA_RANDOM_MISSION': 'icon',
            'IDB_HUD_BACKGROUND': 'back', 'IDB_MENU_HONEYCOMD_BOTTOM': 'back',
            'IDB_MENU_HONEYCOMD_UP': 'header', 'IDB_HUD_TAB_TILE': 'back', 'IDB_BG_BORDER': 'line', 'IDB_BG_BORDER_FLIP': 'line',
-           'IDB_RADIO_BUTTON_ON': 'mark', 'IDB_BUTTON_WEAPON': 'weapon_button', 'IDB_BUTTON_GEAR': 'weapon_button'}
+           'IDB_RADIO_BUTTON_ON': 'mark', 'IDB_BUTTON_WEAPON': 'weapon_button', 'IDB_BUTTON_GEAR': 'weapon_button',
+           'IDB_FRAME_RED_CAREER': 'career_frame'}
 ids = sorted(set(lines('build/image_ids.txt')) | set(special) | {'IDB_TIP_1', 'IDB_AVATAR_01', 'IDB_ACHIEVEMENT'})
 with open('resource_images.txt', 'w') as f:
     f.write('# Images: every one is a placeholder (see build/placeholders.py)\n')
@@ -110,7 +113,7 @@ with open('resource_sounds.txt', 'w') as f:
               'WOMEN_HIT_FULL_HEALTH', 'WOMEN_HIT_LOW_HEALTH', 'TRICKSHOT_ACHIEVED']:
         f.write('keyset KEYSET_SOUND_%s=IDM_MEN_HIT1_37\n' % k)
 
-# Strings: the text of each id is the id
+# Strings: the text of each id is its words, lower case, without "IDS_"
 extra = ['IDS_WEAPON_PISTOL_NAME', 'IDS_WEAPON_PISTOL_DESC', 'IDS_WEAPON_PISTOL_STATS', 'IDS_AMMO_PISTOL_NAME',
          'IDS_AMMO_PISTOL_DESC', 'IDS_AMMO_RIFLE_NAME', 'IDS_AMMO_RIFLE_DESC', 'IDS_WEAPON_ROCKET_LAUNCHER_NAME',
          'IDS_WEAPON_ROCKET_LAUNCHER_DESC', 'IDS_WEAPON_ROCKET_LAUNCHER_STATS', 'IDS_AMMO_ROCKET_NAME', 'IDS_AMMO_ROCKET_DESC', 'IDS_TIP_1', 'IDS_LOCATION_MONUMENT_SQ', 'IDS_MISSION_1_NAME',
@@ -118,9 +121,9 @@ extra = ['IDS_WEAPON_PISTOL_NAME', 'IDS_WEAPON_PISTOL_DESC', 'IDS_WEAPON_PISTOL_
          'IDS_HAUNT_MONUMENT_SQ_DESC', 'IDS_INFORMANT_1_NAME', 'IDS_INFORMANT_1_START', 'IDS_ACHIEVEMENT_NAME',
          'IDS_ACHIEVEMENT_DESCRIPTION', 'IDS_ACHIEVEMENT_COMPLETED', 'IDS_SCOPE_NONE']
 with open('res/common/text/en.txt', 'w') as f:
-    f.write('# Strings: the text of each id is the id itself\n')
+    f.write('# Strings: the text of each id is its words, lower case, without "IDS_"\n')
     for s in sorted(set(lines('build/string_ids.txt')) | set(extra)):
-        f.write('text %s=%s\n' % (s, s))
+        f.write('text %s=%s\n' % (s, s[4:].replace('_', ' ').lower()))
 
 # The menus' sounds (CDH_SoundManager plays them once the media player follows the settings), silence too
 with open('resource_sounds.txt', 'a') as f:
