@@ -37,6 +37,15 @@ namespace Tests.Jobs
             Assert.True(game.RunUntil(() => (board = GameAtMap.Find<LeaderboardWindow>(App.GameLayer(), w => !w.IsEasyRunning())) != null, 300), GameAtMap.Chain(App.GameLayer()));
             Assert.True(game.RunUntil(() => GameAtMap.Find<ScoreTextArea>(board, a => true) != null
                 || GameAtMap.Find<SimpleTextArea>(board, a => (string)a.Text() == Window.ResString("IDS_LEADERBOARD_EMPTY")) != null, 30));
+            // Each of its five tabs lies on the screen and opens its board by a tap on its caption's centre.
+            Window row = ((Window)GameAtMap.Field(board, typeof(BaseDialog), "m_bgLayer")).FindCell(0, 0);
+            for (int i = 4; i >= 0; i--)
+            {
+                Window tab = row.FindCell(i, 0);
+                Assert.True(tab.LocalToGlobalX(0) >= 0 && tab.LocalToGlobalX(tab.Width()) <= 800, "leaderboard tab " + i + " at x " + tab.LocalToGlobalX(0) + ".." + tab.LocalToGlobalX(tab.Width()));
+                game.Tap(tab);
+                Assert.True(game.RunUntil(() => board.SelectedTab() == i, 30), "leaderboard tab " + i);
+            }
             game.RunUntil(() => false, 30);
             game.BackBuffer("leaderboards");
             game.Tap((Window)GameAtMap.Field(board, typeof(BaseDialog), "closeButton"));

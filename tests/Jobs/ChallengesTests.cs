@@ -28,6 +28,13 @@ namespace Tests.Jobs
             Assert.Equal(0, player.GetMoney());
             game.RunUntil(() => !dialog.IsOpeningOrClosing(), 300);
             game.BackBuffer("low-money");
+            // Its buttons lie inside it.
+            foreach (string name in new[] { "m_positiveButton", "m_negativeButton" })
+            {
+                Window b = (Window)GameAtMap.Field(dialog, typeof(CDialogWindow), name);
+                Assert.True(b.LocalToGlobalX(0) >= dialog.LocalToGlobalX(0) && b.LocalToGlobalX(b.Width()) <= dialog.LocalToGlobalX(dialog.Width()),
+                    name + " at x " + b.LocalToGlobalX(0) + ".." + b.LocalToGlobalX(b.Width()) + " in the dialog at " + dialog.LocalToGlobalX(0) + ".." + dialog.LocalToGlobalX(dialog.Width()));
+            }
 
             // Cancel closes it; the money comes back for the other tests.
             game.Tap((Window)GameAtMap.Field(dialog, typeof(CDialogWindow), "m_negativeButton"));

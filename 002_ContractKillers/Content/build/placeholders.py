@@ -2,7 +2,8 @@
 """Writes the placeholder content under Content/ (run from Content/): solid-colour PNGs, the city map's
 description and tiles, res_map, and the resource databases of images, sounds and strings. The string and image
 ids are those the code and the configs name (string_ids.txt, image_ids.txt); a string's text is its id's words,
-lower case, without "IDS_" (IDS_CONTRACTS_COMPLETED_STRING: "contracts completed string")."""
+lower case, without "IDS_" and the words that only say what kind of text it is (IDS_CONTRACTS_COMPLETED_STRING:
+"contracts completed")."""
 import os, struct, zlib
 
 def png(path, w, h, rgb):
@@ -31,6 +32,7 @@ images = {
     'avatar': ('res/images/avatar.png', 96, 96, (70, 130, 180)),     # avatars (avatars.xml)
     'weapon_button': ('res/images/weapon_button.png', 190, 95, (90, 90, 100)),  # weapon slots: CMainItemScreen's 95-pixel row
     'career_frame': ('res/images/career_frame.png', 760, 48, (60, 60, 70)),  # career rows (StatItem), as wide as their list: with its 13-px scroll bar, 13-px margins; 36-px names, 4-px insets
+    'tab_end': ('res/images/tab_end.png', 8, 32, (128, 128, 128)),  # tabs' end caps: a tab is its caption and its two caps wide (CTabWindow, BaseDialog)
 }
 for f, w, h, c in images.values():
     png(f, w, h, c)
@@ -45,6 +47,7 @@ special = {'IDB_TITLE': 'title', 'IDB_LOADING_SCREEN_1': 'title', 'IDB_ZENMETOR_
            'IDB_MENU_HONEYCOMD_UP': 'header', 'IDB_HUD_TAB_TILE': 'back', 'IDB_BG_BORDER': 'line', 'IDB_BG_BORDER_FLIP': 'line',
            'IDB_RADIO_BUTTON_ON': 'mark', 'IDB_BUTTON_WEAPON': 'weapon_button', 'IDB_BUTTON_GEAR': 'weapon_button',
            'IDB_FRAME_RED_CAREER': 'career_frame'}
+special.update(('IDB_TABCONTROL_%s_%s' % (side, state), 'tab_end') for side in ['LEFT', 'RIGHT'] for state in ['ON', 'OFF', 'ON_HIGH'])
 ids = sorted(set(lines('build/image_ids.txt')) | set(special) | {'IDB_TIP_1', 'IDB_AVATAR_01', 'IDB_ACHIEVEMENT'})
 with open('resource_images.txt', 'w') as f:
     f.write('# Images: every one is a placeholder (see build/placeholders.py)\n')
@@ -113,7 +116,11 @@ with open('resource_sounds.txt', 'w') as f:
               'WOMEN_HIT_FULL_HEALTH', 'WOMEN_HIT_LOW_HEALTH', 'TRICKSHOT_ACHIEVED']:
         f.write('keyset KEYSET_SOUND_%s=IDM_MEN_HIT1_37\n' % k)
 
-# Strings: the text of each id is its words, lower case, without "IDS_"
+# Strings: the text of each id is its words, lower case, without "IDS_" and the words that only say what kind of text it is
+kinds = {'STRING', 'TITLE', 'TEXT', 'BUTTON', 'DIALOG', 'MENU'}
+def text(s):
+    words = s[4:].split('_')
+    return ' '.join([w for w in words if w not in kinds] or words).lower()
 extra = ['IDS_WEAPON_PISTOL_NAME', 'IDS_WEAPON_PISTOL_DESC', 'IDS_WEAPON_PISTOL_STATS', 'IDS_AMMO_PISTOL_NAME',
          'IDS_AMMO_PISTOL_DESC', 'IDS_AMMO_RIFLE_NAME', 'IDS_AMMO_RIFLE_DESC', 'IDS_WEAPON_ROCKET_LAUNCHER_NAME',
          'IDS_WEAPON_ROCKET_LAUNCHER_DESC', 'IDS_WEAPON_ROCKET_LAUNCHER_STATS', 'IDS_AMMO_ROCKET_NAME', 'IDS_AMMO_ROCKET_DESC', 'IDS_TIP_1', 'IDS_LOCATION_MONUMENT_SQ', 'IDS_MISSION_1_NAME',
@@ -121,9 +128,9 @@ extra = ['IDS_WEAPON_PISTOL_NAME', 'IDS_WEAPON_PISTOL_DESC', 'IDS_WEAPON_PISTOL_
          'IDS_HAUNT_MONUMENT_SQ_DESC', 'IDS_INFORMANT_1_NAME', 'IDS_INFORMANT_1_START', 'IDS_ACHIEVEMENT_NAME',
          'IDS_ACHIEVEMENT_DESCRIPTION', 'IDS_ACHIEVEMENT_COMPLETED', 'IDS_SCOPE_NONE']
 with open('res/common/text/en.txt', 'w') as f:
-    f.write('# Strings: the text of each id is its words, lower case, without "IDS_"\n')
+    f.write('# Strings: the text of each id is its words, lower case, without "IDS_" and STRING, TITLE, TEXT, BUTTON, DIALOG, MENU\n')
     for s in sorted(set(lines('build/string_ids.txt')) | set(extra)):
-        f.write('text %s=%s\n' % (s, s[4:].replace('_', ' ').lower()))
+        f.write('text %s=%s\n' % (s, text(s)))
 
 # The menus' sounds (CDH_SoundManager plays them once the media player follows the settings), silence too
 with open('resource_sounds.txt', 'a') as f:
