@@ -62,9 +62,9 @@ namespace Tests.Jobs
                 Assert.True(game.RunUntil(() => GameAtMap.Find<CHelpScreen>(App.GameLayer(), w => !w.IsEasyRunning()) != null, 300));
                 CHelpScreen help = GameAtMap.Find<CHelpScreen>(App.GameLayer(), w => true);
                 game.BackBuffer("help");
-                // Its tabs open by a tap on their captions' centres, on the screen (the first one's lies in the back button's touch area).
+                // Its tabs open by a tap on their captions' centres, on the screen.
                 CTabWindow tabs = (CTabWindow)GameAtMap.Field(help, typeof(CHelpScreen), "m_tabWindow");
-                for (int i = 4; i >= 1; i--)
+                for (int i = 4; i >= 0; i--)
                 {
                     CRectangle c = tabs.GetCaptionRectangle(i);
                     int x = tabs.LocalToGlobalX(c.m_x + c.m_dx / 2);
