@@ -141,7 +141,7 @@ namespace Tests.Jobs
         /// From the map: the mission's informant, its camera, OK in the before-hunt dialog, the hunt's load, a tap, the
         /// hunt with its HUD ready. The player has mission 1 open (a test before may have completed it).
         /// </summary>
-        private CSwerveGame StartMission()
+        internal CSwerveGame StartMission()
         {
             Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 600));
             new ShopTests(game).QuietMap();

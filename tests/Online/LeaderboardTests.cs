@@ -18,9 +18,7 @@ namespace Tests.Online
         {
             AchievementsTests.Settle(game.Applet);
             GameAtMap at = new GameAtMap(game.Applet);
-            HuntTests hunts = new HuntTests(at);
-            hunts.TapItem(GameAtMap.TopMap(), BountyTests.Item<CGPSMissionInformant>(m => m.GetMissionId() == 1));
-            new BountyTests(at).Win(hunts.StartHunt(GameAtMap.TopMap(), BountyTests.Camera()));
+            new BountyTests(at).Win(new HuntTests(at).StartMission());
             AchievementsTests.TapIcon<CGPSLeaderboards>(game.Applet);
             LeaderboardWindow board = null;
             ScoreTextArea rows = null;
