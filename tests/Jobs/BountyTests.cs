@@ -165,7 +165,7 @@ namespace Tests.Jobs
             Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null && GameAtMap.Find<CDialogWindow>(App.GameLayer(), d => d == dialog) == null, 300), GameAtMap.Chain(App.GameLayer()));
             // The map glides to the item the dialog was about: a tap counts once it stands still.
             game.RunUntil(() => false, 10);
-            Assert.True(game.RunUntil(() => GameAtMap.Field(GameAtMap.TopMap(), typeof(DRADARIA_GPSMap), "m_scrollState").ToString() == "SCROLL_NONE", 300));
+            hunts.Still(GameAtMap.TopMap());
         }
 
         internal static T Item<T>(System.Func<T, bool> fits = null) where T : CGPSItem

@@ -154,13 +154,19 @@ namespace Tests.Jobs
             CGPSMissionInformant informant = null;
             for (int i = 0; i < items.Size(); i++)
                 if (items.ElementAt(i) is CGPSMissionInformant m && m.GetMissionId() == MISSION) informant = m;
-            TapItem(map, informant);
-            // The camera the informant put the mission on.
+            // The camera the informant put the mission on. A tap taken by a window that the map opened just then is answered,
+            // and the informant tapped again, as a person would.
             CGPSHauntCamera camera = null;
-            for (int i = 0; i < items.Size(); i++)
-                if (items.ElementAt(i) is CGPSHaunt h)
-                    for (int c = 0; c < h.GetCameraCount(); c++)
-                        if (h.GetCameras().ElementAt(c).HasHuntingItem()) camera = h.GetCameras().ElementAt(c);
+            for (int tap = 0; tap < 2 && camera == null; tap++)
+            {
+                if (tap > 0) new ShopTests(game).QuietMap();
+                TapItem(map, informant);
+                for (int i = 0; i < items.Size(); i++)
+                    if (items.ElementAt(i) is CGPSHaunt h)
+                        for (int c = 0; c < h.GetCameraCount(); c++)
+                            if (h.GetCameras().ElementAt(c).HasHuntingItem()) camera = h.GetCameras().ElementAt(c);
+            }
+            Assert.True(camera != null, "the informant put its mission on no camera: " + GameAtMap.Chain(App.GameLayer()));
             return StartHunt(map, camera);
         }
 
@@ -227,12 +233,22 @@ namespace Tests.Jobs
             return result;
         }
 
+        /// <summary>
+        /// The item brought to the screen, as the map glides to a selected one, and tapped once the map stands still (a press
+        /// on a moving map counts as a drag).
+        /// </summary>
         internal void TapItem(DRADARIA_GPSMap map, CGPSItem item)
         {
             Assert.NotNull(item);
+            item.SetAttractSpeed(DRADARIA_GPSMap.CAMERA_ATTRACTION_SPEED);
+            game.RunUntil(() => false, 2);
+            Still(map);
             game.TapAt(map.LocalToGlobalX(map.GetX() + item.GetX() + item.GetWidth() / 2), map.LocalToGlobalY(map.GetY() + item.GetY() + item.GetHeight() / 2));
             game.RunUntil(() => false, 30);
         }
+
+        internal void Still(DRADARIA_GPSMap map) =>
+            Assert.True(game.RunUntil(() => GameAtMap.Field(map, typeof(DRADARIA_GPSMap), "m_scrollState").ToString() == "SCROLL_NONE", 300), "the map never stood still");
 
         private void TapCentre(Collision button) => game.TapAt(button.GetCenterX(), button.GetCenterY());
 
