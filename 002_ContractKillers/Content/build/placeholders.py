@@ -29,6 +29,7 @@ images = {
     'header': ('res/images/header.png', 32, 112, (40, 40, 48)),     # top strip behind the shop's tab captions (80-112)
     'line': ('res/images/line.png', 32, 4, (128, 128, 128)),        # border lines under tab captions
     'mark': ('res/images/mark.png', 32, 32, (230, 140, 30)),         # the chosen radio button
+    'zoom_track': ('res/images/zoom_track.png', 64, 192, (40, 40, 48)),  # CZoomSliderControl: the 32x32 thumb's arc (216 px round a point 168 px left of the control, +-21 degrees) spans x 33-48, y +-77 of the middle
     'avatar': ('res/images/avatar.png', 96, 96, (70, 130, 180)),     # avatars (avatars.xml)
     'weapon_button': ('res/images/weapon_button.png', 190, 95, (90, 90, 100)),  # weapon slots: CMainItemScreen's 95-pixel row
     'career_frame': ('res/images/career_frame.png', 760, 48, (60, 60, 70)),  # career rows (StatItem), as wide as their list: with its 13-px scroll bar, 13-px margins; 36-px names, 4-px insets
@@ -44,6 +45,7 @@ special = {'IDB_TITLE': 'title', 'IDB_LOADING_SCREEN_1': 'title', 'IDB_ZENMETOR_
            'IDB_HOME': 'icon', 'IDB_BAR': 'icon', 'IDB_COOPERATION': 'icon', 'IDB_CAMERA_UNLOCKED': 'icon',
            'IDB_CAMERA_OPEN': 'icon', 'IDB_CAMERA_STORY_MISSION': 'icon', 'IDB_CAMERA_RANDOM_MISSION': 'icon',
            'IDB_HUD_BACKGROUND': 'back', 'IDB_MENU_HONEYCOMD_BOTTOM': 'back',
+           'IDB_ZOOM_TRACK': 'zoom_track',
            'IDB_MENU_HONEYCOMD_UP': 'header', 'IDB_HUD_TAB_TILE': 'back', 'IDB_BG_BORDER': 'line', 'IDB_BG_BORDER_FLIP': 'line',
            'IDB_RADIO_BUTTON_ON': 'mark', 'IDB_BUTTON_WEAPON': 'weapon_button', 'IDB_BUTTON_GEAR': 'weapon_button',
            'IDB_FRAME_RED_CAREER': 'career_frame'}
