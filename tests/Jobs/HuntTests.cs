@@ -69,31 +69,50 @@ namespace Tests.Jobs
         [Fact]
         public void RifleScopeZoomsDrawsItsWorldAndItsShotKillsTheBoss() => KeepingLevel(() =>
         {
-            // The rifle (weapon 0, the one with a scope) in the first slot, with two packs of its ammo (a full load); the slot
-            // put back after.
+            // The pistol in the first slot (active at the hunt's start), the rifle (weapon 0, with a scope) in the second with
+            // two packs of its ammo (a full load); the slots put back after.
             GamePlayManager weapons = App.DGH().GetGamePlayManager();
-            int first = weapons.GetWeapon01().getId();
+            int first = weapons.GetWeapon01().getId(), second = weapons.GetWeapon02().getId();
             try
             {
-                weapons.SetWeapon01(0);
+                weapons.SetWeapon01(1);
+                weapons.SetWeapon02(0);
                 DRADARIA_Player.GetInstance().SetAmmoForWeaponId(0, 2);
                 CSwerveGame hunt = StartMission();
-                CDH_Weapon rifle = weapons.GetActiveWeapon();
-                Assert.Equal(0, rifle.getId());
                 Assert.Equal(0, ScopeFrame(game.BackBuffer("rifle-hunt")));
 
-                // The scope button narrows the hunt camera's view into the rifle's range and draws the scope's world over it;
-                // the player takes a second's aim through it.
+                // The HUD's switch button brings the rifle.
+                GamePlayHUD hud = (GamePlayHUD)GameAtMap.Field(hunt, typeof(CSwerveGame), "m_gp_hud");
+                TapCentre((Collision)GameAtMap.Field(hud, typeof(GamePlayHUD), "m_pWeaponSwitchButtonCol"));
+                CDH_Weapon rifle = null;
+                Assert.True(game.RunUntil(() => (rifle = weapons.GetActiveWeapon()).getId() == 0 && !hud.isAnimatingModel() && rifle.IsReadyForUse(), 300), "no rifle");
+
+                // The scope button narrows the hunt camera's view into the rifle's range and draws the scope's world over it.
                 Scope(hunt);
                 game.RunUntil(() => false, 30);
                 Assert.InRange(hunt.m_pCamera.GetFOV(), rifle.GetZoomFovMin(), rifle.GetZoomFovMax());
                 Assert.True(hunt.m_pCamera.GetFOV() < hunt.m_pCamera.GetOriginalFOV());
                 Assert.True(ScopeFrame(game.BackBuffer("rifle-scope")) > 0);
 
+                // A finger on the zoom slider's thumb (at progress 1, the arc's lower end: 21 degrees round a centre 168 px
+                // left of the control, radius 216) drawn 90 px up narrows the view further; the player takes a second's aim.
+                CZoomSliderControl slider = (CZoomSliderControl)GameAtMap.Field(hud, typeof(GamePlayHUD), "m_pZoomSlider");
+                double a = 21 * System.Math.PI / 180;
+                int x = slider.LocalToGlobalX((int)(216 * System.Math.Cos(a)) - 168), y = slider.LocalToGlobalY(slider.Height() / 2 + (int)(216 * System.Math.Sin(a)));
+                float fov = hunt.m_pCamera.GetFOV();
+                for (int i = 0; i <= 10; i++)
+                {
+                    CApp.GetInstance().OnSystemEvent(i == 0 ? CEvent.EVENT_TOUCH_BEGAN : i < 10 ? CEvent.EVENT_TOUCH_MOVE : CEvent.EVENT_TOUCH_ENDED, 1, TouchUtil.TOUCH_EVENT_PARAM(x, y - 10 * System.Math.Min(i, 9)));
+                    game.Applet.RunOneFrame();
+                }
+                game.RunUntil(() => false, 30);
+                game.BackBuffer("rifle-zoomed");
+                Assert.InRange(hunt.m_pCamera.GetFOV(), rifle.GetZoomFovMin(), fov - 1);
+
                 new BountyTests(game).Win(hunt);
                 Assert.Equal(EBountyResult.BOUNTY_RESULT_PLAYER_WIN_BY_KILLING_BOSS, App.HuntingInfo().GetBountyResult());
             }
-            finally { weapons.SetWeapon01(first); }
+            finally { weapons.SetWeapon01(first); weapons.SetWeapon02(second); }
         });
 
         /// <summary>Pixels of the colour of the scope world's frame (build/m3g/res/m3g/scope_mp5.txt).</summary>
