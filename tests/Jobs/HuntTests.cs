@@ -22,6 +22,8 @@ namespace Tests.Jobs
             CSwerveGame hunt = StartMission();
             DRADARIA_Player player = DRADARIA_Player.GetInstance();
             int money = player.GetMoney(), xp = player.GetXp(), headshots = player.GetGameStats().GetHeadshotsNumber();
+            // The boss's name in the before-hunt dialog and the informant's label are the configs' text, shown as it is.
+            Assert.StartsWith(Window.ResString("IDS_DIALOG_NAME") + ": mission 1 boss\n", (string)player.LastBeforeHuntInfo().message);
 
             // The head shot, the result's OK, and the shop that the rebuilt map opens (on its ammo; on the weapon a level-up
             // unlocks, or none after a level-up that unlocks none), closed.
@@ -29,6 +31,7 @@ namespace Tests.Jobs
             Assert.Equal(headshots + 1, player.GetGameStats().GetHeadshotsNumber());
             game.RunUntil(() => false, 30);
             game.BackBuffer("hunt-map-after");
+            Assert.Equal("informant 1 name", GameAtMap.Field(BountyTests.Item<CGPSMissionInformant>(m => m.GetMissionId() == MISSION), typeof(CGPSMissionInformant), "m_name").ToString());
 
             Assert.True(player.IsMissionCompleted(MISSION));
             Assert.Equal(money + App.MissionManager().GetMissionById(MISSION).GetRewardMoney(), player.GetMoney());
