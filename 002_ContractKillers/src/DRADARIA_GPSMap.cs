@@ -3446,10 +3446,10 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		CBountyManager.SMessage message = App.BountyManager().GetRandomTargettingMessage();
 		XString msgStr = ResString("IDS_DIALOG_NAME") + ": " + m_lastBossName;
 		msgStr += new XString("\n");
-		msgStr += ResString("IDS_DIALOG_GOAL") + ": " + message.text;
+		msgStr += ResString("IDS_DIALOG_GOAL") + ": " + CUtility.GetString(message.text);
 		DRADARIA_Player.GetInstance().LastBeforeHuntInfo().message = msgStr;
 
-		DRADARIA_Player.GetInstance().LastBeforeHuntInfo().titleText = message.title;
+		DRADARIA_Player.GetInstance().LastBeforeHuntInfo().titleText = CUtility.GetString(message.title);
 		Parent().AddModal(CreateBeforeHuntDialog());
 		SetState(AnonymousEnum.STATE_BEFORE_FRIENDS_GATED_MISSION_DIALOG);
 	}

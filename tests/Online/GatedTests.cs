@@ -36,6 +36,10 @@ namespace Tests.Online
             CBeforeHuntDialog dialog = ChallengesTests.Shown<CBeforeHuntDialog>(game.Applet, 300);
             Assert.NotNull(dialog);
             GameAtMap.BackBuffer(game.Applet, "gated-before");
+            // Its title and goal are the targetting texts' strings, looked up as the before-targetting dialog looks them up.
+            DRADARIA_Player.SLastBeforeHuntInfo info = DRADARIA_Player.GetInstance().LastBeforeHuntInfo();
+            Assert.Equal((string)Window.ResString("IDS_TARGETTING_1_TITLE"), (string)info.titleText);
+            Assert.EndsWith(": " + (string)Window.ResString("IDS_TARGETTING_1_TEXT"), (string)info.message);
             CFriendGatedMission mission = App.FriendGatedMissionManager().GetMissionById(0);
             int money = DRADARIA_Player.GetInstance().GetMoney();
             CSwerveGame hunt = hunts.LoadHunt(dialog);
