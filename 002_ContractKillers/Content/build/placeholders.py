@@ -27,6 +27,15 @@ images = {
     'dialog_window': ('res/images/dialog_window.png', 600, 300, (60, 60, 70)),  # CDialogWindow: 600x300 centred
     'back': ('res/images/back.png', 32, 32, (40, 40, 48)),          # screen backgrounds and title bar, under the art
     'header': ('res/images/header.png', 32, 112, (40, 40, 48)),     # top strip behind the shop's tab captions (80-112)
+    'hud_icon': ('res/images/hud_icon.png', 20, 20, (230, 140, 30)),  # bar icons (DRADARIA_ProgressBar): CBaseScreen stacks bars 20 px apart; a right-aligned value ends half an icon (10 px) before the end cap
+    'bar_end': ('res/images/bar_end.png', 8, 20, (60, 60, 70)),      # bar end caps: a timer's bar is its text and 16 px wide, the text 8 px in (DRADARIA_GPSMap)
+    'bar': ('res/images/bar.png', 32, 20, (60, 60, 70)),             # bar track
+    'bar_fill': ('res/images/bar_fill.png', 32, 20, (128, 128, 128)),  # bar fill, over the track
+    'shop_item': ('res/images/shop_item.png', 90, 90, (90, 90, 100)),  # square shop items (CShopItemButton): the new marker at x 50, sale at y 51, 32-px markers 8 px in
+    'weapon_shop': ('res/images/weapon_shop.png', 176, 35, (90, 90, 100)),  # weapon shop buttons: 4 to a 710-px weapons page, the first (after a half-page blank) right of the 160-px filters, inside the 390-px scroll window; with strip, name and price 95 px, the weapon slots' row
+    'tab_high': ('res/images/tab_high.png', 32, 40, (128, 128, 128)),  # the shop's current tab, 8 px above the others: its 25-px caption is centred 5 px below their top
+    'tab_end_high': ('res/images/tab_end_high.png', 8, 40, (128, 128, 128)),
+    'tab_icon': ('res/images/tab_icon.png', 32, 14, (230, 140, 30)),  # shop tab icons, at the foot of a 32-px tab, below that caption
     'line': ('res/images/line.png', 32, 4, (128, 128, 128)),        # border lines under tab captions
     'mark': ('res/images/mark.png', 32, 32, (230, 140, 30)),         # the chosen radio button
     'avatar': ('res/images/avatar.png', 96, 96, (70, 130, 180)),     # avatars (avatars.xml)
@@ -48,6 +57,14 @@ special = {'IDB_TITLE': 'title', 'IDB_LOADING_SCREEN_1': 'title', 'IDB_ZENMETOR_
            'IDB_RADIO_BUTTON_ON': 'mark', 'IDB_BUTTON_WEAPON': 'weapon_button', 'IDB_BUTTON_GEAR': 'weapon_button',
            'IDB_FRAME_RED_CAREER': 'career_frame'}
 special.update(('IDB_TABCONTROL_%s_%s' % (side, state), 'tab_end') for side in ['LEFT', 'RIGHT'] for state in ['ON', 'OFF', 'ON_HIGH'])
+special.update({'IDB_HUD_HANDGUN_BULLET_ICON': 'hud_icon', 'IDB_HUD_PROGRESSBAR_LEFT': 'bar_end', 'IDB_HUD_PROGRESSBAR_RIGHT': 'bar_end',
+                'IDB_HUD_PROGRESSBAR': 'bar', 'IDB_SHOP_ICON_ADCOLONY': 'shop_item', 'IDB_SQUARE_SHOP_ICON_ACTIVE': 'shop_item',
+                'IDB_SQUARE_SHOP_ICON_ACTIVE_GREEN': 'shop_item', 'IDB_WEAPON_SHOP_ICON_ACTIVE': 'weapon_shop',
+                'IDB_WEAPON_SHOP_ICON_ACTIVE_GREEN': 'weapon_shop', 'IDB_TABCONTROL_ON_HIGH': 'tab_high',
+                'IDB_TABCONTROL_LEFT_ON_HIGH': 'tab_end_high', 'IDB_TABCONTROL_RIGHT_ON_HIGH': 'tab_end_high'})
+special.update(('IDB_HUD_ICON_' + i, 'hud_icon') for i in ['MONEY', 'CREDITS', 'ENERGY', 'EXP', 'HEALTH', 'ARMOR', 'XP_MULTY_1', 'XP_MULTY_2', 'XP_MULTY_3'])
+special.update(('IDB_HUD_PROGRESSBAR_' + c, 'bar_fill') for c in ['BLUE', 'BROWN', 'DARK_RED', 'GREEN', 'ORANGE', 'SWAMP'])
+special.update(('IDB_TAB_' + t, 'tab_icon') for t in ['MONEY', 'WEAPONS', 'ENERGY', 'AMMO', 'MEDIC'])
 ids = sorted(set(lines('build/image_ids.txt')) | set(special) | {'IDB_TIP_1', 'IDB_AVATAR_01', 'IDB_ACHIEVEMENT'})
 with open('resource_images.txt', 'w') as f:
     f.write('# Images: every one is a placeholder (see build/placeholders.py)\n')
@@ -69,7 +86,8 @@ with open('res/gps/map.xml', 'w') as f:
 
 # res_map: "id=path" a line, LF ends, no comments (its parser takes every line). Paths that the configs name
 # (weapon art and sounds, the location's ambient sound) must be here: ResMap.getResourceID looks them up.
-res_map += ['IDB_PLACEHOLDER=res/images/blank.png', 'IDB_AVATAR_PLACEHOLDER=res/images/avatar.png', 'IDB_TIP_1=res/images/dialog.png', 'M3G_WEAPON_PISTOL=res/m3g/weapon_pistol.m3g',
+# IDB_PLACEHOLDER is the ammo's shop button and picture (ammo.xml), a square shop item.
+res_map += ['IDB_PLACEHOLDER=res/images/shop_item.png', 'IDB_BLANK=res/images/blank.png', 'IDB_AVATAR_PLACEHOLDER=res/images/avatar.png', 'IDB_TIP_1=res/images/dialog.png', 'M3G_WEAPON_PISTOL=res/m3g/weapon_pistol.m3g',
             'M3G_WEAPON_ROCKET_LAUNCHER=res/m3g/weapon_rocket_launcher.m3g',
             'IDM_SILENCE=res/sounds/silence.wav']
 # 3D placeholders, written at build time from build/m3g/ (CKWriteXnb); Loader.load drops the .m3g. The raw binaries
@@ -127,10 +145,13 @@ extra = ['IDS_WEAPON_PISTOL_NAME', 'IDS_WEAPON_PISTOL_DESC', 'IDS_WEAPON_PISTOL_
          'IDS_MISSION_1_OBJECTIVE_TITLE', 'IDS_MISSION_1_OBJECTIVE_GOAL', 'IDS_MISSION_1_BOSS', 'IDS_HAUNT_MONUMENT_SQ',
          'IDS_HAUNT_MONUMENT_SQ_DESC', 'IDS_INFORMANT_1_NAME', 'IDS_INFORMANT_1_START', 'IDS_ACHIEVEMENT_NAME',
          'IDS_ACHIEVEMENT_DESCRIPTION', 'IDS_ACHIEVEMENT_COMPLETED', 'IDS_SCOPE_NONE']
+# Texts short enough where a layout sizes itself by its content: the shop's 90-px items (a caption in a line, a name in two)
+short = {'IDS_AWARD_CREDITS': 'award', 'IDS_AMMO_PISTOL_NAME': 'ammo pistol', 'IDS_AMMO_RIFLE_NAME': 'ammo rifle',
+         'IDS_AMMO_ROCKET_NAME': 'ammo rocket', 'IDS_SHOP_AMMO_NO_WEAPON': 'no weapon'}
 with open('res/common/text/en.txt', 'w') as f:
     f.write('# Strings: the text of each id is its words, lower case, without "IDS_" and STRING, TITLE, TEXT, BUTTON, DIALOG, MENU\n')
     for s in sorted(set(lines('build/string_ids.txt')) | set(extra)):
-        f.write('text %s=%s\n' % (s, text(s)))
+        f.write('text %s=%s\n' % (s, short.get(s) or text(s)))
 
 # The menus' sounds (CDH_SoundManager plays them once the media player follows the settings), silence too
 with open('resource_sounds.txt', 'a') as f:
