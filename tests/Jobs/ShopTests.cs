@@ -22,6 +22,20 @@ namespace Tests.Jobs
             CAmmo ammo = App.AmmoManager().GetAmmoByType(new XString("pistol"));
             CShopItemInfoWindow info = OpenAmmo(shop, ammo);
             game.BackBuffer("ammo-info");
+            // The ammo page's buttons lie side by side on the screen, each with its name, counts and caption inside it.
+            Window page = GameAtMap.Find<com.zenmetor.swerve.CAutoArrangedWindow>((Window)GameAtMap.Field(shop, typeof(CRegularShop), "m_ammoWindow"), p => true);
+            int right = 800;
+            for (Window b = page.FrontChild(); b != null; right = b.LocalToGlobalX(0), b = b.Next())
+            {
+                Assert.True(b.LocalToGlobalX(0) >= 0 && b.LocalToGlobalX(b.Width()) <= right, b.GetType().Name + " at x " + b.LocalToGlobalX(0) + ", the next at " + right);
+                void Inside(Window w)
+                {
+                    for (Window c = w.FrontChild(); c != null; Inside(c), c = c.Next())
+                        Assert.True(!c.Flag(Window.FLAG_VISIBLE) || c.Width() == 0 || c.LocalToGlobalX(0) >= b.LocalToGlobalX(0) && c.LocalToGlobalX(c.Width()) <= b.LocalToGlobalX(b.Width())
+                            && c.LocalToGlobalY(c.Height()) <= b.LocalToGlobalY(b.Height()), c.GetType().Name + " outside " + b.GetType().Name + " at x " + b.LocalToGlobalX(0));
+                }
+                Inside(b);
+            }
 
             DRADARIA_Player player = DRADARIA_Player.GetInstance();
             int money = player.GetMoney(), count = player.GetAvailableAmmo(ammo);
@@ -35,6 +49,13 @@ namespace Tests.Jobs
             // none (no LIVE account, unpaid), so nothing there can be bought and the credits stay as they were.
             int credits = player.GetCredits();
             CloseInfo(info);
+            // Every tab's caption lies on the screen.
+            CTabWindow tabs = (CTabWindow)GameAtMap.Field(shop, typeof(CShopWindow), "m_tab");
+            for (int i = 0; i < 5; i++)
+            {
+                CRectangle c = tabs.GetCaptionRectangle(i);
+                Assert.True(tabs.LocalToGlobalX(c.m_x) >= 0 && tabs.LocalToGlobalX(c.m_x + c.m_dx) <= 800 && tabs.LocalToGlobalY(c.m_y) >= 0, "tab " + i);
+            }
             foreach (CShopWindow.ETab tab in new[] { CShopWindow.ETab.TAB_WEAPONS, CShopWindow.ETab.TAB_ENERGY, CShopWindow.ETab.TAB_MEDCITS, CShopWindow.ETab.TAB_CREDITS })
                 Tab(shop, tab);
             game.RunUntil(() => false, 30);
