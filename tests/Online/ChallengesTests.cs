@@ -89,7 +89,17 @@ namespace Tests.Online
                 Assert.Equal(0, App.FiveDaysBonus().GetDay());
                 Assert.Equal(money + 100, player.GetMoney());
                 GameAtMap.BackBuffer(game.Applet, "five-day-bonus");
-                ChallengesTests.Tap(game.Applet, (Window)GameAtMap.Field(bonus, typeof(CDialogWindow), "m_positiveButton"));
+                // What it shows (the five days, the header lines) and its OK button lie inside it, on the screen.
+                Window ok = (Window)GameAtMap.Field(bonus, typeof(CDialogWindow), "m_positiveButton");
+                var shown = new System.Collections.Generic.List<Window> { ok };
+                GameAtMap.Find<TextWindow>((Window)GameAtMap.Field(bonus, typeof(CFiveDaysBonusDialog), "m_pContainer"), t => { shown.Add(t); return false; });
+                Assert.Equal(5, shown.FindAll(w => w is TextWindow t && ((string)t.Text()).StartsWith("Day ")).Count);
+                Assert.True(bonus.LocalToGlobalX(0) >= 0 && bonus.LocalToGlobalX(bonus.Width()) <= 800 && bonus.LocalToGlobalY(0) >= 0 && bonus.LocalToGlobalY(bonus.Height()) <= 480);
+                foreach (Window w in shown)
+                    Assert.True(w.LocalToGlobalX(0) >= bonus.LocalToGlobalX(0) && w.LocalToGlobalX(w.Width()) <= bonus.LocalToGlobalX(bonus.Width())
+                        && w.LocalToGlobalY(0) >= bonus.LocalToGlobalY(0) && w.LocalToGlobalY(w.Height()) <= bonus.LocalToGlobalY(bonus.Height()),
+                        (w is TextWindow t ? (string)t.Text() : "OK") + " at x " + w.LocalToGlobalX(0) + ".." + w.LocalToGlobalX(w.Width()) + ", y " + w.LocalToGlobalY(0) + ".." + w.LocalToGlobalY(w.Height()));
+                ChallengesTests.Tap(game.Applet, ok);
             }
             finally
             {

@@ -62,7 +62,12 @@ namespace Tests.Online
             ChallengesTests.Tap(game.Applet, (Window)GameAtMap.Field(said, typeof(CDialogWindow), "m_positiveButton"));
             friends = OpenFromTheBar(out tabs);
             Tab(tabs, CFriendsWindow.ETabType.TAB_TYPE_NEWS_FEED);
-            Assert.NotNull(GameAtMap.Find<CGiftRecievenewsWindow>(friends, w => true));
+            CGiftRecievenewsWindow gift = GameAtMap.Find<CGiftRecievenewsWindow>(friends, w => true);
+            Assert.NotNull(gift);
+            // Its send-back button holds its caption.
+            Window sendBack = (Window)GameAtMap.Field(gift, typeof(CGiftRecievenewsWindow), "m_pSendGiftBackButton"), caption = GameAtMap.Find<TextWindow>(sendBack, t => true);
+            Assert.True(caption.LocalToGlobalX(0) >= sendBack.LocalToGlobalX(0) && caption.LocalToGlobalX(caption.Width()) <= sendBack.LocalToGlobalX(sendBack.Width()),
+                "caption at x " + caption.LocalToGlobalX(0) + ".." + caption.LocalToGlobalX(caption.Width()) + " in the button at " + sendBack.LocalToGlobalX(0) + ".." + sendBack.LocalToGlobalX(sendBack.Width()));
             CGuildInviteNewsWindow invitation = GameAtMap.Find<CGuildInviteNewsWindow>(friends, w => true);
             ChallengesTests.Tap(game.Applet, GameAtMap.Find<StretchImageButton>(invitation, b => GameAtMap.Command(b) == 2100762434u));
             Sent();

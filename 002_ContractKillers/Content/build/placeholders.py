@@ -127,10 +127,14 @@ extra = ['IDS_WEAPON_PISTOL_NAME', 'IDS_WEAPON_PISTOL_DESC', 'IDS_WEAPON_PISTOL_
          'IDS_MISSION_1_OBJECTIVE_TITLE', 'IDS_MISSION_1_OBJECTIVE_GOAL', 'IDS_MISSION_1_BOSS', 'IDS_HAUNT_MONUMENT_SQ',
          'IDS_HAUNT_MONUMENT_SQ_DESC', 'IDS_INFORMANT_1_NAME', 'IDS_INFORMANT_1_START', 'IDS_ACHIEVEMENT_NAME',
          'IDS_ACHIEVEMENT_DESCRIPTION', 'IDS_ACHIEVEMENT_COMPLETED', 'IDS_SCOPE_NONE']
+# Texts shown where the layout is sized by its content or fixed narrow: without the words that name their screen
+# (the five-day bonus's day row is five columns in 80% of the dialog; the news's send-back button is 180 px wide)
+short = {'IDS_FIVE_DAYS_BONUS_MONEY': 'money', 'IDS_FIVE_DAYS_BONUS_CHANCE': 'chance', 'IDS_FIVE_DAYS_BONUS_TODAY': 'today',
+         'IDS_FIVE_DAYS_BONUS_TOMORROW': 'tomorrow', 'IDS_FRIENDS_SEND_GIFT_BACK': 'send gift back'}
 with open('res/common/text/en.txt', 'w') as f:
     f.write('# Strings: the text of each id is its words, lower case, without "IDS_" and STRING, TITLE, TEXT, BUTTON, DIALOG, MENU\n')
     for s in sorted(set(lines('build/string_ids.txt')) | set(extra)):
-        f.write('text %s=%s\n' % (s, text(s)))
+        f.write('text %s=%s\n' % (s, short.get(s, text(s))))
 
 # The menus' sounds (CDH_SoundManager plays them once the media player follows the settings), silence too
 with open('resource_sounds.txt', 'a') as f:
