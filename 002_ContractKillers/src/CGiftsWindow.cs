@@ -76,7 +76,7 @@ public class CGiftsWindow : Window
         // create caption window
         TextWindow caption = new TextWindow(item.getName(), CFontMgr.GetInstance().GetFont(eGameFont.FONT_ITEMS_22_WHITE));
         caption.SetDesiredWidth(imageButton.Width());
-        caption.SetAlign(Window.ALIGN_HORIZ_CENTER);
+        caption.SetAlign((int)TextAlign.TEXT_ALIGN_CENTER);
         // Caption goes in the cell below the image, at column 0, row 1.
         root.AddToFront(caption, 0, 1);
 
