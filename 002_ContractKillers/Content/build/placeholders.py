@@ -146,13 +146,17 @@ extra = ['IDS_WEAPON_PISTOL_NAME', 'IDS_WEAPON_PISTOL_DESC', 'IDS_WEAPON_PISTOL_
          'IDS_WEAPON_ROCKET_LAUNCHER_DESC', 'IDS_WEAPON_ROCKET_LAUNCHER_STATS', 'IDS_AMMO_ROCKET_NAME', 'IDS_AMMO_ROCKET_DESC', 'IDS_TIP_1', 'IDS_LOCATION_MONUMENT_SQ', 'IDS_MISSION_1_NAME',
          'IDS_MISSION_1_OBJECTIVE_TITLE', 'IDS_MISSION_1_OBJECTIVE_GOAL', 'IDS_HAUNT_MONUMENT_SQ',
          'IDS_HAUNT_MONUMENT_SQ_DESC', 'IDS_SCOPE_NONE']
-# Texts short enough where a layout sizes itself by its content: the shop's 90-px items (a caption in a line, a name in two)
+# Texts shown where a layout sizes itself by its content or is fixed narrow: without the words that name their screen.
+# The shop's 90-px items (a caption in a line, a name in two); the five-day bonus's day row (five columns in 80% of the
+# dialog); the news's 180-px send-back button.
 short = {'IDS_AWARD_CREDITS': 'award', 'IDS_AMMO_PISTOL_NAME': 'ammo pistol', 'IDS_AMMO_RIFLE_NAME': 'ammo rifle',
-         'IDS_AMMO_ROCKET_NAME': 'ammo rocket', 'IDS_SHOP_AMMO_NO_WEAPON': 'no weapon'}
+         'IDS_AMMO_ROCKET_NAME': 'ammo rocket', 'IDS_SHOP_AMMO_NO_WEAPON': 'no weapon',
+         'IDS_FIVE_DAYS_BONUS_MONEY': 'money', 'IDS_FIVE_DAYS_BONUS_CHANCE': 'chance', 'IDS_FIVE_DAYS_BONUS_TODAY': 'today',
+         'IDS_FIVE_DAYS_BONUS_TOMORROW': 'tomorrow', 'IDS_FRIENDS_SEND_GIFT_BACK': 'send gift back'}
 with open('res/common/text/en.txt', 'w') as f:
     f.write('# Strings: the text of each id is its words, lower case, without "IDS_" and STRING, TITLE, TEXT, BUTTON, DIALOG, MENU\n')
     for s in sorted(set(lines('build/string_ids.txt')) | set(extra)):
-        f.write('text %s=%s\n' % (s, short.get(s) or text(s)))
+        f.write('text %s=%s\n' % (s, short.get(s, text(s))))
 
 # The menus' sounds (CDH_SoundManager plays them once the media player follows the settings), silence too
 with open('resource_sounds.txt', 'a') as f:
