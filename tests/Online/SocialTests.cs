@@ -50,6 +50,9 @@ namespace Tests.Online
             CFriendsWindow friends = OpenFromTheBar(out CTabWindow tabs);
             SendToTheFriend(GameAtMap.Find<StretchImageButton>(friends, b => GameAtMap.Command(b) == 469827594u));
             Tab(tabs, CFriendsWindow.ETabType.TAB_TYPE_GIFTS);
+            // The gift's caption lies on the screen.
+            TextWindow name = GameAtMap.Find<TextWindow>(GameAtMap.Find<CGiftsWindow>(friends, w => true), t => t.Width() > 0);
+            Assert.InRange(name.LocalToGlobalX(0), 0, 800 - name.Width());
             SendToTheFriend(GameAtMap.Find<CImageButton>(friends, b => GameAtMap.Command(b) == 3122616409u));
             Back(friends);
 
