@@ -33,6 +33,7 @@ images = {
     'bar_fill': ('res/images/bar_fill.png', 32, 20, (128, 128, 128)),  # bar fill, over the track
     'shop_item': ('res/images/shop_item.png', 90, 90, (90, 90, 100)),  # square shop items (CShopItemButton): the new marker at x 50, sale at y 51, 32-px markers 8 px in
     'weapon_shop': ('res/images/weapon_shop.png', 176, 35, (90, 90, 100)),  # weapon shop buttons: 4 to a 710-px weapons page, the first (after a half-page blank) right of the 160-px filters, inside the 390-px scroll window; with strip, name and price 95 px, the weapon slots' row
+    'weapon_picture': ('res/images/weapon_picture.png', 176, 50, (70, 90, 110)),  # a weapon's shop picture (image_shop), on its button's art from y 15: the name wraps at its width and lies at its height, the price below the name ends at the button's foot; its sale marker 29 px down
     'tab_high': ('res/images/tab_high.png', 32, 40, (128, 128, 128)),  # the shop's current tab, 8 px above the others: its 25-px caption is centred 5 px below their top
     'tab_end_high': ('res/images/tab_end_high.png', 8, 40, (128, 128, 128)),
     'tab_icon': ('res/images/tab_icon.png', 32, 14, (230, 140, 30)),  # shop tab icons, at the foot of a 32-px tab, below that caption
@@ -89,7 +90,7 @@ with open('res/gps/map.xml', 'w') as f:
 # res_map: "id=path" a line, LF ends, no comments (its parser takes every line). Paths that the configs name
 # (weapon art and sounds, the location's ambient sound) must be here: ResMap.getResourceID looks them up.
 # IDB_PLACEHOLDER is the ammo's shop button and picture (ammo.xml), a square shop item.
-res_map += ['IDB_PLACEHOLDER=res/images/shop_item.png', 'IDB_BLANK=res/images/blank.png', 'IDB_AVATAR_PLACEHOLDER=res/images/avatar.png', 'IDB_TIP_1=res/images/dialog.png', 'M3G_WEAPON_PISTOL=res/m3g/weapon_pistol.m3g',
+res_map += ['IDB_PLACEHOLDER=res/images/shop_item.png', 'IDB_BLANK=res/images/blank.png', 'IDB_WEAPON_PICTURE=res/images/weapon_picture.png', 'IDB_AVATAR_PLACEHOLDER=res/images/avatar.png', 'IDB_TIP_1=res/images/dialog.png', 'M3G_WEAPON_PISTOL=res/m3g/weapon_pistol.m3g',
             'M3G_WEAPON_ROCKET_LAUNCHER=res/m3g/weapon_rocket_launcher.m3g',
             'IDM_SILENCE=res/sounds/silence.wav']
 # 3D placeholders, written at build time from build/m3g/ (CKWriteXnb); Loader.load drops the .m3g. The raw binaries
@@ -149,6 +150,8 @@ extra = ['IDS_WEAPON_PISTOL_NAME', 'IDS_WEAPON_PISTOL_DESC', 'IDS_WEAPON_PISTOL_
 # Texts short enough where a layout sizes itself by its content: the shop's 90-px items (a caption in a line, a name in two)
 short = {'IDS_AWARD_CREDITS': 'award', 'IDS_AMMO_PISTOL_NAME': 'ammo pistol', 'IDS_AMMO_RIFLE_NAME': 'ammo rifle',
          'IDS_AMMO_ROCKET_NAME': 'ammo rocket', 'IDS_SHOP_AMMO_NO_WEAPON': 'no weapon'}
+# weapon names in a line: on a 176-px weapon shop button, and left of the ammo count on a weapon slot
+short.update({'IDS_WEAPON_MP5_NAME': 'mp5', 'IDS_WEAPON_PISTOL_NAME': 'pistol', 'IDS_WEAPON_ROCKET_LAUNCHER_NAME': 'rocket launcher'})
 with open('res/common/text/en.txt', 'w') as f:
     f.write('# Strings: the text of each id is its words, lower case, without "IDS_" and STRING, TITLE, TEXT, BUTTON, DIALOG, MENU\n')
     for s in sorted(set(lines('build/string_ids.txt')) | set(extra)):
