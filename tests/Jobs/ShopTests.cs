@@ -1,3 +1,4 @@
+using System;
 using com.zenmetor.shared;
 using ContractKillers;
 using Xunit;
@@ -23,19 +24,25 @@ namespace Tests.Jobs
             CShopItemInfoWindow info = OpenAmmo(shop, ammo);
             game.BackBuffer("ammo-info");
             // The ammo page's buttons lie side by side on the screen, each with its name, counts and caption inside it.
-            Window page = GameAtMap.Find<com.zenmetor.swerve.CAutoArrangedWindow>((Window)GameAtMap.Field(shop, typeof(CRegularShop), "m_ammoWindow"), p => true);
-            int right = 800;
-            for (Window b = page.FrontChild(); b != null; right = b.LocalToGlobalX(0), b = b.Next())
+            void SideBySide(Window tab, Func<Window, Window> button)
             {
-                Assert.True(b.LocalToGlobalX(0) >= 0 && b.LocalToGlobalX(b.Width()) <= right, b.GetType().Name + " at x " + b.LocalToGlobalX(0) + ", the next at " + right);
-                void Inside(Window w)
+                int right = 800;
+                for (Window cell = GameAtMap.Find<com.zenmetor.swerve.CAutoArrangedWindow>(tab, p => true).FrontChild(); cell != null; cell = cell.Next())
                 {
-                    for (Window c = w.FrontChild(); c != null; Inside(c), c = c.Next())
-                        Assert.True(!c.Flag(Window.FLAG_VISIBLE) || c.Width() == 0 || c.LocalToGlobalX(0) >= b.LocalToGlobalX(0) && c.LocalToGlobalX(c.Width()) <= b.LocalToGlobalX(b.Width())
-                            && c.LocalToGlobalY(c.Height()) <= b.LocalToGlobalY(b.Height()), c.GetType().Name + " outside " + b.GetType().Name + " at x " + b.LocalToGlobalX(0));
+                    Window b = button(cell);
+                    if (b == null) continue;
+                    Assert.True(b.LocalToGlobalX(0) >= 0 && b.LocalToGlobalX(b.Width()) <= right, b.GetType().Name + " at x " + b.LocalToGlobalX(0) + ", the next at " + right);
+                    void Inside(Window w)
+                    {
+                        for (Window c = w.FrontChild(); c != null; Inside(c), c = c.Next())
+                            Assert.True(!c.Flag(Window.FLAG_VISIBLE) || c.Width() == 0 || c.LocalToGlobalX(0) >= b.LocalToGlobalX(0) && c.LocalToGlobalX(c.Width()) <= b.LocalToGlobalX(b.Width())
+                                && c.LocalToGlobalY(c.Height()) <= b.LocalToGlobalY(b.Height()), c.GetType().Name + " outside " + b.GetType().Name + " at x " + b.LocalToGlobalX(0));
+                    }
+                    Inside(b);
+                    right = b.LocalToGlobalX(0);
                 }
-                Inside(b);
             }
+            SideBySide((Window)GameAtMap.Field(shop, typeof(CRegularShop), "m_ammoWindow"), cell => cell);
 
             DRADARIA_Player player = DRADARIA_Player.GetInstance();
             int money = player.GetMoney(), count = player.GetAvailableAmmo(ammo);
@@ -56,7 +63,17 @@ namespace Tests.Jobs
                 CRectangle c = tabs.GetCaptionRectangle(i);
                 Assert.True(tabs.LocalToGlobalX(c.m_x) >= 0 && tabs.LocalToGlobalX(c.m_x + c.m_dx) <= 800 && tabs.LocalToGlobalY(c.m_y) >= 0, "tab " + i);
             }
-            foreach (CShopWindow.ETab tab in new[] { CShopWindow.ETab.TAB_WEAPONS, CShopWindow.ETab.TAB_ENERGY, CShopWindow.ETab.TAB_MEDCITS, CShopWindow.ETab.TAB_CREDITS })
+            // So do the weapons tab's buttons (a cell each, the weapon's stats below it; the first cell blank), each with its name in one line.
+            Tab(shop, CShopWindow.ETab.TAB_WEAPONS);
+            game.BackBuffer("shop-weapons");
+            SideBySide((Window)GameAtMap.Field(shop, typeof(CRegularShop), "m_weaponWindow"), cell =>
+            {
+                CShopButtonWeapon b = GameAtMap.Find<CShopButtonWeapon>(cell, w => true);
+                if (b != null)
+                    Assert.Equal(((CFont)GameAtMap.Field(b, typeof(CShopItemButton), "m_pNameFont")).GetFontHeight(), ((Window)GameAtMap.Field(b, typeof(CShopItemButton), "m_nameTextWnd")).Height());
+                return b;
+            });
+            foreach (CShopWindow.ETab tab in new[] { CShopWindow.ETab.TAB_ENERGY, CShopWindow.ETab.TAB_MEDCITS, CShopWindow.ETab.TAB_CREDITS })
                 Tab(shop, tab);
             game.RunUntil(() => false, 30);
             game.BackBuffer("shop-bank");
