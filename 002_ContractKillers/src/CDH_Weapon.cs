@@ -1150,7 +1150,7 @@ public class CDH_Weapon : CItem
 	/// </summary>
 	public void Save(bool saveToDisk = true)
 	{
-		XDictionary saveLocation = App.SaveManager().GetRootElement(CSaveManager.RootType.Weapons, true);
+		XDictionary saveLocation = App.SaveManager().GetRootElement(CSaveManager.RootType.Weapons, false);
 		XDictionary weaponsElement = saveLocation.Dict("weapons");
 
 		if(weaponsElement == null)
