@@ -160,8 +160,7 @@ namespace ContractKillers
         }
 
         /// <summary>
-        /// Attributes become string entries; Descendants covers all nested levels, so deeper
-        /// elements are added both under their parent and again at this level.
+        /// Attributes become string entries; each child element becomes a nested dictionary.
         /// </summary>
         private XDictionary LoadDict(XElement node)
         {
@@ -171,7 +170,7 @@ namespace ContractKillers
             {
                 xElement.Add(attribute.Name.LocalName, attribute.Value);
             }
-            foreach (var childNode in node.Descendants())
+            foreach (var childNode in node.Elements())
             {
                 xElement.Add(childNode.Name.LocalName, LoadDict(childNode));
             }
