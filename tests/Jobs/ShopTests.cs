@@ -125,5 +125,48 @@ namespace Tests.Jobs
                 typeof(T).Name + ": " + GameAtMap.Chain(App.GameLayer()));
             return w;
         }
+
+        // Issue 35: a player who bought the rifle in the shop and then got the rocket launcher's introduction owns the
+        // pistol, the rifle and the rocket launcher after the next start (a new game on the same data, which reads the saves
+        // afresh), and the shop shows the rifle owned (no Buy in its window).
+        [Fact]
+        public void BoughtRifleAndIntroducedRocketLauncherOwnedAtTheNextStart()
+        {
+            // A player who has not bought the rifle yet (a test before may have).
+            App.WeaponsManager().getWeaponById(0).setAvailable(false);
+            CRegularShop shop = OpenShop();
+            CShopItemInfoWindow info = OpenRifle(shop);
+            Assert.NotNull(GameAtMap.Field(info, typeof(CShopItemInfoWindow), "m_buyButton"));
+            game.Tap((Window)GameAtMap.Field(info, typeof(CShopItemInfoWindow), "m_buyButton"));
+            Assert.True(App.WeaponsManager().getWeaponById(0).isAvailable());
+            // The purchase closes the rifle's window and offers a slot for it: Back keeps the slots as they were.
+            CEquipWeaponWindow equip = Shown<CEquipWeaponWindow>(shop);
+            game.Tap(GameAtMap.Find<CImageButton>(equip, b => GameAtMap.Command(b) == 2164595508u));
+            Assert.True(game.RunUntil(() => GameAtMap.Find<CEquipWeaponWindow>(shop, w => true) == null, 300));
+            CloseShop(shop);
+            GameAtMap.TopMap().GetType().GetField("m_needToShowRocketLauncherIntro", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(GameAtMap.TopMap(), true);
+            QuietMap();
+
+            // The next start: the game ends as its process ends and a new one starts on the same data, as Program.Main starts
+            // it; the job tests after this one go on with it.
+            GameAtMap.Release(game.Applet);
+            typeof(GameAtMap).GetField("Applet").SetValue(game, new GameAtMap().Applet);
+            foreach (int wid in new[] { 1, 0, 28 }) Assert.True(App.WeaponsManager().getWeaponById(wid).isAvailable(), "weapon " + wid);
+            info = OpenRifle(OpenShop());
+            game.BackBuffer("rifle-owned");
+            Assert.Null(GameAtMap.Field(info, typeof(CShopItemInfoWindow), "m_buyButton"));
+            CloseInfo(info);
+            CloseShop(GameAtMap.Find<CRegularShop>(App.GameLayer(), w => true));
+        }
+
+        private CShopItemInfoWindow OpenRifle(CRegularShop shop)
+        {
+            Tab(shop, CShopWindow.ETab.TAB_WEAPONS);
+            CShopItemButton button = null;
+            Assert.True(game.RunUntil(() => (button = GameAtMap.Find<CShopItemButton>(shop, b => (int)GameAtMap.Field(b, typeof(CShopItemButton), "m_type") == (int)CItem.EItemTypes.TYPE_WEAPON
+                && (int)GameAtMap.Field(b, typeof(CShopItemButton), "m_id") == 0)) != null, 30));
+            game.Tap(button);
+            return Shown<CShopItemInfoWindow>(shop);
+        }
     }
 }
