@@ -42,6 +42,9 @@ namespace Tests.Jobs
         {
             CSwerveGame hunt = StartMission();
             int money = DRADARIA_Player.GetInstance().GetMoney();
+            // The HUD's health bar shows the player's full hit points: 100 at level 1, 10 more a level (dh3d_config).
+            DRADARIA_ProgressBar health = (DRADARIA_ProgressBar)GameAtMap.Field(GameAtMap.Field(hunt, typeof(CSwerveGame), "m_gp_hud"), typeof(GamePlayHUD), "m_pHealthBar");
+            Assert.Equal(90 + 10 * DRADARIA_Player.GetInstance().GetLvl(), health.GetCurrValue());
 
             // The HUD's pause button stops the hunt's time; CONTINUE goes on.
             Pause();
