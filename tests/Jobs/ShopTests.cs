@@ -197,9 +197,11 @@ namespace Tests.Jobs
             CloseShop(GameAtMap.Find<CRegularShop>(App.GameLayer(), w => true));
         }
 
+        /// <summary>The rifle's item window, from the weapons tab the shop opens on (a tap at the tab's caption would reach
+        /// the weapon button under it).</summary>
         private CShopItemInfoWindow OpenRifle(CRegularShop shop)
         {
-            Tab(shop, CShopWindow.ETab.TAB_WEAPONS);
+            Assert.Equal((int)CShopWindow.ETab.TAB_WEAPONS, ((CTabWindow)GameAtMap.Field(shop, typeof(CShopWindow), "m_tab")).GetCurrTab());
             CShopItemButton button = null;
             Assert.True(game.RunUntil(() => (button = GameAtMap.Find<CShopItemButton>(shop, b => (int)GameAtMap.Field(b, typeof(CShopItemButton), "m_type") == (int)CItem.EItemTypes.TYPE_WEAPON
                 && (int)GameAtMap.Field(b, typeof(CShopItemButton), "m_id") == 0)) != null, 30));
