@@ -3947,8 +3947,9 @@ public class Window
 	{
 		// Not painted while opening before its effect starts, nor when closed, hidden or not
 		// initialized.
+		int opening = ((m_easyParams != null) && m_easyParams.IsRunning()) ? 0 : FLAG_OPENING;
 		if((m_flags & (FLAG_VISIBLE
-		               | FLAG_OPENING
+		               | opening
 		               | FLAG_CLOSED
 		               | FLAG_INITIALIZED)) != (FLAG_VISIBLE
 		                                        | FLAG_INITIALIZED)) {
