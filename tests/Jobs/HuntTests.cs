@@ -48,6 +48,17 @@ namespace Tests.Jobs
             // The HUD's health bar shows the player's full hit points: 100 at level 1, 10 more a level (dh3d_config).
             DRADARIA_ProgressBar health = (DRADARIA_ProgressBar)GameAtMap.Field(GameAtMap.Field(hunt, typeof(CSwerveGame), "m_gp_hud"), typeof(GamePlayHUD), "m_pHealthBar");
             Assert.Equal(90 + 10 * DRADARIA_Player.GetInstance().GetLvl(), health.GetCurrValue());
+            // Wounded by 50, the player has the HUD's medkit button: a medkit heals 50 (MEDKIT_HP_RESTORE) and its popup, the
+            // health icon (the placeholder's orange) and "+50", is drawn over the hunt.
+            DRADARIA_Player.GetInstance().ReduceHp(50000);
+            DRADARIA_Player.GetInstance().AddMedkits(1);
+            game.RunUntil(() => false, 2);
+            TapCentre((Collision)GameAtMap.Field(GameAtMap.Field(hunt, typeof(CSwerveGame), "m_gp_hud"), typeof(GamePlayHUD), "healthReplenishButtonCol"));
+            AnimatedWindow popup = null;
+            Assert.True(game.RunUntil(() => (popup = GameAtMap.Find<AnimatedWindow>(App.GameLayer(), w => w.m_state == AnimatedWindow.EState.STATE_CLOSING)) != null, 60));
+            Assert.Equal("+50", GameAtMap.Find<TextWindow>(popup, w => true).Text().ToString());
+            Assert.Equal(new Microsoft.Xna.Framework.Color(230, 140, 30), game.BackBuffer("hunt-medkit")[popup.LocalToGlobalY(10) * 800 + popup.LocalToGlobalX(10)]);
+            Assert.Equal(90 + 10 * DRADARIA_Player.GetInstance().GetLvl(), health.GetCurrValue());
 
             // The HUD's pause button stops the hunt's time; CONTINUE goes on.
             Pause();
