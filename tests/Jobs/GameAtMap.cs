@@ -14,7 +14,7 @@ namespace Tests.Jobs
     /// </summary>
     public class GameAtMap : IDisposable
     {
-        public readonly PXNA.CGameApplet Applet;
+        public PXNA.CGameApplet Applet { get; private set; }
         public DRADARIA_GPSMap Map;
 
         public GameAtMap() : this((int)ETutorialStateId.TSTATE_FINISHED) { }
@@ -163,6 +163,20 @@ namespace Tests.Jobs
         {
             Release(Applet);
         }
+
+        /// <summary>The next start: this game ends as its process ends and a new one starts on the same data, as Program.Main
+        /// starts it; the tests after go on with it.</summary>
+        public void NextStart()
+        {
+            Release(Applet);
+            GameAtMap next = new GameAtMap();
+            Applet = next.Applet;
+            Map = next.Map;
+        }
+
+        /// <summary>Whether the window lies inside the other on the screen.</summary>
+        public static bool Within(Window w, Window r) => w.LocalToGlobalX(0) >= r.LocalToGlobalX(0) && w.LocalToGlobalX(w.Width()) <= r.LocalToGlobalX(r.Width())
+            && w.LocalToGlobalY(0) >= r.LocalToGlobalY(0) && w.LocalToGlobalY(w.Height()) <= r.LocalToGlobalY(r.Height());
 
         /// <summary>Ends a game started in this process, so that a later one starts afresh.</summary>
         public static void Release(PXNA.CGameApplet applet)

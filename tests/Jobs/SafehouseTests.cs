@@ -43,7 +43,7 @@ namespace Tests.Jobs
                 foreach (string text in new[] { Window.ResString(stats[i].textResId).ToUpper(), stats[i].val + (stats[i].showBar ? " %" : "") })
                 {
                     TextWindow t = GameAtMap.Find<TextWindow>(item, w => (string)w.Text() == text);
-                    Assert.True(item.LocalToGlobalX(0) >= 0 && item.LocalToGlobalX(item.Width()) <= 800 && Within(t, item), text);
+                    Assert.True(item.LocalToGlobalX(0) >= 0 && item.LocalToGlobalX(item.Width()) <= 800 && GameAtMap.Within(t, item), text);
                 }
             }
             Back(careerWindow);
@@ -90,9 +90,6 @@ namespace Tests.Jobs
                 Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 300), GameAtMap.Chain(App.GameLayer()));
             }
         }
-
-        private static bool Within(Window w, Window r) => w.LocalToGlobalX(0) >= r.LocalToGlobalX(0) && w.LocalToGlobalX(w.Width()) <= r.LocalToGlobalX(r.Width())
-            && w.LocalToGlobalY(0) >= r.LocalToGlobalY(0) && w.LocalToGlobalY(w.Height()) <= r.LocalToGlobalY(r.Height());
 
         private void Back(CBaseScreen screen)
         {

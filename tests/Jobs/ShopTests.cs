@@ -185,10 +185,8 @@ namespace Tests.Jobs
             GameAtMap.TopMap().GetType().GetField("m_needToShowRocketLauncherIntro", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(GameAtMap.TopMap(), true);
             QuietMap();
 
-            // The next start: the game ends as its process ends and a new one starts on the same data, as Program.Main starts
-            // it; the job tests after this one go on with it.
-            GameAtMap.Release(game.Applet);
-            typeof(GameAtMap).GetField("Applet").SetValue(game, new GameAtMap().Applet);
+            // The next start, on the same data.
+            game.NextStart();
             foreach (int wid in new[] { 1, 0, 28 }) Assert.True(App.WeaponsManager().getWeaponById(wid).isAvailable(), "weapon " + wid);
             info = OpenRifle(OpenShop());
             game.BackBuffer("rifle-owned");

@@ -96,8 +96,7 @@ namespace Tests.Online
                 Assert.Equal(5, shown.FindAll(w => w is TextWindow t && ((string)t.Text()).StartsWith("Day ")).Count);
                 Assert.True(bonus.LocalToGlobalX(0) >= 0 && bonus.LocalToGlobalX(bonus.Width()) <= 800 && bonus.LocalToGlobalY(0) >= 0 && bonus.LocalToGlobalY(bonus.Height()) <= 480);
                 foreach (Window w in shown)
-                    Assert.True(w.LocalToGlobalX(0) >= bonus.LocalToGlobalX(0) && w.LocalToGlobalX(w.Width()) <= bonus.LocalToGlobalX(bonus.Width())
-                        && w.LocalToGlobalY(0) >= bonus.LocalToGlobalY(0) && w.LocalToGlobalY(w.Height()) <= bonus.LocalToGlobalY(bonus.Height()),
+                    Assert.True(GameAtMap.Within(w, bonus),
                         (w is TextWindow t ? (string)t.Text() : "OK") + " at x " + w.LocalToGlobalX(0) + ".." + w.LocalToGlobalX(w.Width()) + ", y " + w.LocalToGlobalY(0) + ".." + w.LocalToGlobalY(w.Height()));
                 ChallengesTests.Tap(game.Applet, ok);
             }
