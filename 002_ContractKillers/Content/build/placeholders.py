@@ -3,7 +3,7 @@
 description and tiles, res_map, and the resource databases of images, sounds and strings. The string and image
 ids are those the code and the configs name (string_ids.txt, image_ids.txt); a string's text is its id's words,
 lower case, without "IDS_" and the words that only say what kind of text it is (IDS_CONTRACTS_COMPLETED_STRING:
-"contracts completed")."""
+"contracts completed"); a few texts that a layout sizes by their content are shorter (`short`)."""
 import os, struct, zlib
 
 def png(path, w, h, rgb):
@@ -157,7 +157,8 @@ short = {'IDS_AWARD_CREDITS': 'award', 'IDS_AMMO_PISTOL_NAME': 'ammo pistol', 'I
          'IDS_FIVE_DAYS_BONUS_TOMORROW': 'tomorrow', 'IDS_FRIENDS_SEND_GIFT_BACK': 'send gift back',
          'IDS_WEAPON_MP5_NAME': 'mp5', 'IDS_WEAPON_PISTOL_NAME': 'pistol', 'IDS_WEAPON_ROCKET_LAUNCHER_NAME': 'rocket launcher'}
 with open('res/common/text/en.txt', 'w') as f:
-    f.write('# Strings: the text of each id is its words, lower case, without "IDS_" and STRING, TITLE, TEXT, BUTTON, DIALOG, MENU\n')
+    f.write('# Strings: the text of each id is its words, lower case, without "IDS_" and STRING, TITLE, TEXT, BUTTON, DIALOG, MENU'
+            ' (a few shorter, build/placeholders.py)\n')
     for s in sorted(set(lines('build/string_ids.txt')) | set(extra)):
         f.write('text %s=%s\n' % (s, short.get(s, text(s))))
 
