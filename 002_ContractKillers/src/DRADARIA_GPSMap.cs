@@ -3568,6 +3568,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		m_pPrefetchedManager.AddElement(App.AmmoManager());
 		m_pPrefetchedManager.AddElement(App.AmmoPackManager());
 		m_pPrefetchedManager.AddElement(App.IAPCurrencyManager());
+		m_pPrefetchedManager.AddElement(App.CurrencyManager());
 		m_pPrefetchedManager.AddElement(App.MedicantManager());
 		m_pPrefetchedManager.AddElement(App.GoPillManager());
 		m_pPrefetchedManager.AddElement(App.ArmorManager());
