@@ -3,5 +3,5 @@
 /// </summary>
 public static class CFormInfo
 {
-    public const uint EVENT_CHANGE_MEDKIT_CAPTION = 1035950647u;
+    public const uint EVENT_CHANGE_MEDKIT_CAPTION = EventIDs.EVENT_UPDATE_STATUS_WINDOW;
 }
