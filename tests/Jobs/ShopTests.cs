@@ -53,7 +53,7 @@ namespace Tests.Jobs
             game.BackBuffer("ammo-bought");
 
             // The item window's back; every tab opens. The bank lists the store's offers: the store stand-in has
-            // none (no LIVE account, unpaid), so nothing there can be bought and the credits stay as they were.
+            // none (no LIVE account, unpaid), so no in-app offer is there and the credits stay as they were.
             int credits = player.GetCredits();
             CloseInfo(info);
             // Every tab's caption lies on the screen.
@@ -98,13 +98,15 @@ namespace Tests.Jobs
         }
 
         /// <summary>The ammo tab, by its caption, then the ammo's button, which opens its item window.</summary>
-        internal CShopItemInfoWindow OpenAmmo(CRegularShop shop, CAmmo ammo)
+        internal CShopItemInfoWindow OpenAmmo(CRegularShop shop, CAmmo ammo) => OpenItem(shop, CShopWindow.ETab.TAB_AMMO, CItem.EItemTypes.TYPE_AMMO, ammo.getId());
+
+        /// <summary>A tab of the shop, by its caption, then the button of the item of that type and id, which opens its item window.</summary>
+        internal CShopItemInfoWindow OpenItem(CRegularShop shop, CShopWindow.ETab tab, CItem.EItemTypes type, int id)
         {
-            Tab(shop, CShopWindow.ETab.TAB_AMMO);
-            game.BackBuffer("shop-ammo");
+            Tab(shop, tab);
+            game.BackBuffer("shop-" + tab);
             CShopItemButton button = null;
-            Assert.True(game.RunUntil(() => (button = GameAtMap.Find<CShopItemButton>(shop, b => (int)GameAtMap.Field(b, typeof(CShopItemButton), "m_type") == (int)CItem.EItemTypes.TYPE_AMMO
-                && (int)GameAtMap.Field(b, typeof(CShopItemButton), "m_id") == ammo.getId())) != null, 30));
+            Assert.True(game.RunUntil(() => (button = GameAtMap.Find<CShopItemButton>(shop, b => b.GetType() == (int)type && b.GetId() == id)) != null, 30), type.ToString());
             game.Tap(button);
             return Shown<CShopItemInfoWindow>(shop);
         }
@@ -205,6 +207,55 @@ namespace Tests.Jobs
                 && (int)GameAtMap.Field(b, typeof(CShopItemButton), "m_id") == 0)) != null, 30));
             game.Tap(button);
             return Shown<CShopItemInfoWindow>(shop);
+        }
+
+        // Issue 44: an energy refill, bought on the energy tab at its price in credits, raises the energy by its gain (for a
+        // player who has spent energy: at full energy the game refuses the refill with a dialog).
+        [Fact]
+        public void EnergyRefillBoughtRaisesEnergyByItsGain()
+        {
+            DRADARIA_Player player = DRADARIA_Player.GetInstance();
+            CEnergy refill = App.EnergyManager().getEnergyItem(0);
+            player.ReduceEnergy(refill.GetEnergyGain());
+            CRegularShop shop = OpenShop();
+            CShopItemInfoWindow info = OpenItem(shop, CShopWindow.ETab.TAB_ENERGY, CItem.EItemTypes.TYPE_ENERGY, refill.getId());
+            int energy = player.GetEnergy(), credits = player.GetCredits();
+            Assert.True(credits >= refill.getPriceCredits() && refill.getPriceCredits() > 0);
+            game.Tap((Window)GameAtMap.Field(info, typeof(CShopItemInfoWindow), "m_buyButton"));
+            Assert.Equal(energy + refill.GetEnergyGain(), player.GetEnergy());
+            Assert.Equal(credits - refill.getPriceCredits(), player.GetCredits());
+            CloseShop(shop);
+        }
+
+        // Issue 44: armour bought on the other tab, at its price in money, is worn into the next hunt: the HUD's armour bar,
+        // under the health bar, shows its damage proof in the points the health shows (armors.xml's 50 of 50). The player's
+        // armour is taken off after (other hunts expect none).
+        [Fact]
+        public void ArmourBoughtIsWornIntoTheNextHunt()
+        {
+            DRADARIA_Player player = DRADARIA_Player.GetInstance();
+            CArmor armour = App.ArmorManager().GetArmor(0);
+            try
+            {
+                CRegularShop shop = OpenShop();
+                CShopItemInfoWindow info = OpenItem(shop, CShopWindow.ETab.TAB_MEDCITS, CItem.EItemTypes.TYPE_ARMOR, armour.getId());
+                int money = player.GetMoney();
+                Assert.True(money >= armour.getPricePoints() && armour.getPricePoints() > 0);
+                game.Tap((Window)GameAtMap.Field(info, typeof(CShopItemInfoWindow), "m_buyButton"));
+                Assert.Equal(money - armour.getPricePoints(), player.GetMoney());
+                CloseShop(shop);
+
+                CSwerveGame hunt = new HuntTests(game).StartMission();
+                GamePlayHUD hud = (GamePlayHUD)GameAtMap.Field(hunt, typeof(CSwerveGame), "m_gp_hud");
+                DRADARIA_ProgressBar bar = (DRADARIA_ProgressBar)GameAtMap.Field(hud, typeof(GamePlayHUD), "m_pArmorBar");
+                game.BackBuffer("hunt-armour");
+                Assert.True(bar != null && bar.Flag(Window.FLAG_VISIBLE), "no armour bar");
+                Assert.Equal((50, 50), (bar.GetCurrValue(), bar.GetMaxValue()));
+                Window health = (Window)GameAtMap.Field(hud, typeof(GamePlayHUD), "m_pHealthBar");
+                Assert.True(bar.LocalToGlobalY(0) >= health.LocalToGlobalY(health.Height()) && bar.LocalToGlobalY(bar.Height()) <= 480);
+                new BountyTests(game).Win(hunt);
+            }
+            finally { player.SetArmor(0, 0); }
         }
     }
 }
