@@ -17,15 +17,15 @@ namespace Tests.Online
         public ChallengesTests(OnlineGame game) { this.game = game; }
 
         // Online from the start, the network time starts the day's challenges (challenges.xml): the map shows them
-        // in the new-challenges dialog, and its View opens the friends window on their list.
+        // in the new-challenges dialog, which names them, and its View opens the friends window on their list.
         [Fact]
         public void NewChallengesDialogFromTheMapAndViewOpensTheirList()
         {
             CChallengesDialog dialog = Shown<CChallengesDialog>(1500);
             CVector<CChallenge> active = App.ChallengeManager().GetActiveChallenges();
             Assert.Equal(3, active.Size());
-            XString list = XString.Format(Window.ResString("IDS_CHALLENGE_LIST_TEXT"), active[0].GetName().ToChar(), active[1].GetName().ToChar(), active[2].GetName().ToChar());
-            Assert.Equal((string)list, (string)((TextWindow)GameAtMap.Field(dialog, typeof(CChallengesDialog), "m_pChallengesText")).Text());
+            string message = (string)((TextWindow)GameAtMap.Field(dialog, typeof(CChallengesDialog), "m_pChallengesText")).Text();
+            for (int i = 0; i < 3; i++) Assert.Contains((string)active[i].GetName(), message);
             GameAtMap.BackBuffer(game.Applet, "challenges-dialog");
 
             Tap((Window)GameAtMap.Field(dialog, typeof(CDialogWindow), "m_positiveButton"));

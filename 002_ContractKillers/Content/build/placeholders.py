@@ -149,18 +149,54 @@ extra = ['IDS_WEAPON_PISTOL_NAME', 'IDS_WEAPON_PISTOL_DESC', 'IDS_WEAPON_PISTOL_
          'IDS_HAUNT_MONUMENT_SQ_DESC', 'IDS_SCOPE_NONE']
 # Texts shown where a layout sizes itself by its content or is fixed narrow: without the words that name their screen.
 # The shop's 90-px items (a caption in a line, a name in two); the five-day bonus's day row (five columns in 80% of the
-# dialog); the news's 180-px send-back button; weapon names in a line on a 176-px weapon shop button and left of the
-# ammo count on a weapon slot.
+# dialog: money is "$" before its amount, as "money" and an amount overflow it); the news's 180-px send-back button;
+# weapon names in a line on a 176-px weapon shop button and left of the ammo count on a weapon slot.
 short = {'IDS_AWARD_CREDITS': 'award', 'IDS_AMMO_PISTOL_NAME': 'ammo pistol', 'IDS_AMMO_RIFLE_NAME': 'ammo rifle',
          'IDS_AMMO_ROCKET_NAME': 'ammo rocket', 'IDS_SHOP_AMMO_NO_WEAPON': 'no weapon',
-         'IDS_FIVE_DAYS_BONUS_MONEY': 'money', 'IDS_FIVE_DAYS_BONUS_CHANCE': 'chance', 'IDS_FIVE_DAYS_BONUS_TODAY': 'today',
+         'IDS_FIVE_DAYS_BONUS_MONEY': '$', 'IDS_FIVE_DAYS_BONUS_CHANCE': 'chance', 'IDS_FIVE_DAYS_BONUS_TODAY': 'today',
          'IDS_FIVE_DAYS_BONUS_TOMORROW': 'tomorrow', 'IDS_FRIENDS_SEND_GIFT_BACK': 'send gift back',
          'IDS_WEAPON_MP5_NAME': 'mp5', 'IDS_WEAPON_PISTOL_NAME': 'pistol', 'IDS_WEAPON_ROCKET_LAUNCHER_NAME': 'rocket launcher'}
+# Texts the code formats with values: after their words, one place for each value that their callers pass (the fewest
+# where callers differ), in the syntax their formatter reads. A number: that many printf places for XString.Format;
+# else the places themselves: string.Format's, and the [tags] that CGPSHuntingItem.ParametrizeText and the map's
+# [LocationName] replace in the configs' bounty and mission texts.
+places = dict.fromkeys(['IDS_PUSH_INFORMANT_READY', 'IDS_MESSAGE_LOW_AMMO_IN_MAIN_WEAPON', 'IDS_MESSAGE_NO_ENERGY',
+                        'IDS_MESSAGE_NOT_READY_TO_SMALL_RANGE_WEAPON', 'IDS_MESSAGE_YOU_NEED_WEAPON',
+                        'IDS_SHOP_AMMO_STATS_COUNT', 'IDS_SHOP_AMMO_STATS_PRICE_CREDITS',
+                        'IDS_SHOP_AMMO_STATS_PRICE_CASH', 'IDS_POPUP_XP_MULTIPLIER', 'IDS_YOU_ARE_INVITED_INTO_GUILD',
+                        'IDS_FRIENDS_YOU_KILLED_BY_FRIEND', 'IDS_FRIENDS_YOU_KILLED_BY_FRIEND_AVENGED',
+                        'IDS_SHOP_GO_PILL_STATS', 'IDS_DIALOG_NEW_LEVEL', 'IDS_DIALOG_NEW_LEVEL_WEAPON_UNLOCKED',
+                        'IDS_BOUNTY_CONTRACT_COMPLETE', 'IDS_SHOP_ARMOR_STATS', 'IDS_SHOP_WEAPON_STATS_BONUS_XP',
+                        'IDS_POPUP_ENEMY_LEFT', 'IDS_POPUP_ENEMIES_LEFT', 'IDS_DAILY_BONUS_TEXT_DAYS',
+                        'IDS_DAILY_BONUS_BONUS', 'IDS_GPS_CAMERA_LEVEL', 'IDS_ITEM_UNLOCK_LEVEL',
+                        'IDS_FRIENDS_INVITE_TO_MISSION', 'IDS_GIFT_FROM_SERVER_NEWSFEED', 'IDS_YOU_INVITED_FRIEND',
+                        'IDS_FRIEND_JOINED_GAME_NEWSFEED', 'IDS_INVITATION_ACCEPTED', 'IDS_INVITATION_DECLINED',
+                        'IDS_FRIEND_JOINED_GAME_POPUP', 'IDS_ADCOLONY_VIDEO_SHOWED_TEXT',
+                        'IDS_ADCOLONY_ONE_CREDIT_EARNED_TEXT', 'IDS_CHALLENGE_REWARD_XP', 'IDS_CHALLENGE_REWARD_SOFT',
+                        'IDS_CHALLENGE_REWARD_CREDITS', 'IDS_FIVE_DAYS_BONUS_MONEY', 'IDS_FIVE_DAYS_BONUS_CREDITS',
+                        'IDS_FIVE_DAYS_BONUS_MEDKITS', 'IDS_LOADING_PROGRESS'], 1)
+places.update(dict.fromkeys(['IDS_GIFT_RECIEVED_TEXT', 'IDS_CHALLENGE_COMPLETED_SOLO_INGAME',
+                             'IDS_CHALLENGE_INVITE_NEWS_FEED', 'IDS_CHALLENGE_INVITE_PUSH_TEXT',
+                             'IDS_GIFT_FROM_FRIEND_NEWSFEED', 'IDS_CHALLENGE_INVITE_ACCEPTED',
+                             'IDS_CHALLENGE_INVITE_DECLINED', 'IDS_FRIEND_JOINED_GAME_POPUP_RECEIVE',
+                             'IDS_CHALLENGE_COMPLETE_PUSH_TEXT'], 2))
+places.update(dict.fromkeys(['IDS_CHALLENGE_LIST_TEXT', 'IDS_GIFT_RECIEVED_MULTIPLE_TEXT',
+                             'IDS_CHALLENGE_INVITE_DIALOG_TEXT', 'IDS_CHALLENGE_FRIEND_COMPLETED_POPUP_MESSAGE',
+                             'IDS_HELP_TEXT_ABOUT'], 3))
+places.update(dict.fromkeys(['IDS_CHALLENGE_MULTIPLE_INVITE_DIALOG_TEXT', 'IDS_CHALLENGE_COMPLETE_MULTIPLE_TEXT',
+                             'IDS_SHOP_WEAPON_STATS'], 5))
+places.update(dict.fromkeys(['IDS_ITEM_INTRODUCE_TEXT', 'IDS_ADCOLONY_FEATURED_INSTALL_TEXT', 'IDS_ADCOLONY_EARN_ONE_CREDIT',
+                             'IDS_ADCOLONY_SHOW_VIDEO_DIALOG_TEXT', 'IDS_ADCOLONY_FEATURED_INSTALL_ONE_CREDIT_TEXT'], ' {0}'))
+places.update(dict.fromkeys(['IDS_MISSION_1_OBJECTIVE_GOAL', 'IDS_MISSION_2_OBJECTIVE_GOAL'], ' [BossName] [PlayerName]'))
+places.update(dict.fromkeys(['IDS_BOUNTY_1_TEXT', 'IDS_BOUNTY_1_GOAL'], ' [BossName] [PlayerName] [LocationName]'))
+def place(s):
+    p = places.get(s, '')
+    return ' %s' * p if isinstance(p, int) else p
 with open('res/common/text/en.txt', 'w') as f:
     f.write('# Strings: the text of each id is its words, lower case, without "IDS_" and STRING, TITLE, TEXT, BUTTON, DIALOG, MENU'
-            ' (a few shorter, build/placeholders.py)\n')
+            ' (a few shorter), and a place for each value the code formats it with (build/placeholders.py)\n')
     for s in sorted(set(lines('build/string_ids.txt')) | set(extra)):
-        f.write('text %s=%s\n' % (s, short.get(s, text(s))))
+        f.write('text %s=%s\n' % (s, short.get(s, text(s)) + place(s)))
 
 # The menus' sounds (CDH_SoundManager plays them once the media player follows the settings), silence too
 with open('resource_sounds.txt', 'a') as f:
