@@ -99,7 +99,8 @@ res_map += ['M3G_LOCATION_MONUMENT_SQ=res/m3g/location_monument_sq.m3g', 'M3G_CH
             'M3G_CHARACTER_GUY_HEAD=res/m3g/guy_head.m3g', 'IDB_CHARACTER_GUY_SKIN=res/m3g/guy_skin',
             'BIN_WOUNDING=res/m3g/hud_hit.m3g', 'BIN_ARMOR_HIT=res/m3g/hud_hit.m3g', 'BIN_SKYBOX=res/m3g/skybox.m3g',
             'BIN_M3G_GRENADE=res/m3g/grenade.m3g', 'BIN_M3G_EFFECT_SMOKE_SYSTEM=res/m3g/smoke.m3g',
-            'BIN_M3G_HIT_EFFECT_BLAST=res/m3g/blast.m3g', 'BIN_M3G_HIT_EFFECT_BLOOD=res/m3g/blood.m3g', 'M3G_SCOPE_MP5=res/m3g/scope_mp5.m3g']
+            'BIN_M3G_HIT_EFFECT_BLAST=res/m3g/blast.m3g', 'BIN_M3G_HIT_EFFECT_BLOOD=res/m3g/blood.m3g', 'M3G_SCOPE_MP5=res/m3g/scope_mp5.m3g',
+            'M3G_ENEMY_WEAPON_PISTOL=res/m3g/enemy_pistol.m3g']
 res_map += ['BIN_CHARACTER_MARK_%s_M3G=res/m3g/mark.m3g' % m for m in ['MIND_BOSS', 'MIND_MINION', 'MIND_CIVILIAN', 'SIDE_UNKNOWN']]
 raw = {'ANM_COMMON': 'res/m3g/common_animation.anm', 'MAP_COMMON': 'res/m3g/common_animation.map', 'SG_DEFAULT': 'res/m3g/SG_DEFAULT.bin'}
 res_map += ['%s=%s' % i for i in sorted(raw.items())]
