@@ -48,17 +48,19 @@ namespace Tests.Jobs
             // The HUD's health bar shows the player's full hit points: 100 at level 1, 10 more a level (dh3d_config).
             DRADARIA_ProgressBar health = (DRADARIA_ProgressBar)GameAtMap.Field(GameAtMap.Field(hunt, typeof(CSwerveGame), "m_gp_hud"), typeof(GamePlayHUD), "m_pHealthBar");
             Assert.Equal(90 + 10 * DRADARIA_Player.GetInstance().GetLvl(), health.GetCurrValue());
-            // Wounded by 50, the player has the HUD's medkit button: a medkit heals 50 (MEDKIT_HP_RESTORE) and its popup, the
-            // health icon (the placeholder's orange) and "+50", is drawn over the hunt.
-            DRADARIA_Player.GetInstance().ReduceHp(50000);
+            // Wounded by the boss's shot once the player's first shot alerts him, the player has the HUD's medkit button: a
+            // medkit heals 50 (MEDKIT_HP_RESTORE, more than a shot takes) and its popup, the health icon (the placeholder's
+            // orange) and "+50", is drawn over the hunt.
+            Alert(hunt);
+            Assert.True(game.RunUntil(() => health.GetCurrValue() < 90 + 10 * DRADARIA_Player.GetInstance().GetLvl(), 300), "no wound");
             DRADARIA_Player.GetInstance().AddMedkits(1);
             game.RunUntil(() => false, 2);
             TapCentre((Collision)GameAtMap.Field(GameAtMap.Field(hunt, typeof(CSwerveGame), "m_gp_hud"), typeof(GamePlayHUD), "healthReplenishButtonCol"));
+            Assert.True(game.RunUntil(() => health.GetCurrValue() == 90 + 10 * DRADARIA_Player.GetInstance().GetLvl(), 2), "no heal");
             AnimatedWindow popup = null;
             Assert.True(game.RunUntil(() => (popup = GameAtMap.Find<AnimatedWindow>(App.GameLayer(), w => w.m_state == AnimatedWindow.EState.STATE_CLOSING)) != null, 60));
             Assert.Equal("+50", GameAtMap.Find<TextWindow>(popup, w => true).Text().ToString());
             Assert.Equal(new Microsoft.Xna.Framework.Color(230, 140, 30), game.BackBuffer("hunt-medkit")[popup.LocalToGlobalY(10) * 800 + popup.LocalToGlobalX(10)]);
-            Assert.Equal(90 + 10 * DRADARIA_Player.GetInstance().GetLvl(), health.GetCurrValue());
 
             // The HUD's pause button stops the hunt's time; CONTINUE goes on.
             Pause();
@@ -82,6 +84,33 @@ namespace Tests.Jobs
             Assert.False(DRADARIA_Player.GetInstance().IsMissionCompleted(MISSION));
             Assert.Equal(money, DRADARIA_Player.GetInstance().GetMoney());
         }
+
+        [Fact]
+        public void ShotDeadWhileExposedLosesHuntBackOnMap() => KeepingLevel(() =>
+        {
+            // At level 1 (a shot's damage is divided by the level), alerted by the player's first shot, the boss's shots take
+            // 25 a hit (enemy_weapons.xml) while the player is exposed and none while in cover.
+            SetLevel(1, 0);
+            CSwerveGame hunt = StartMission();
+            GamePlayHUD hud = (GamePlayHUD)GameAtMap.Field(hunt, typeof(CSwerveGame), "m_gp_hud");
+            DRADARIA_ProgressBar health = (DRADARIA_ProgressBar)GameAtMap.Field(hud, typeof(GamePlayHUD), "m_pHealthBar");
+            Alert(hunt);
+            Assert.True(game.RunUntil(() => health.GetCurrValue() == 75, 300), "no wound");
+            Window cover = (Window)GameAtMap.Field(hud, typeof(GamePlayHUD), "m_pDockCoverButton");
+            game.Tap(cover);
+            Assert.True(game.RunUntil(() => DRADARIA_Player.GetInstance().IsInHide() && !DRADARIA_Player.GetInstance().IsInProgress(), 300), "no cover");
+            game.RunUntil(() => false, 120);
+            Assert.Equal(75, health.GetCurrValue());
+
+            // Out of cover, the shots bring the hit points to 0: the hunt is lost (its fail dialog's OK), back on the map.
+            game.Tap(cover);
+            Assert.True(game.RunUntil(() => DRADARIA_Player.GetInstance().GetHp() == 0, 450), "alive at " + health.GetCurrValue());
+            Answer(true);
+            Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 900), GameAtMap.Chain(App.GameLayer()));
+            Assert.Equal(EBountyResult.BOUNTY_RESULT_PLAYER_WAS_DEFEATED_BY_DEATH, App.HuntingInfo().GetBountyResult());
+            Assert.Equal(EHuntResult.RESULT_FAIL, DRADARIA_Player.GetInstance().GetLastHuntResult());
+            Assert.False(DRADARIA_Player.GetInstance().IsMissionCompleted(MISSION));
+        });
 
         [Fact]
         public void RifleScopeZoomsDrawsItsWorldAndItsShotKillsTheBoss() => KeepingLevel(() =>
@@ -231,6 +260,17 @@ namespace Tests.Jobs
             game.RunUntil(() => false, 30);
             game.BackBuffer("hunt-hud");
             return hunt;
+        }
+
+        /// <summary>The player's first shot, with the view turned aside by a drag on the hunt: it misses the boss and alerts him.</summary>
+        private void Alert(CSwerveGame hunt)
+        {
+            for (int i = 0; i <= 10; i++)
+            {
+                CApp.GetInstance().OnSystemEvent(i == 0 ? CEvent.EVENT_TOUCH_BEGAN : i < 10 ? CEvent.EVENT_TOUCH_MOVE : CEvent.EVENT_TOUCH_ENDED, 1, TouchUtil.TOUCH_EVENT_PARAM(600 - 20 * System.Math.Min(i, 9), 380));
+                game.Applet.RunOneFrame();
+            }
+            TapCentre((Collision)GameAtMap.Field(GameAtMap.Field(hunt, typeof(CSwerveGame), "m_gp_hud"), typeof(GamePlayHUD), "fireButtonCol"));
         }
 
         /// <summary>
