@@ -263,7 +263,7 @@ namespace Tests.Jobs
         }
 
         /// <summary>The player's first shot, with the view turned aside by a drag on the hunt: it misses the boss and alerts him.</summary>
-        private void Alert(CSwerveGame hunt)
+        internal void Alert(CSwerveGame hunt)
         {
             for (int i = 0; i <= 10; i++)
             {

@@ -228,8 +228,8 @@ namespace Tests.Jobs
         }
 
         // Issue 44: armour bought on the other tab, at its price in money, is worn into the next hunt: the HUD's armour bar,
-        // under the health bar, shows its damage proof in the points the health shows (armors.xml's 50 of 50). The player's
-        // armour is taken off after (other hunts expect none).
+        // under the health bar, shows its damage proof in the points the health shows (armors.xml's 50 of 50), and an enemy's
+        // shot takes it first. The player's armour is taken off after (other hunts expect none).
         [Fact]
         public void ArmourBoughtIsWornIntoTheNextHunt()
         {
@@ -253,7 +253,16 @@ namespace Tests.Jobs
                 Assert.Equal((50, 50), (bar.GetCurrValue(), bar.GetMaxValue()));
                 Window health = (Window)GameAtMap.Field(hud, typeof(GamePlayHUD), "m_pHealthBar");
                 Assert.True(bar.LocalToGlobalY(0) >= health.LocalToGlobalY(health.Height()) && bar.LocalToGlobalY(bar.Height()) <= 480);
-                new BountyTests(game).Win(hunt);
+                // The alerted boss's shot (25 at level 1, less above) takes the armour first: the hit points stay full.
+                int hp = player.GetHp();
+                HuntTests hunts = new HuntTests(game);
+                hunts.Alert(hunt);
+                Assert.True(game.RunUntil(() => bar.GetCurrValue() < 50, 300), "no hit on the armour");
+                Assert.Equal(hp, player.GetHp());
+                hunts.Pause();
+                hunts.Press(Commands.ReturnToGps);
+                hunts.Answer(true);
+                Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 900), GameAtMap.Chain(App.GameLayer()));
             }
             finally { player.SetArmor(0, 0); }
         }
