@@ -9,11 +9,12 @@ using Microsoft.Xna.Framework;
 public class CMainItemScreen : CBaseScreen
 {
     // Commands. SetCurrentItem tunnels the same three as CChoiseItemScreen.SetCurrentItem, an item
-    // button the same as CChoiseItemScreen's; the ids with no counterpart are used only here.
+    // button the same as CChoiseItemScreen's; assign is the base screen's two back commands, so
+    // leaving the screen writes the pick. The ids with no counterpart are used only here.
     private const uint CMD_ITEM_TABLE_NAME = GlobalEventIds.EventId_UpdateWeaponCaption, CMD_UNBLINK_BUY = GlobalEventIds.EventId_UpdateWeaponBar;
     private const uint CMD_UPDATE_INFO = GlobalEventIds.EventId_UpdateWeaponImage, CMD_CHOOSE_ITEM_DETAILED = GlobalEventIds.EventId_ItemButtonPressed;
-    private const uint CMD_CHOOSE_ITEM = GlobalEventIds.EventId_MainItemButtonPressed, CMD_ASSIGN_ITEM = GlobalEventIds.EventId_EquipButton;
-    private const uint CMD_SELECT_ITEMTYPE = 3882820344u, CMD_TUTORIAL_CHOOSE_BUTTON = 2288989188u;
+    private const uint CMD_CHOOSE_ITEM = GlobalEventIds.EventId_MainItemButtonPressed, CMD_ASSIGN_ITEM = Commands.CMD_BACK;
+    private const uint CMD_SELECT_ITEMTYPE = 3882820344u, CMD_TUTORIAL_CHOOSE_BUTTON = Commands.CMD_PP_EXIT_BACK;
     private const uint CMD_PURCHASE_TUTORIAL_CLICKED = 776097049u, CMD_SWITCH_TO_CURRENT_PAGE = 3384046294u;
 
     private SScreenAdaptingConstant MARGIN_WEAPON_PANEL = new SScreenAdaptingConstant(2, 4);

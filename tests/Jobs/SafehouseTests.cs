@@ -64,6 +64,20 @@ namespace Tests.Jobs
             Back(avatars);
             Assert.True(game.RunUntil(() => GameAtMap.Top<DRADARIA_NetworkWindow>() == safehouse, 300), GameAtMap.Chain(App.GameLayer()));
 
+            // Slot 1's screen: another owned weapon (the rocket launcher the introduction gave) tapped, then back: it is in
+            // slot 1 (put back after, for the hunts).
+            GamePlayManager weapons = App.DGH().GetGamePlayManager();
+            int first = weapons.GetWeapon01().getId();
+            game.Tap((Window)GameAtMap.Field(safehouse, typeof(DRADARIA_NetworkWindow), "m_pWeaponSlot1"));
+            CMainItemScreen slot = null;
+            Assert.True(game.RunUntil(() => (slot = GameAtMap.Top<CMainItemScreen>()) != null, 300), GameAtMap.Chain(App.GameLayer()));
+            DRADARIA_WeaponButton pick = GameAtMap.Find<DRADARIA_WeaponButton>(slot, b => b.getWindowID() != first && App.WeaponsManager().getWeaponById(b.getWindowID()).isAvailable());
+            game.Tap(pick);
+            Back(slot);
+            Assert.True(game.RunUntil(() => GameAtMap.Top<DRADARIA_NetworkWindow>() == safehouse, 300), GameAtMap.Chain(App.GameLayer()));
+            Assert.Equal(pick.getWindowID(), weapons.GetWeapon01().getId());
+            weapons.SetWeapon01(first);
+
             Back(safehouse);
             Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 300), GameAtMap.Chain(App.GameLayer()));
         }

@@ -194,9 +194,12 @@ namespace Tests.Tutorial
                 CMainItemScreen choice = game.Shown<CMainItemScreen>(App.GameLayer());
                 Assert.Equal((int)ETutorialStateId.TSTATE_WEAPON_CHOICE, NewPlayerGame.State);
                 game.Message("IDS_TUTORIAL_CHOOSE_RIFLE");
+                game.Back(choice);
+                Assert.True(game.Shown<CMainItemScreen>(App.GameLayer()) == choice && NewPlayerGame.State == (int)ETutorialStateId.TSTATE_WEAPON_CHOICE);
                 game.TapCorner(game.Shown<DRADARIA_WeaponButton>(choice, b => b.getWindowID() == CTutorialManager.TUTORIAL_WEAPON_BUY_WID && GameAtMap.Command(b) == GlobalEventIds.EventId_ItemButtonPressed));
                 Assert.Equal((int)ETutorialStateId.TSTATE_MAP_RANDOM_INFORMANTS, NewPlayerGame.State);
                 game.Back(choice);
+                Assert.Equal(CTutorialManager.TUTORIAL_WEAPON_BUY_WID, App.DGH().GetGamePlayManager().GetWeapon02().getId());
                 game.Back(home);
 
                 Assert.True(game.RunUntil(() => NewPlayerGame.State == (int)ETutorialStateId.TSTATE_FINISHED, 120), GameAtMap.Chain(App.GameLayer()));
