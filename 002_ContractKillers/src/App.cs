@@ -510,8 +510,8 @@ public class App : WindowApp
     //==================================//
 
     /// <summary>
-    /// The layouts come in three sizes: HVGA (480x320, the base), VGA (960x640) and XGA
-    /// (1024x768). The phone's 800x480 uses the base layout.
+    /// The layouts come in three sizes: HVGA (480x320, the base), VGA (800x480 to 960x640) and XGA
+    /// (1024x768). The phone's 800x480 uses the VGA layout.
     /// </summary>
     public static bool IsXGA()
     {
@@ -521,7 +521,7 @@ public class App : WindowApp
     public static bool IsVGA()
     {
         int shortSide = System.Math.Min(Width(), Height());
-        return shortSide >= 640 && shortSide < 768;
+        return shortSide >= 480 && shortSide < 768;
     }
 
     public static bool IsHD()
