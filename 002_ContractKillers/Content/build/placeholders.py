@@ -27,13 +27,13 @@ images = {
     'dialog_window': ('res/images/dialog_window.png', 600, 300, (60, 60, 70)),  # CDialogWindow: 600x300 centred
     'back': ('res/images/back.png', 32, 32, (40, 40, 48)),          # screen backgrounds and title bar, under the art
     'header': ('res/images/header.png', 32, 112, (40, 40, 48)),     # top strip behind the shop's tab captions (80-112)
-    'hud_icon': ('res/images/hud_icon.png', 20, 20, (230, 140, 30)),  # bar icons (DRADARIA_ProgressBar): CBaseScreen stacks bars 20 px apart; a right-aligned value ends half an icon (10 px) before the end cap
-    'bar_end': ('res/images/bar_end.png', 8, 20, (60, 60, 70)),      # bar end caps: a timer's bar is its text and 16 px wide, the text 8 px in (DRADARIA_GPSMap)
-    'bar': ('res/images/bar.png', 32, 20, (60, 60, 70)),             # bar track
-    'bar_fill': ('res/images/bar_fill.png', 32, 20, (128, 128, 128)),  # bar fill, over the track
-    'shop_item': ('res/images/shop_item.png', 90, 90, (90, 90, 100)),  # square shop items (CShopItemButton): the new marker at x 50, sale at y 51, 32-px markers 8 px in
-    'weapon_shop': ('res/images/weapon_shop.png', 176, 35, (90, 90, 100)),  # weapon shop buttons: 4 to a 710-px weapons page, the first (after a half-page blank) right of the 160-px filters, inside the 390-px scroll window; with strip, name and price 95 px, the weapon slots' row
-    'weapon_picture': ('res/images/weapon_picture.png', 176, 50, (70, 90, 110)),  # a weapon's shop picture (image_shop), on its button's art from y 15: the name wraps at its width and lies at its height, the price below the name ends at the button's foot; its sale marker 29 px down
+    'hud_icon': ('res/images/hud_icon.png', 40, 40, (230, 140, 30)),  # bar icons (DRADARIA_ProgressBar): CBaseScreen stacks bars 40 px apart (VGA); a right-aligned value ends half an icon (20 px) before the end cap
+    'bar_end': ('res/images/bar_end.png', 16, 40, (60, 60, 70)),     # bar end caps: a timer's bar is its text and 32 px wide, the text 15 px in (DRADARIA_GPSMap, VGA)
+    'bar': ('res/images/bar.png', 32, 40, (60, 60, 70)),             # bar track
+    'bar_fill': ('res/images/bar_fill.png', 32, 40, (128, 128, 128)),  # bar fill, over the track
+    'shop_item': ('res/images/shop_item.png', 155, 155, (90, 90, 100)),  # square shop items (CShopItemButton, VGA): the new marker at x 107, sale at y 104, 32-px markers 16 px in
+    'weapon_shop': ('res/images/weapon_shop.png', 150, 35, (90, 90, 100)),  # weapon shop buttons: 4 to a 600-px weapons page (VGA), the blank cell and three weapons inside the 640-px list right of the 160-px filters; with the 30-px strip, name and price 110 px
+    'weapon_picture': ('res/images/weapon_picture.png', 150, 65, (70, 90, 110)),  # a weapon's shop picture (image_shop), on its button's art from y 30 (VGA): the name wraps at its width and lies at its height, the price below the name ends at the button's foot
     'tab_high': ('res/images/tab_high.png', 32, 40, (128, 128, 128)),  # the shop's current tab, 8 px above the others: its 25-px caption is centred 5 px below their top
     'tab_end_high': ('res/images/tab_end_high.png', 8, 40, (128, 128, 128)),
     'tab_icon': ('res/images/tab_icon.png', 32, 14, (230, 140, 30)),  # shop tab icons, at the foot of a 32-px tab, below that caption
@@ -42,7 +42,7 @@ images = {
     'zoom_track': ('res/images/zoom_track.png', 64, 192, (40, 40, 48)),  # CZoomSliderControl: the 32x32 thumb's arc (216 px round a point 168 px left of the control, +-21 degrees) spans x 33-48, y +-77 of the middle
     'avatar': ('res/images/avatar.png', 96, 96, (70, 130, 180)),     # avatars (avatars.xml)
     'weapon_button': ('res/images/weapon_button.png', 190, 95, (90, 90, 100)),  # weapon slots: CMainItemScreen's 95-pixel row
-    'career_frame': ('res/images/career_frame.png', 760, 48, (60, 60, 70)),  # career rows (StatItem), as wide as their list: with its 13-px scroll bar, 13-px margins; 36-px names, 4-px insets
+    'career_frame': ('res/images/career_frame.png', 760, 52, (60, 60, 70)),  # career rows (StatItem), as wide as their list: with its 13-px scroll bar, 13-px margins; 36-px names, 8-px insets (VGA)
     'tab_end': ('res/images/tab_end.png', 8, 32, (128, 128, 128)),  # tabs' end caps: a tab is its caption and its two caps wide (CTabWindow, BaseDialog)
 }
 for f, w, h, c in images.values():
@@ -75,12 +75,12 @@ with open('resource_images.txt', 'w') as f:
     for i in ids:
         f.write('file %s=%s\n' % (i, images[special.get(i, 'blank')][0]))
 
-# The city map: 2x2 tiles of 256x256, drawn at twice their size
-tiles = [(90, 110, 80), (100, 120, 90), (100, 120, 90), (90, 110, 80)]
+# The city map: 3x2 tiles of 256x256, drawn at twice their size; it holds the items, whose positions VGA doubles (x up to 1408)
+tiles = [(90, 110, 80), (100, 120, 90), (90, 110, 80), (100, 120, 90), (90, 110, 80), (100, 120, 90)]
 res_map = ['GPS_MAP_DESCRIPTION=res/gps/map.xml']
 with open('res/gps/map.xml', 'w') as f:
     f.write('<?xml version="1.0" encoding="utf-8"?>\n<!-- City map (DRADARIA_GPSMap, CLoadingGPSMap): size in screen pixels, tiles row by row -->\n')
-    f.write('<maps>\n  <map width="1024" height="1024" tiles_count_x="2" tiles_count_y="2">\n')
+    f.write('<maps>\n  <map width="1536" height="1024" tiles_count_x="3" tiles_count_y="2">\n')
     for n, c in enumerate(tiles):
         png('res/gps/tile_%d.png' % n, 256, 256, c)
         f.write('    <tile path="res/gps/tile_%d.png" />\n' % n)
@@ -148,14 +148,16 @@ extra = ['IDS_WEAPON_PISTOL_NAME', 'IDS_WEAPON_PISTOL_DESC', 'IDS_WEAPON_PISTOL_
          'IDS_MISSION_1_OBJECTIVE_TITLE', 'IDS_MISSION_1_OBJECTIVE_GOAL', 'IDS_HAUNT_MONUMENT_SQ',
          'IDS_HAUNT_MONUMENT_SQ_DESC', 'IDS_SCOPE_NONE']
 # Texts shown where a layout sizes itself by its content or is fixed narrow: without the words that name their screen.
-# The shop's 90-px items (a caption in a line, a name in two); the five-day bonus's day row (five columns in 80% of the
-# dialog); the news's 180-px send-back button; weapon names in a line on a 176-px weapon shop button and left of the
-# ammo count on a weapon slot.
+# The shop's 155-px items (a caption in a line, a name in two); the five-day bonus's day row (five columns in 80% of the
+# dialog); the news's 180-px send-back button; weapon names in a line on a 150-px weapon shop button and left of the
+# ammo count on a weapon slot, a locked weapon's caption on that button; the shop's five tab captions, sized by their
+# text, in the 480 px right of its 320-px info tab.
 short = {'IDS_AWARD_CREDITS': 'award', 'IDS_AMMO_PISTOL_NAME': 'ammo pistol', 'IDS_AMMO_RIFLE_NAME': 'ammo rifle',
          'IDS_AMMO_ROCKET_NAME': 'ammo rocket', 'IDS_SHOP_AMMO_NO_WEAPON': 'no weapon',
          'IDS_FIVE_DAYS_BONUS_MONEY': 'money', 'IDS_FIVE_DAYS_BONUS_CHANCE': 'chance', 'IDS_FIVE_DAYS_BONUS_TODAY': 'today',
          'IDS_FIVE_DAYS_BONUS_TOMORROW': 'tomorrow', 'IDS_FRIENDS_SEND_GIFT_BACK': 'send gift back',
-         'IDS_WEAPON_MP5_NAME': 'mp5', 'IDS_WEAPON_PISTOL_NAME': 'pistol', 'IDS_WEAPON_ROCKET_LAUNCHER_NAME': 'rocket launcher'}
+         'IDS_WEAPON_MP5_NAME': 'mp5', 'IDS_WEAPON_PISTOL_NAME': 'pistol', 'IDS_WEAPON_ROCKET_LAUNCHER_NAME': 'rocket', 'IDS_ITEM_UNLOCK_LEVEL': 'unlock level',
+         'IDS_TAB_BANK': 'bank', 'IDS_TAB_WEAPONS': 'weapons', 'IDS_TAB_ENERGY': 'energy', 'IDS_TAB_AMMO': 'ammo', 'IDS_TAB_OTHER': 'other'}
 with open('res/common/text/en.txt', 'w') as f:
     f.write('# Strings: the text of each id is its words, lower case, without "IDS_" and STRING, TITLE, TEXT, BUTTON, DIALOG, MENU'
             ' (a few shorter, build/placeholders.py)\n')
