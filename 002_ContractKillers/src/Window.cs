@@ -116,7 +116,7 @@ public class Window
     public static class WindowAlignStyle {
         public const int LAFlagHorizontal = ALIGN_HORIZ_JUSTIFY, LAFlagVertical = ALIGN_VERT_JUSTIFY, LAFlagLeftTop = ALIGN_LEFT_TOP;
         public const int LAFlagHorizontalCenter = ALIGN_HORIZ_CENTER, LAFlagVerticalCenter = ALIGN_VERT_CENTER, LAFlagCenter = ALIGN_CENTER;
-        public const int LAFlagBottom = ALIGN_BOTTOM, LAFlagVerticalBottom = ALIGN_BOTTOM;
+        public const int LAFlagBottom = ALIGN_BOTTOM, LAFlagVerticalBottom = ALIGN_RIGHT_BOTTOM; // the weapons list, right of the shop's filter column
     }
     public static class WindowConstants { public const int ALIGN_VCENTER_HCENTER = ALIGN_CENTER; }
 

@@ -63,16 +63,37 @@ namespace Tests.Jobs
                 CRectangle c = tabs.GetCaptionRectangle(i);
                 Assert.True(tabs.LocalToGlobalX(c.m_x) >= 0 && tabs.LocalToGlobalX(c.m_x + c.m_dx) <= 800 && tabs.LocalToGlobalY(c.m_y) >= 0, "tab " + i);
             }
-            // So do the weapons tab's buttons (a cell each, the weapon's stats below it; the first cell blank), each with its name in one line.
+            // So do the weapons tab's buttons (a cell each, the weapon's stats below it; the first cell blank), each with its name in one
+            // line: every weapon's, inside the list beside the filter column; an unlocked one opens its window.
             Tab(shop, CShopWindow.ETab.TAB_WEAPONS);
             game.BackBuffer("shop-weapons");
-            SideBySide((Window)GameAtMap.Field(shop, typeof(CRegularShop), "m_weaponWindow"), cell =>
+            Window list = (Window)GameAtMap.Field(shop, typeof(CRegularShop), "m_weaponWindow");
+            Window filters = GameAtMap.Find<CFilterButton>(list.Parent(), f => true).Parent();
+            var listed = new System.Collections.Generic.List<CShopButtonWeapon>();
+            SideBySide(list, cell =>
             {
                 CShopButtonWeapon b = GameAtMap.Find<CShopButtonWeapon>(cell, w => true);
                 if (b != null)
+                {
                     Assert.Equal(((CFont)GameAtMap.Field(b, typeof(CShopItemButton), "m_pNameFont")).GetFontHeight(), ((Window)GameAtMap.Field(b, typeof(CShopItemButton), "m_nameTextWnd")).Height());
+                    Assert.True(GameAtMap.Within(b, list) && b.LocalToGlobalX(0) >= filters.LocalToGlobalX(filters.Width()), "weapon " + b.GetId() + " at x " + b.LocalToGlobalX(0));
+                    listed.Add(b);
+                }
                 return b;
             });
+            Assert.Equal(App.WeaponsManager().getItemsCount(), listed.Count);
+            foreach (CShopButtonWeapon b in listed)
+                if (!b.IsLocked())
+                {
+                    game.Tap(b);
+                    CloseInfo(Shown<CShopItemInfoWindow>(shop));
+                }
+            // The handgun filter lists the handguns alone; its second tap lists all again.
+            CFilterButton handgun = GameAtMap.Find<CFilterButton>(filters, f => (int)f.GetCommandParam(0) == (int)CItem.EWeaponCategoryBit.BIT_HANDGUN);
+            game.Tap(handgun);
+            Assert.True(game.RunUntil(() => GameAtMap.Find<CShopButtonWeapon>(list, b => true) != null && GameAtMap.Find<CShopButtonWeapon>(list, b =>
+                (App.WeaponsManager().getWeaponById(b.GetId()).GetCategory() & (int)CItem.EWeaponCategoryBit.BIT_HANDGUN) == 0) == null, 30));
+            game.Tap(handgun);
             foreach (CShopWindow.ETab tab in new[] { CShopWindow.ETab.TAB_ENERGY, CShopWindow.ETab.TAB_MEDCITS, CShopWindow.ETab.TAB_CREDITS })
                 Tab(shop, tab);
             game.RunUntil(() => false, 30);
@@ -195,8 +216,7 @@ namespace Tests.Jobs
             CloseShop(GameAtMap.Find<CRegularShop>(App.GameLayer(), w => true));
         }
 
-        /// <summary>The rifle's item window, from the weapons tab the shop opens on (a tap at the tab's caption would reach
-        /// the weapon button under it).</summary>
+        /// <summary>The rifle's item window, from the weapons tab the shop opens on.</summary>
         private CShopItemInfoWindow OpenRifle(CRegularShop shop)
         {
             Assert.Equal((int)CShopWindow.ETab.TAB_WEAPONS, ((CTabWindow)GameAtMap.Field(shop, typeof(CShopWindow), "m_tab")).GetCurrTab());
