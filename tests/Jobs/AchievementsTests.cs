@@ -63,7 +63,21 @@ namespace Tests.Jobs
             T icon = null;
             for (int i = 0; i < items.Size(); i++) if (items.ElementAt(i) is T t) icon = t;
             Assert.NotNull(icon);
-            uint at = TouchUtil.TOUCH_EVENT_PARAM(map.LocalToGlobalX(map.GetX() + icon.GetX() + icon.GetWidth() / 2), map.LocalToGlobalY(map.GetY() + icon.GetY() + icon.GetHeight() / 2));
+            int X() => map.LocalToGlobalX(map.GetX() + icon.GetX() + icon.GetWidth() / 2);
+            int Y() => map.LocalToGlobalY(map.GetY() + icon.GetY() + icon.GetHeight() / 2);
+            // An icon off the screen (the map is larger than it) is first brought to the middle by a slow drag of the map.
+            int dx = 400 - X(), dy = 240 - Y();
+            if (X() < 0 || X() > 800 || Y() < 0 || Y() > 480)
+            {
+                for (int i = 0; i <= 20; i++)
+                {
+                    CApp.GetInstance().OnSystemEvent(i == 0 ? CEvent.EVENT_TOUCH_BEGAN : i < 20 ? CEvent.EVENT_TOUCH_MOVE : CEvent.EVENT_TOUCH_ENDED, 1,
+                        TouchUtil.TOUCH_EVENT_PARAM(400 - dx / 2 + dx * System.Math.Min(i, 16) / 16, 240 - dy / 2 + dy * System.Math.Min(i, 16) / 16));
+                    applet.RunOneFrame();
+                }
+                for (int frame = 0; frame < 300 && GameAtMap.Field(map, typeof(DRADARIA_GPSMap), "m_scrollState").ToString() != "SCROLL_NONE"; frame++) applet.RunOneFrame();
+            }
+            uint at = TouchUtil.TOUCH_EVENT_PARAM(X(), Y());
             CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_BEGAN, 1, at);
             applet.RunOneFrame();
             CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_ENDED, 1, at);

@@ -182,6 +182,8 @@ namespace Tests.Jobs
         public static void Release(PXNA.CGameApplet applet)
         {
             applet.Dispose();
+            // Its listener of the system's events goes with its process (CApplet.OnExiting frees it): a later game got each touch twice.
+            ((CEventListener)Field(CApp.GetInstance(), typeof(CGameApp), "m_listener")).UnregisterAll();
             Guide.SimulateTrialMode = true;
             // Drop the game's managers as its own restart does, so a later game in this process starts afresh.
             if (App.Instance() != null) App.ClearGameData();
