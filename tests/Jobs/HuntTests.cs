@@ -111,11 +111,11 @@ namespace Tests.Jobs
                 Assert.True(hunt.m_pCamera.GetFOV() < hunt.m_pCamera.GetOriginalFOV());
                 Assert.True(ScopeFrame(game.BackBuffer("rifle-scope")) > 0);
 
-                // A finger on the zoom slider's thumb (at progress 1, the arc's lower end: 21 degrees round a centre 168 px
-                // left of the control, radius 216) drawn 90 px up narrows the view further; the player takes a second's aim.
+                // A finger on the zoom slider's thumb (at progress 1, the arc's lower end: 21 degrees round a centre 290 px
+                // left of the control, radius 355) drawn 90 px up narrows the view further; the player takes a second's aim.
                 CZoomSliderControl slider = (CZoomSliderControl)GameAtMap.Field(hud, typeof(GamePlayHUD), "m_pZoomSlider");
                 double a = 21 * System.Math.PI / 180;
-                int x = slider.LocalToGlobalX((int)(216 * System.Math.Cos(a)) - 168), y = slider.LocalToGlobalY(slider.Height() / 2 + (int)(216 * System.Math.Sin(a)));
+                int x = slider.LocalToGlobalX((int)(355 * System.Math.Cos(a)) - 290), y = slider.LocalToGlobalY(slider.Height() / 2 + (int)(355 * System.Math.Sin(a)));
                 float fov = hunt.m_pCamera.GetFOV();
                 for (int i = 0; i <= 10; i++)
                 {

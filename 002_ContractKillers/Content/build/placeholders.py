@@ -39,7 +39,7 @@ images = {
     'tab_icon': ('res/images/tab_icon.png', 32, 14, (230, 140, 30)),  # shop tab icons, at the foot of a 32-px tab, below that caption
     'line': ('res/images/line.png', 32, 4, (128, 128, 128)),        # border lines under tab captions
     'mark': ('res/images/mark.png', 32, 32, (230, 140, 30)),         # the chosen radio button
-    'zoom_track': ('res/images/zoom_track.png', 64, 192, (40, 40, 48)),  # CZoomSliderControl: the 32x32 thumb's arc (216 px round a point 168 px left of the control, +-21 degrees) spans x 33-48, y +-77 of the middle
+    'zoom_track': ('res/images/zoom_track.png', 82, 288, (40, 40, 48)),  # CZoomSliderControl: the 32x32 thumb's arc (355 px round a point 290 px left of the control, +-21 degrees) spans x 41-65, y +-127 of the middle
     'avatar': ('res/images/avatar.png', 96, 96, (70, 130, 180)),     # avatars (avatars.xml)
     'weapon_button': ('res/images/weapon_button.png', 190, 95, (90, 90, 100)),  # weapon slots: CMainItemScreen's 95-pixel row
     'career_frame': ('res/images/career_frame.png', 760, 48, (60, 60, 70)),  # career rows (StatItem), as wide as their list: with its 13-px scroll bar, 13-px margins; 36-px names, 4-px insets
