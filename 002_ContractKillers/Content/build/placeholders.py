@@ -24,7 +24,7 @@ images = {
     'title': ('res/images/title.png', 800, 480, (20, 30, 60)),       # loading backgrounds
     'logo': ('res/images/logo.png', 256, 128, (230, 230, 230)),      # splash logo
     'dialog': ('res/images/dialog.png', 400, 240, (60, 60, 70)),     # dialog background
-    'dialog_window': ('res/images/dialog_window.png', 600, 300, (60, 60, 70)),  # CDialogWindow: 600x300 centred
+    'dialog_window': ('res/images/dialog_window.png', 700, 400, (60, 60, 70)),  # CDialogWindow, centred: the friend picker's Select All (450 px from the right) ends where its accept button (250 px from the left) starts, the before-hunt text (48% wide from x 285) holds its reward row; the five-day bonus's 32-px OK at y 310 has the 55-px foot of the dialogs' buttons below it
     'back': ('res/images/back.png', 32, 32, (40, 40, 48)),          # screen backgrounds and title bar, under the art
     'header': ('res/images/header.png', 32, 112, (40, 40, 48)),     # top strip behind the shop's tab captions (80-112)
     'hud_icon': ('res/images/hud_icon.png', 20, 20, (230, 140, 30)),  # bar icons (DRADARIA_ProgressBar): CBaseScreen stacks bars 20 px apart; a right-aligned value ends half an icon (10 px) before the end cap
