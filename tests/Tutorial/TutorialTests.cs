@@ -67,7 +67,7 @@ namespace Tests.Tutorial
         /// badge) over its centre.</summary>
         public void TapCorner(Window w) => TapAt(w.LocalToGlobalX(3), w.LocalToGlobalY(3));
 
-        /// <summary>An item of the map (informant, shop, home), tapped where the map draws it.</summary>
+        /// <summary>An item of the map (informant, shop, home), brought to the screen and tapped where the map draws it.</summary>
         public void TapMapItem<T>(Func<T, bool> fits = null, Func<T, CGPSItem> part = null) where T : CGPSItem
         {
             DRADARIA_GPSMap map = DRADARIA_GPSMap.GetInstance();
@@ -75,8 +75,7 @@ namespace Tests.Tutorial
             CVector<CGPSItem> items = (CVector<CGPSItem>)Field(map, typeof(DRADARIA_GPSMap), "m_items");
             CGPSItem item = null;
             for (int i = 0; i < items.Size(); i++) if (items.ElementAt(i) is T t && (fits == null || fits(t))) item = part == null ? t : part(t);
-            Assert.NotNull(item);
-            TapAt(map.LocalToGlobalX(map.GetX() + item.GetX() + item.GetWidth() / 2), map.LocalToGlobalY(map.GetY() + item.GetY() + item.GetHeight() / 2));
+            new HuntTests(this).TapItem(map, item);
         }
 
         /// <summary>In the open shop: an item's button, its Buy, and back out of its window.</summary>
