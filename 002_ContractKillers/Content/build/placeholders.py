@@ -24,7 +24,7 @@ images = {
     'title': ('res/images/title.png', 800, 480, (20, 30, 60)),       # loading backgrounds
     'logo': ('res/images/logo.png', 256, 128, (230, 230, 230)),      # splash logo
     'dialog': ('res/images/dialog.png', 400, 240, (60, 60, 70)),     # dialog background
-    'dialog_window': ('res/images/dialog_window.png', 600, 300, (60, 60, 70)),  # CDialogWindow: 600x300 centred
+    'dialog_window': ('res/images/dialog_window.png', 700, 400, (60, 60, 70)),  # CDialogWindow, centred: the friend picker's Select All (450 px from the right) ends where its accept button (250 px from the left) starts, the before-hunt text (48% wide from x 285) holds its reward row; the five-day bonus's 32-px OK at y 310 has the 55-px foot of the dialogs' buttons below it
     'back': ('res/images/back.png', 32, 32, (40, 40, 48)),          # screen backgrounds and title bar, under the art
     'header': ('res/images/header.png', 32, 112, (40, 40, 48)),     # top strip behind the shop's tab captions (80-112)
     'hud_icon': ('res/images/hud_icon.png', 40, 40, (230, 140, 30)),  # bar icons (DRADARIA_ProgressBar): CBaseScreen stacks bars 40 px apart (VGA); a right-aligned value ends half an icon (20 px) before the end cap
@@ -39,7 +39,7 @@ images = {
     'tab_icon': ('res/images/tab_icon.png', 32, 14, (230, 140, 30)),  # shop tab icons, at the foot of a 32-px tab, below that caption
     'line': ('res/images/line.png', 32, 4, (128, 128, 128)),        # border lines under tab captions
     'mark': ('res/images/mark.png', 32, 32, (230, 140, 30)),         # the chosen radio button
-    'zoom_track': ('res/images/zoom_track.png', 64, 192, (40, 40, 48)),  # CZoomSliderControl: the 32x32 thumb's arc (216 px round a point 168 px left of the control, +-21 degrees) spans x 33-48, y +-77 of the middle
+    'zoom_track': ('res/images/zoom_track.png', 82, 288, (40, 40, 48)),  # CZoomSliderControl: the 32x32 thumb's arc (355 px round a point 290 px left of the control, +-21 degrees) spans x 41-65, y +-127 of the middle
     'avatar': ('res/images/avatar.png', 96, 96, (70, 130, 180)),     # avatars (avatars.xml)
     'weapon_button': ('res/images/weapon_button.png', 190, 95, (90, 90, 100)),  # weapon slots: CMainItemScreen's 95-pixel row
     'career_frame': ('res/images/career_frame.png', 760, 52, (60, 60, 70)),  # career rows (StatItem), as wide as their list: with its 13-px scroll bar, 13-px margins; 36-px names, 8-px insets (VGA)
