@@ -34,6 +34,12 @@ namespace Tests.Online
             for (int frame = 0; frame < 300 && (byte)GameAtMap.Field(friend, typeof(CFriendWindow), "m_isPopulated") == 0; frame++) game.Applet.RunOneFrame();
             Assert.Equal(1, (byte)GameAtMap.Field(friend, typeof(CFriendWindow), "m_isPopulated"));
             GameAtMap.BackBuffer(game.Applet, "friends-page");
+            // Its name, level and contracts lie on three lines, one under the other, inside the row.
+            TextWindow level = (TextWindow)GameAtMap.Field(friend, typeof(CFriendWindow), "m_level"), contracts = (TextWindow)GameAtMap.Field(friend, typeof(CFriendWindow), "m_contract");
+            TextWindow name = GameAtMap.Find<TextWindow>(level.Parent().Parent(), t => t != level && t != contracts);
+            Assert.True(name.LocalToGlobalY(name.Height()) <= level.LocalToGlobalY(0) && level.LocalToGlobalY(level.Height()) <= contracts.LocalToGlobalY(0)
+                && contracts.LocalToGlobalY(contracts.Height()) <= friend.LocalToGlobalY(friend.Height()),
+                "lines at y " + name.LocalToGlobalY(0) + ", " + level.LocalToGlobalY(0) + ", " + contracts.LocalToGlobalY(0) + " in a row " + friend.Height() + " px high");
             Back(friends);
         }
 

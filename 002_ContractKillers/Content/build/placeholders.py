@@ -65,6 +65,7 @@ special.update({'IDB_HUD_HANDGUN_BULLET_ICON': 'hud_icon', 'IDB_HUD_PROGRESSBAR_
                 'IDB_SQUARE_SHOP_ICON_ACTIVE_GREEN': 'shop_item', 'IDB_WEAPON_SHOP_ICON_ACTIVE': 'weapon_shop',
                 'IDB_WEAPON_SHOP_ICON_ACTIVE_GREEN': 'weapon_shop', 'IDB_TABCONTROL_ON_HIGH': 'tab_high',
                 'IDB_TABCONTROL_LEFT_ON_HIGH': 'tab_end_high', 'IDB_TABCONTROL_RIGHT_ON_HIGH': 'tab_end_high'})
+special['IDB_AVATAR_10'] = 'avatar'  # a friend's row (CFriendWindow): its three text lines share the avatar's height
 special.update(('IDB_HUD_ICON_' + i, 'hud_icon') for i in ['MONEY', 'CREDITS', 'ENERGY', 'EXP', 'HEALTH', 'ARMOR', 'XP_MULTY_1', 'XP_MULTY_2', 'XP_MULTY_3'])
 special.update(('IDB_HUD_PROGRESSBAR_' + c, 'bar_fill') for c in ['BLUE', 'BROWN', 'DARK_RED', 'GREEN', 'ORANGE', 'SWAMP'])
 special.update(('IDB_TAB_' + t, 'tab_icon') for t in ['MONEY', 'WEAPONS', 'ENERGY', 'AMMO', 'MEDIC'])
