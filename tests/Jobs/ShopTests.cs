@@ -23,14 +23,15 @@ namespace Tests.Jobs
             CAmmo ammo = App.AmmoManager().GetAmmoByType(new XString("pistol"));
             CShopItemInfoWindow info = OpenAmmo(shop, ammo);
             game.BackBuffer("ammo-info");
-            // The ammo page's buttons lie side by side on the screen, each with its name, counts and caption inside it.
+            // The ammo page's buttons lie side by side on the screen, each with its name, counts and caption inside it (a
+            // later page's, as the ammo pack's, right of the screen).
             void SideBySide(Window tab, Func<Window, Window> button)
             {
                 int right = 800;
                 for (Window cell = GameAtMap.Find<com.zenmetor.swerve.CAutoArrangedWindow>(tab, p => true).FrontChild(); cell != null; cell = cell.Next())
                 {
                     Window b = button(cell);
-                    if (b == null) continue;
+                    if (b == null || b.LocalToGlobalX(0) >= 800) continue;
                     Assert.True(b.LocalToGlobalX(0) >= 0 && b.LocalToGlobalX(b.Width()) <= right, b.GetType().Name + " at x " + b.LocalToGlobalX(0) + ", the next at " + right);
                     void Inside(Window w)
                     {
@@ -128,6 +129,17 @@ namespace Tests.Jobs
             game.BackBuffer("shop-" + tab);
             CShopItemButton button = null;
             Assert.True(game.RunUntil(() => (button = GameAtMap.Find<CShopItemButton>(shop, b => b.GetType() == (int)type && b.GetId() == id)) != null, 30), type.ToString());
+            // A later page's button, right of the screen, is brought in by a swipe to the left.
+            for (int swipe = 0; swipe < 3 && button.LocalToGlobalX(0) >= 800; swipe++)
+            {
+                for (int i = 0; i <= 10; i++)
+                {
+                    CApp.GetInstance().OnSystemEvent(i == 0 ? CEvent.EVENT_TOUCH_BEGAN : i < 10 ? CEvent.EVENT_TOUCH_MOVE : CEvent.EVENT_TOUCH_ENDED, 1,
+                        TouchUtil.TOUCH_EVENT_PARAM(750 - 60 * System.Math.Min(i, 9), button.LocalToGlobalY(button.Height() / 2)));
+                    game.Applet.RunOneFrame();
+                }
+                game.RunUntil(() => false, 60);
+            }
             game.Tap(button);
             return Shown<CShopItemInfoWindow>(shop);
         }

@@ -42,6 +42,7 @@ namespace Tests.Tutorial
         /// if any, after it; a few dialogs at the most).</summary>
         public void Message(string id)
         {
+            RunUntil(() => id.Equals(Field(App.TutorialManager(), typeof(CTutorialManager), "m_lastMessageId")), 60);
             Assert.Equal(id, Field(App.TutorialManager(), typeof(CTutorialManager), "m_lastMessageId"));
             CDialogWindow dialog = null;
             Window ok = null;
