@@ -69,19 +69,10 @@ namespace Tests.Jobs
             int dx = 400 - X(), dy = 240 - Y();
             if (X() < 0 || X() > 800 || Y() < 0 || Y() > 480)
             {
-                for (int i = 0; i <= 20; i++)
-                {
-                    CApp.GetInstance().OnSystemEvent(i == 0 ? CEvent.EVENT_TOUCH_BEGAN : i < 20 ? CEvent.EVENT_TOUCH_MOVE : CEvent.EVENT_TOUCH_ENDED, 1,
-                        TouchUtil.TOUCH_EVENT_PARAM(400 - dx / 2 + dx * System.Math.Min(i, 16) / 16, 240 - dy / 2 + dy * System.Math.Min(i, 16) / 16));
-                    applet.RunOneFrame();
-                }
+                GameAtMap.Drag(applet, 400 - dx / 2, 240 - dy / 2, 400 - dx / 2 + dx, 240 - dy / 2 + dy, 16, 20);
                 for (int frame = 0; frame < 300 && GameAtMap.Field(map, typeof(DRADARIA_GPSMap), "m_scrollState").ToString() != "SCROLL_NONE"; frame++) applet.RunOneFrame();
             }
-            uint at = TouchUtil.TOUCH_EVENT_PARAM(X(), Y());
-            CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_BEGAN, 1, at);
-            applet.RunOneFrame();
-            CApp.GetInstance().OnSystemEvent(CEvent.EVENT_TOUCH_ENDED, 1, at);
-            applet.RunOneFrame();
+            GameAtMap.TapAt(applet, X(), Y());
         }
 
         /// <summary>

@@ -102,10 +102,7 @@ namespace Tests.Jobs
             TakeBounty();
             int money = Player.GetMoney();
             hunts.StartHunt(GameAtMap.TopMap(), Camera());
-            hunts.Pause();
-            hunts.Press(Commands.ReturnToGps);
-            hunts.Answer(true);
-            Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 900), GameAtMap.Chain(App.GameLayer()));
+            hunts.ReturnToMap();
 
             Assert.Equal(EBountyResult.BOUNTY_RESULT_PLAYER_WAS_DEFEATED_BY_REFUSING_FIGHT, App.HuntingInfo().GetBountyResult());
             Assert.Equal(money, Player.GetMoney());

@@ -127,6 +127,22 @@ namespace Tests.Jobs
             applet.RunOneFrame();
         }
 
+        /// <summary>
+        /// A finger from (x0, y0) to (x1, y1) in the given steps, a frame each, held there until it lifts at the last frame,
+        /// sent as CApplet sends touches.
+        /// </summary>
+        public void Drag(int x0, int y0, int x1, int y1, int steps = 9, int frames = 10) => Drag(Applet, x0, y0, x1, y1, steps, frames);
+
+        public static void Drag(Microsoft.Xna.Framework.Game applet, int x0, int y0, int x1, int y1, int steps = 9, int frames = 10)
+        {
+            for (int i = 0; i <= frames; i++)
+            {
+                CApp.GetInstance().OnSystemEvent(i == 0 ? CEvent.EVENT_TOUCH_BEGAN : i < frames ? CEvent.EVENT_TOUCH_MOVE : CEvent.EVENT_TOUCH_ENDED, 1,
+                    TouchUtil.TOUCH_EVENT_PARAM(x0 + (x1 - x0) * System.Math.Min(i, steps) / steps, y0 + (y1 - y0) * System.Math.Min(i, steps) / steps));
+                applet.RunOneFrame();
+            }
+        }
+
         /// <summary>Runs frames until the condition holds (true) or the frames run out (false).</summary>
         public bool RunUntil(Func<bool> condition, int frames = 300)
         {

@@ -74,10 +74,7 @@ namespace Tests.Jobs
             Press(Commands.ReturnToGps);
             Answer(false);
             Assert.True(game.RunUntil(() => hunt.GetCurState() == (int)CSwerveGame.game_states_type_t.GAMEPLAY_STATE_HUNTING && GameAtMap.Find<CTextDialog>(App.GameLayer(), w => true) == null, 300), GameAtMap.Chain(App.GameLayer()));
-            Pause();
-            Press(Commands.ReturnToGps);
-            Answer(true);
-            Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 900), GameAtMap.Chain(App.GameLayer()));
+            ReturnToMap();
 
             Assert.Equal(EBountyResult.BOUNTY_RESULT_PLAYER_WAS_DEFEATED_BY_REFUSING_FIGHT, App.HuntingInfo().GetBountyResult());
             Assert.Equal(EHuntResult.RESULT_FAIL, DRADARIA_Player.GetInstance().GetLastHuntResult());
@@ -146,11 +143,7 @@ namespace Tests.Jobs
                 double a = 21 * System.Math.PI / 180;
                 int x = slider.LocalToGlobalX((int)(355 * System.Math.Cos(a)) - 290), y = slider.LocalToGlobalY(slider.Height() / 2 + (int)(355 * System.Math.Sin(a)));
                 float fov = hunt.m_pCamera.GetFOV();
-                for (int i = 0; i <= 10; i++)
-                {
-                    CApp.GetInstance().OnSystemEvent(i == 0 ? CEvent.EVENT_TOUCH_BEGAN : i < 10 ? CEvent.EVENT_TOUCH_MOVE : CEvent.EVENT_TOUCH_ENDED, 1, TouchUtil.TOUCH_EVENT_PARAM(x, y - 10 * System.Math.Min(i, 9)));
-                    game.Applet.RunOneFrame();
-                }
+                game.Drag(x, y, x, y - 90);
                 game.RunUntil(() => false, 30);
                 game.BackBuffer("rifle-zoomed");
                 Assert.InRange(hunt.m_pCamera.GetFOV(), rifle.GetZoomFovMin(), fov - 1);
@@ -265,11 +258,7 @@ namespace Tests.Jobs
         /// <summary>The player's first shot, with the view turned aside by a drag on the hunt: it misses the boss and alerts him.</summary>
         internal void Alert(CSwerveGame hunt)
         {
-            for (int i = 0; i <= 10; i++)
-            {
-                CApp.GetInstance().OnSystemEvent(i == 0 ? CEvent.EVENT_TOUCH_BEGAN : i < 10 ? CEvent.EVENT_TOUCH_MOVE : CEvent.EVENT_TOUCH_ENDED, 1, TouchUtil.TOUCH_EVENT_PARAM(600 - 20 * System.Math.Min(i, 9), 380));
-                game.Applet.RunOneFrame();
-            }
+            game.Drag(600, 380, 420, 380);
             TapCentre((Collision)GameAtMap.Field(GameAtMap.Field(hunt, typeof(CSwerveGame), "m_gp_hud"), typeof(GamePlayHUD), "fireButtonCol"));
         }
 
@@ -327,6 +316,15 @@ namespace Tests.Jobs
             Assert.True(game.RunUntil(() => GameAtMap.Field(map, typeof(DRADARIA_GPSMap), "m_scrollState").ToString() == "SCROLL_NONE", 300), "the map never stood still");
 
         private void TapCentre(Collision button) => game.TapAt(button.GetCenterX(), button.GetCenterY());
+
+        /// <summary>The pause menu's RETURN TO GPS, answered OK: the hunt ends, back on the map.</summary>
+        internal void ReturnToMap()
+        {
+            Pause();
+            Press(Commands.ReturnToGps);
+            Answer(true);
+            Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 900), GameAtMap.Chain(App.GameLayer()));
+        }
 
         /// <summary>The HUD's pause button.</summary>
         internal void Pause()

@@ -132,12 +132,7 @@ namespace Tests.Jobs
             // A later page's button, right of the screen, is brought in by a swipe to the left.
             for (int swipe = 0; swipe < 3 && button.LocalToGlobalX(0) >= 800; swipe++)
             {
-                for (int i = 0; i <= 10; i++)
-                {
-                    CApp.GetInstance().OnSystemEvent(i == 0 ? CEvent.EVENT_TOUCH_BEGAN : i < 10 ? CEvent.EVENT_TOUCH_MOVE : CEvent.EVENT_TOUCH_ENDED, 1,
-                        TouchUtil.TOUCH_EVENT_PARAM(750 - 60 * System.Math.Min(i, 9), button.LocalToGlobalY(button.Height() / 2)));
-                    game.Applet.RunOneFrame();
-                }
+                game.Drag(750, button.LocalToGlobalY(button.Height() / 2), 210, button.LocalToGlobalY(button.Height() / 2));
                 game.RunUntil(() => false, 60);
             }
             game.Tap(button);
@@ -291,10 +286,7 @@ namespace Tests.Jobs
                 hunts.Alert(hunt);
                 Assert.True(game.RunUntil(() => bar.GetCurrValue() < 50, 300), "no hit on the armour");
                 Assert.Equal(hp, player.GetHp());
-                hunts.Pause();
-                hunts.Press(Commands.ReturnToGps);
-                hunts.Answer(true);
-                Assert.True(game.RunUntil(() => GameAtMap.TopMap() != null, 900), GameAtMap.Chain(App.GameLayer()));
+                hunts.ReturnToMap();
             }
             finally { player.SetArmor(0, 0); }
         }
