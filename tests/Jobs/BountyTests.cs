@@ -134,10 +134,12 @@ namespace Tests.Jobs
             return Assert.IsType<CGPSBounty>(camera.GetGPSHuntingItem());
         }
 
-        /// <summary>The head shot, the result's OK, and the shop that the rebuilt map may open, closed.</summary>
-        internal void Win(CSwerveGame hunt)
+        /// <summary>The head shot, then its result closed as <see cref="Won"/> does.</summary>
+        internal void Win(CSwerveGame hunt) => Won(hunts.HeadShot(hunt));
+
+        /// <summary>The result of a won hunt, its OK, and the shop that the rebuilt map may open, closed.</summary>
+        internal void Won(CBountyResultScreen result)
         {
-            CBountyResultScreen result = hunts.HeadShot(hunt);
             Assert.True(App.HuntingInfo().IsPlayerWin());
             game.BackBuffer("bounty-result");
             game.Tap(GameAtMap.Find<StretchImageButton>(result, b => GameAtMap.Command(b) == CEventIDHash.EVENT_CLOSE_RESULT_MISSION_SCREEN));

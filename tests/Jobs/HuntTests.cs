@@ -111,24 +111,10 @@ namespace Tests.Jobs
 
         [Fact]
         public void RifleScopeZoomsDrawsItsWorldAndItsShotKillsTheBoss() => KeepingLevel(() =>
-        {
-            // The pistol in the first slot (active at the hunt's start), the rifle (weapon 0, with a scope) in the second with
-            // two packs of its ammo (a full load); the slots put back after.
-            GamePlayManager weapons = App.DGH().GetGamePlayManager();
-            int first = weapons.GetWeapon01().getId(), second = weapons.GetWeapon02().getId();
-            try
+            // The rifle (weapon 0, with a scope) switched in, with two packs of its ammo (a full load).
+            WithSecondWeapon(0, 2, (hunt, hud, rifle) =>
             {
-                weapons.SetWeapon01(1);
-                weapons.SetWeapon02(0);
-                DRADARIA_Player.GetInstance().SetAmmoForWeaponId(0, 2);
-                CSwerveGame hunt = StartMission();
                 Assert.Equal(0, ScopeFrame(game.BackBuffer("rifle-hunt")));
-
-                // The HUD's switch button brings the rifle.
-                GamePlayHUD hud = (GamePlayHUD)GameAtMap.Field(hunt, typeof(CSwerveGame), "m_gp_hud");
-                TapCentre((Collision)GameAtMap.Field(hud, typeof(GamePlayHUD), "m_pWeaponSwitchButtonCol"));
-                CDH_Weapon rifle = null;
-                Assert.True(game.RunUntil(() => (rifle = weapons.GetActiveWeapon()).getId() == 0 && !hud.isAnimatingModel() && rifle.IsReadyForUse(), 300), "no rifle");
 
                 // The scope button narrows the hunt camera's view into the rifle's range and draws the scope's world over it.
                 Scope(hunt);
@@ -150,9 +136,50 @@ namespace Tests.Jobs
 
                 new BountyTests(game).Win(hunt);
                 Assert.Equal(EBountyResult.BOUNTY_RESULT_PLAYER_WIN_BY_KILLING_BOSS, App.HuntingInfo().GetBountyResult());
+            }));
+
+        [Fact]
+        public void RocketLauncherInASlotItsBlastKillsTheBoss() =>
+            // The rocket launcher (weapon 28, a projectile weapon) switched in, with three rockets.
+            WithSecondWeapon(28, 3, (hunt, hud, launcher) =>
+            {
+                // The boss left with the blast's damage in hit points (his own are drawn at random), the aim dragged down to his
+                // feet: one shot's rocket flies to him, its blast kills him, the hunt is won and back on the map, one rocket spent.
+                CUnit boss = ((CVector<CUnit>)GameAtMap.Field(hunt, typeof(CSwerveGame), "m_units")).ElementAt(0);
+                typeof(CUnit).GetField("m_hitPoints", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(boss, launcher.damage());
+                int count = DRADARIA_Player.GetInstance().GetAvailableAmmo(launcher.GetActiveAmmo());
+                game.Drag(600, 300, 600, 390);
+                game.RunUntil(() => false, 10);
+                TapCentre((Collision)GameAtMap.Field(hud, typeof(GamePlayHUD), "fireButtonCol"));
+                Assert.True(game.RunUntil(() => boss.IsDead(), 300), "the boss lives");
+                Assert.Equal(count - 1, DRADARIA_Player.GetInstance().GetAvailableAmmo(launcher.GetActiveAmmo()));
+                new BountyTests(game).Won(Result());
+                Assert.Equal(EBountyResult.BOUNTY_RESULT_PLAYER_WIN_BY_KILLING_BOSS, App.HuntingInfo().GetBountyResult());
+                Assert.NotNull(GameAtMap.TopMap());
+            });
+
+        /// <summary>
+        /// The mission's hunt with the pistol in the first slot (active at the hunt's start) and a weapon with packs of its
+        /// ammo in the second, which the HUD's switch button brings in; then the job. The slots put back after.
+        /// </summary>
+        private void WithSecondWeapon(int id, int packs, System.Action<CSwerveGame, GamePlayHUD, CDH_Weapon> job)
+        {
+            GamePlayManager weapons = App.DGH().GetGamePlayManager();
+            int first = weapons.GetWeapon01().getId(), second = weapons.GetWeapon02().getId();
+            try
+            {
+                weapons.SetWeapon01(1);
+                weapons.SetWeapon02(id);
+                DRADARIA_Player.GetInstance().SetAmmoForWeaponId(id, packs);
+                CSwerveGame hunt = StartMission();
+                GamePlayHUD hud = (GamePlayHUD)GameAtMap.Field(hunt, typeof(CSwerveGame), "m_gp_hud");
+                TapCentre((Collision)GameAtMap.Field(hud, typeof(GamePlayHUD), "m_pWeaponSwitchButtonCol"));
+                CDH_Weapon weapon = null;
+                Assert.True(game.RunUntil(() => (weapon = weapons.GetActiveWeapon()).getId() == id && !hud.isAnimatingModel() && weapon.IsReadyForUse(), 300), "no weapon " + id);
+                job(hunt, hud, weapon);
             }
             finally { weapons.SetWeapon01(first); weapons.SetWeapon02(second); }
-        });
+        }
 
         /// <summary>Pixels of the colour of the scope world's frame (build/m3g/res/m3g/scope_mp5.txt).</summary>
         private static int ScopeFrame(Microsoft.Xna.Framework.Color[] pixels) => System.Array.FindAll(pixels, p => p.R == 20 && p.G == 20 && p.B == 24).Length;
