@@ -242,9 +242,9 @@ public class AnimatableSwerveObject : AnimatableObject
                 case ChannelType.CHANNEL_TYPE_TEXTURE_2D_U_SCALE:
                     {
                         float[] array = (float[]) scale;
-                        // Scale is read through getTranslation, so the untouched scale components
-                        // take translation values.
-                        t.getTranslation(array);
+                        // Scale is read through getScale, so the untouched scale components keep
+                        // their current values.
+                        t.getScale(array);
                         // there is no scale buffer, but the translation buffer size is no less than scale...
                         scale = (swvVector3D) array;
                         scale.x = fValue;
@@ -254,7 +254,7 @@ public class AnimatableSwerveObject : AnimatableObject
                 case ChannelType.CHANNEL_TYPE_TEXTURE_2D_V_SCALE:
                     {
                         float[] array = (float[]) scale;
-                        t.getTranslation(array);
+                        t.getScale(array);
                         scale = (swvVector3D) array;
                         scale.y = fValue;
                         t.setScale(scale.x, scale.y, scale.z);
