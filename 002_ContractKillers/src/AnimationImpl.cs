@@ -61,7 +61,7 @@ public class AnimationImpl:Animation
     // PROBLEM: When compiling animations, utf names sometimes contain a null on the end,
     // so when comparing names, even if the rest of the bytes are the same, they would not match because
     // of the additional null
-    if (name.EndsWith("\0"))
+    if (name.EndsWith("\0", StringComparison.Ordinal))
     {
       // Only one trailing null is dropped. The lookup ID below is built from the stripped name, so
       // getAnimationByName must be given names without the null.
