@@ -107,12 +107,17 @@ public class AnimationTransition : AnimationListener
     /// </summary>
     public void stopAnimation(ref string animName, int fadeDownTransitionTimeMS = 0)
     {
-        stopAnimation(getAnimDesc(DGHelper.getSwerveID(animName)), fadeDownTransitionTimeMS);
+        AnimationDescriptor ad = getAnimDesc(DGHelper.getSwerveID(animName));
+        if (ad != null)
+        {
+            ad.m_isAlive = false;
+        }
+        stopAnimation(ad, fadeDownTransitionTimeMS);
     }
     public void stopAllAnims(int fadeDownTransitionTimeMS = 0)
     {
         // Marking the descriptor dead is what lets updateWeights remove it once its fade ends;
-        // stopAnimation by name alone does not do this.
+        // stopAnimation by name does this too.
         for (int i = 0; i < m_anims_desc.Size(); ++i)
         {
             AnimationDescriptor ad = m_anims_desc.ElementAt(i);
@@ -215,6 +220,7 @@ public class AnimationTransition : AnimationListener
             AnimationInstance ai = m_anims_desc.ElementAt(i).m_ai;
             if (ai != null)
             {
+                ai.stop();
                 ai = null;
             }
         }
