@@ -207,8 +207,9 @@ public class CAchievementManager
 
         achievement.synced = true;
 
-        // Awarded on every progress rise, not only when fully complete.
-        XNAConnect.AwardAchievement(achievement.name);
+        // Awarded only once total progress is reached.
+        if (achievement.currentProgress >= achievement.totalProgress)
+            XNAConnect.AwardAchievement(achievement.name);
 
         DRADARIA_Player.GetInstance().Save();
 
