@@ -71,7 +71,7 @@ public class CBitmapLoader
 		case 1: //0x01:
 		{
 			int byte_index = (int) offset >> 3;
-			int bit_index = (int) offset & 15;
+			int bit_index = (int) offset & 7;
 						
 			int data_22_22_index = (m_data[byte_index] >> bit_index) & 1;
 			result = this.m_palette[data_22_22_index];
