@@ -453,7 +453,7 @@ public class CChallenge
 			    m_x1FriendId = friendId;
                 CGameAnalytics.logChalengeCompleted(CGameAnalytics.EChallengeCompleteState.FIRST_FRIEND_COMPLETE_CHALLENGE);
 		    }		
-		    else if( m_x2FriendId == -1 )
+		    else if( m_x2FriendId == -1 && m_x1FriendId != friendId )
 		    {
 			    m_x2FriendId = friendId;
                 CGameAnalytics.logChalengeCompleted(CGameAnalytics.EChallengeCompleteState.SECOND_FRIEND_COMPLETE_CHALLENGE);
