@@ -248,12 +248,12 @@ public class CChallengeManager
 			m_activeChallengesCount = CXmlHelper.GetAttributeValueOrUseDefault( challengesDict, "active_challenges_count", "0" ).ToInt();
 			m_challengesFinishTimeSec = CXmlHelper.GetAttributeValueOrUseDefault( challengesDict, "challenges_finish_time", "0" ).ToInt();
 				
-			for (int c = 0, count = challengesDict.ItemCount("challenge"); c < count; ++c)
+			for (int c = 0, count = challengesDict.ItemCount("challenge"); c < count && c < m_challenges.Size(); ++c)
 			{
 				XDictionary challengeDict = challengesDict.GetListItem("challenge", c);
 				// Saved challenges are matched by index, so reordering or removing entries in the
-				// config puts saved state on the wrong challenge. A save holding more entries than
-				// the config would index past the end.
+				// config puts saved state on the wrong challenge. Saved entries beyond the config
+				// are skipped.
 				CChallenge challenge = m_challenges.ElementAt(c);
 				challenge.Load( challengeDict );
 			}
