@@ -251,7 +251,7 @@ public class CCollision {
             } else {
                 vec3 pNorm = penetration.Norm();
                 float lambda = pNorm.Dot(norm);
-                pNorm = norm.Norm();
+                pNorm = penetration.Norm();
                 norm -= pNorm * lambda;
                 penetration += norm;
             }
@@ -526,7 +526,7 @@ public class CCollision {
                         m_NumTriangles++;
                     }
                 }
-            } if (m_NumTriangles >= maxCapacity) {
+            } if (m_NumTriangles >= maxCapacity && (parent == null || m_NumTriangles < parent.m_NumTriangles)) {
                 AABB twinLeft = new AABB();
                 AABB twinRight = new AABB();
                 m_AABB.Divide(ref twinLeft, ref twinRight, AABB.AxisAlignedPlane.AAP_MAX);
@@ -815,6 +815,7 @@ public class CCollision {
                                 numHits++;
                                 nearestHit = hit;
                                 nearestNormal = tn;
+                                surface = tri;
                             }
                         }
                     }
@@ -1452,15 +1453,17 @@ public class CCollision {
             GetNearestPointOnLine(ref result, ref newCenter, ref v1, ref v2);
             diff = center - result;
             distance1 = diff.Len();
-            if (distance > distance1)
+            if (distance > distance1) {
                 distance = distance1;
-            collPoint = result;
+                collPoint = result;
+            }
             GetNearestPointOnLine(ref result, ref newCenter, ref v0, ref v2);
             diff = center - result;
             distance1 = diff.Len();
-            if (distance > distance1)
+            if (distance > distance1) {
                 distance = distance1;
-            collPoint = result;
+                collPoint = result;
+            }
         }
     }
     private static void FILLV(Int32 Q, vec3 normal, ref vec3 vmin, ref vec3 vmax, vec3 boxhalfsize) {
@@ -1524,11 +1527,11 @@ public class CCollision {
             t = (-b + distSqrt) / q;
             t1 = (-b - distSqrt) / q;
             if (t1 < t)
-                t1 = t;
+                t = t1;
         } else if (disc == 0.0f) {
-            t = -b * q;
+            t = -b / q;
         }
-        hit = line.begin + (seMinusSb.Norm() * t);
+        hit = line.begin + (seMinusSb * t);
         return true;
     }
     /// <summary>
