@@ -106,8 +106,7 @@ public class CDH_Animation
     {
         int duration = m_durations.ElementAt(controllerID);
         // m_speed is base / wanted: a 1000 ms animation set to 500 ms runs at 2.0. One m_speed
-        // serves all controllers, so the last call also sets how isAnimationComplete times the
-        // current one.
+        // holds the last call's value; isAnimationComplete uses the current controller's own speed.
         m_speed = (float)duration / durationMS;
         m_controllers[controllerID].setSpeed(m_speed, WindowApp.TimeMS());
     }
@@ -212,7 +211,7 @@ public class CDH_Animation
         if (m_curController < 0) return true;
         // Example: a base of 1000 ms at speed 2.0 completes 500 ms after the start. With no
         // controller selected, this always reports complete.
-        int duration = (int)(m_durations[m_curController] / m_speed);
+        int duration = (int)(m_durations[m_curController] / System.Math.Abs(m_controllers[m_curController].getSpeed()));
         return gloabalTimeMS - m_animationStartTime >= duration;
     }
 
