@@ -26,9 +26,9 @@ public class CDH_GameDayData
         base.Dispose();
     }
     /// <summary>
-    /// Divides milliseconds by 1000.
+    /// Divides milliseconds by 60000.
     /// </summary>
-    public int GetHuntingTripTimeInMinutes() { return m_hunting_trip_time_ms/1000; }
+    public int GetHuntingTripTimeInMinutes() { return m_hunting_trip_time_ms/60000; }
     public void SetHuntingTripTimeMS(int timeMS) { m_hunting_trip_time_ms = timeMS; }
 
     /// <summary>
