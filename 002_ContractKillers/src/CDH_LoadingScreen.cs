@@ -95,6 +95,7 @@ public class CDH_LoadingScreen : Window
 		case eState.STATE_LOADING:
 		{
 			bool failed = false;
+			bool done = true;
 			if (m_pBank != null)
 			{
 				m_pBank.HandleUpdate((int)deltaMS);
@@ -109,9 +110,14 @@ public class CDH_LoadingScreen : Window
 				else
 				{
 					m_loadingBar.setPercent((int)m_pBank.GetProgressPercent());
+					done = ((int)m_pBank.GetProgressPercent() >= 100);
 				}
 			}
-			// LOADING leaves after a single update. The bank is ticked only once here.
+			// LOADING leaves only once the bank has finished or failed.
+			if (!done)
+			{
+				break;
+			}
 			if (m_bWaitForKeyAfterLoad)
 			{
 				m_state = eState.STATE_WAIT_FOR_INPUT;
