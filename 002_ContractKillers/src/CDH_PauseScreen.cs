@@ -10,6 +10,8 @@ public class CDH_PauseScreen : CDH_SoftkeysScreen
 		settingsWindow.SetLayoutType(Window.ELayoutType.LT_ALIGN);
 		settingsWindow.SetAlign(36);
 		AddModal(settingsWindow);
+		m_pauseMenuItems = canReturnToGPS ? PAUSE_MENU_ITEMS_WITH_RETURN : PAUSE_MENU_ITEMS;
+		m_pauseMenuItemsCount = canReturnToGPS ? PAUSE_MENU_ITEMS_WITH_RETURN_COUNT : PAUSE_MENU_ITEMS_COUNT;
 
 		
 		// The HUD button flag is inverted here and inverted again in OnClosed, so one open and one
@@ -52,8 +54,8 @@ public class CDH_PauseScreen : CDH_SoftkeysScreen
 				{
 					CDH_MenuScreen pMenu = new CDH_MenuScreen();
 					pMenu.setTitleDelayed("IDS_PAUSE_MENU");
-					// The main menu reads m_pauseMenuItems, which nothing here assigns, so a null
-					// array or a count of 0 reaches setMenuItems unless it is set first.
+					// The main menu reads m_pauseMenuItems, which the constructor picks according
+					// to whether a return to GPS is offered.
 					pMenu.setMenuItems(ref m_pauseMenuItems, m_pauseMenuItemsCount);
 					res = pMenu;
 				}
