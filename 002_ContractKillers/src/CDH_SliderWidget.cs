@@ -164,7 +164,7 @@ public class CDH_SliderWidget : Window
             // Fires exactly once, on the frame the strip lands.
             if (m_curOptionShift == m_targetOptionShift)
             {
-                WindowApp.PutEvent(Event.EType.COMMAND, 3855966173u, Int32.MaxValue, backward, null);
+                WindowApp.PutEvent(Event.EType.COMMAND, 3855966173u, this, backward, null);
             }
         }
     }
