@@ -232,7 +232,7 @@ public class CDH_SoundManager : CClass
         }
 
         //Handle/and play music here         
-        if(!exclusive)
+        if(!exclusive || !IsPlaying(resId))
         {           
             var sound = GetFromCache(resId);
             // A sound played without precaching is loaded and cached on first play, so every later
@@ -240,6 +240,13 @@ public class CDH_SoundManager : CClass
             if(sound == null)
             {
                 sound = PrecacheAndGetSound(resId);
+            }
+
+            // A loop of an ID that is already tracked is stopped before its entry takes the new
+            // event ID, so no loop is left playing without an ID that can stop it.
+            if(loop && m_playingSounds.Contains(sound))
+            {
+                ICMediaPlayer.GetInstance().Stop(sound.eventId);
             }
 
             // The flag is rewritten on every play. An ID played as music and then as an effect
