@@ -119,9 +119,9 @@ public class CDH_TabScreen : CDH_BaseScreen
                     int tabWidth = button.Width() - ImageWidth(m_imgTabLeft) - ImageWidth(m_imgTabRight);
 
                     DrawImage(ref g, m_imgTabLeft, pyPosition, pyHeight, 9, 0);
-                    paintX += ImageWidth(m_imgTabLeft);
+                    pyPosition += ImageWidth(m_imgTabLeft);
                     DrawTileImageHoriz(ref g, m_imgTabTop, pyPosition, pyHeight, tabWidth);
-                    paintX += borderTopWidth;
+                    pyPosition += tabWidth;
                     DrawImage(ref g, m_imgTabRight, pyPosition, pyHeight, 9, 0);
                 }
             }
