@@ -900,7 +900,8 @@ public class CDH_Weapon : CItem
 	public void checkForScopeAttachment()
 	{
 		ItemsGroup group = getGroup("scope");
-		group.setActiveID(1);
+		if (group != null)
+			group.setActiveID(1);
 	}
 
 	public void animationReset()
@@ -1655,14 +1656,14 @@ public class CDH_Weapon : CItem
 	
 	/// <summary>
 	/// Advances the timed state machine: a pending transition to m_nextState fires once
-	/// m_timeForNextStateMS counts down to zero or below. A timer of exactly zero means nothing is
-	/// pending, so the method returns without touching the states.
+	/// m_timeForNextStateMS counts down to zero or below. A timer of exactly zero with no next state
+	/// means nothing is pending, so the method returns without touching the states.
 	/// </summary>
 	private void UpdateState(int timeMS)
 	{
 		GlobalFunctions.ASSERT(EWeaponState.WEAPON_STATE_NONE != m_thisState, "Inconsistence behaviour");
 		
-		if (0 == m_timeForNextStateMS)
+		if (0 == m_timeForNextStateMS && EWeaponState.WEAPON_STATE_NONE == m_nextState)
 		{
 			return;
 		}
