@@ -57,6 +57,8 @@ public class CDataIncentive
 		unitOfMeasurement = incentive.unitOfMeasurement;
 		offeredGameName = incentive.offeredGameName;
 		incentiveCount = incentive.incentiveCount;
+		invitedFriendIdentifier = incentive.invitedFriendIdentifier;
+		snType = incentive.snType;
 		offerCategoryId = incentive.offerCategoryId;
 		offerCategoryName = incentive.offerCategoryName;
 	}
