@@ -249,7 +249,7 @@ public class CDistrictManager
             }
         }
 
-        // Must run after every district exists, because saved entries are applied by list index.
+        // Must run after every district exists, because saved entries are matched to loaded districts.
         LoadSavedData();
     }
 
@@ -368,12 +368,15 @@ public class CDistrictManager
             int id = CXmlHelper.GetAttributeValue(district, "id").ToInt();
             bool locked = CXmlHelper.GetAttributeValue(district, "locked").ToBool();
 
-            // The saved id is used as a list index, not matched against District.id. Indexes
-            // beyond the loaded list are ignored.
-            if (id < m_districts.Size())
+            // The saved id is matched against District.id. Ids with no loaded district are
+            // ignored.
+            for (int j = 0; j < m_districts.Size(); ++j)
             {
-                District pDistrict = m_districts.ElementAt(id);
-                pDistrict.m_locked = locked;
+                District pDistrict = m_districts.ElementAt(j);
+                if (pDistrict.id == id)
+                {
+                    pDistrict.m_locked = locked;
+                }
             }
         }
     }
