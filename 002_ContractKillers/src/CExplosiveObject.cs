@@ -119,7 +119,7 @@ public class CExplosiveObject : IGameObject
         float yNorm = y / App.DGH().GetScreenHeight();
 
         RayIntersection intersection = new RayIntersection();
-        if (m_pickableModel.pick(-1, xNorm, yNorm, camera, intersection))
+        if (m_pickableModel != null && m_pickableModel.pick(-1, xNorm, yNorm, camera, intersection))
         {
             float distance = intersection.getDistance();
 
