@@ -94,8 +94,8 @@ public class CFactionsWindow : CBaseScreen
         container.SetPercentHeight(70);
 
         int columns = 2;
-        // Integer division, so with an odd faction count the last faction gets no cell.
-        int rows = typeIds.Size() / columns;
+        // Rounded up, so with an odd faction count the last faction still gets a cell.
+        int rows = (typeIds.Size() + columns - 1) / columns;
 
         // item types
         int i, j = 0;
@@ -103,7 +103,7 @@ public class CFactionsWindow : CBaseScreen
         {
             for (j = 0; j < rows; j++)
             {
-                if (j * i < typeIds.Size())
+                if (j * columns + i < typeIds.Size())
                 {
                     Window windowToAdd = new Window(false);
                     windowToAdd.SetLayoutType(Window.ELayoutType.LT_CELL);
