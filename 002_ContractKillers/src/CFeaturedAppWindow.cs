@@ -297,8 +297,8 @@ public class ScaledURLImageWindow : ImageWindow
 
             // The position is about to be scaled by sx, so it is adjusted here to make up for the
             // scale.
-            ax += (int)((float)MathLib.Abs(ax) / sx);
-            ay += (int)((float)MathLib.Abs(ay) / sy);
+            ax = (int)((float)ax / sx);
+            ay = (int)((float)ay / sy);
 
             g.Scale(CMathFixed.FloatToFixed(sx), CMathFixed.FloatToFixed(sy));
             g.Translate(CMathFixed.Int32ToFixed(ax), CMathFixed.Int32ToFixed(ay));
