@@ -48,11 +48,14 @@ public class CFileData1 : CSaveRestoreInterface
 
     public override bool compareData(CSaveRestoreInterface pData)
     {
-        // Only the sizes are compared, so two blobs of the same length with different bytes are
-        // reported as equal.
+        // The sizes are compared first, then the bytes of the blobs.
         CFileData1 pCFileData1 = (CFileData1)pData;
 
         bool bResult = m_size == pCFileData1.m_size;
+        for (int i = 0; bResult && i < m_size; i++)
+        {
+            bResult = m_data[i] == pCFileData1.m_data[i];
+        }
         
         return bResult;
 	}
