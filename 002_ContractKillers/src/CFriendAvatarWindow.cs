@@ -131,6 +131,7 @@ public class CFriendAvatarWindow : Window
 			m_pUser = CNGS.GetInstance().GetLocalUser().getFriendList().findRemoteUserByID( userId );
 			if( m_pUser == null )
 			{
+				Init( uid );
 				return;
 			}
 		
