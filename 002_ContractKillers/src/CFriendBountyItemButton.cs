@@ -10,6 +10,7 @@ public class CFriendBountyItemButton : DRADARIA_Button
     private int m_id;
     private TextWindow nameWindow;
     private XString croppedName = new XString();
+    private XString fullName = new XString();
 
     public CFriendBountyItemButton(int id, ICRenderSurface avatarImage, XString name, int level, int contracts)
     {
@@ -25,6 +26,7 @@ public class CFriendBountyItemButton : DRADARIA_Button
     {
         // The name is cropped to the current button width on every update, so a width change
         // re-crops it.
+        croppedName = fullName.Clone();
         DGHelper.CropString(ref croppedName, nameWindow.Font(), Width());
         nameWindow.SetText((string)croppedName);
     }
@@ -46,8 +48,8 @@ public class CFriendBountyItemButton : DRADARIA_Button
         AddToFront(avatar, 0, 0);
 
         nameWindow = new TextWindow(CFontMgr.GetInstance().GetFont(eGameFont.FONT_ITEMS_22_WHITE));
-        // A clone is kept because Update crops croppedName in place.
-        croppedName = name.Clone();
+        // A clone of the full name is kept; Update crops a fresh copy of it into croppedName.
+        fullName = name.Clone();
         nameWindow.SetAlign(36);
         AddToFront(nameWindow, 0, 1);
 
