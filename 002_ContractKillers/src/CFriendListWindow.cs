@@ -170,7 +170,7 @@ public class CFriendListWindow : Window
 
     public void AddFriend(ref SFriendInfo friendInfo)
     {
-        Window aWindow = new CFriendWindow(0);
+        Window aWindow = new CFriendWindow(friendInfo.id);
         m_pFriendList.AddToFront(aWindow, 0, m_row++);
         aWindow.SetHeightByContent();
 
