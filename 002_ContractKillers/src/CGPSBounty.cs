@@ -226,10 +226,9 @@ public class CGPSBounty : CGPSHuntingItem
 
 		if (informant != null) 
 		{
-			// Multipliers are truncated to int before use, so 1.5 acts as 1 and anything below 1
-			// zeroes the reward.
-			m_awardXp *= (int)informant.GetXpMultiplier ();
-			m_awardMoney *= (int)informant.GetMoneyMultiplier ();
+			// Multipliers scale the full reward; only the resulting product is truncated to int.
+			m_awardXp = (int)(m_awardXp * informant.GetXpMultiplier ());
+			m_awardMoney = (int)(m_awardMoney * informant.GetMoneyMultiplier ());
 		}
 
 		float diffCoeff = App.SquadTypeManager().GetType(m_squadName).GetRelativeDifficultyCoeff();
