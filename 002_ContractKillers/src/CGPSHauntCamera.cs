@@ -178,7 +178,7 @@ public class CGPSHauntCamera : CGPSItem
         {
             m_pTempHuntingItem = null;
             m_isTempMission = false;
-            m_isTargettingMission = false;
+            m_isTempTargettingMission = false;
         }
         else
         {
@@ -741,9 +741,9 @@ public class CGPSHauntCamera : CGPSItem
         element.Add("cameraImageRes", m_cameraImageResID.ToChar());
         element.Add("weaponGatedCategory", m_weaponCategory.ToChar());
         
-        // Only one hunting item is saved. The temporary item wins over the current one and goes
-        // into a nested "tempMission" node with its target and revenge flag, while the current
-        // item writes straight into the camera element.
+        // Both hunting items are saved. The temporary item goes into a nested "tempMission" node
+        // with its target and revenge flag, while the current item writes straight into the
+        // camera element.
         if (m_pTempHuntingItem != null)
         {
             XDictionary saveNode = new XDictionary();
@@ -757,7 +757,7 @@ public class CGPSHauntCamera : CGPSItem
 
             saveNode = null;
         }
-        else if(m_pCurrentHuntingItem != null)
+        if(m_pCurrentHuntingItem != null)
         {
             m_pCurrentHuntingItem.Save(element);
         }
@@ -829,7 +829,7 @@ public class CGPSHauntCamera : CGPSItem
 
                     if (huntingItemElement != null)
                     {
-                        m_pTempHuntingItem = new CGPSBounty(this, huntingItemElement);
+                        m_pTempHuntingItem = new CGPSBounty(this, tempMissionElement);
 
                         int targetUserId = CXmlHelper.GetAttributeValue(tempMissionElement, "targetUserId").ToInt();
 
