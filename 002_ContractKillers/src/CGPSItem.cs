@@ -120,7 +120,7 @@ public abstract class CGPSItem
         if (!m_visible)
             return false;
         CRectangle rect = GetRect();
-        if (x > rect.m_x && x < rect.m_x + rect.m_dy && y > rect.m_y && y < rect.m_y + rect.m_dy)
+        if (x > rect.m_x && x < rect.m_x + rect.m_dx && y > rect.m_y && y < rect.m_y + rect.m_dy)
         {
             hittedItem = this;
             return true;
