@@ -33,10 +33,9 @@ public class CGiftsWindow : Window
         // dropped.
         for (int i = 0; i < gifts.Size(); ++i)
         {
-            // The button is built from the loop index, which is a position in the filtered list
-            // while the manager is asked by raw index, so the two match only when no gift is
-            // hidden.
-            Window button = CreateGiftButton(i);
+            // The loop index is a position in the filtered list, so it is mapped back to the
+            // manager's raw index, which the button and the use command expect.
+            Window button = CreateGiftButton(GetRawGiftIndex(i));
             if (!giftsWindow.Add(button))
             {
                 giftsWindow = new CAutoArrangedWindow(WindowApp.Width(), (int)ARRANGED_WINDOW_HEIGHT);
@@ -97,6 +96,21 @@ public class CGiftsWindow : Window
             if (gift != null && !gift.isHidden)
                 gifts.AddElement(gift);
         }
+    }
+
+    /// <summary>
+    /// Maps a position in the filtered gift list to the manager's raw index.
+    /// </summary>
+    private int GetRawGiftIndex(int position)
+    {
+        CSocialGiftManager socialGiftManager = App.SocialGiftManager();
+        for (int i = 0; i < socialGiftManager.GetGiftsCount(); ++i)
+        {
+            SGift gift = socialGiftManager.GetGift(i);
+            if (gift != null && !gift.isHidden && position-- == 0)
+                return i;
+        }
+        return -1;
     }
 
     private CItemManager GetItemManager(ref XString name)
