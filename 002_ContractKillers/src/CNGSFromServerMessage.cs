@@ -333,9 +333,8 @@ public class CNGSMessageJSONBase : CNGSFromServerMessage
             }			
             if (process != null)
             {
-                // Time and text are read from the Gift entry even when the payload was something
-                // else. When there is no gift, InitFromBasicObject gets null and changes nothing.
-                process.InitFromBasicObject(gift); //parse time, and other data
+                // Time and text are read from the top-level object, beside the payload entries.
+                process.InitFromBasicObject(pObjectAsValue); //parse time, and other data
             }
 		}
 		
