@@ -188,6 +188,7 @@ public class CNGSFromServerMessageQ : CNGSServerObject
         }
         else
         {
+            m_msgCountBeingAcked = 0;
             WriteMessageIdsToAckToFS();
         }
 
@@ -270,6 +271,11 @@ public class CNGSFromServerMessageQ : CNGSServerObject
         CObjectMap pMessage = new CObjectMap(pMessageObj);
 
         uint requestID = SendMessageToServer(pMessage, "resources/message/post", new CNGSFromServerMessageQFunctor(this, new CNGSFromServerMessageQFunctor.ResponseHandler(HandlePostEnvelopeResponse)));
+
+        if (requestID == 0)
+        {
+            CompleteWriteRequestOutstanding();
+        }
 
         return requestID;
     }
@@ -494,6 +500,10 @@ public class CNGSFromServerMessageQ : CNGSServerObject
 
     public override void Reset()
     {
+        for (int i = 0; i < m_msgVector.Size(); i++)
+        {
+            m_messageTable.Remove((uint)m_msgVector[i].GetId());
+        }
         m_msgVector.Clear();
         m_msgAckVector.Clear();
         m_needToClearMessagesFromFS = false;
@@ -661,6 +671,10 @@ public class CNGSFromServerMessageQ : CNGSServerObject
             {
                 m_msgCountBeingAcked = m_msgAckVector.Size();
                 AddReadRequestOutstanding();
+            }
+            else
+            {
+                m_msgCountBeingAcked = 0;
             }
 
         }
