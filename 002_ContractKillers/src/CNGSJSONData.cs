@@ -101,9 +101,12 @@ public partial class CNGSJSONData : CNGSServerObject
 					{
 						if((pCat != null) && (pCat.getType() == CObjectMapValue.CObjectMapType.COM_TYPE_ARRAY))
 						{
-							CObjectMapString pValue = (CObjectMapString)pCat;
-							pOut = pValue.get();
-							return true;
+							CObjectMapString pValue = pCat as CObjectMapString;
+							if (pValue != null)
+							{
+								pOut = pValue.get();
+								return true;
+							}
 						}
 					}
 				}
