@@ -1012,6 +1012,7 @@ public class CNGSLocalUser : CNGSUser
 				m_userCredentials.debugPrint();
 			}
 		}
+		CompleteReadRequestOutstanding();
 	}
 
 	public uint AssociateUser(int snType)
@@ -1201,7 +1202,7 @@ public class CNGSLocalUser : CNGSUser
 	{
 		CNGS pngs = CNGS.GetInstance();
 		int snType = pFunctor.GetMsgType();
-		int npCount = (int)pFunctor.GetCookie();
+		int npCount = (pFunctor.GetCookie() != null) ? (int)pFunctor.GetCookie() : 0;
 		int errCode = CNGSServerObject.WasErrorInResponse(pResponseMessage, pFunctor, "HandleValidateFriendListFromServerResponse");
 
 		if (errCode == 0)
