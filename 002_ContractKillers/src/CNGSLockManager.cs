@@ -319,6 +319,11 @@ public class CNGSLockManager : CNGSServerObject
             CNGSLocalUser pLocalUser = CNGS.GetInstance().GetLocalUser();
             pLocalUser.getNotificationHandler().HandleLockMgrGetSharedData(response, pFunctor.m_pLock);
       }
+      private void handleResponseReleaseLockAfterGetError(CObjectMap pReturnObject, CNGSLockFunctor pFunctor)
+      {
+            CNGSLockMgrResponse response = new CNGSLockMgrResponse();
+            getLockReleasedInfoFromResponse(pReturnObject, pFunctor, response);
+      }
       private void handleResponseReleaseLockSaveSharedData(CObjectMap pReturnObject, CNGSLockFunctor pFunctor)
       {
             CNGSLockMgrResponse response = new CNGSLockMgrResponse();
@@ -341,8 +346,7 @@ public class CNGSLockManager : CNGSServerObject
             }
       }
       /// <summary>
-      /// If reacquiring fails, the error is sent through the get-data notification, not the save
-      /// one.
+      /// If reacquiring fails, the error is sent through the save-data notification.
       /// </summary>
       private void handleResponseReacquireLockForSave(CObjectMap pReturnObject, CNGSLockFunctor pFunctor)
       {
@@ -355,7 +359,7 @@ public class CNGSLockManager : CNGSServerObject
             else
             {
                   CNGSLocalUser pLocalUser = CNGS.GetInstance().GetLocalUser();
-                  pLocalUser.getNotificationHandler().HandleLockMgrGetSharedData(response, pLock);
+                  pLocalUser.getNotificationHandler().HandleLockMgrSaveSharedData(response, pLock);
             }
       }
       private void handleResponseQueryAllSharedData(CObjectMap pReturnObject, CNGSLockFunctor pFunctor)
@@ -414,7 +418,9 @@ public class CNGSLockManager : CNGSServerObject
             else
             {
                   response.errorCode = (int)error;
-                  CNGSLockFunctor functor = new CNGSLockFunctor(this, new CNGSLockFunctor.Handler(handleResponseReleaseLockGetSharedData));
+                  CNGSLocalUser pLocalUser = CNGS.GetInstance().GetLocalUser();
+                  pLocalUser.getNotificationHandler().HandleLockMgrGetSharedData(response, pFunctor_in.m_pLock);
+                  CNGSLockFunctor functor = new CNGSLockFunctor(this, new CNGSLockFunctor.Handler(handleResponseReleaseLockAfterGetError));
                   functor.m_pLock = pFunctor_in.m_pLock;
                   releaseLock(functor);
             }
