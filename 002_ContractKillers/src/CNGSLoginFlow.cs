@@ -24,9 +24,10 @@ public class CNGSLoginStep_SocialNetwork : CNGSLoginStep
 
   public override void OnEvent(eLoginFlowEvent e, string processString)
   {
-    // Only advance when the flow's current network matches this step, so a login reply for another
-    // network does not skip it.
-    if (CNGSLoginFlow.GetInstance().GetCurrentSnType() == m_snType)
+    // Only advance on the step's end (signed in, or the player's "later"), and only when the flow's
+    // current network matches this step, so a login reply for another network does not skip it.
+    if ((e == eLoginFlowEvent.LFW_Success || e == eLoginFlowEvent.LFW_Cancel) &&
+        CNGSLoginFlow.GetInstance().GetCurrentSnType() == m_snType)
     {
       CNGSLoginFlow.GetInstance().NextStep();
     }
