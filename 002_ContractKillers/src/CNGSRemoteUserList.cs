@@ -156,11 +156,8 @@ public class CNGSRemoteUserList : CNGSServerObject
 
     m_pReadNotifyFunctor = pParentNotifyFunctor;
 
-    if (m_remoteUsersList.Size() == 0)
-    {
-      AddReadRequestOutstanding();
-      CompleteReadRequestOutstanding();
-    }
+    // One request is held for the whole loop so the parent is notified exactly once, after it.
+    AddReadRequestOutstanding();
 
     for (int i = 0; i < m_remoteUsersList.Size(); ++i)
     {
@@ -171,14 +168,17 @@ public class CNGSRemoteUserList : CNGSServerObject
         
         pRemoteUser.m_pReadNotifyFunctor = new CNGSRemoteUserListDeepPopulateNotifyFunctor(this, deepPopulateCallback, pRemoteUser);
         
-				// Only users whose populate actually started are counted. Each one's callback
-				// completes one outstanding request.
-				if(pRemoteUser.deepPopulate(populateContentFile))
+				// Each user is counted before its populate starts; one whose populate does not
+				// start is uncounted at once. Each one's callback completes one outstanding request.
+				AddReadRequestOutstanding();
+				if(!pRemoteUser.deepPopulate(populateContentFile))
 				{
-					AddReadRequestOutstanding();
+					CompleteReadRequestOutstanding();
 				}
       }
     }
+
+    CompleteReadRequestOutstanding();
 
     return true;
   }
