@@ -62,7 +62,7 @@ public class CNGSSKUBonus : CNGSServerObject
     // Member that stores the credentials. The caller of SKUBonusCheck() will pass one of
     // three totally different object instances referring to the same user. Avoid dangling refs.
     //
-    private CNGSUserCredentials m_userCredentials;
+    private CNGSUserCredentials m_userCredentials = new CNGSUserCredentials();
 
 	public CNGSSKUBonus()
 	{
