@@ -56,8 +56,8 @@ using com.zenmetor.shared;
             // No clamp here, unlike reads; an extra completion leaves a negative count, which
             // isBusyWriting reports as busy.
             m_writeRequestsOutstanding--;
-            // Write notification waits on isReady, which checks only pending reads, not writes.
-            if (isReady() && m_pWriteNotifyFunctor != null)
+            // Write notification waits until no writes are pending.
+            if (hasWritten() && m_pWriteNotifyFunctor != null)
             {
                 m_pWriteNotifyFunctor.notify();
                 m_pWriteNotifyFunctor = null;
@@ -260,9 +260,8 @@ using com.zenmetor.shared;
             CObjectMapObject pObject = (CObjectMapObject)pMsg.getRoot();
             if (pObject == null)
                 return;
-            // The sessionOverride argument is not forwarded; this path always sends the real
-            // session key.
-            InsertHeaderIntoMessageObject (pObject, messageType, false);
+            // The sessionOverride argument is forwarded to the object header builder.
+            InsertHeaderIntoMessageObject (pObject, messageType, sessionOverride);
         }
         
         public void InsertHeaderIntoMessageObject(CObjectMapObject pObject, String messageType, bool sessionOverride=false)
