@@ -161,26 +161,27 @@ public class CNGSServerRequest
 			ms_timer += timeElapsedMS;
 			if ((ulong)ms_timer >= kTimeout)
 			{
-				// Only the last request visited in the loop gets the timeout callback; the rest
-				// are dropped by DeleteAll without any callback.
-				if (serverRequest != null)
+				// Every pending request gets the timeout callback; the list is copied first so
+				// callbacks and removals cannot disturb the walk. Requests that the callbacks send
+				// stay queued, on the restarted timer.
+				List<CNGSServerRequest> timedOutRequests = new List<CNGSServerRequest>();
+				for (LinkListNode node = ms_ServerRequestsTable.GetHead(); node != null; node = node.GetNext())
+					timedOutRequests.Add((CNGSServerRequest)node.GetData());
+
+				foreach (CNGSServerRequest timedOut in timedOutRequests)
 				{
 					//remove it from our queued list
-					RemoveMessageIDFromQueuedList(serverRequest.m_messageID);
+					RemoveMessageIDFromQueuedList(timedOut.m_messageID);
 
 					//do it
-					serverRequest.OnCommandTimeout();
+					timedOut.OnCommandTimeout();
 
-					serverRequest.Dispose();
-					serverRequest = null;
+					timedOut.Dispose();
 				}
+				serverRequest = null;
 
 				//reset the timer
 				ms_timer = 0;
-
-				//remove the rest of the stuff, it's gone invalid
-				if (AreNetworkMessagesWaitingForProcessing())
-					DeleteAll();
 			}
 			else
 			{
