@@ -336,6 +336,7 @@ public abstract class CNGSUser : CNGSServerObject
         else
         {
             SetIsValid(false);
+            CNGS.GetInstance().GetLocalUser().getNotificationHandler().HandleGuestDeepPopulated((CNGSRemoteUser)this, false);
         }
 
         // Completed before deepPopulate starts, which adds its own read count and checks isBusy.
