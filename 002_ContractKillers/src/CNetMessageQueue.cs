@@ -385,7 +385,7 @@ public class CNetMessageQueue_gServe : CSingleton
                     {
                         // Server file holds one URL per line in message order; serverLoc is the
                         // start of the next line to read.
-                        if (serverLoc < serverSize/2)
+                        if (serverLoc < serverSize)
                         {
                             int serverLength = (int)serverStr.Find("\n", serverLoc)-1;
                             if (serverLength < 0)
