@@ -45,6 +45,10 @@ public class CNetMessageServer
 
 	static public bool operator == (CNetMessageServer left, CNetMessageServer right)
 	{
+		if (object.ReferenceEquals(left, right))
+			return true;
+		if (object.ReferenceEquals(left, null) || object.ReferenceEquals(right, null))
+			return false;
 		return left.serverURL == right.serverURL && left.encoding == right.encoding && left.transport == right.transport && left.method == right.method;
 	}
 	
