@@ -532,7 +532,10 @@ public class CNotificationHandler
                     case 100:
                     {
                         CNGSMessageAward award = (CNGSMessageAward) message;                        
-                        this.m_giftMessageIds.Add(messageIds[i]);
+                        if (!this.HasGiftMessageId(messageIds[i]))
+                        {
+                            this.m_giftMessageIds.Add(messageIds[i]);
+                        }
                         if (award.GetMessageSubType() == CNGSFromServerMessage.CNGS_MSG_SUBTYPE.GIFT)
                         {
 
@@ -575,7 +578,10 @@ public class CNotificationHandler
                         CNGSMessageAward award = (CNGSMessageAward) message;                        
                         // The id is stored before the subtype check, so other subtypes also occupy
                         // a slot in the gift list.
-                        this.m_giftMessageIds.Add(messageIds[i]);
+                        if (!this.HasGiftMessageId(messageIds[i]))
+                        {
+                            this.m_giftMessageIds.Add(messageIds[i]);
+                        }
                         if ((award.GetMessageSubType() != CNGSFromServerMessage.CNGS_MSG_SUBTYPE.GIFT) && (award.GetMessageSubType() != CNGSFromServerMessage.CNGS_MSG_SUBTYPE.AWARD))
 						{
 							break;
@@ -634,8 +640,8 @@ public class CNotificationHandler
 
     public virtual bool HandleOldUnackedMessages()
     {
-        // Old unacked messages go through the same routing. Gift ids already in the list get
-        // appended a second time.
+        // Old unacked messages go through the same routing. Gift ids already in the list are not
+        // appended again.
         this.HandleNewMessagesReceived();
         return true;
     }
@@ -732,7 +738,7 @@ public class CNotificationHandler
                         // Text that is not numeric is dropped without any notice.
                         if (int.TryParse(missionIDString.ToString(), out missionID))	// Convert string to int value
                         {
-                            App.NewsFeedManager().AddMissionInviteMessage((int)senderClientId, missionID);
+                            if (App.NewsFeedManager() != null) App.NewsFeedManager().AddMissionInviteMessage((int)senderClientId, missionID);
                         }
                     }
                 }
@@ -865,6 +871,18 @@ public class CNotificationHandler
 
     private void showPopup(CStrWChar messageString)
     {
+    }
+
+    private bool HasGiftMessageId(long id)
+    {
+        for (int i = 0; i < this.m_giftMessageIds.Size(); i++)
+        {
+            if (this.m_giftMessageIds[i] == id)
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     // Fields
