@@ -355,6 +355,10 @@ using com.zenmetor.shared;
                 return null;
             }
             CObjectMapValue result = m_root.get();
+            if(result == null)
+            {
+                return null;
+            }
             
             int startPos = 0;
             int endPos = 0;
