@@ -136,7 +136,7 @@ public class COfferManager : CSingleton
     
     public bool isBusy()
     {
-		if(canProceed()==0)
+		if(canProceed()!=0)
 			return true;
 		return false;
     }
@@ -472,7 +472,7 @@ public class COfferManager : CSingleton
 			//retrieve the friend invite incentive index
 			int friendInviteIncentiveIndex = hasFriendInviteIncentive(i);
 			//verify index is not out of bounds
-			if(friendInviteIncentiveIndex < offer.incentives.Size())
+			if(friendInviteIncentiveIndex >= 0 && friendInviteIncentiveIndex < offer.incentives.Size())
 			{
 				CDataIncentive incentive = (CDataIncentive)offer.incentives.Get(friendInviteIncentiveIndex);
 				return incentive.quantity;
@@ -490,7 +490,7 @@ public class COfferManager : CSingleton
 			//retrieve the friend invite incentive index
 			int friendInviteIncentiveIndex = hasFriendInviteIncentive(i);
 			//verify index is not out of bounds
-			if(friendInviteIncentiveIndex < offer.incentives.Size())
+			if(friendInviteIncentiveIndex >= 0 && friendInviteIncentiveIndex < offer.incentives.Size())
 			{
 				CDataIncentive incentive = (CDataIncentive)offer.incentives.Get(friendInviteIncentiveIndex);
 				return incentive.unitOfMeasurement;
@@ -508,7 +508,7 @@ public class COfferManager : CSingleton
 			//retrieve the friend install incentive index
 			int friendInstallIncentiveIndex = hasFriendInstallIncentive(i);
 			//verify index is not out of bounds
-			if(friendInstallIncentiveIndex < offer.incentives.Size())
+			if(friendInstallIncentiveIndex >= 0 && friendInstallIncentiveIndex < offer.incentives.Size())
 			{
 				CDataIncentive incentive = (CDataIncentive)offer.incentives.Get(friendInstallIncentiveIndex);
 				return incentive.quantity;
@@ -526,7 +526,7 @@ public class COfferManager : CSingleton
 			//retrieve the friend install incentive index
 			int friendInstallIncentiveIndex = hasFriendInstallIncentive(i);
 			//verify index is not out of bounds
-			if(friendInstallIncentiveIndex < offer.incentives.Size())
+			if(friendInstallIncentiveIndex >= 0 && friendInstallIncentiveIndex < offer.incentives.Size())
 			{
 				CDataIncentive incentive = (CDataIncentive)offer.incentives.Get(friendInstallIncentiveIndex);
 				return incentive.unitOfMeasurement;
@@ -874,6 +874,10 @@ public class COfferManager : CSingleton
 	{
 		COffer offer = new COffer();
 		bool success = parseResponse(pReturnObject, offer);
+		if(!success)
+		{
+			offer.offerType = getSelectedOfferType();
+		}
 		switch(offer.offerType)
 		{
 			case OFFER_TYPE_INVITE:
@@ -978,11 +982,15 @@ public class COfferManager : CSingleton
 				//I.E. we have not fetched all friends the user has authenticated with
 				getPreviouslyInvitedFriendsForOffer(invitedFriendsInfo[0], invitedFriendsInfo[1]);
 			}
-			else
+			else if(success)
 			{
 				// The walk advances one offer past the one the server answered for. When that
 				// passes the end of the list, getDetailsForOffer finishes initialisation.
 				getDetailsForOffer(invitedFriendsInfo[0]+1);
+			}
+			else
+			{
+				m_pNotificationHandler.HandleInitializeZenmetorOffers(success, ERROR_INVALID_ACCOUNT);
 			}
 			
 		}
@@ -1376,7 +1384,7 @@ public class COfferManager : CSingleton
 									{
 										CObjectMapObject friend = (CObjectMapObject)friends.getElementAt(i);
 										//retrieve the sn type
-										CObjectMapValue socialNetworkTypeId = (CObjectMapObject)friend.getEntry("socialNetworkTypeId");
+										CObjectMapValue socialNetworkTypeId = friend.getEntry("socialNetworkTypeId");
 										if(socialNetworkTypeId!=null)
 										{
 											snType = (int)((CObjectMapInt)socialNetworkTypeId).get();
