@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 /// <summary>
 /// Path for NPC or hero
@@ -393,9 +394,10 @@ public class CPath
         // Each round moves at most one point. For example, 3 entries give 9 rounds.
         for (int k = 0; k < m_pathSmoothLength * SMOOTH_ROUND_COUNT; ++k)
         {
-            // The whole array is sorted, not just the live prefix. Null-pThis slots go last, and
+            // Only the live prefix is sorted. Null-pThis slots would go last, and
             // live entries come in ascending angleCoef, straightest corner first.
-            Array.Sort<SSmoothPoint>(m_pathSmooth, CompareTwoPathPoint);
+            Array.Sort<SSmoothPoint>(m_pathSmooth, 0, m_pathSmoothLength,
+                Comparer<SSmoothPoint>.Create(CompareTwoPathPoint));
 
             for (i = 0; i < m_pathSmoothLength; ++i)
             {
