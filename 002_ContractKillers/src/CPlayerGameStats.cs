@@ -593,6 +593,7 @@ public class CPlayerGameStats
 	{
 		m_killLogs.RemoveAllElements();
 		m_inMissionKills = 0;
+		m_inMissionWeaponChanges = 0;
 		m_pistolHitsOnePerson = 0;
 		m_lastHitUnit = null;
 	}
