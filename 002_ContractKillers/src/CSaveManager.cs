@@ -446,7 +446,7 @@ public class CSaveManager
     {
         for (int i = 0; i < NUM_ROOT_TYPES; ++i)
         {
-            m_root[i] = massive.Dict(ROOT_ROOTNAMES[i]);
+            m_root[i] = massive.Dict(ROOT_ROOTNAMES[i]) ?? new XDictionary();
         }
     }
 
