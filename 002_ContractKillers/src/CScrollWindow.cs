@@ -120,7 +120,7 @@ public class CScrollWindow : Window{
 	/// </summary>
 	void PointerReleased()
 	{	
-		Window currentPage = m_pages.ElementAt(m_currPageIdx);
+		Window currentPage = GetCurrPage();
 		int pageCenterX = Width() / 2;
 
 		// Speed is distance per elapsed millisecond since the press, clamped to 0..2; e.g. 300 px
