@@ -692,9 +692,8 @@ public partial class CSwerveGame : Window
 			return;
 		}
 
-        // This passes m_FinishResult, not result. From UpdateGameFinishing the two are equal. On
-        // direct calls it holds whatever is pending, or BOUNTY_RESULT_COUNT if nothing is.
-        DRADARIA_Player.GetInstance().GetChallengeStats().RegisterHuntEnd(m_FinishResult);
+        // The hunt end is registered with the result passed to this call.
+        DRADARIA_Player.GetInstance().GetChallengeStats().RegisterHuntEnd(result);
         // Challenge stats are gathered before the finished-flag check below, so every call not
         // stopped by m_resultScreenShown reaches this.
         GatherChallengeStats(result);
