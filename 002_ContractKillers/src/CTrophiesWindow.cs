@@ -60,6 +60,16 @@ public class CTrophiesWindow : CBaseScreen
                 }
             }
         }
+
+        // A last trophy that did not fit on the final page gets a page of its own.
+        if(trophy != null)
+        {
+            aaw = new CAutoArrangedWindow(container.Width(), WindowApp.Height() - m_titleBarHeight - 10*App.Scale());
+            container.Add(aaw);
+            bool successfulInsert = aaw.Add(trophy);
+
+            GlobalFunctions.ASSERT(successfulInsert, "To large window?");
+        }
     }
 
     /******************************************************************************/
