@@ -42,8 +42,8 @@ public class CUnitBody : AnimationListener {
     private Group       m_headArmorZone = new Group();
     private Group       m_bodyVitalZone = new Group();
     private Group       m_bodyArmorZone = new Group();
-    private Group       m_mainHandWeapon = new Group();
-    private Group       m_headIconMindType = new Group();
+    private Group       m_mainHandWeapon = null;
+    private Group       m_headIconMindType = null;
 
     private DRADARIA_PersonType m_pType;
     
@@ -520,7 +520,7 @@ public class CUnitBody : AnimationListener {
             }
             
             ri.getRay( m_tmpRayData );
-            m_rayDist = ri.getDistance();
+            m_rayDist = dist0;
 
             if( (m_bodyArmorZone != null) && SwerveHelper.PickWithAngle( ref m_bodyArmorZone, ref camera, angle, x, y, z, ri ) ) {
                 hitType = EHitType.HIT_ARMOR;
@@ -1278,14 +1278,14 @@ public class CUnitBody : AnimationListener {
         }
 
         for( int i=0; i<m_staticObstacle.Size(); i++ ) {
-            // The wall normal is flipped to point from the segment centre back toward the body.
+            // The wall normal is flipped to point from the body toward the segment centre.
             // For example, with the centre straight ahead along +Y, the normal ends up pointing
-            // along -Y. The blocked arc is then centred on the direction away from the wall.
+            // along +Y. The blocked arc is then centred on the direction toward the wall.
             vec3 centrDist = (m_staticObstacle[i].pos[0] + m_staticObstacle[i].pos[1]) / 2.0f - m_worldPos;
             vec3 tmp = m_staticObstacle[i].pos[0] - m_staticObstacle[i].pos[1];
             vec3 normal = new vec3( -tmp.y, tmp.x, 0);            
 
-            if( centrDist.Dot( normal ) > 0.0f ) {
+            if( centrDist.Dot( normal ) < 0.0f ) {
                 normal = -normal;
             }
 
