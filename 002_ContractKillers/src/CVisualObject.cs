@@ -30,9 +30,11 @@ public class CVisualObject
 		if (m_model == null)
 		{
 			LoadModelImpl( ref resID, ref pDummy );
+			if (m_model == null)
+				return null;
 		}
 		
-		// The count goes up even when loading failed and the model is still null.
+		// The count goes up only when the model is available.
 		m_refCount++;
 		
 		// make a deep copy
