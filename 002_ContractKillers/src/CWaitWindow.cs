@@ -131,8 +131,8 @@ public class CWaitWindow : Window
 
             if(m_t > 2.0f)
             {
-                m_t = 0.0f;
-                m_timeElapsed -= (uint)m_duration;
+                m_timeElapsed %= (uint)(2 * m_duration);
+                m_t = m_timeElapsed / (float)m_duration;
             }
 
             //Clamp and reverse to iterate the opposite way back
