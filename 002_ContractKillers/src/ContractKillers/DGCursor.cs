@@ -137,8 +137,8 @@ namespace ContractKillers
 					float accFixPosX	= m_accelerometer.getPosX();
 					float accFixPosY	= m_accelerometer.getPosY();
 					// The device movement since the last pointer event is added to the finger
-					// delta, both in fixed point.
-					onPointerMove(x, y, Fixed.toFixed(dx) + Fixed.toFixed(accFixPosX - m__acc_prev_x), Fixed.toFixed(dy) + Fixed.toFixed(accFixPosY - m__acc_prev_y));
+					// delta, in the same units as the other branch.
+					onPointerMove(x, y, dx + (int)(accFixPosX - m__acc_prev_x), dy + (int)(accFixPosY - m__acc_prev_y));
 			
 					// Stored so the next event adds only the new change.
 					m__acc_prev_x = accFixPosX;
