@@ -177,7 +177,7 @@ namespace ContractKillers
 			// create culling sphere list
 			com.zenmetor.shared.CVector<FrustumCulling.CullSphere> cullingList = new com.zenmetor.shared.CVector<FrustumCulling.CullSphere>();
 			
-			Group null_group = m_cullingObjects[0];
+			Group null_group = m_cullingObjectsCount > 0 ? m_cullingObjects[0] : null;
 			
 			for ( int i = 0; i < objs.Size(); i++)
 			{
@@ -270,9 +270,9 @@ namespace ContractKillers
 			q = default(Quaternion);
 			q = angles.ToQuaternion(ref q);
 
-			tr.postRotate( q.w, q.x, q.y, q.z );
-
 			tr.postTranslate(x, y, z);
+
+			tr.postRotate( q.w, q.x, q.y, q.z );
 
 			EffectInstance effect = new EffectInstance();
 			effect.type			= (int)EGroundHitEffectType.GROUND_HIT_EFFECT_BLAST;
