@@ -64,9 +64,12 @@ namespace ContractKillers
 		public Boolean isTargetReached()
 		{
 			Boolean reached;
-			// Without constraints the target counts as reached once the position passes the end
-			// along any axis that has a nonzero speed.
+			// Without constraints a timed move counts as reached once the position matches the end;
+			// otherwise once the position passes the end along any axis that has a nonzero speed.
 			if(m_contraintsType == (int)CONSTRAINTS.CONSTRAINTS_FREE) {
+				if(m_targetReachType == target_reach_type_t.TARGET_REACH_BY_TIME)
+					reached = (m_posX == m_endX && m_posY == m_endY);
+				else
 				reached =	(m_speedX > 0 ? (m_posX >= m_endX) : false) ||
 							(m_speedX < 0 ? (m_posX <= m_endX) : false) ||
 							(m_speedY > 0 ? (m_posY >= m_endY) : false) ||
