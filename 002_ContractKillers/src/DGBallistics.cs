@@ -140,9 +140,9 @@ public class Fragments : Ballistics
             {
                 // Calculate velocity
                 trace = proj.m_WorldPos - (m_DrawSparks ? (vec3)proj.m_UserData : proj.m_WorldPrevPos);
-                // The midpoint is measured from the previous position even when the trace starts
-                // at the launch point, so with sparks the centre is not the streak's midpoint.
-                worldPos = proj.m_WorldPrevPos + trace * 0.5f;
+                // The midpoint is measured back from the current position, so with sparks the
+                // centre is the midpoint of the streak from the launch point.
+                worldPos = proj.m_WorldPos - trace * 0.5f;
                 
                 vec3 toCam = new vec3();
                 toCam = worldPos - eyePos;
