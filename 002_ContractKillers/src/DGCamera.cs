@@ -1155,14 +1155,14 @@ public class DGCamera
             // 90% of the time as its span. With 1000 ms the peak is at 100 ms.
             if (m_shot_cur_time < m_shot_time * 0.1)
             {
-                shot_orientation.angle = (float)m_shot_angle * m_shot_cur_time / m_shot_time;
+                shot_orientation.angle = (float)m_shot_angle * m_shot_cur_time / (m_shot_time * 0.1F);
             }
             else
             {
                 float half = (float)m_shot_time * 0.9F;
-                // The decay only reaches 0 at 180% of the time. With 1000 ms, at 1000 ms the angle
-                // is still about 89% of the shot angle when the shot ends.
-                shot_orientation.angle = m_shot_angle * (1 - (m_shot_cur_time - half) / half);                            
+                // The decay starts from the peak at 10% of the time and reaches 0 when the shot
+                // ends.
+                shot_orientation.angle = m_shot_angle * (1 - (m_shot_cur_time - m_shot_time * 0.1F) / half);                            
             }
 
             shot_orientation.axis.x = 1.0F;
