@@ -587,13 +587,13 @@ public class DGHelper
     public void FillWithImage(ICRenderSurface surf,
         int x = 0, int y = 0, int width = 0, int height = 0)
     {
-        // Only negative sizes mean "use the surface size"; the default 0 gives a zero-size clip
-        // and zero tiles.
-        if (width < 0)
+        // Zero or negative sizes mean "use the surface size", so the default 0 fills one
+        // surface-sized area.
+        if (width <= 0)
         {
             width = (int)App.SurfaceManager().GetSurfaceWidth(surf);
         }
-        if (height < 0)
+        if (height <= 0)
         {
             height = (int)App.SurfaceManager().GetSurfaceHeight(surf);
         }
@@ -1004,11 +1004,9 @@ public class DGHelper
             
             foreach (byte b in bytes)
             {
-                // Each byte is turned into its value minus the ASCII code of '0', and those
-                // numbers are concatenated. Digits map to themselves, but a '.' or '-' byte gives
-                // a negative number in the string, so such values do not round-trip.
-                int _value = b - 48;
-                str += _value.ToString();
+                // Each byte is taken as an ASCII character and appended, so digits, '.' and '-'
+                // all round-trip.
+                str += (char)b;
             }
             result = str;
         }
@@ -1282,8 +1280,8 @@ public class DGHelper
     //SQRT for floats
     static public float sqrt(float x)
     {
-        // x divided by sqrt(x) is sqrt(x) only for x > 0; x = 0 gives NaN.
-        return x * InvSqrt(x);
+        // x divided by sqrt(x) is sqrt(x) only for x > 0, so x = 0 returns 0 directly.
+        return x == 0 ? 0 : x * InvSqrt(x);
     }
 
     private ConfigReader m_game_config;
