@@ -270,7 +270,7 @@ namespace DLCFramework
 					{
 						if (!DownloadVerifier.Verify(UriList[0],iso_store_file))
 						{
-							// Goes to the WebException handler below, which sets
+							// Goes to the exception handler below, which sets
 							// ErroredDownloading and deletes the file.
 							throw new DLCVerificationFailedException();
 						}
@@ -296,7 +296,7 @@ namespace DLCFramework
 				// Close response, then (and only then) write the completion marker file.
 				response.Close();
 			}
-			catch (WebException wex)
+			catch (Exception wex)
 			{
 				CurrentState = State.ErroredDownloading;
 
@@ -307,7 +307,10 @@ namespace DLCFramework
 
 				// Delete the partially downloaded file so that either we resume from this download or start
 				// from the beginning depending on how the downloader chooses to handle this.
-				IsoStorageHelpers.IsoStore.DeleteFile(TargetIsoFullPath);
+				if (IsoStorageHelpers.IsoStore.FileExists(TargetIsoFullPath))
+				{
+					IsoStorageHelpers.IsoStore.DeleteFile(TargetIsoFullPath);
+				}
 
 				return;
 			}
