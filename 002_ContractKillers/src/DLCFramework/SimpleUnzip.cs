@@ -216,7 +216,9 @@ namespace DLCFramework
 								// The deflate stream reads straight from the archive stream,
 								// starting at the current position just past the local header.
 								Microsoft.Phone.Marketplace.Util.DeflateStream ds = new Microsoft.Phone.Marketplace.Util.DeflateStream(isoFS, Microsoft.Phone.Marketplace.Util.CompressionMode.Decompress);
-								ds.Read(content, 0 , content.Length);
+								int nRead = 0, n;
+								while (nRead < content.Length && (n = ds.Read(content, nRead, content.Length - nRead)) > 0)
+									nRead += n;
 								break;
 							default:
 								// Any method other than 0 or 8 aborts the whole extraction,
