@@ -60,7 +60,7 @@ public class DRADARIA_Math
 
         // The inclusive comparison counts the draw equal to the probability as a success, so the
         // true odds depend on whether GetRandRange includes 100.
-        if(rand <= probability) // ( 42.9 < 43.0 )
+        if(probability > 0 && rand <= probability) // ( 42.9 < 43.0 )
             return true;
 
         return false;
