@@ -34,7 +34,8 @@ public class DRADARIA_MessageBox : CDH_BaseScreen
 
     public void setText(string textID)
     {
-        setText(CUtility.GetString(textID));
+        XString text = CUtility.GetString(textID);
+        setText(ref text);
     }
 
     public void setTextAlign(int align)
