@@ -146,7 +146,7 @@ public class DRADARIA_Player
 	public void ChangeReputation(XString factionType, int delta)
 	{
 		int value = m_reputation.Get(factionType);
-		if(!GlobalFunctions.CHECK(value != 0, "Ivalid reputation pointer"))
+		if(!GlobalFunctions.CHECK(m_reputation.ContainsKey(factionType), "Ivalid reputation pointer"))
 		{
 			return;
 		}
@@ -1586,6 +1586,7 @@ public class DRADARIA_Player
 		XDictionary root = new XDictionary();
 		SaveStats(root);
 		SaveReputation(root);
+		SaveUnlockedInstantInformants(root);
 		SaveMissionInfo(root);
 		SaveAmmo(root);
 		SaveAvatar(root);
@@ -1611,6 +1612,8 @@ public class DRADARIA_Player
 		{
 			m_isFirstGameStart = false;
 			LoadStats(root);
+			LoadReputation(root);
+			LoadUnlockedInstantInformants(root);
 			LoadMissionInfo(root);
 			LoadAmmo(root);
 			LoadAvatar(root);
@@ -1717,6 +1720,10 @@ public class DRADARIA_Player
 	private void LoadUnlockedInstantInformants(XDictionary root)
 	{
 		XDictionary pInformantsRoot = root.Dict("unlocked_instant_informants");
+		if(pInformantsRoot == null)
+		{
+			return;
+		}
 		int count = pInformantsRoot.ItemCount("type");
 		for(int i = 0; i < count; i++)
 		{
@@ -1949,7 +1956,7 @@ public class DRADARIA_Player
 			XString ammoType = pAmmo.getAmmoType();
 			ammoRoot.Add("type", ammoType.ToChar());
 			
-			ammoRoot.AddInt("count", GetAvailableAmmo(pAmmo));
+			ammoRoot.AddInt("count", m_ammo.GetValue(pAmmo));
 			ammosRoot.AddListItem("ammo", ammoRoot);
 		}
 		parent["ammo_info"] = ammosRoot;
