@@ -332,12 +332,13 @@ public class DRADARIA_TabPanel : Window
 			for (i = 0; i < m_Tabs.Size(); i++)
 			{ 
 				// Only a press selects a tab. The first polygon that contains the point wins, and
-				// the event is consumed so that windows beneath do not receive it. The locked flag
-				// is not checked here.
+				// the event is consumed so that windows beneath do not receive it. A locked tab
+				// is not selected.
 				test = IsPointInsidePolygon(m_tabPoints[i], 4, x,y);
 				if( test == 1 )
 				{
-					SetCurrTab(i);
+					if( !m_Tabs[i].locked )
+						SetCurrTab(i);
 					e.Clear();
 					break;
 				}
