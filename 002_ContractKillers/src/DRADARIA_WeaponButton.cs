@@ -84,6 +84,10 @@ public class DRADARIA_WeaponButton : DRADARIA_Button
 		// Weapon() is resolved again every frame, so a slot button follows whatever weapon the
 		// gameplay manager now holds in that slot.
 		CDH_Weapon weapon = Weapon();
+		if (weapon == null)
+		{
+			return;
+		}
 		if (weapon.GetActiveAmmo() != null)
 		{
 			if (m_label != null)
@@ -108,10 +112,11 @@ public class DRADARIA_WeaponButton : DRADARIA_Button
 		{
 			if (m_label != null)
 			{
-				// A weapon with no active ammo type shows infinite ammo; m_ammoCount is left as it
-				// was.
+				// A weapon with no active ammo type shows infinite ammo; m_ammoCount is reset so
+				// the count is written again once an ammo type returns.
 				m_label.SetText("∞");
 			}
+			m_ammoCount = -1;
 		}
 		// Only id-based buttons follow the tutorial blink hint; slot buttons keep whatever
 		// blinking was set from outside.
@@ -222,7 +227,7 @@ public class DRADARIA_WeaponButton : DRADARIA_Button
 		{
 			// Slot buttons take their starting id from the current slot weapon; -1 buttons keep
 			// the id they were given.
-			m_currWeaponId = Weapon().getId();
+			m_currWeaponId = Weapon() != null ? Weapon().getId() : weaponId;
 		}
 
 		m_bgWindow = new ImageWindow();
@@ -232,17 +237,19 @@ public class DRADARIA_WeaponButton : DRADARIA_Button
 
 		m_weaponImageWindow = new ImageWindow();
 		m_weaponImageWindow.SetFillType(ImageWindow.EFillType.FT_SINGLE);
-		m_weaponImageWindow.SetImage(Weapon().getMenuImage());
+		if (Weapon() != null)
+		{
+			m_weaponImageWindow.SetImage(Weapon().getMenuImage());
+		}
 		m_bgWindow.AddToFront(m_weaponImageWindow);
 
-		// This reads Weapon() before the null check below, so a missing weapon already fails above
-		// at getMenuImage.
-		m_currWeaponId = Weapon().getId();
+		// A missing weapon ends construction here, after the background and image windows are added.
 		CDH_Weapon weapon = Weapon();
 		if (weapon == null)
 		{
 			return;
 		}
+		m_currWeaponId = weapon.getId();
 
 		if (showCount)
 		{
