@@ -56,9 +56,10 @@ public class DataInputStream : CArrayInputStream
         SetEndian(true);
         uint length = ReadUInt16();
         // One extra byte holds a zero terminator; a length of 3 gives 4 bytes.
-        array = new byte[length + 1];
-        Read(array, length);
-        array[length] = 0;
+        byte[] buffer = new byte[length + 1];
+        Read(buffer, length);
+        buffer[length] = 0;
+        Array.Copy(buffer, array, buffer.Length);
 
         SetEndian(oldEndian);
     }
