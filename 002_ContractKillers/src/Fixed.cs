@@ -81,7 +81,7 @@ public class Fixed
     }
     public static string toString(ref string s, int len, int a, byte precisionNumbers = 255)
     {
-        return s = (a >> Fixed.FRACTION_BITS) + "." + (a % 281474976710655L);
+        return s = (a < 0 ? "-" : "") + (abs(a) >> Fixed.FRACTION_BITS) + "." + ((long)(abs(a) & FRACTIONAL_PART_MASK) * FRACTION_TO_STRING_MULTIPLIER >> Fixed.FRACTION_BITS).ToString("D6");
     }
     /// <summary>
     /// The angle is in fixed-point degrees. The table is indexed by whole degrees 0..90, and the
