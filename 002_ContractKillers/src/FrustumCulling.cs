@@ -23,9 +23,10 @@ public class FrustumCulling
 			m_radius = 0.0f;
 			m_offset = new vec3(0.0f, 0.0f, 0.0f);
 
-			// The cast passes a separate vector, so the centre GetBoundingSphere writes does not
-			// reach m_origin, which stays at its default.
-			GetBoundingSphere(gr, (swvVector3D)m_origin, ref m_radius);
+			// The centre is written into a local vector and then copied into m_origin.
+			swvVector3D origin = new swvVector3D();
+			GetBoundingSphere(gr, ref origin, ref m_radius);
+			m_origin = new vec3(origin.x, origin.y, origin.z);
 			m_radius *= coef;
 		}
 
@@ -109,7 +110,7 @@ public class FrustumCulling
 	/// <summary>
 	/// Returns bounding sphere of the parent group
 	/// </summary>
-  public static void GetBoundingSphere(Group parent, swvVector3D origin, ref float radius)
+  public static void GetBoundingSphere(Group parent, ref swvVector3D origin, ref float radius)
 	{
 		radius = -1.0f;
 
@@ -195,9 +196,15 @@ public class FrustumCulling
 					}
 					// The centre is rewritten after every mesh, but min and max carry over, so it
 					// ends as the centre of the combined box of all meshes.
+					float prevX = origin.x, prevY = origin.y, prevZ = origin.z;
 					origin.x = (max.x + min.x) / 2.0f;
 					origin.y = (max.y + min.y) / 2.0f;
 					origin.z = (max.z + min.z) / 2.0f;
+					if (radius >= 0.0f)
+					{
+						float shiftX = origin.x - prevX, shiftY = origin.y - prevY, shiftZ = origin.z - prevZ;
+						radius += DGHelper.sqrt(shiftX * shiftX + shiftY * shiftY + shiftZ * shiftZ);
+					}
 
 					int sphereRadCount = vertCount;
 
@@ -208,7 +215,7 @@ public class FrustumCulling
 						curVert.x = vertexPos_[start    ] - origin.x;
 						curVert.y = vertexPos_[start + 1] - origin.y;
 						curVert.z = vertexPos_[start + 2] - origin.z;
-            // Radius is the farthest vertex from the box centre, so every vertex lies inside the
+            // Radius grows to the farthest vertex from the box centre, so every vertex lies inside the
             // sphere.
             float dist = DGHelper.sqrt(curVert.x * curVert.x + curVert.y * curVert.y + curVert.z * curVert.z);
           	if (dist > radius)
@@ -281,12 +288,12 @@ public class FrustumCulling
 		sideHalf = frustParam.fovy / 2.0f;
 		sinSin = MathLib.Sin(sideHalf);
 		cosSin = MathLib.Cos(sideHalf);
-		cosCos = frustParam.aspectRatio * sinSin + cosSin;
+		cosCos = frustParam.aspectRatio * frustParam.aspectRatio * sinSin * sinSin + cosSin * cosSin;
 
 		GlobalFunctions.ASSERT(cosCos > 0.0f, "Coefficient must be more than zero");
 		// coef and tau satisfy coef² + tau² = 1, so the side plane normals have unit length and
 		// distances are in world units.
-		coef = MathLib.Sqrt(cosSin / cosCos);
+		coef = MathLib.Sqrt(cosSin * cosSin / cosCos);
 		tau = MathLib.Sqrt(1.0f - coef * coef);
 
     for (int i = 0; i < (int)EPlateType.PLANE_TYPE_COUNT;++i)
