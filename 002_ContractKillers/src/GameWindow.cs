@@ -228,6 +228,7 @@ public class GameWindow : Window
     protected void StartGameLevel()
     {
         Reset();
+        stateLayer.AddModal(new LoadingState(this));
     }
 
     protected void OnGameLoaded()
