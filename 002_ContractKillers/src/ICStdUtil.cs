@@ -66,11 +66,16 @@ public class ICStdUtil
           }
           else
           {
-            // Other specifiers are dropped up to the next i, s or d and consume no argument.
+            // Other specifiers are read up to the next i, s or d and take the next argument.
             index++;
             while (index<format.Length && format[index]!='i' && format[index]!='s' &&format[index]!='d')
             {
               index++;
+            }
+            if (index<format.Length)
+            {
+              newFormat.Append("{"+fmtArg+"}");
+              fmtArg++;
             }
 
             System.Console.WriteLine("Warning: Unsupported format specifier: {0}.", format);
