@@ -92,6 +92,9 @@ public class ImageWindow : Window
 		// The new surface is created before the old ImageRes is released, and the id is kept so
 		// Dispose can release it later.
 		m_imageSurface = App.SurfaceManager().CreateSurface(resId, true);
+		if (m_imgResId.Length > 0) {
+			App.SurfaceManager().ReleaseSurface(m_imgResId);
+		}
 		m_image.Release();
 		m_imgResId = resId;
 		SetFillType(m_fillType);
@@ -107,10 +110,10 @@ public class ImageWindow : Window
 		int imgH = ImageHeight(m_imageSurface);
 		// Scales are fixed-point and only their integer part is used, so a scale below one has no
 		// effect here.
-		if (m_scaleX > 0) {
+		if (CMathFixed.FixedToInt32(m_scaleX) > 0) {
 			imgW *= CMathFixed.FixedToInt32(m_scaleX);
 		}
-		if (m_scaleY > 0) {
+		if (CMathFixed.FixedToInt32(m_scaleY) > 0) {
 			imgH *= CMathFixed.FixedToInt32(m_scaleY);
 		}
 		
