@@ -214,10 +214,11 @@ public class Interpolation
         // deceleration phase
         if (time > decelStartTime)
         {
-            // With stopAtEnd false the deceleration formula runs past the end; with the linear
-            // ramp the speed goes negative past endTime.
+            // With stopAtEnd false the value continues past endTime at the speed reached there.
             if (time >= endTime && stopAtEnd)
                 return (curValue = endValue);
+            if (time >= endTime)
+                return (curValue = endValue + (decelTime > 0 ? 0 : linearSpeed) * (time - endTime));
 
             aTime = time - decelStartTime;
             val = aTime / decelTime;
@@ -272,6 +273,8 @@ public class Interpolation
         {
             if (time >= endTime && stopAtEnd)
                 return 0;
+            if (time >= endTime)
+                return decelTime > 0 ? 0 : linearSpeed;
 
             aTime = time - decelStartTime;
             val = aTime / decelTime;
