@@ -30,6 +30,10 @@ public class CVehicleType
         if (m_model == null)
         {
             LoadModel();
+            if (m_model == null)
+            {
+                return null;
+            }
         }
         ++m_modelRefCount;
         return (com.zenmetor.m3g.Group)m_model.duplicate();
