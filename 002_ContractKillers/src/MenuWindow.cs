@@ -699,9 +699,6 @@ public class MenuWindow : Window
 
         public MenuOptions(MenuWindow p_menu) : base(p_menu)
         {
-            // Volume is forced to the maximum of 10 before being saved, so cancelling restores 10,
-            // not the value set before the screen opened.
-            App.Settings().SetVolume(10);
             savedSoundEnabled = App.Settings().IsSoundEnabled();
             savedMusicEnabled = App.Settings().IsMusicEnabled();
             savedVibrationEnabled = App.Settings().IsVibrationEnabled();
@@ -1296,10 +1293,9 @@ public class MenuWindow : Window
         public override void Init()
         {
             base.Init();
-            // Any non-null track closes the overlay as soon as it is initialised, so in that case
-            // the delayed load in Update only runs if Update is still called before the close
-            // takes effect.
-            if (music != null)
+            // Only a null track closes the overlay as soon as it is initialised, because there is
+            // nothing to load; any other track is loaded by the delayed step in Update.
+            if (music == null)
             {
                 Close();
             }
