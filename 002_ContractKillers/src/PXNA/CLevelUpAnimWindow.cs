@@ -49,9 +49,9 @@ namespace PXNA
 
         public override void Dispose()
         {
-            // Unloads from App.SGInstance(), not the instance created in the constructor, using
+            // Unloads from the instance created in the constructor, using
             // the same character id and animation type that were loaded.
-            SG_Instance instance = App.SGInstance();
+            SG_Instance instance = m_pSG_Instance;
 
             int char_id = 0;
             int animType = 0;
