@@ -29,9 +29,8 @@ public class ResMap
     }
 
     /// <summary>
-    /// Splits the text on "\n" into one record per line. The loop stops when no further newline is
-    /// found, so a last line with no trailing newline is never parsed. It also stops when a newline
-    /// sits at index 0.
+    /// Splits the text on "\n" into one record per line. A last line with no trailing newline is
+    /// parsed too, and empty lines are skipped.
     /// </summary>
     public void parseMapData(string text, uint dataLen)
     {
@@ -42,12 +41,15 @@ public class ResMap
         while (idx < dataLen)
         {
             nextIdx = text.IndexOf(RESMAP_NEWLINE_SEQ, idx);
-            if (nextIdx <= 0)
+            if (nextIdx < 0)
             {
-                break;
+                nextIdx = (int)dataLen;
             }
 
-            parseMapStr(text.Substring(idx, nextIdx - idx));
+            if (nextIdx > idx)
+            {
+                parseMapStr(text.Substring(idx, nextIdx - idx));
+            }
             idx = nextIdx + sequenceLen;
         }
     }
