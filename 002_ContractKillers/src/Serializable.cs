@@ -62,12 +62,20 @@ public abstract class Serializable
 	}
 
 	/// <summary>
-	/// Fallback for other types, chiefly enums: the value is unboxed as int, so T must box to an
-	/// int or the cast throws.
+	/// Fallback for other types, chiefly enums: the plain value types above go to their own
+	/// overloads; anything else is unboxed as int, so T must box to an int or the cast throws.
 	/// </summary>
 	public static void SerializeValue<T>(T value, DataOutputStream dos)
 	{
-		dos.writeInt((int)(object)value);
+		object boxed = value;
+		if (boxed is bool) SerializeValue((bool)boxed, dos);
+		else if (boxed is float) SerializeValue((float)boxed, dos);
+		else if (boxed is uint) SerializeValue((uint)boxed, dos);
+		else if (boxed is short) SerializeValue((short)boxed, dos);
+		else if (boxed is ushort) SerializeValue((ushort)boxed, dos);
+		else if (boxed is sbyte) SerializeValue((sbyte)boxed, dos);
+		else if (boxed is byte) SerializeValue((byte)boxed, dos);
+		else dos.writeInt((int)boxed);
 	}
 
 	public static void DeSerializeValue(ref bool value, JDataInputStream jdis)
@@ -112,7 +120,16 @@ public abstract class Serializable
 
 	public static void DeSerializeValue<T>(ref T value, JDataInputStream jdis)
 	{
-		value = (T)(object)jdis.readInt();
+		object boxed;
+		if (typeof(T) == typeof(bool)) { bool v = false; DeSerializeValue(ref v, jdis); boxed = v; }
+		else if (typeof(T) == typeof(float)) { float v = 0f; DeSerializeValue(ref v, jdis); boxed = v; }
+		else if (typeof(T) == typeof(uint)) { uint v = 0; DeSerializeValue(ref v, jdis); boxed = v; }
+		else if (typeof(T) == typeof(short)) { short v = 0; DeSerializeValue(ref v, jdis); boxed = v; }
+		else if (typeof(T) == typeof(ushort)) { ushort v = 0; DeSerializeValue(ref v, jdis); boxed = v; }
+		else if (typeof(T) == typeof(sbyte)) { sbyte v = 0; DeSerializeValue(ref v, jdis); boxed = v; }
+		else if (typeof(T) == typeof(byte)) { byte v = 0; DeSerializeValue(ref v, jdis); boxed = v; }
+		else boxed = jdis.readInt();
+		value = (T)boxed;
 	}
 
 	/// <summary>
