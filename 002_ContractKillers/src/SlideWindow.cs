@@ -80,13 +80,13 @@ public class SlideWindow : ImageWindow
     {
         m_imageType = EImageType.IMG_SINGLE;
         m_imgNormal[0] = (normal);
-        // Single-image mode keeps only slot 0. The center and right slots are released.
-        m_imgNormal[1].Release();
-        m_imgNormal[2].Release();
+        // Single-image mode keeps only slot 0. The center and right slots are cleared.
+        m_imgNormal[1] = null;
+        m_imgNormal[2] = null;
 
         m_imgPressed[0] = (pressed);
-        m_imgPressed[1].Release();
-        m_imgPressed[2].Release();
+        m_imgPressed[1] = null;
+        m_imgPressed[2] = null;
     }
     public void SetImages(ImageRes normalLeft, ImageRes normalCenter, ImageRes normalRight,
                       ImageRes pressedLeft, ImageRes pressedCenter, ImageRes pressedRight)
