@@ -150,10 +150,10 @@ public class SwerveHelper
             if (foundObj != null)
             {
                 // The id may name the texture itself or a node whose subtree holds a Texture2D
-                // with that same id, so a second find runs from the match.
+                // with that same id, so a second search runs from the match.
                 Texture2D foundTexture = foundObj as Texture2D;
                 if (foundTexture == null)
-                    foundTexture = foundObj.find(id) as Texture2D;
+                    foundTexture = FindTexture_r(foundObj, id);
                 if (foundTexture != null)
                 {
                     foundTexture.setImage(image);
@@ -169,6 +169,28 @@ public class SwerveHelper
     public static bool SetMaterialImage(Group root, ref string name, ref Image2D image)
     {
         return SetMaterialImage(root, Id(name), ref image);
+    }
+
+    private static Texture2D FindTexture_r(Object3D obj, int id)
+    {
+        if (obj == null)
+            return null;
+        Texture2D tex = obj as Texture2D;
+        if (tex != null && tex.getUserID() == id)
+            return tex;
+        int referencesCount = obj.getReferences(null);
+        if (referencesCount > 0)
+        {
+            Object3D[] references = new Object3D[referencesCount];
+            obj.getReferences(references);
+            for (int i = 0; i < referencesCount; ++i)
+            {
+                tex = FindTexture_r(references[i], id);
+                if (tex != null)
+                    return tex;
+            }
+        }
+        return null;
     }
 
     //==============================================================================
