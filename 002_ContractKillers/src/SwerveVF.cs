@@ -107,7 +107,7 @@ public class CameraFrustum
         planes[(int)ePlanePos.PLANE_LEFT].Init(ftl, fbr, origin, true);
         planes[(int)ePlanePos.PLANE_RIGHT].Init(flo, ftr, origin, true);
         planes[(int)ePlanePos.PLANE_TOP].Init(ftr, ftl, origin, true);
-        planes[(int)ePlanePos.PLANE_BOTTOM].Init(ftl, fbr, origin, true);
+        planes[(int)ePlanePos.PLANE_BOTTOM].Init(fbr, flo, origin, true);
     }
 
 
@@ -281,7 +281,7 @@ public class PointerEventController
 
         public Event(Point2D pos, Point2D delta, event_type_t eventType) 
         {
-            m_pos = pos;
+            m_pos = new Point2D(pos);
             m_delta = new Point2D(delta);
             m_eventType = eventType; 
         }
