@@ -191,17 +191,18 @@ public class TextWindow : Window
             }
             
             bool isMax = false;
-            if (m_layout.width.maxValue > 0 && m_contentWidth > m_layout.width.maxValue) {
-                m_contentWidth = m_layout.width.maxValue;
+            int contentWidth = m_contentWidth;
+            if (m_layout.width.maxValue > 0 && contentWidth > m_layout.width.maxValue) {
+                contentWidth = m_layout.width.maxValue;
                 isMax = true;
             }
             
             // A cell may already have been given more room than the text needs, so the larger
             // value is kept.
             if (LayoutType() == ELayoutType.LT_CELL) {
-                p_width = CMath.Max(p_width, m_contentWidth);
+                p_width = CMath.Max(p_width, contentWidth);
             } else {
-                p_width = m_contentWidth;
+                p_width = contentWidth;
             }
             
             if (isMax) {
