@@ -34,8 +34,13 @@ public class Triangle
 	// Dont support clipping
 	public void Fill( uint color, int sx = 0, int sy = 0 )
 	{
-		// Scanline fill, one row per y from top to bottom. If all three points share one y, p3.y -
-		// p1.y is zero and the division below throws.
+		// Scanline fill, one row per y from top to bottom. If all three points share one y, the
+		// single row is drawn from the leftmost to the rightmost point.
+		if( p3.y == p1.y )
+		{
+			CDrawUtil.FillLine( GetLeftX()+sx, p1.y+sy, GetRightX()+sx, p1.y+sy, color );
+			return;
+		}
 		for( int i = p1.y; i <= p3.y; i++ )
 		{
 			// The long edge p1-p3 spans every row, so it always gives one end of the span.
