@@ -402,13 +402,12 @@ public class Window
 		    }
             Row row = rows[y];
 		
-		    // A row shorter than x is rebuilt with colsNumber empty cells, so any cell already set
-		    // in that row is replaced before x is stored.
+		    // A row shorter than x is padded with empty cells up to colsNumber, so cells already
+		    // set in that row are kept before x is stored.
 		    if( x >= row.cols.Count )
 		    {
 			    colsNumber = MathLib.Max( colsNumber, x + 1 );
-			    row.cols.Clear();
-			    for( int i = 0; i < colsNumber; ++i )
+			    while( row.cols.Count < colsNumber )
 			    {
 				    row.cols.Add(new Cell());
 			    }
@@ -1831,15 +1830,25 @@ public class Window
 			Remove(back);
 			back.m_next = front.m_next;
 			front.m_next = back;
+			back.m_parent = this;
 		}
 		else {
 			Remove(front);
+			Window prev = null;
 			for (Window i = m_child; i != null; i = i.m_next) {
 				if (i == back) {
+					if (prev == null) {
+						m_child = front;
+					}
+					else {
+						prev.m_next = front;
+					}
 					i = front;
 					front.m_next = back;
+					front.m_parent = this;
 					return;
 				}
+				prev = i;
 			}
 		}
 	}
@@ -2937,7 +2946,9 @@ public class Window
                                 // the next line runs.
                                 el = null;
 			}
-                   prev = el;
+                   if (el != null) {
+                       prev = el;
+                   }
                    el = next;
 		}
 	}
@@ -4383,12 +4394,13 @@ public class Window
 		
 		// если места мало, то будем рисовать картинки рядом друг с другом.
 		if( lw + rw > aw ) {
-			new SaveClipRect( ref g );
+			SaveClipRect savedClip = new SaveClipRect( ref g );
 			if( ! ClipRect( ref g, ax, 0, aw, Height() ) ) {
 				int x = ax + aw * lw / (lw + rw);
                 DrawImage(ref g, imgLeft, x, ay, ALIGN_RIGHT_TOP, TRANS_NONE);
                 DrawImage(ref g, imgRight, x, ay, ALIGN_LEFT_TOP, TRANS_NONE);
 			}
+			savedClip.Dispose();
 			return;
 		}
 		
@@ -4425,12 +4437,13 @@ public class Window
 		
 		// если места мало, то будем рисовать картинки рядом друг с другом.
 		if( lw + rw > aw ) {
-			new SaveClipRect( ref g );
+			SaveClipRect savedClip = new SaveClipRect( ref g );
 			if( ! ClipRect( ref g, ax, 0, aw, Height() ) ) {
 				int x = ax + aw * lw / (lw + rw);
                 DrawImage(ref g, imgLeft, x, ay, ALIGN_RIGHT_TOP,TRANS_NONE);
                 DrawImage(ref g, imgRight, x, ay, ALIGN_LEFT_TOP, TRANS_NONE);
 			}
+			savedClip.Dispose();
 			return;
 		}
 		
@@ -4507,12 +4520,13 @@ public class Window
 		
 		// если места мало, то будем рисовать картинки рядом друг с другом.
 		if( th + bh > ah ) {
-			new SaveClipRect( ref g );
+			SaveClipRect savedClip = new SaveClipRect( ref g );
 			if( ! ClipRect( ref g, 0, ay, Width(), ah ) ) {
 				int y = ay + ah * th / (th + bh);
                 DrawImage(ref g, imgTop, ax, y, ALIGN_LEFT_BOTTOM, TRANS_NONE);
                 DrawImage(ref g, imgBottom, ax, y, ALIGN_LEFT_TOP, TRANS_NONE);
 			}
+			savedClip.Dispose();
 			return;
 		}
 		
@@ -4756,9 +4770,9 @@ public class Window
 
 			DrawTileImageVert( ref g, scrollingImage, ax, y, h );
                     int horizOffset = 7;
-                    DrawImage(ref g, imgCornerTop, ax + horizOffset, y - saveRowsY, h);
+                    DrawImage(ref g, imgCornerTop, ax + horizOffset, y - saveRowsY, ALIGN_LEFT_TOP);
 			if(imgCornerBottom != null) {
-                        DrawImage(ref g, imgCornerBottom, ax + horizOffset, y + h - saveRowsY, h);
+                        DrawImage(ref g, imgCornerBottom, ax + horizOffset, y + h - saveRowsY, ALIGN_LEFT_TOP);
 			}
                 }
 	}
