@@ -182,7 +182,7 @@ public partial class XString
         }
         if (keepData)
         {
-            m_str = m_str.Substring(0, size);
+            m_str = m_str.Substring(0, size / 2);
         }
         else
         {
