@@ -203,8 +203,8 @@ namespace com.zenmetor.shared
         }
         internal static double __modf(double value, ref double iptr)
         {
-            iptr = value;
-            return iptr;
+            iptr = Math.Truncate(value);
+            return value - iptr;
         }
 
         private static double[] coeffsP = { -64.12494342374558, 16.383943563021536, -0.7895611288749126 };
@@ -434,6 +434,7 @@ namespace com.zenmetor.shared
                 // The angle is folded to [-45, 45]. When the fold crosses 90, flag is set and the
                 // reciprocal is returned, since tan(90 - x) = 1 / tan(x).
                 angle = NormAngle(angle);
+                if (angle >= 180f) { angle -= 180f; }
                 bool flag;
                 if (angle < 90f)
                 {
@@ -640,8 +641,8 @@ namespace com.zenmetor.shared
             /// <returns>rounded off integer representation of floating-point number.</returns>
             public static int Round(float f)
             {
-                // The cast truncates toward zero. Example: 2.5 gives 3.
-                return (int)(f + 0.5f);
+                // Half is added and the result floored. Example: 2.5 gives 3.
+                return (int)Math.Floor(f + 0.5f);
             }
 
             /// <summary>
