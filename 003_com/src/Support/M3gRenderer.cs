@@ -261,6 +261,7 @@ namespace Support
                             basicEffect.World = Matrix.Identity;
 
                             basicEffect.Alpha = 1f;
+                            basicEffect.FogEnabled = false;
 
                             // Converts pixel edges to clip space (-1..1, y up) with a half-pixel
                             // shift so texels line up with pixels. Example: left 0 in a 100-pixel
