@@ -277,6 +277,7 @@ namespace Support
 			// The identity transposes to itself, so the copy is skipped.
 			if ((Flags & IdentityFlag) == 0) {
 				Microsoft.Xna.Framework.Matrix.Transpose( ref Matrix, out Matrix );
+				UpdateFlags();
 			}
 		}
 
@@ -350,9 +351,8 @@ namespace Support
 		public static Transform2 operator +( Transform2 left, Transform2 right )
 		{
 			left.Matrix += right.Matrix;
-			// The sum is only as specialised as both operands, so only the flags common to both
-			// are kept.
-			left.Flags &= right.Flags;
+			// The flags are recomputed from the summed matrix.
+			left.UpdateFlags();
 			return left;
 		}
 
