@@ -137,12 +137,6 @@ namespace com.zenmetor.m3g
     /// <param name="transform">The transform.</param>
     public void setGeneric(Transform transform)
     {
-      // Non-affine matrices are rejected.
-      if (!transform.IsAffine())
-      {
-        throw new ArgumentException("transform");
-      }
-
       this.projectionType = GENERIC;
       this.projectionMatrix = transform.Matrix;
       // The matrix is given directly, so it must not be rebuilt from the field-of-view parameters.
@@ -157,9 +151,9 @@ namespace com.zenmetor.m3g
     /// <returns>The result of the operation.</returns>
     public int getProjection(Transform transform)
     {
-      // Equal clipping distances are rejected, even for the generic type, before any matrix is
-      // produced.
-      if (this.nearDistance == this.farDistance)
+      // Equal clipping distances are rejected for parallel and perspective types, before any
+      // matrix is produced.
+      if (this.projectionType != GENERIC && this.nearDistance == this.farDistance)
       {
         throw new ArithmeticException("near == far");
       }
