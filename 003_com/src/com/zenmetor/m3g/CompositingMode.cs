@@ -262,7 +262,7 @@ namespace com.zenmetor.m3g
                 blendFlags = (BlendFlags)(mode - CompositingMode.ALPHA);
                 // Without blending, ALPHA is treated as REPLACE, so the opaque key uses 4 instead
                 // of 0.
-                if (!blendEnabled && mode == CompositingMode.ALPHA)
+                if (mode == CompositingMode.ALPHA)
                 {
                     mode = CompositingMode.REPLACE;
                 }
