@@ -122,7 +122,7 @@ namespace com.zenmetor.m3g
                 throw new ArgumentOutOfRangeException("width");
             if (height < 1)
                 throw new ArgumentOutOfRangeException("height");
-            if (image.Length < width * height * BytesPerPixel())
+            if (image.Length < width * height)
                 throw new ArgumentOutOfRangeException("image.Length");
             Width = (uint)width;
             Height = (uint)height;
@@ -144,11 +144,13 @@ namespace com.zenmetor.m3g
                 int g = 0xff;
                 int b = 0xff;
                 int a = 0xff;
-                // LUMINANCE has no case here, so its pixels keep the opaque white defaults.
+                // LUMINANCE sets only the colour, so its pixels stay opaque.
                 switch (fFormat)
                 {
                     case ALPHA:
                         a = palette[index]; break;
+                    case LUMINANCE:
+                        r = g = b = palette[index]; break;
                     case LUMINANCE_ALPHA:
                         {
                             byte lum = palette[index++];
@@ -359,6 +361,12 @@ namespace com.zenmetor.m3g
                         // Each branch advances index by exactly BytesPerPixel() bytes, which keeps
                         // the source rows packed with no padding.
                         case ALPHA: a = image[index++]; break;
+                        case LUMINANCE:
+                            {
+                                byte lum = image[index++];
+                                r = lum; g = lum; b = lum;
+                            }
+                            break;
                         case LUMINANCE_ALPHA:
                             {
                                 byte lum = image[index++];
