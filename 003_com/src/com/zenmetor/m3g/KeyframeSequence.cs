@@ -248,10 +248,11 @@ namespace com.zenmetor.m3g
      */
     public void setValidRange(int first, int last)
     {
-      // Bounds and ordering are not checked here and preProcessed is not cleared. They are checked
-      // only when preProcess next runs.
+      // Bounds and ordering are not checked here; preProcessed is cleared so that they are checked
+      // when preProcess next runs.
       validRangeFirst = first;
       validRangeLast = last;
+      preProcessed = false;
     }
 
     /*
