@@ -210,7 +210,7 @@ namespace com.zenmetor.m3g
           this.ambientColor = new Color(values[0], values[1], values[2]);
           break;
         case 261:
-          this.diffuseColor = new Color(values[0], values[1], values[2]);
+          this.diffuseColor = new Color(values[0], values[1], values[2]) { A = this.diffuseColor.A };
           break;
         case 256:
           // Alpha track values are clamped to 0..1 and scaled to a byte, so 0.5 becomes 127.
