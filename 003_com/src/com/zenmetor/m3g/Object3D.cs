@@ -151,6 +151,7 @@ namespace com.zenmetor.m3g
 			System.Int32 currentProperty = System.Int32.MinValue;
 			System.Single[] values = null;
 			System.Boolean pending = false;
+			EnsureSharedState();
 
 			for ( System.Int32 i = 0; i < animationTracks.Count; i++ ) {
 				AnimationTrack animationTrack = animationTracks[i].Track;
@@ -263,6 +264,7 @@ namespace com.zenmetor.m3g
 		{
 			// Uses this thread's shared finder; a nested find on the same thread would overwrite
 			// its state.
+			EnsureSharedState();
 			userIdFinder.SetTargetUserId( userID );
 			userIdFinder.Visit( this );
 			return userIdFinder.GetFound();
@@ -277,6 +279,7 @@ namespace com.zenmetor.m3g
 			// A too-short array surfaces as IndexOutOfRangeException from the collector. A null
 			// array only counts the references.
 			try {
+				EnsureSharedState();
 				referenceCollector.SetReferences( references );
 				VisitReferences( referenceCollector );
 				return referenceCollector.GetCount();
