@@ -69,7 +69,7 @@ namespace com.zenmetor.m3g
         private bool perspectiveCorrection = false;
 
         /// <summary>
-        /// Only culling affects the cached key, so only setCulling marks it dirty.
+        /// Culling and nonzero depth offsets affect the cached key, so setCulling and ComputeFlags mark it dirty.
         /// </summary>
         private bool flagsDirty = true;
         
@@ -231,7 +231,7 @@ namespace com.zenmetor.m3g
             {
                 fullFlags = baseFlags = (FlagBits)(cullingMode - CULL_BACK + 1);
                 fullFlags |= FlagBits.Four;
-                flagsDirty = false;
+                flagsDirty = offsetFactor != 0 || offsetUnits != 0;
                 Support.FloatMath.FloatBits bits = default(Support.FloatMath.FloatBits);
                 bits.F = offsetFactor;
                 int high;
