@@ -548,13 +548,13 @@ namespace com.zenmetor.m3g
                     int ri = -1;
                     
                     // Each vertex keeps at most two influences. A third influence replaces the
-                    // lighter of the two kept ones, but only if it is heavier than the heaviest
-                    // weight seen so far.
+                    // lighter of the two kept ones, but only if it is heavier than that lighter
+                    // one.
                     if (numRefs < 2)
                     {
                         ri = numRefs++;
                     }
-                    else if (weight < bone.Weight)
+                    else
                     {
                         for (int k = 0; k < 2; ++k)
                         {
@@ -564,6 +564,11 @@ namespace com.zenmetor.m3g
                             {
                                 ri = k;
                             }
+                        }
+
+                        if (boneData[bones[ri]].Weight >= bone.Weight)
+                        {
+                            ri = -1;
                         }
                     }
                     
