@@ -1645,8 +1645,8 @@ namespace com.zenmetor.m3g
 					for (var i = 0; i < VertexCount; i++)
 					{
 						position.X = (data16[index++] * scale) + bias.X;
-						position.Z = (data16[index++] * scale) + bias.Z;
-						position.Y = (data16[index++] * scale) + bias.Y;
+						position.Y = (data16[index++] * scale) + bias.Z;
+						position.Z = (data16[index++] * scale) + bias.Y;
 						entries[i].d = position;
 					}
 				}
@@ -1703,8 +1703,8 @@ namespace com.zenmetor.m3g
 					for (var i = 0; i < VertexCount; i++)
 					{
 						position.X = (data16[index++] * scale) + bias.X;
-						position.Z = (data16[index++] * scale) + bias.Z;
-						position.Y = (data16[index++] * scale) + bias.Y;
+						position.Y = (data16[index++] * scale) + bias.Z;
+						position.Z = (data16[index++] * scale) + bias.Y;
 						entries[i].kd = position;
 					}
 				}
