@@ -50,6 +50,7 @@ public class CEnemyWeaponType: ICDisposable
     public Group GetModelCopy()
 	{
 		if (m_model == null) LoadModel();
+		if (m_model == null) return null;
 		m_modelRefCount++;
 		return SwerveHelper.FullObjectDuplicate((Group)m_model, 0);
 	}
