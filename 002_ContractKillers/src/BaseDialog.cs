@@ -527,16 +527,18 @@ public class BaseDialog : WindowTransparent
                 int bodyHeight = Height() - borderHeight;
                 int sideWidth = Window.ImageWidth(m_imgBorderLeft);
                 DrawBorderFillRect(ref g, m_imgBorderLeft.Surface, m_imgCornerLeftTop.Surface, m_imgBorderTop.Surface, m_imgCornerRightTop.Surface, m_imgBorderRight.Surface, null, null, null, m_imgFiller.Surface, 0, 0, Width(), bodyHeight);
-                new SaveClipRect(ref g);
+                SaveClipRect savedClip = new SaveClipRect(ref g);
                 if (!ClipRect(ref g, 0, bodyHeight, sideWidth, borderHeight))
                 {
                     DrawImage(ref g, m_imgBorderLeft, 0, Height(), 17, 0);
                 }
-                new SaveClipRect(ref g);
+                savedClip.Dispose();
+                savedClip = new SaveClipRect(ref g);
                 if (!ClipRect(ref g, Width() - sideWidth, bodyHeight, sideWidth, borderHeight))
                 {
                     DrawImage(ref g, m_imgCornerRightInner, Width(), Height(), 18, 0);
                 }
+                savedClip.Dispose();
                 DrawTileImageHoriz(ref g, m_imgFiller.Surface, sideWidth, bodyHeight, Width() - sideWidth * 2);
                 if (selected)
                 {
