@@ -47,7 +47,7 @@ public class CDH_TextScreen : CDH_BaseScreen
 
 	public void setText(string textID)
 	{
-		setText(CUtility.GetString(textID));
+		setText((XString)CUtility.GetString(textID));
 	}
 
 	public override SoftkeysContainer PopulateSofkeys()
