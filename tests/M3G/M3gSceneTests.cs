@@ -140,15 +140,51 @@ namespace Tests.M3G
             texcoords.SetValues(0, 4, new sbyte[] { 0, 1, 1, 1, 0, 0, 1, 0 });
             Support.Vector bias = Support.Vector.Zero;
             scene.Vertices.setTextureCoordinates(0, texcoords, 1f, ref bias);
-            var image = new Image2D(Image2D.RGB, 2, 1, new byte[] { 255, 0, 0, 0, 255, 0 });
             var appearance = scene.Mesh.getAppearance(0);
             appearance.setMaterial(null);
-            appearance.setTexture(0, new com.zenmetor.m3g.Texture2D(image));
 
-            var pixels = Render(scene.World);
-            Color left = At(pixels, 140, 120), right = At(pixels, 180, 120);
-            Assert.True(left.R > 200 && left.G < 50, left.ToString());
-            Assert.True(right.G > 200 && right.R < 50, right.ToString());
+            // RGB pixels, and one index byte a pixel into an RGB palette alike: red, then green.
+            foreach (var image in new[] { new Image2D(Image2D.RGB, 2, 1, new byte[] { 255, 0, 0, 0, 255, 0 }),
+                                          new Image2D(Image2D.RGB, 2, 1, new byte[] { 0, 1 }, new byte[] { 255, 0, 0, 0, 255, 0 }) })
+            {
+                appearance.setTexture(0, new com.zenmetor.m3g.Texture2D(image));
+                var pixels = Render(scene.World);
+                Color left = At(pixels, 140, 120), right = At(pixels, 180, 120);
+                Assert.True(left.R > 200 && left.G < 50, left.ToString());
+                Assert.True(right.G > 200 && right.R < 50, right.ToString());
+            }
+
+            // Luminance gives grey levels, from the pixels and from a palette alike.
+            foreach (var grey in new[] { new Image2D(Image2D.LUMINANCE, 2, 1, new byte[] { 0, 128 }),
+                                         new Image2D(Image2D.LUMINANCE, 2, 1, new byte[] { 1, 0 }, new byte[] { 128, 0 }) })
+            {
+                appearance.setTexture(0, new com.zenmetor.m3g.Texture2D(grey));
+                var pixels = Render(scene.World);
+                Color left = At(pixels, 140, 120), right = At(pixels, 180, 120);
+                Assert.True(left.R < 30 && left.G < 30 && left.B < 30, left.ToString());
+                Assert.True(right.R > 100 && right.R < 160 && right.G == right.R && right.B == right.R, right.ToString());
+            }
+        }
+
+        [Fact]
+        public void FoggedSpriteLeavesTheBackgroundImageUnfogged()
+        {
+            var scene = new Scene();
+            var background = new Background();
+            background.setImage(new Image2D(Image2D.RGB, 1, 1, new byte[] { 0, 0, 255 }));
+            scene.World.setBackground(background);
+            var fog = new Fog();
+            fog.setLinear(1f, 2f);
+            fog.setColor(0xFF0000);
+            var appearance = new Appearance();
+            appearance.setFog(fog);
+            var sprite = new Sprite3D(false, new Image2D(Image2D.RGB, 1, 1, new byte[] { 255, 255, 255 }), appearance);
+            sprite.setTranslation(0f, 0f, -3f);
+            scene.World.addChild(sprite);
+
+            // The sprite, drawn after the background, fogs itself but not the next frame's background.
+            Assert.Equal(new Color(0, 0, 255), At(Render(scene.World), 2, 2));
+            Assert.Equal(new Color(0, 0, 255), At(Render(scene.World), 2, 2));
         }
 
         [Fact]
