@@ -54,21 +54,29 @@ namespace Tests.Online
             Assert.NotNull(game.Map);
         }
 
-        // The server's operator queues an award for the gamer (the stand-in's award route); the game's next message poll
-        // (made the next frame's, through the game's own poll period) brings it: the award notifier comes up and its OK
-        // lets the game's time run again, and the award waits in the news with its money, where the news feed's award
-        // dialog (CNewsFeedWindow.ReceiveAward, CServerGiftDialog), on the Bar's friends window, gives it.
+        // The server is away for a while: a message poll (made the next frame's, through the game's own poll period) and
+        // the network time's resync (the game comes back from the background) wait on it until they time out, and the
+        // game polls again once it is back. Its operator then queues an award for the gamer, with a text (the stand-in's
+        // award route); the game's next message poll brings it: the award notifier comes up and its OK lets the game's
+        // time run again, and the award waits in the news with its money, where the news feed's award dialog
+        // (CNewsFeedWindow.ReceiveAward, CServerGiftDialog), on the Bar's friends window, shows the text and gives it.
         [Fact]
         public void AServerAwardShowsTheNotifierAndIsGivenFromTheNews()
         {
-            using (HttpClient client = new HttpClient())
-                Assert.True(client.Send(new HttpRequestMessage(HttpMethod.Put, game.Server.Url + "award/Player") { Content = new StringContent("{\"Award\":{\"CurrencyCommon\":100}}") }).IsSuccessStatusCode);
             uint period = CNGS.GetInstance().GetMessagePollPeriod();
             CNGS.GetInstance().SetMessagePollPeriod(1);
             try
             {
+                game.Server.Stop();
+                game.Applet.RunOneFrame();
+                foreach (string name in new[] { "OnDeactivated", "OnActivated" })
+                    typeof(PXNA.CGameApplet).GetMethod(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(game.Applet, new object[] { game.Applet, EventArgs.Empty });
+                for (var away = System.Diagnostics.Stopwatch.StartNew(); away.Elapsed < TimeSpan.FromSeconds(32); ) game.Applet.RunOneFrame();
+                game.Server.Start();
+                using (HttpClient client = new HttpClient())
+                    Assert.True(client.Send(new HttpRequestMessage(HttpMethod.Put, game.Server.Url + "award/Player") { Content = new StringContent("{\"MessageText\":\"welcome back\",\"Award\":{\"CurrencyCommon\":100}}") }).IsSuccessStatusCode);
                 // (CServerGiftNotifierDialog, a class the game keeps to itself)
-                CDialogWindow notifier = Shown<CDialogWindow>(d => d.GetType().Name == "CServerGiftNotifierDialog", 300);
+                CDialogWindow notifier = Shown<CDialogWindow>(d => d.GetType().Name == "CServerGiftNotifierDialog", 900);
                 Assert.Equal(0f, App.TimeSpeed());
                 GameAtMap.BackBuffer(game.Applet, "award-notifier");
                 Tap((Window)GameAtMap.Field(notifier, typeof(CDialogWindow), "m_positiveButton"));
@@ -86,7 +94,9 @@ namespace Tests.Online
             int money = DRADARIA_Player.GetInstance().GetMoney();
             for (int f = 0; f < 150; f++) game.Applet.RunOneFrame();
             AchievementsTests.TapIcon<CGPSBar>(game.Applet);
-            Tap((Window)GameAtMap.Field(Shown<CDialogWindow>(d => d.GetType().Name == "CServerGiftDialog", 300), typeof(CDialogWindow), "m_positiveButton"));
+            CDialogWindow award = Shown<CDialogWindow>(d => d.GetType().Name == "CServerGiftDialog", 300);
+            Assert.Equal("welcome back", (string)((TextWindow)GameAtMap.Field(award, typeof(CDialogWindow), "m_messageTextWindow")).Text());
+            Tap((Window)GameAtMap.Field(award, typeof(CDialogWindow), "m_positiveButton"));
             Assert.Equal(money + 100, DRADARIA_Player.GetInstance().GetMoney());
         }
 
