@@ -794,7 +794,7 @@ public class CRegularShop : CShopWindow
                                         // The analytics name is the id as two digits followed by
                                         // the name. For example, id 3 with name Gold gives
                                         // "03_Gold".
-                                        XString itemName = XString.Format("%02d_%s", id, App.IAPCurrencyManager().getIAPCurrencyById(id).getName().ToChar());
+                                        XString itemName = XString.Format("{0}_{1}", id.ToString("00"), App.IAPCurrencyManager().getIAPCurrencyById(id).getName().ToChar());
                                         CGameAnalytics.logIAPBuyClicked(itemName);
                                         App.IAPCurrencyManager().BuyCurrency(id);
                                         break;
