@@ -82,6 +82,28 @@ namespace Tests.Jobs
             Assert.Equal(money, DRADARIA_Player.GetInstance().GetMoney());
         }
 
+        // A go pill taken from the HUD pauses the location's ambient loop while its time runs, and the loop plays again after:
+        // as many loops play as before, and none is left paused in the media player (such a loop, which the sound manager no
+        // longer knows, would play on beside the other at the game's next resume).
+        [Fact]
+        public void GoPillPausesTheAmbientLoopAndLeavesNoneBehind()
+        {
+            DRADARIA_Player player = DRADARIA_Player.GetInstance();
+            player.AddGoPills(1);
+            CSwerveGame hunt = StartMission();
+            var sounds = (System.Collections.Generic.Dictionary<uint, Microsoft.Xna.Framework.Audio.SoundEffectInstance>)GameAtMap.Field(ICMediaPlayer.GetInstance(), typeof(ICMediaPlayer), "m_sounds");
+            System.Func<Microsoft.Xna.Framework.Audio.SoundState, int> loops = state => System.Linq.Enumerable.Count(sounds.Values, s => s.IsLooped && s.State == state);
+            int playing = loops(Microsoft.Xna.Framework.Audio.SoundState.Playing);
+            Assert.True(playing > 0, "no ambient loop");
+            TapCentre((Collision)GameAtMap.Field(GameAtMap.Field(hunt, typeof(CSwerveGame), "m_gp_hud"), typeof(GamePlayHUD), "goPillButtonCol"));
+            Assert.True(game.RunUntil(() => player.IsSpeedMode(), 30), "no speed mode");
+            Assert.True(game.RunUntil(() => !player.IsSpeedMode(), 900), "the pill's time never ran out");
+            game.RunUntil(() => false, 30);
+            Assert.Equal(playing, loops(Microsoft.Xna.Framework.Audio.SoundState.Playing));
+            Assert.Equal(0, loops(Microsoft.Xna.Framework.Audio.SoundState.Paused));
+            ReturnToMap();
+        }
+
         [Fact]
         public void ShotDeadWhileExposedLosesHuntBackOnMap() => KeepingLevel(() =>
         {
