@@ -3248,8 +3248,8 @@ public partial class CSwerveGame : Window
         Angles angle = new Angles(new vec3(nor.x, nor.y, nor.z), new vec3(nor.y, nor.z, nor.x));
         Quaternion quat = new Quaternion();
         quat = angle.ToQuaternion(ref quat);
-        tr.postRotate(quat.w, quat.x, quat.y, quat.z);
         tr.postTranslate(pos.x, pos.y, pos.z);
+        tr.postRotate(quat.w, quat.x, quat.y, quat.z);
         m_effectsModels[m_currentEffectID].setTransform(tr);
         m_pExplosionAnimation[m_currentEffectID].setCurrentController(m_sceneGlobalTimeMS, 0, false);
 
