@@ -692,9 +692,8 @@ public partial class CSwerveGame : Window
 			return;
 		}
 
-        // This passes m_FinishResult, not result. From UpdateGameFinishing the two are equal. On
-        // direct calls it holds whatever is pending, or BOUNTY_RESULT_COUNT if nothing is.
-        DRADARIA_Player.GetInstance().GetChallengeStats().RegisterHuntEnd(m_FinishResult);
+        // The hunt end is registered with the result passed to this call.
+        DRADARIA_Player.GetInstance().GetChallengeStats().RegisterHuntEnd(result);
         // Challenge stats are gathered before the finished-flag check below, so every call not
         // stopped by m_resultScreenShown reaches this.
         GatherChallengeStats(result);
@@ -3249,8 +3248,8 @@ public partial class CSwerveGame : Window
         Angles angle = new Angles(new vec3(nor.x, nor.y, nor.z), new vec3(nor.y, nor.z, nor.x));
         Quaternion quat = new Quaternion();
         quat = angle.ToQuaternion(ref quat);
-        tr.postRotate(quat.w, quat.x, quat.y, quat.z);
         tr.postTranslate(pos.x, pos.y, pos.z);
+        tr.postRotate(quat.w, quat.x, quat.y, quat.z);
         m_effectsModels[m_currentEffectID].setTransform(tr);
         m_pExplosionAnimation[m_currentEffectID].setCurrentController(m_sceneGlobalTimeMS, 0, false);
 
