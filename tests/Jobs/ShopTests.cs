@@ -194,7 +194,7 @@ namespace Tests.Jobs
             return w;
         }
 
-        // Issue 35: a player who bought the rifle in the shop and then got the rocket launcher's introduction owns the
+        // A player who bought the rifle in the shop and then got the rocket launcher's introduction owns the
         // pistol, the rifle and the rocket launcher after the next start (a new game on the same data, which reads the saves
         // afresh), and the shop shows the rifle owned (no Buy in its window).
         [Fact]
@@ -236,7 +236,7 @@ namespace Tests.Jobs
             return Shown<CShopItemInfoWindow>(shop);
         }
 
-        // Issue 44: an energy refill, bought on the energy tab at its price in credits, raises the energy by its gain (for a
+        // An energy refill, bought on the energy tab at its price in credits, raises the energy by its gain (for a
         // player who has spent energy: at full energy the game refuses the refill with a dialog).
         [Fact]
         public void EnergyRefillBoughtRaisesEnergyByItsGain()
@@ -254,7 +254,7 @@ namespace Tests.Jobs
             CloseShop(shop);
         }
 
-        // Issue 44: armour bought on the other tab, at its price in money, is worn into the next hunt: the HUD's armour bar,
+        // Armour bought on the other tab, at its price in money, is worn into the next hunt: the HUD's armour bar,
         // under the health bar, shows its damage proof in the points the health shows (armors.xml's 50 of 50), and an enemy's
         // shot takes it first. The player's armour is taken off after (other hunts expect none).
         [Fact]
