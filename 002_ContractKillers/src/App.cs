@@ -687,11 +687,11 @@ public class App : WindowApp
         CFont font = CFontMgr.GetInstance().GetFont(eGameFont.FONT_MENU);
         ButtonWindow button = new ButtonWindow();
         button.SetSK(true);
-        button.SetName((string)text, font);
+        button.SetName(text, font);
         button.SetCommand(command);
         button.SetLayoutType(Window.ELayoutType.LT_ALIGN);
         button.SetAlign(align);
-        button.SetDesiredWidth(font.MeasureTextWidth((string)text) + Scale(20));
+        button.SetDesiredWidth(font.MeasureTextWidth(text) + Scale(20));
         button.SetDesiredHeight(font.GetFontHeight() + Scale(10));
         button.SetSounds(MediaCacheRes("IDM_BUTTON_PRESSED"), new MediaRes());
         return button;
@@ -716,7 +716,7 @@ public class App : WindowApp
         ImageRes pressed = new ImageRes("SUR_BUTTON_BACK_ACTIVE");
         ButtonWindow button = new ButtonWindow();
         button.SetImages(normal, pressed);
-        button.SetCommand(0x97204784);
+        button.SetCommand(Commands.CMD_BACK);
         button.SetDesiredWidth(Window.ImageWidth(normal));
         button.SetDesiredHeight(Window.ImageHeight(normal));
         button.SetOutsetSpacing(spacing);

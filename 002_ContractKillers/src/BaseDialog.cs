@@ -384,7 +384,7 @@ public class BaseDialog : WindowTransparent
             ImageRes imageRes2 = new ImageRes(App.SurfaceManager().CreateSurface("IDB_BUTTON_BACK_ACTIVE"));
             closeButton = new CloseButtonWindow(this);
             closeButton.SetImages(imageRes, imageRes2);
-            closeButton.SetCommands(3621912929u, 3621912929u);
+            closeButton.SetCommands(GlobalEventIds.EventId_FrameWindowClose, GlobalEventIds.EventId_FrameWindowClose);
             closeButton.SetDesiredWidth(Window.ImageWidth(imageRes));
             closeButton.SetDesiredHeight(Window.ImageHeight(imageRes));
             closeButton.SetLayoutType(ELayoutType.LT_ALIGN);

@@ -39,11 +39,11 @@ public class CChangeAvatarWindow : CBaseScreen
 			}
 			else if (avatarItem.GetId() != m_currAvatarId)
 			{
-				cImageButton.setCommand(1716654844u, i, cImageButton);
+				cImageButton.setCommand(GlobalEventIds.EventId_EventIdAvatarButton, i, cImageButton);
 			}
 			else
 			{
-				cImageButton.setCommand(1716654844u, i, cImageButton);
+				cImageButton.setCommand(GlobalEventIds.EventId_EventIdAvatarButton, i, cImageButton);
 				m_currentButton = cImageButton;
 				cImageButton.FrontChild().Hide();
 			}

@@ -133,12 +133,12 @@ public class CCheckBox : Window
 
         if (m_checked)
         {
-            WindowApp.HandleTunnelCommand(227980973u, m_id, null, null);
+            WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_CheckBoxSelected, m_id, null, null);
         }
 
         else
         {
-            WindowApp.HandleTunnelCommand(1599654760u, m_id, null, null);
+            WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_CheckBoxDeselected, m_id, null, null);
         }
     }
     

@@ -93,7 +93,7 @@ public class CChoiseItemScreen : CBaseScreen
             b.setWindowID(id);
 
             // Each button sends its weapon id with command 2353785, handled in OnCommand.
-            b.setCommand(2353785u, id, null, null);
+            b.setCommand(GlobalEventIds.EventId_ItemButtonPressed, id, null, null);
             
             Window text = new DRADARIA_WeaponButton.Label(-1, item);
             text.SetAlign(10);
@@ -139,7 +139,7 @@ public class CChoiseItemScreen : CBaseScreen
 
         WindowApp.HandleTunnelCommand(3345447829u, id, null, null);
         WindowApp.HandleTunnelCommand(2483799651u, null, null, null);
-        WindowApp.HandleTunnelCommand(198031201u, null, null, null);
+        WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_UpdateWeaponImage, null, null, null);
     }
 
     void SetImageItem(int id)
@@ -197,7 +197,7 @@ public class CChoiseItemScreen : CBaseScreen
         switch (cmd)
         {
             // Player and challenge data are saved right after each pick so the choice persists.
-            case 2353785u:
+            case GlobalEventIds.EventId_ItemButtonPressed:
                 {
                     SetCurrentItem(e.ParamsUint(0));
                     DRADARIA_Player.GetInstance().Save();

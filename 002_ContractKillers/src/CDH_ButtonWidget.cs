@@ -108,7 +108,7 @@ public class CDH_ButtonWidget : Window
 			case button_type_t.BUTTON_TYPE_INFO:
 				setImage( "SUR_BUTTON_BLUE_TILE" );
 				setText( ResString( "IDS_BTN_INFO" ) );
-				setCommand( 2535498699 );
+				setCommand( GlobalEventIds.EventId_InputLeft );
 				break;
 		}
 	}

@@ -190,13 +190,13 @@ public class CDH_LoadingScreen : Window
 	public override void OnCommand(ref Event e)
 	{
 		uint cmd = e.m_cmd;
-		if (cmd != 2388997u)
+		if (cmd != GlobalEventIds.EventId_GServeUseServerSave)
 		{
 			if (cmd != 1113917746u)
 			{
 				switch (cmd)
 				{
-				case 2278216512u:
+				case GlobalEventIds.EventId_GServeReconnect:
 					m_gserve_dialog_active = false;
 					break;
 				case 2337319025u:
@@ -207,7 +207,7 @@ public class CDH_LoadingScreen : Window
 				case 2535475076u:
 					com.zenmetor.shared.CApplet.GetInstance().backKeyExit = true;
 					break;
-				case 2960745786u:
+				case GlobalEventIds.EventId_GServeUseLocalSave:
 					m_gserve_dialog_active = false;
 					break;
 				}

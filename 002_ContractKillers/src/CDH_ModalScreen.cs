@@ -13,7 +13,7 @@ public class CDH_ModalScreen : CDH_WidgetScreen
   /// <summary>
   /// Defaults match the ids that OnCommand maps to OK and Cancel.
   /// </summary>
-  uint m_buttonLeftCommand = 129075783u;
+  uint m_buttonLeftCommand = GlobalEventIds.EventId_WidgetAdvance;
   uint m_buttonRightCommand = 555763780u;
 
   public CDH_ModalScreen()
@@ -89,13 +89,13 @@ public class CDH_ModalScreen : CDH_WidgetScreen
     {
       // Each result is reached by two command ids; handled commands are cleared so they go no
       // further.
-      case 4061274082u:
-      case 129075783u:
+      case GlobalEventIds.EventId_WidgetYes:
+      case GlobalEventIds.EventId_WidgetAdvance:
         SetInterrupt(IResult.ACCEPTED);
         e.Clear();
         break;
       case 555763780u:
-      case 522264706u:
+      case GlobalEventIds.EventId_WidgetNo:
         SetInterrupt(IResult.CANCELED);
         e.Clear();
         break;

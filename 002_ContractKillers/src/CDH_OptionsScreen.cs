@@ -29,7 +29,7 @@ public class CDH_OptionsScreen : Window
         CDH_ButtonWidget button = new CDH_ButtonWidget(itemText, 5);
         // All rows share one command and are told apart by window ID, which equals their row
         // index.
-        button.setCommand(2535498699u);
+        button.setCommand(GlobalEventIds.EventId_InputLeft);
         button.setWindowID(row);
         button.SetCellPos(0, row, 1, 1);
         button.setContainerAlign(1);
@@ -111,7 +111,7 @@ public class CDH_OptionsScreen : Window
                 break;
 
 
-            case 2535498699u:
+            case GlobalEventIds.EventId_InputLeft:
                 switch (wID)
                 {
                     // Row 1 is the reset data button; other rows are not handled here.

@@ -77,7 +77,7 @@ public class CDH_RadioButtonWidget : Window
 			SetValue( true );
 			
 			App.SoundManager().PlaySound("IDM_MENU_WINDOW_BUTTON",false,false);
-			Parent().HandleEvent(Event.EType.COMMAND, 544526345u, getWindowID(), null, null);
+			Parent().HandleEvent(Event.EType.COMMAND, GlobalEventIds.EventId_InputAction, getWindowID(), null, null);
 			e.Clear();
 		}
 	}

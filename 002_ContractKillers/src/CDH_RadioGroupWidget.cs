@@ -47,7 +47,7 @@ public class CDH_RadioGroupWidget : Window
     {
         int value = e.ParamsUint(0);
         uint cmd = e.m_cmd;
-        if (cmd == 544526345u)
+        if (cmd == GlobalEventIds.EventId_InputAction)
         {
             SetValue(value);
             e.Clear();

@@ -113,7 +113,7 @@ public class CDH_SliderScreen : CDH_BaseScreen
         e.ParamsUint(0);
         switch (e.m_cmd)
         {
-            case 129075783u: // Advance
+            case GlobalEventIds.EventId_WidgetAdvance: // Advance
                 // onAdvance runs before the screen reports or closes, so subclasses can commit
                 // values first.
                 onAdvance();
@@ -146,7 +146,7 @@ public class CDH_SliderScreen : CDH_BaseScreen
                 }
                 e.Clear();
                 break;
-            case 3855966173u:
+            case GlobalEventIds.EventId_FinishSlide:
                 {
                     CDH_SliderWidget sliderWidget = (CDH_SliderWidget)e.m_params[0];
                     // ParamsUint(1) is the move direction. A negative value only survives the int
@@ -160,7 +160,7 @@ public class CDH_SliderScreen : CDH_BaseScreen
                     getRightButton().SetEnable(true);
                     break;
                 }
-            case 1695916135u:
+            case GlobalEventIds.EventId_StartSlide:
                 getLeftButton().SetEnable(false);
                 getRightButton().SetEnable(false);
                 break;

@@ -61,7 +61,7 @@ public class CDH_SliderWidget : Window
         // the same offset.
         if (m_countOptionValue > 0)
         {
-            wndArrow = App.NewButton(2535498699u, "SUR_ARROW_LEFT", 0, ARROW_BUTTON_WIDTH);
+            wndArrow = App.NewButton(GlobalEventIds.EventId_InputLeft, "SUR_ARROW_LEFT", 0, ARROW_BUTTON_WIDTH);
         }
         else
         {
@@ -81,7 +81,7 @@ public class CDH_SliderWidget : Window
 
         if (!lastValue)
         {
-            wndArrow = App.NewButton(1913978637u, "SUR_ARROW_RIGHT", 0, ARROW_BUTTON_WIDTH);
+            wndArrow = App.NewButton(GlobalEventIds.EventId_InputRight, "SUR_ARROW_RIGHT", 0, ARROW_BUTTON_WIDTH);
         }
         else
         {
@@ -122,7 +122,7 @@ public class CDH_SliderWidget : Window
             }
             else if (m_curOptionShift != m_targetOptionShift) // need shift animation
             {
-                WindowApp.PutEvent(Event.EType.COMMAND, 1695916135u, Int32.MaxValue, null, null);
+                WindowApp.PutEvent(Event.EType.COMMAND, GlobalEventIds.EventId_StartSlide, Int32.MaxValue, null, null);
             }
 
             // Restarts the easing clock for the new transition.
@@ -164,7 +164,7 @@ public class CDH_SliderWidget : Window
             // Fires exactly once, on the frame the strip lands.
             if (m_curOptionShift == m_targetOptionShift)
             {
-                WindowApp.PutEvent(Event.EType.COMMAND, 3855966173u, this, backward, null);
+                WindowApp.PutEvent(Event.EType.COMMAND, GlobalEventIds.EventId_FinishSlide, this, backward, null);
             }
         }
     }

@@ -28,7 +28,7 @@ public class CDH_TabButtonWidget : Window
         switch (type)
         {
             case Event.EType.POINTER_PRESSED:
-                WindowApp.HandleEvent(Event.EType.TUNNEL_COMMAND, 2000833043u,
+                WindowApp.HandleEvent(Event.EType.TUNNEL_COMMAND, GlobalEventIds.EventId_TabPressed,
                     getWindowID(), null, null);
                 // The press is consumed so no other window also handles it.
                 e.Clear();

@@ -94,7 +94,7 @@ public class CFeaturedAppWindow
             skipButtonLeft.SetAlign(18);
             // The skip command 2696085 and the get-it command 37062022 must match the cases in
             // OnCommand.
-            skipButtonLeft.setCommand(2696085u, null, null, null);
+            skipButtonLeft.setCommand(GlobalEventIds.EventId_ButtonSkip, null, null, null);
             skipButtonLeft.SetFlag(FLAG_USE_DISPLAY_CLIP_AREA, true);
 
             skipButtonLeftContainer.SetPercentWidth(50,0,0);
@@ -111,7 +111,7 @@ public class CFeaturedAppWindow
             skipButtonRight.SetText((XString)"GET IT!", 12);
             skipButtonRight.SetLayoutType(ELayoutType.LT_ALIGN);
             skipButtonRight.SetAlign(17);
-            skipButtonRight.setCommand(37062022u, null, null, null);
+            skipButtonRight.setCommand(GlobalEventIds.Eventid_ButtonClickHere, null, null, null);
             skipButtonRight.SetFlag(FLAG_USE_DISPLAY_CLIP_AREA, true);
 
             skipButtonRightContainer.SetPercentWidth(50,0,0);
@@ -176,13 +176,13 @@ public class CFeaturedAppWindow
             {
                 // The dialog closes before the URL opens, and clearing the event stops it from
                 // reaching other windows.
-                case 37062022u:
+                case GlobalEventIds.Eventid_ButtonClickHere:
                     Close();
                     ICCore.GetInstance().LaunchURL(m_redirectUrl.ToChar());
                     e.Clear();
                     break;
                 
-                case 2696085u:
+                case GlobalEventIds.EventId_ButtonSkip:
                 // Command 2535475076 closes the dialog like skip does.
                 case 2535475076u:
                     Close();

@@ -29,8 +29,8 @@ public class CFriendListWindow : Window
     /// </summary>
     public static SScreenAdaptingConstant ARRANGED_WINDOW_HEIGHT = new SScreenAdaptingConstant(220, 440, 550);
     public const int FRIEND_BUTTON_COUNT = 5;
-    public static uint EventId_LoadNextFriends = 2312872172u;
-    public static uint EventId_FriendsGuildButtonPressed = 32482045u;
+    public static uint EventId_LoadNextFriends = GlobalEventIds.EventId_LoadNextFriends;
+    public static uint EventId_FriendsGuildButtonPressed = GlobalEventIds.EventId_FriendsGuildButtonPressed;
 
     private int m_row;
 

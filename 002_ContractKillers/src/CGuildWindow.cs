@@ -46,7 +46,7 @@ public partial class CGuildWindow : Window
         btn.ForceSetWidth((int)new SScreenAdaptingConstant(300, 600, -1));
         btn.SetLayoutType(ELayoutType.LT_ALIGN);
         btn.SetAlign(36);
-        btn.setCommand(469827594u, null, null, null);
+        btn.setCommand(GlobalEventIds.EventId_RecruitPressed, null, null, null);
         
         Window btnweird = new Window(false);
         btnweird.AddToFront(btn);
@@ -227,7 +227,7 @@ public partial class CGuildWindow : Window
         this.AddToFront(left, 0, 0);
         left.SetPercentWidth(leftWidth, 0, 0);
         
-        Window btnId = CreateMissionButton("IDB_FRIENDS_GATED_MISSIONS", (XString)"FRIENDS GATED\n MISSION", 4167327657u);
+        Window btnId = CreateMissionButton("IDB_FRIENDS_GATED_MISSIONS", (XString)"FRIENDS GATED\n MISSION", GlobalEventIds.EventId_FriendGatedMission);
 		left.AddToFront(btnId, 0, 0);
 
         // Command 0 has no case in OnCommand, so the co-op button does nothing yet.
@@ -253,19 +253,19 @@ public partial class CGuildWindow : Window
                 UpdateMemberList();
                 break;
 
-            case 121813968u:
+            case GlobalEventIds.EventId_HirePressed:
                 HandleHirePressed();
                 break;
 
-            case 469827594u:
+            case GlobalEventIds.EventId_RecruitPressed:
                 HandleRecruitPressed();
                 break;
 
-            case 1897259693u:
+            case GlobalEventIds.EventId_HireFriendWindowClosed:
                 HandleHireWindowClosed();
                 break;
 
-            case 3998480996u:
+            case GlobalEventIds.EventId_InviteToGuildPressed:
                 // This command carries the invite window as its first parameter; the cast throws
                 // if anything else is passed.
                 CIncentivizedWindow window = (CIncentivizedWindow)e.m_params[0];
@@ -273,7 +273,7 @@ public partial class CGuildWindow : Window
                 HandleInviteToGuild(ref selectedIds);
                 break;
 
-            case 4167327657u:
+            case GlobalEventIds.EventId_FriendGatedMission:
                 HandleFriendGatedMission();
                 break;
         }

@@ -72,13 +72,13 @@ public class CHireFriendWindow : CTextDialog
         uint i = e.m_cmd;
         // Same command id the hire button gets in CreateButtons. That path neither closes the
         // dialog nor clears the event, so further hires stay possible.
-        if (i != 121813968u)
+        if (i != GlobalEventIds.EventId_HirePressed)
         {
             // 2547465575u is the back button's command. Both ids close the dialog and clear the
             // event so it goes no further.
-            if (i == 2535475076u || i == 2547465575u)
+            if (i == 2535475076u || i == GlobalEventIds.EventId_CancelPressed)
             {
-                WindowApp.HandleTunnelCommand(1897259693u, null, null, null);
+                WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_HireFriendWindowClosed, null, null, null);
                 Close();
                 e.Clear();
                 return;
@@ -101,7 +101,7 @@ public class CHireFriendWindow : CTextDialog
         hireButton.SetAlign(Window.EAlign.ALIGN_TOP | Window.EAlign.ALIGN_RIGHT);
         // Outsets come in pairs for the two screen sizes, e.g. 25 or 50.
         hireButton.SetOutsetSpacing(0, 0, (int)new SScreenAdaptingConstant(25, 50, -1), (int)new SScreenAdaptingConstant(175, 350, -1));
-        hireButton.setCommand(121813968u, null, null, null);
+        hireButton.setCommand(GlobalEventIds.EventId_HirePressed, null, null, null);
         AddToFront(hireButton);
 
         // Cancel button
@@ -111,7 +111,7 @@ public class CHireFriendWindow : CTextDialog
         ignoreButton.SetLayoutType(Window.ELayoutType.LT_ALIGN);
         ignoreButton.SetAlign(Window.EAlign.ALIGN_BOTTOM | Window.EAlign.ALIGN_RIGHT);
         ignoreButton.SetOutsetSpacing(0, (int)new SScreenAdaptingConstant(125, 250, -1), (int)new SScreenAdaptingConstant(25, 50, -1), 0);
-        ignoreButton.setCommand(2547465575u, null, null, null);
+        ignoreButton.setCommand(GlobalEventIds.EventId_CancelPressed, null, null, null);
         AddToFront(ignoreButton);
     }
 

@@ -200,7 +200,7 @@ public class CHuntingInfo
         // A negative mission id skips the tunnel command.
         if (m_huntingData.missionId >= 0)
         {
-            WindowApp.HandleTunnelCommand(1173995328u, m_huntingData.missionId, null, null);
+            WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_MissionWin, m_huntingData.missionId, null, null);
         }
 
         //log off hits to GameAnalytics

@@ -87,7 +87,7 @@ public class CIncentivizedWindow : CTextDialog
 		acceptButton.SetOutsetSpacing(0, 0, new SScreenAdaptingConstant(25, 50), new SScreenAdaptingConstant(125, 250));
 		// Accept and ignore send the command ids that OnCommand handles, so the two must stay in
 		// step.
-		acceptButton.setCommand(121813968u);
+		acceptButton.setCommand(GlobalEventIds.EventId_HirePressed);
 		AddToFront(acceptButton);
 		CImageButton ignoreButton = new CImageButton();
 		ignoreButton.AddImage("IDB_DIALOG_IGNORE_BUTTON");
@@ -95,7 +95,7 @@ public class CIncentivizedWindow : CTextDialog
 		ignoreButton.SetLayoutType(Window.ELayoutType.LT_ALIGN);
 		ignoreButton.SetAlign(18);
 		ignoreButton.SetOutsetSpacing(0, new SScreenAdaptingConstant(125, 250), new SScreenAdaptingConstant(25, 50), 0);
-		ignoreButton.setCommand(2547465575u);
+		ignoreButton.setCommand(GlobalEventIds.EventId_CancelPressed);
 		AddToFront(ignoreButton);
 	}
 
@@ -262,14 +262,14 @@ public class CIncentivizedWindow : CTextDialog
 			m_pNextPageButton.SetText("NEXT", 36);
 			m_pNextPageButton.SetLayoutType(Window.ELayoutType.LT_ALIGN);
 			m_pNextPageButton.SetAlign(18);
-			m_pNextPageButton.setCommand(2731042842u);
+			m_pNextPageButton.setCommand(GlobalEventIds.EventId_NextPage);
 			m_pNextPageButton.SetOutsetSpacing(0, new SScreenAdaptingConstant(70, 140), new SScreenAdaptingConstant(70, 140), 0);
 			AddToFront(m_pNextPageButton);
 			m_pPrevPageButton = new CImageButton();
 			m_pPrevPageButton.SetText("PREV", 36);
 			m_pPrevPageButton.SetLayoutType(Window.ELayoutType.LT_ALIGN);
 			m_pPrevPageButton.SetAlign(17);
-			m_pPrevPageButton.setCommand(1411016731u);
+			m_pPrevPageButton.setCommand(GlobalEventIds.EventId_PrevPage);
 			m_pPrevPageButton.SetOutsetSpacing(0, 0, new SScreenAdaptingConstant(70, 140), new SScreenAdaptingConstant(70, 140));
 			m_pPrevPageButton.Hide();
 			AddToFront(m_pPrevPageButton);
@@ -343,7 +343,7 @@ public class CIncentivizedWindow : CTextDialog
 
 	public void ShowSelectAllButton()
 	{
-		SetExtraButton("Select All", "IDB_BUTTON_SET_BOUNTY", 1411015967u);
+		SetExtraButton("Select All", "IDB_BUTTON_SET_BOUNTY", GlobalEventIds.EventId_SelectAllPressed);
 	}
 
 	/// <summary>
@@ -354,28 +354,28 @@ public class CIncentivizedWindow : CTextDialog
 	{
 		switch (e.m_cmd)
 		{
-		case 1411015967u:
+		case GlobalEventIds.EventId_SelectAllPressed:
 			SelectAllCheckBoxes();
 			return;
 		case 2535475076u:
-		case 2547465575u:
+		case GlobalEventIds.EventId_CancelPressed:
 			Close();
 			e.Clear();
 			return;
-		case 121813968u:
+		case GlobalEventIds.EventId_HirePressed:
 			HandleAcceptPressed();
 			e.Clear();
 			return;
-		case 227980973u:
+		case GlobalEventIds.EventId_CheckBoxSelected:
 			HandleCheckBoxSelected((int)e.ParamsUint(0));
 			return;
-		case 1599654760u:
+		case GlobalEventIds.EventId_CheckBoxDeselected:
 			HandleCheckBoxDeselected((int)e.ParamsUint(0));
 			return;
-		case 2731042842u:
+		case GlobalEventIds.EventId_NextPage:
 			HandleNextPagePressed();
 			return;
-		case 1411016731u:
+		case GlobalEventIds.EventId_PrevPage:
 			HandlePrevPagePressed();
 			return;
 		}

@@ -32,13 +32,13 @@ public class CNotificationHandler
             App.GServeHandler().CloseCurrentSocialNetworkConnectDialog();
             if (snType == 2)
             {
-                WindowApp.HandleTunnelCommand(3008969593u);
+                WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_GServeFinishLoginFacebook);
             }
             else
             {
                 if (snType == 1)
                 {
-                    WindowApp.HandleTunnelCommand(3139522689u);
+                    WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_GServeFinishLoginGameCenter);
                 }
             }
         }
@@ -85,14 +85,14 @@ public class CNotificationHandler
         int loginStatus = 0;
         if (snType == 2)
         {
-            WindowApp.HandleTunnelCommand(1207198512u);
+            WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_GServeFinishLogoutFacebook);
             loginStatus = 1;
         }
         else
         {
             if (snType == 1)
             {
-                WindowApp.HandleTunnelCommand(4171392589u);
+                WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_ChangeGCLoginButton);
                 GServeStates tmpGserveStatus = App.GServeHandler().m_status;
                 loginStatus = 2;
             }
@@ -119,7 +119,7 @@ public class CNotificationHandler
 
     public virtual bool HandleFriendListUpdate(bool success, int snType)
     {
-        WindowApp.HandleTunnelCommand(3841791739u, snType);
+        WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_GServeFriendsListUpdated, snType);
         return true;
     }
 
@@ -191,7 +191,7 @@ public class CNotificationHandler
     {
         if (!CNGSLoginFlow.GetInstance().IsRunning())
         {
-            WindowApp.HandleTunnelCommand(1683552924u);
+            WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_GServeShowForcedUpdateDialog);
         }
         return true;
     }
@@ -354,7 +354,7 @@ public class CNotificationHandler
 
     public virtual bool HandleIncentive(bool success, int count)
     {
-        WindowApp.HandleTunnelCommand(2570533135u, count);
+        WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_GServeGetIncentive, count);
         return true;
     }
 
@@ -404,11 +404,11 @@ public class CNotificationHandler
     {
         if (success)
         {
-            WindowApp.HandleTunnelCommand(2804468339u);
+            WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_GServeFacebookMessagePostSuccess);
         }
         else
         {
-            WindowApp.HandleTunnelCommand(1890661813u);
+            WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_GServeFacebookMessagePostFail);
         }
         return true;
     }
@@ -435,11 +435,11 @@ public class CNotificationHandler
     {
         if (success)
         {
-            WindowApp.HandleTunnelCommand(2483699352u);
+            WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_GServeFriendInvitePostSuccess);
         }
         else
         {
-            WindowApp.HandleTunnelCommand(3451388682u);
+            WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_GServeFriendInvitePostFail);
         }
         return true;
     }
@@ -598,7 +598,7 @@ public class CNotificationHandler
 						CNewsFeedManager newsFeedManager4 = App.NewsFeedManager();
 						if (newsFeedManager4!=null)
 						{
-                            WindowApp.HandleTunnelCommand(1844663135u);
+                            WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_GServeShowServerAwardNotification);
                             newsFeedManager4.AddServerAwardMessage(message.GetMessageText(), softCurrency, hardCurrency, experienceQuantity, itemType, (int)(message.GetId()));
 						}
 
@@ -931,7 +931,7 @@ public class CNotificationHandler
             CNGSMessageAward award = (CNGSMessageAward) ProcessingMessageQ.GetMessageById(this.m_giftMessageIds[i]);
             if ((award != null) && ((award.GetMessageSubType() == CNGSFromServerMessage.CNGS_MSG_SUBTYPE.GIFT) || (award.GetMessageSubType() == CNGSFromServerMessage.CNGS_MSG_SUBTYPE.AWARD)))
             {
-                WindowApp.HandleTunnelCommand(453184074u, this.m_giftMessageIds.Size());
+                WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_GServeGetAward, this.m_giftMessageIds.Size());
             }
         }
     }

@@ -256,8 +256,8 @@ public class CPopupController : WindowTransparent
 				}
 				break;
 			// These commands are consumed without a popup so no other handler sees them.
-			case 2210085026u:
-			case 3513054157u:
+			case GlobalEventIds.EventId_CashMoneyChanged:
+			case GlobalEventIds.EventId_UnitReceivedDamage:
 				{
 					e.Clear();
 				}

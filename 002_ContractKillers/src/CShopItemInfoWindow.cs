@@ -388,7 +388,7 @@ public class CShopItemInfoWindow : CBloodWindow
                     break;
                 }
             case 2487474975:
-            case 3362387809:
+            case GlobalEventIds.EventId_BUY_POINTS:
                 {
                     CRegularShop shop = CRegularShop.GetInstance();
                     // The shop instance is fetched before this window closes. It is added to the
@@ -401,7 +401,7 @@ public class CShopItemInfoWindow : CBloodWindow
                     }
                     break;
                 }
-            case 2487475986:
+            case GlobalEventIds.EventId_GET_CREDITS:
                 {
                     Close();
                     break;

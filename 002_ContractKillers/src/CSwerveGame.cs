@@ -1173,7 +1173,7 @@ public partial class CSwerveGame : Window
         }
         else
         {
-            pDialog.SetButtonsCommands(285582245u);
+            pDialog.SetButtonsCommands(GlobalEventIds.EventId_CityMapReturnAccepted);
         }
         ChangeState((int)game_states_type_t.GAMEPLAY_STATE_DIALOG, eStateTransitionType.STATE_CHANGE_REPLACE);
         ShowNextQueueDialog();
@@ -1186,7 +1186,7 @@ public partial class CSwerveGame : Window
         pDialog.SetMessageText(ResString("IDS_QUIT_APP_TEXT"), null);
         pDialog.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.CANCEL, CDialogWindow.EDialogButton.BUTTON_NONE);
         AddDialogInQueue(pDialog);
-        pDialog.SetButtonsCommands(532095231u);
+        pDialog.SetButtonsCommands(GlobalEventIds.EventId_QuitAppAccepted);
         ChangeState((int)game_states_type_t.GAMEPLAY_STATE_DIALOG, eStateTransitionType.STATE_CHANGE_REPLACE);
         ShowNextQueueDialog();
     }
@@ -2041,7 +2041,7 @@ public partial class CSwerveGame : Window
         }
         else
         {
-            pDialog.SetButtonsCommands(285582245u);
+            pDialog.SetButtonsCommands(GlobalEventIds.EventId_CityMapReturnAccepted);
         }
         ShowNextQueueDialog();
 		CGameAnalytics.logMissionFailed(App.HuntingInfo().GetAAMissionId(), (int)curResult);
@@ -2076,7 +2076,7 @@ public partial class CSwerveGame : Window
             // Levels shown are m_playerLevelOnStart+1 up to the current level. Example: start 4,
             // now 6 shows levels 5 and 6.
             lastLevelUpWindow = AddLevelUpDialogInQueue((m_playerLevelOnStart + i + 1));
-            lastLevelUpWindow.SetCommand(3071799199u);
+            lastLevelUpWindow.SetCommand(GlobalEventIds.EventId_LevelUpDialogOkPressed);
         }
         if (null != lastLevelUpWindow)
         {
@@ -3734,7 +3734,7 @@ public partial class CSwerveGame : Window
     {
         if (GetCurState() != (int)game_states_type_t.GAMEPLAY_STATE_LOADING_ON_START)
         {
-            WindowApp.HandleEvent(Event.EType.COMMAND, 303465383u, null, null, null);
+            WindowApp.HandleEvent(Event.EType.COMMAND, GlobalEventIds.EventId_WidgetPause, null, null, null);
         }
     }
     private void ResetTouchMovement(int fingerID)
@@ -3897,38 +3897,38 @@ public partial class CSwerveGame : Window
 
         switch (e.m_cmd)
         {
-        case 2535498699u:
+        case GlobalEventIds.EventId_InputLeft:
             {
                 m_isGamePaused = true;
                 e.Clear();
                 break;
             }
-        case 1913978637u:
+        case GlobalEventIds.EventId_InputRight:
             {
                 m_isGamePaused = false;
                 e.Clear();
                 break;
             }
-        case 1066869024u:
+        case GlobalEventIds.EventId_InputUp:
             {
                 m_DEBUG_CAN_UPDATE = true;
                 e.Clear();
                 break;
             }
-        case 544526345u:
-        case 2535467201u:
+        case GlobalEventIds.EventId_InputAction:
+        case GlobalEventIds.EventId_InputDown:
             {
 				e.Clear();
                 break;
             }
         // A queued dialog was closed: the next one is shown. If none was on screen, the command
         // becomes 303465383u and is passed on.
-        case 3071799199u:
-        case 945448219u:
+        case GlobalEventIds.EventId_LevelUpDialogOkPressed:
+        case GlobalEventIds.EventId_CancelButton:
         case 2535475076u:
-        case 2672964242u:
+        case GlobalEventIds.EventId_OkButton:
             {
-                if (e.m_cmd == 3071799199u)
+                if (e.m_cmd == GlobalEventIds.EventId_LevelUpDialogOkPressed)
                 {
                     // The plain next-dialog command of a level-up window drops that level from the
                     // share list.
@@ -3941,7 +3941,7 @@ public partial class CSwerveGame : Window
                 }
                 else
                 {
-                    e.m_cmd = 303465383u;
+                    e.m_cmd = GlobalEventIds.EventId_WidgetPause;
                     HandleTunnelCommand(e.m_cmd, null, null, null);
                     return;
                 }
@@ -3950,7 +3950,7 @@ public partial class CSwerveGame : Window
             break;
         // Ends the hunt as a refusal to fight. The break flag makes Update send the OK interrupt
         // on the next frame.
-        case 285582245u:
+        case GlobalEventIds.EventId_CityMapReturnAccepted:
             {
                 e.Clear();
                 m_need_to_break_hunt = true;
@@ -3958,7 +3958,7 @@ public partial class CSwerveGame : Window
                 FinishGameWithResult(EBountyResult.BOUNTY_RESULT_PLAYER_WAS_DEFEATED_BY_REFUSING_FIGHT, true);
             }
             break;
-        case 532095231u:
+        case GlobalEventIds.EventId_QuitAppAccepted:
             {
                 e.Clear();
                 ICCore.GetInstance().ExitApp();
@@ -3972,13 +3972,13 @@ public partial class CSwerveGame : Window
             {
                 if (m_breakHuntAfterLevelUpDialog)
                 {
-                    WindowApp.HandleTunnelCommand(285582245u, null, null, null);
+                    WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_CityMapReturnAccepted, null, null, null);
                     break;
                 }
                 ShowResultScreen(true);
             }
             break;
-        case 2804468339u:
+        case GlobalEventIds.EventId_GServeFacebookMessagePostSuccess:
             {
                 if (m_pWaitWindow != null)
                 {
@@ -3994,7 +3994,7 @@ public partial class CSwerveGame : Window
                 }
             }
             break;
-        case 1890661813u:
+        case GlobalEventIds.EventId_GServeFacebookMessagePostFail:
             {
                 if (m_pWaitWindow != null)
                 {
@@ -4012,7 +4012,7 @@ public partial class CSwerveGame : Window
             break;
         // Shares the oldest pending level. Without an authenticated user, m_postStatus remembers
         // what to post and login starts instead.
-        case 1853706756u:
+        case GlobalEventIds.EventId_GServeFacebookPostMessage:
             {
                 if (CNGS.GetInstance().GetLocalUser().isAuthenticated(2))
                 {

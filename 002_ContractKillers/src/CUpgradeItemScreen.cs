@@ -124,13 +124,13 @@ public class CUpgradeItemScreen : CBaseScreen
 		        wndConfirm.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.CANCEL, CDialogWindow.EDialogButton.BUTTON_NONE);
 		        // These commands come back through this method: the first charges and applies the
 		        // queue, the second closes without charging.
-		        wndConfirm.SetButtonsCommands (387995939u, 559850283u, 0xFFFFFFFF);
+		        wndConfirm.SetButtonsCommands (GlobalEventIds.EventId_UpgadeSave, GlobalEventIds.EventId_UpgadeCancel, 0xFFFFFFFF);
 		        AddModal (wndConfirm);
 	        }
 	        // event is processed
 	        e.Clear ();
         }
-        else if ( 387995939u == e.m_cmd )
+        else if ( GlobalEventIds.EventId_UpgadeSave == e.m_cmd )
         {
             // Upgrades must be applied before closing, since closing without this call drops the
             // queue and charges nothing.
@@ -138,7 +138,7 @@ public class CUpgradeItemScreen : CBaseScreen
             StartClosing ();
             e.Clear ();
         }
-        else if ( 559850283u == e.m_cmd )
+        else if ( GlobalEventIds.EventId_UpgadeCancel == e.m_cmd )
         {
             StartClosing ();
             e.Clear ();

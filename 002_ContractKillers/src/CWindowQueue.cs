@@ -112,7 +112,7 @@ public class CWindowQueue
     {
         uint cmd = e.m_cmd;
 
-        if (cmd == 3137600597u)
+        if (cmd == GlobalEventIds.EventId_NextQueueDialog)
         {
             ShowNext();
             return;

@@ -765,7 +765,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		dlg.SetTitleText(title);
 		dlg.SetMessageText(message, pFont);
 		dlg.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.BUTTON_NONE, CDialogWindow.EDialogButton.BUTTON_NONE);
-		dlg.SetButtonsCommands(0x255FE8FF, 0xE833BC63, 0xFFFFFFFF);
+		dlg.SetButtonsCommands(0x255FE8FF, GlobalEventIds.EventId_GPSMapDialogCancel, 0xFFFFFFFF);
 
 		App.GameLayer().AddModal(dlg);
 	}
@@ -780,7 +780,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		dlg.SetTitleText(title);
 		dlg.SetMessageText(message, null);
 		dlg.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.CANCEL, CDialogWindow.EDialogButton.BUTTON_NONE);
-		dlg.SetButtonsCommands(0x255FE8FF, 0xE833BC63, 0xFFFFFFFF);
+		dlg.SetButtonsCommands(0x255FE8FF, GlobalEventIds.EventId_GPSMapDialogCancel, 0xFFFFFFFF);
 
 		Parent().AddModal(dlg);
 	}
@@ -1085,7 +1085,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		}
 		dlg.SetMessageText(msg, null);
 		dlg.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.CANCEL, CDialogWindow.EDialogButton.BUTTON_NONE);
-		dlg.SetButtonsCommands(0x255FE8FF, 0xE833BC63, 0xFFFFFFFF);
+		dlg.SetButtonsCommands(0x255FE8FF, GlobalEventIds.EventId_GPSMapDialogCancel, 0xFFFFFFFF);
 
 		Parent().AddModal(dlg);
 		SetState(AnonymousEnum.STATE_BUY_INFORMANT_DIALOG);
@@ -1102,7 +1102,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		msg += "\n" + ResString("IDS_DIALOG_CREDITS") + ":" + new XString(creditsCost);
 		dlg.SetMessageText(msg, null);
 		dlg.SetButtons(CDialogWindow.EDialogButton.BUY, CDialogWindow.EDialogButton.CANCEL, CDialogWindow.EDialogButton.BUTTON_NONE);
-		dlg.SetButtonsCommands(0xFE84B0E4, 0x255FE8FF, 0xFFFFFFFF);
+		dlg.SetButtonsCommands(GlobalEventIds.EventId_GPSMapDialogExtra, 0x255FE8FF, 0xFFFFFFFF);
 
 		Parent().AddModal(dlg);
 		SetState(AnonymousEnum.STATE_INFORMANT_SEARCHING_DIALOG);
@@ -1128,7 +1128,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		pDialog.SetButtons(CDialogWindow.EDialogButton.BUY, CDialogWindow.EDialogButton.CANCEL, CDialogWindow.EDialogButton.BUTTON_NONE);
 		pDialog.SetMessageText(ResString("IDS_MENU_LOW_MONEY_DIALOG"), null);
 		pDialog.SetTitleText("IDS_DIALOG_TITLE_WARNING");
-		pDialog.SetButtonsCommands(0x255FE8FF, 0xE833BC63, 0xFFFFFFFF);
+		pDialog.SetButtonsCommands(0x255FE8FF, GlobalEventIds.EventId_GPSMapDialogCancel, 0xFFFFFFFF);
 		Parent().AddModal(pDialog);
 	}
 
@@ -1588,7 +1588,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		CIncentivizedWindow dialog2= new CIncentivizedWindow(ResString("IDS_FRIENDS_TARGET"));
 		dialog2.SetSingleChoiceMode(true);
 		dialog2.SetTitleText("IDS_FRIENDS_TARGET_TITLE");
-		dialog2.SetCommand(0x93E847D9);
+		dialog2.SetCommand(GlobalEventIds.EventId_TargettingMissionFriendSelected);
 		for (int i = 0; i < pFriends.size(); ++i)
 		{
 			CNGSRemoteUser pFriend = pFriends.getElementAt(i);
@@ -1889,9 +1889,9 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		// While time is stopped, only the test-location commands and the map refresh command are
 		// handled. Everything else, including dialog buttons, is dropped.
 		if (App.TimeSpeed() == 0f &&
-			e.m_cmd != 118274494u && e.m_cmd != 118274493u && e.m_cmd != 118274492u &&
-			e.m_cmd != 118274491u && e.m_cmd != 118274490u && e.m_cmd != 118274489u &&
-			e.m_cmd != 118272273u && e.m_cmd != 3177710978u)
+			e.m_cmd != GlobalEventIds.EventId_StartTestLocation01 && e.m_cmd != GlobalEventIds.EventId_StartTestLocation02 && e.m_cmd != GlobalEventIds.EventId_StartTestLocation03 &&
+			e.m_cmd != GlobalEventIds.EventId_StartTestLocation04 && e.m_cmd != GlobalEventIds.EventId_StartTestLocation05 && e.m_cmd != GlobalEventIds.EventId_StartTestLocation06 &&
+			e.m_cmd != GlobalEventIds.EventId_StartTestLocation07 && e.m_cmd != GlobalEventIds.EventId_UpdateMapItems)
 		{
 			return;
 		}
@@ -1921,25 +1921,25 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			}
 			break;
 
-			case 118272273u:
+			case GlobalEventIds.EventId_StartTestLocation07:
 				StartTestLocation("Skyscraper");
 				break;
-			case 118274489u:
+			case GlobalEventIds.EventId_StartTestLocation06:
 				StartTestLocation("Bridge");
 				break;
-			case 118274490u:
+			case GlobalEventIds.EventId_StartTestLocation05:
 				StartTestLocation("Docks2");
 				break;
-			case 118274491u:
+			case GlobalEventIds.EventId_StartTestLocation04:
 				StartTestLocation("Docks1");
 				break;
-			case 118274492u:
+			case GlobalEventIds.EventId_StartTestLocation03:
 				StartTestLocation("OldTown");
 				break;
-			case 118274493u:
+			case GlobalEventIds.EventId_StartTestLocation02:
 				StartTestLocation("DownTown2");
 				break;
-			case 118274494u:
+			case GlobalEventIds.EventId_StartTestLocation01:
 				StartTestLocation("DownTown1");
 				break;
 
@@ -1977,7 +1977,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			}
 			break;
 
-			case 2033819196u:
+			case GlobalEventIds.EventId_ViewChallengesButton:
 			{
 				CFriendsWindow friendsWindow = new CFriendsWindow();
 				friendsWindow.SetTab(CFriendsWindow.ETabType.TAB_TYPE_COOPERATION);
@@ -1985,7 +1985,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			}
 			break;
 
-			case 0x93E847D9:
+			case GlobalEventIds.EventId_TargettingMissionFriendSelected:
 			{
 				CIncentivizedWindow friendsDialog = (CIncentivizedWindow)e.m_params[0];
 				CVector<int> selectedIds = friendsDialog.GetSelectedIds();
@@ -2005,19 +2005,19 @@ public class DRADARIA_GPSMap : CBaseScreen,
 				CApplet.GetInstance().backKeyExit = true;
 				break;
 
-			case 3177710978u:
+			case GlobalEventIds.EventId_UpdateMapItems:
 				UpdateMapItems();
 				break;
 
-			case 3695319464u:
+			case GlobalEventIds.EventId_StartFriendGatedMission:
 				ShowBeforeFriendsGatedMission();
 				break;
 
-			case 0xE833BC63:
+			case GlobalEventIds.EventId_GPSMapDialogCancel:
 				OnCancelCommand();
 				break;
 
-			case 0xFE84B0E4:
+			case GlobalEventIds.EventId_GPSMapDialogExtra:
 				OnBuyCommand((int)e.ParamsUint(0));
 				break;
 		}
@@ -2092,7 +2092,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 						SetState(AnonymousEnum.STATE_BUY_INFORMANT_FREE_DIALOG);
 						m_selectedInstantInformant.BuyFree();
 						ShowMessage("IDS_TUTORIAL_TITLE", ResString("IDS_TUTORIAL_INFORMANT_NO_MONEY"), "IDB_DIALOG_TELEPHONE", null);
-						WindowApp.HandleTunnelCommand(2368862010u, null, null, null);
+						WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_InstantInformantBought, null, null, null);
 						Save();
 						return;
 					}
@@ -2100,7 +2100,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 					return;
 				}
 				OnGPSInstantInformantSelected(m_selectedInstantInformant);
-				WindowApp.HandleTunnelCommand(2368862010u, null, null, null);
+				WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_InstantInformantBought, null, null, null);
 				Save();
 			}
 			break;
@@ -2735,7 +2735,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			dlg.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.BUTTON_NONE, CDialogWindow.EDialogButton.BUTTON_NONE);
 		}
 
-		dlg.SetButtonsCommands(0x255FE8FF, 0xE833BC63, 0xFFFFFFFF);
+		dlg.SetButtonsCommands(0x255FE8FF, GlobalEventIds.EventId_GPSMapDialogCancel, 0xFFFFFFFF);
 
 		int money = lastBeforeHuntInfo.money;
 		int xp = lastBeforeHuntInfo.xp;
@@ -2781,7 +2781,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 				CDialogWindow.EDialogButton.BUTTON_NONE,
 				CDialogWindow.EDialogButton.BUTTON_NONE);
 		}
-		dlg.SetButtonsCommands(0x255FE8FF, 0xE833BC63, 0xFFFFFFFF);
+		dlg.SetButtonsCommands(0x255FE8FF, GlobalEventIds.EventId_GPSMapDialogCancel, 0xFFFFFFFF);
 
 		int money = lastBeforeHuntInfo.money;
 		int xp = lastBeforeHuntInfo.xp;
@@ -2818,7 +2818,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			// The commands are crossed here: OK sends the cancel command and CANCEL sends the OK
 			// command. OnCancelCommand in STATE_AMMO_CHECK then sets m_ammoWarningIgnored and
 			// re-runs OnCameraSelected, so OK means "go on anyway".
-			notEnoughAmmoDialog.SetButtonsCommands(0xE833BC63, 0x255FE8FF, 0xFE84B0E4);
+			notEnoughAmmoDialog.SetButtonsCommands(GlobalEventIds.EventId_GPSMapDialogCancel, 0x255FE8FF, GlobalEventIds.EventId_GPSMapDialogExtra);
 			Parent().AddModal(notEnoughAmmoDialog);
 			SetState(AnonymousEnum.STATE_AMMO_CHECK);
 			return false;
@@ -2840,7 +2840,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			{
 				notEnoughAmmoDialog.SetMessageText(ResString("IDS_MESSAGE_NO_AMMO"), null);
 				notEnoughAmmoDialog.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.AMMO, CDialogWindow.EDialogButton.BUTTON_NONE);
-				notEnoughAmmoDialog.SetButtonsCommands(0x255FE8FF, 0xFE84B0E4, 0xFFFFFFFF);
+				notEnoughAmmoDialog.SetButtonsCommands(0x255FE8FF, GlobalEventIds.EventId_GPSMapDialogExtra, 0xFFFFFFFF);
 			}
 			else
 			{
@@ -2848,7 +2848,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 				notEnoughAmmoDialog.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.CANCEL, CDialogWindow.EDialogButton.AMMO);
 				// The commands are crossed as in MakeLowAmmoCheck. OK continues past the warning
 				// through OnCancelCommand, and CANCEL just resets the state.
-				notEnoughAmmoDialog.SetButtonsCommands(0xE833BC63, 0x255FE8FF, 0xFE84B0E4);
+				notEnoughAmmoDialog.SetButtonsCommands(GlobalEventIds.EventId_GPSMapDialogCancel, 0x255FE8FF, GlobalEventIds.EventId_GPSMapDialogExtra);
 			}
 			
 			Parent().AddModal(notEnoughAmmoDialog);
@@ -2873,7 +2873,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			noEnergyDialog.SetTitleText("IDS_DIALOG_TITLE_WARNING");
 			noEnergyDialog.SetMessageText(XString.Format(ResString("IDS_MESSAGE_NO_ENERGY"), energy), null);
 			noEnergyDialog.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.CANCEL, CDialogWindow.EDialogButton.BUTTON_NONE);
-			noEnergyDialog.SetButtonsCommands(0x255FE8FF, 0xE833BC63, 0xFFFFFFFF);
+			noEnergyDialog.SetButtonsCommands(0x255FE8FF, GlobalEventIds.EventId_GPSMapDialogCancel, 0xFFFFFFFF);
 			Parent().AddModal(noEnergyDialog);
 			SetState(AnonymousEnum.STATE_ENERGY_CHECK);
 			CGameAnalytics.logNotEnoughEnergy(DRADARIA_Player.GetInstance().GetEnergy());
@@ -2924,7 +2924,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		{
 			dialog.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.BUTTON_NONE, CDialogWindow.EDialogButton.BUTTON_NONE);
 		}
-		dialog.SetButtonsCommands(0x255FE8FF, 0xFE84B0E4, 0xFFFFFFFF);
+		dialog.SetButtonsCommands(0x255FE8FF, GlobalEventIds.EventId_GPSMapDialogExtra, 0xFFFFFFFF);
 		Parent().AddModal(dialog);
 		return false;
 	}
@@ -2951,7 +2951,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			XString title = XString.Format(ResString("IDS_MESSAGE_NOT_READY_TO_SMALL_RANGE_WEAPON"), r);
 			dialog.SetMessageText(title, null);
 			dialog.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.WEAPON, CDialogWindow.EDialogButton.BUTTON_NONE);
-			dialog.SetButtonsCommands(0x255FE8FF, 0xFE84B0E4, 0xFFFFFFFF);
+			dialog.SetButtonsCommands(0x255FE8FF, GlobalEventIds.EventId_GPSMapDialogExtra, 0xFFFFFFFF);
 			Parent().AddModal(dialog);
 		}
 
@@ -3033,7 +3033,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		permitionDialog.SetMessageText(weaponNeededMessage, null);
 		permitionDialog.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.WEAPON, CDialogWindow.EDialogButton.BUTTON_NONE);
 		SetState(AnonymousEnum.STATE_TRANQ_CHECK_WEAPON);
-		permitionDialog.SetButtonsCommands(0x255FE8FF, 0xFE84B0E4, 0xFFFFFFFF);
+		permitionDialog.SetButtonsCommands(0x255FE8FF, GlobalEventIds.EventId_GPSMapDialogExtra, 0xFFFFFFFF);
 		Parent().AddModal(permitionDialog);
 		return false;
 	}
@@ -3059,7 +3059,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		permitionDialog.SetMessageText(message, null);
 		permitionDialog.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.WEAPON, CDialogWindow.EDialogButton.BUTTON_NONE);
 		SetState(AnonymousEnum.STATE_SHOW_SHOP_WITH_MOST_EXPENSIVE_WEAPON_IN_CATEGORY);
-		permitionDialog.SetButtonsCommands(0x255FE8FF, 0xFE84B0E4, 0xFFFFFFFF);
+		permitionDialog.SetButtonsCommands(0x255FE8FF, GlobalEventIds.EventId_GPSMapDialogExtra, 0xFFFFFFFF);
 		permitionDialog.SetButtonsCommandFirstParam(0, (uint)category, 0);
 		Parent().AddModal(permitionDialog);
 		return false;
@@ -3434,7 +3434,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 
 		m_lastBossName = m_lastBossType.GetNationality().GetRandomFullName(pVisual.IsMan());
 
-		WindowApp.HandleTunnelCommand(1655874254u, null, null, null);
+		WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_CloseFriendsMenu, null, null, null);
 		CBountyManager.SBountyGeneralInfo bountyGeneralInfo = App.BountyManager().GetInfo(m_lastFriendGatedMission.GetBountyType());
 		string imageId = pVisual.GetScreenImageResourceId();
 		DRADARIA_Player.GetInstance().LastBeforeHuntInfo().extraImageId = imageId;

@@ -269,7 +269,7 @@ public class DRADARIA_Player
 	{
 		m_money += count;
 		GetGameStats().AddMoneyEarned(count);
-		WindowApp.HandleTunnelCommand(2210085026u, count, null, null);
+		WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_CashMoneyChanged, count, null, null);
 		Save();
 	}
 
@@ -277,7 +277,7 @@ public class DRADARIA_Player
 	{
 		m_money -= count;
 		GetGameStats().AddMoneySpent(count);
-		WindowApp.HandleTunnelCommand(2210085026u, -count, null, null);
+		WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_CashMoneyChanged, -count, null, null);
 		Save();
 	}
 

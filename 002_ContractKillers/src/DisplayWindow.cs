@@ -23,7 +23,7 @@ public class DisplayWindow : WindowColor {
 			//	handle games going live notifications
 			//
 
-			case 2570533135:	//GCNetworking.UNCONSUMED_INCENTIVES_COMMAND GoneLive notification
+			case GlobalEventIds.EventId_GServeGetIncentive:	//GCNetworking.UNCONSUMED_INCENTIVES_COMMAND GoneLive notification
 			{
 				COfferManager offMan = COfferManager.GetInstance();
 				// Count comes from the event, while the rewards are read from the offer manager by
@@ -161,7 +161,7 @@ public class DisplayWindow : WindowColor {
 				break;
 			}
 
-			case 2610502600:
+			case GlobalEventIds.EventId_MainMenuExitSK:
 			{
 				// 2535475076 is posted as a new command, which CGameScreen treats as a pause
 				// request.
@@ -177,7 +177,7 @@ public class DisplayWindow : WindowColor {
 				break;
 			}
 
-			case 2610842669:
+			case GlobalEventIds.EventId_GServePrimaryUserChanged:
 			{
 				App.Instance().StartLogin(App.EGServeLoginType.Gserve_LoginType_ForceReload, true);
 
@@ -187,7 +187,7 @@ public class DisplayWindow : WindowColor {
 			}
 
 			//when the device is in offline mode, you must show this modal to have the sound play through.. shouldn't hurt anything
-			case 2174241844:
+			case GlobalEventIds.EventId_ContinueFromNoSpaceDialog:
 			{
 				App.GameLayer().AddModal(new GameStartSoundDialog());
 

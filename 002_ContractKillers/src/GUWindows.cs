@@ -247,7 +247,7 @@ public class CommandWindowPressed : CommandWindow
     public override void OnCommand(ref Event e)
     {
         uint cmd = e.m_cmd;
-        if (cmd == 239746290u)
+        if (cmd == GlobalEventIds.EventId_CommandWindowPressedOff)
         {
             if (m_wnd != null)
             {

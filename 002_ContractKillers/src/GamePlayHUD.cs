@@ -351,7 +351,7 @@ public partial class GamePlayHUD : Window
 		uint command = e.m_cmd;
 		// This command id is the one assigned to the dock cover button in InitZoomAndDock. Both
 		// places must keep the same value.
-		if (command == 2165667269u)
+		if (command == GlobalEventIds.EventId_ChangeCover)
 		{
 			App.DGH().getCSwerveGame().ChangeCover();
 			e.Clear();
@@ -923,7 +923,7 @@ public partial class GamePlayHUD : Window
         
         m_pDockCoverButton.SetOutsetSpacing(margin, 0);
 
-		m_pDockCoverButton.SetCommand(2165667269u);
+		m_pDockCoverButton.SetCommand(GlobalEventIds.EventId_ChangeCover);
 		AddToFront(m_pDockCoverButton);
 	}
 

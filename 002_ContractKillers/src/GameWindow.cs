@@ -71,7 +71,7 @@ public class GameWindow : Window
         base.OnPause();
         // The screen goes to the pause menu on pause by sending itself the same command as the
         // in-game menu softkey.
-        HandleCommand(3034623458u, null);
+        HandleCommand(GlobalEventIds.EventId_InGameMenuCommand, null);
     }
 
     public override void OnResume()
@@ -85,33 +85,33 @@ public class GameWindow : Window
         base.OnCommand(ref e);
         switch (e.m_cmd)
         {
-            case 665863445u:
+            case GlobalEventIds.EventId_BreakDemoPlayCommand:
 
             // Set before Close() because Shutdown reads this flag to decide whether to save.
             abortGame = true;		// don't save state or time
             Close();
             e.Clear();
             break;
-            case 2934185471u:
+            case GlobalEventIds.EventId_ToMainMenuCommand:
 
             Close();
             e.Clear();
             break;
 
-            case 2747953571u:
+            case GlobalEventIds.EventId_RestartLevelCommand:
 
             StartGameLevel();
             e.Clear();
             break;
 
-            case 3236876734u:
+            case GlobalEventIds.EventId_QueryRestartLevelCommand:
 
             // Restarting within the first ten seconds loses little, so it skips the confirmation.
             // After that the dialog sends 2747953571u on "yes", which restarts the level through
             // the case above.
             if (time.TimeSec() > 10.0f)
             {
-                YesNoDialog questionRestart1 = new YesNoDialog(ResString("IDS_PROGRESS_LOSS"), 2747953571u, 0, 0, null);
+                YesNoDialog questionRestart1 = new YesNoDialog(ResString("IDS_PROGRESS_LOSS"), GlobalEventIds.EventId_RestartLevelCommand, 0, 0, null);
                 questionRestart1.SetSelectedKey((int)Key.ACTION);
                 Parent().AddModal(questionRestart1);
             }
@@ -123,23 +123,23 @@ public class GameWindow : Window
             break;
             // Not cleared, so this command keeps travelling to other handlers after the demo play
             // is counted.
-            case 1444979309u:
+            case GlobalEventIds.EventId_IncDemoPlaysCommand:
 
             CDemoMgr.GetInstance().StartPlay();
             break;
-            case 1960881246u:
+            case GlobalEventIds.EventId_IsGameLostCommand:
             e.Clear();
             break;
 
-            case 3034623458u:
-            case 1912541268u:
+            case GlobalEventIds.EventId_InGameMenuCommand:
+            case GlobalEventIds.EventId_InputGamePause:
 
             // The menu is blocked while loading; LoadingState takes these commands itself and
             // aborts loading instead.
             if (state != null && state.StateType() == EStateType.ST_LOADING) break;	// menu not available
             	// A new main menu is added only when the tunnel command gets no handler, which
             	// keeps a second copy from stacking on an open one.
-            	if (WindowApp.HandleTunnelCommand(2774777021u) == null)
+            	if (WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_FindMenuCommand) == null)
             	{
                 	Parent().AddModal(new MenuWindow.MenuMain(null));
             	}
@@ -248,7 +248,7 @@ public class GameWindow : Window
                 demoMsg = demoMsg.Replace(":demoplays:", XString.ToString(playsLeft), true);
                 demoMsg = demoMsg.Replace(":play:", (playsLeft > 1) ? Window.ResString("IDS_DEMO_PLAY_MULTIPLE") : Window.ResString("IDS_DEMO_PLAY_SINGLE"), true);
 
-                YesNoDialog questionRestart = new YesNoDialog(demoMsg, 1444979309u, 665863445u, 0, CFontMgr.GetInstance().GetFont(eGameFont.FONT_WHITE));
+                YesNoDialog questionRestart = new YesNoDialog(demoMsg, GlobalEventIds.EventId_IncDemoPlaysCommand, GlobalEventIds.EventId_BreakDemoPlayCommand, 0, CFontMgr.GetInstance().GetFont(eGameFont.FONT_WHITE));
                 Parent().AddModal(questionRestart);
             }
         }
@@ -300,7 +300,7 @@ public class GameWindow : Window
             {
                 game.state = this;
             }
-            AddButton(ResString("IDS_SK_IN_GAME_MENU"), 3034623458u, App.SoftkeyPauseMenuAlign());
+            AddButton(ResString("IDS_SK_IN_GAME_MENU"), GlobalEventIds.EventId_InGameMenuCommand, App.SoftkeyPauseMenuAlign());
         }
 
         public override void Shutdown()
@@ -350,7 +350,7 @@ public class GameWindow : Window
             base.OnCommand(ref e);
             switch (e.m_cmd)
             {
-                case 544526345u:
+                case GlobalEventIds.EventId_InputAction:
                     if (nextOnAction)
                     {
                         NextState();
@@ -570,9 +570,9 @@ public class GameWindow : Window
             // sees them.
             switch (e.m_cmd)
             {
-                case 1912541268u:
+                case GlobalEventIds.EventId_InputGamePause:
                 case 2535475076u:
-                case 3034623458u:
+                case GlobalEventIds.EventId_InGameMenuCommand:
                     e.Clear();
                     game.Close();    // abort game loading
                     break;

@@ -75,7 +75,7 @@ public class MenuWindow : Window
         base.OnCommand(ref e);
         var cmd = e.m_cmd;
         // Only this command is consumed here; every other command is left for other handlers.
-        if (cmd != 0xa563bcbd)
+        if (cmd != GlobalEventIds.EventId_FindMenuCommand)
         {
             return;
         }
@@ -153,7 +153,7 @@ public class MenuWindow : Window
             var cmd = e.m_cmd;
             if (cmd != 0x49ad3e9c)
             {
-                if (cmd != 0xa563bcbd)
+                if (cmd != GlobalEventIds.EventId_FindMenuCommand)
                 {
                     return;
                 }
@@ -231,7 +231,7 @@ public class MenuWindow : Window
             var cmd = e.m_cmd;
             if (cmd != 0x49ad3e9c)
             {
-                if (cmd != 0xa563bcbd)
+                if (cmd != GlobalEventIds.EventId_FindMenuCommand)
                 {
                     return;
                 }
@@ -361,7 +361,7 @@ public class MenuWindow : Window
 
         public override void OnLostFocus()
         {
-            WindowApp.HandleTunnelCommand(0xf4e1847a, null, null, null);
+            WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_HideAlertUICommand, null, null, null);
             base.OnLostFocus();
         }
 

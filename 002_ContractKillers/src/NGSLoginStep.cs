@@ -14,7 +14,7 @@ public class VersionCheckStep : CNGSLoginStep_CheckVersion
         {
             // A failed version check goes to the app command handler and does not advance the
             // flow.
-            WindowApp.HandleTunnelCommand(1683552924u, null, null, null);
+            WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_GServeShowForcedUpdateDialog, null, null, null);
         }
         else if (e == eLoginFlowEvent.LFW_VersionSuccess)
         {

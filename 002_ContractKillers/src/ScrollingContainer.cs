@@ -191,11 +191,11 @@ public class ScrollingContainer : WindowTransparent
     {
         base.OnCommand(ref e);
         switch (e.m_cmd) {
-            case 1066869024u:
-            case 2535467201u:
+            case GlobalEventIds.EventId_InputUp:
+            case GlobalEventIds.EventId_InputDown:
                 // One command adds 10% of screen height per second to the speed and the other
                 // subtracts it, with the total capped at 90% either way.
-                float k = (e.m_cmd == 1066869024u ? 1.0f : -1.0f);
+                float k = (e.m_cmd == GlobalEventIds.EventId_InputUp ? 1.0f : -1.0f);
                 float parentH = WindowApp.Height();
                 float minSpeed = 0.1f;
                 float maxSpeed = 0.9f;

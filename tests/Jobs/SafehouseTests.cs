@@ -55,7 +55,7 @@ namespace Tests.Jobs
             Assert.True(game.RunUntil(() => (avatars = GameAtMap.Top<CChangeAvatarWindow>()) != null, 300), GameAtMap.Chain(App.GameLayer()));
             game.BackBuffer("avatars");
             CAvatar before = DRADARIA_Player.GetInstance().GetAvatar();
-            CImageButton other = GameAtMap.Find<CImageButton>(avatars, b => GameAtMap.Command(b) == 1716654844u && b.FrontChild().Flag(Window.FLAG_VISIBLE));
+            CImageButton other = GameAtMap.Find<CImageButton>(avatars, b => GameAtMap.Command(b) == GlobalEventIds.EventId_EventIdAvatarButton && b.FrontChild().Flag(Window.FLAG_VISIBLE));
             if (other != null)
             {
                 game.Tap(other);

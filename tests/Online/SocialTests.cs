@@ -54,7 +54,7 @@ namespace Tests.Online
             int before = DRADARIA_Player.GetInstance().GetAvailableAmmo((CAmmo)App.AmmoManager().getItemById(1));
             string sender = CNGS.GetInstance().GetLocalUser().GetNickName().ToString(), recipient = sender == "Player" ? "Friend" : "Player";
             CFriendsWindow friends = OpenFromTheBar(out CTabWindow tabs);
-            SendToTheFriend(GameAtMap.Find<StretchImageButton>(friends, b => GameAtMap.Command(b) == 469827594u));
+            SendToTheFriend(GameAtMap.Find<StretchImageButton>(friends, b => GameAtMap.Command(b) == GlobalEventIds.EventId_RecruitPressed));
             Tab(tabs, CFriendsWindow.ETabType.TAB_TYPE_GIFTS);
             // The gift's caption lies on the screen.
             TextWindow name = GameAtMap.Find<TextWindow>(GameAtMap.Find<CGiftsWindow>(friends, w => true), t => t.Width() > 0);
@@ -107,7 +107,7 @@ namespace Tests.Online
             CIncentivizedWindow choice = ChallengesTests.Shown<CIncentivizedWindow>(game.Applet, frames);
             ChallengesTests.Tap(game.Applet, GameAtMap.Find<CCheckBox>(choice, b => true));
             // Tapped at its left edge: Ignore's button, as wide as its placeholder caption, lies over Accept's right part.
-            CImageButton accept = GameAtMap.Find<CImageButton>(choice, b => GameAtMap.Command(b) == 121813968u);
+            CImageButton accept = GameAtMap.Find<CImageButton>(choice, b => GameAtMap.Command(b) == GlobalEventIds.EventId_HirePressed);
             GameAtMap.TapAt(game.Applet, accept.LocalToGlobalX(4), accept.LocalToGlobalY(accept.Height() / 2));
             Sent();
         }

@@ -137,7 +137,7 @@ namespace PXNA
                 }
                     break;
 
-                case 3603617190u:
+                case GlobalEventIds.EventId_MissionFinalDialogOk:
                 {
                     // Clearing the event keeps it from being handled again after the result screen
                     // is shown.
@@ -149,7 +149,7 @@ namespace PXNA
                 case (uint)Widget_command.CMD_FB_PUSH_LEVEL_UP:
                 {
                     // Sharing closes the dialog without sending m_command.
-                    WindowApp.HandleTunnelCommand(1853706756u);
+                    WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_GServeFacebookPostMessage);
                     Close();
                 }
                     break;
