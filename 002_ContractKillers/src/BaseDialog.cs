@@ -741,7 +741,7 @@ public class BaseDialog : WindowTransparent
             {
             }
 
-            public override void OnEvent(Window p_sender, ref Event UnnamedParameter1)
+            public override void OnEvent(Window p_sender, ref Event e)
             {
                 Window.Spacing spacing = new Window.Spacing();
                 ((ContentWindow)m_owner).GetOutsetSpacing(ref spacing);

@@ -30,7 +30,7 @@ public class CWarTimeExecutor : IExecutor
 		GlobalFunctions.ASSERT(null != m_pUnitMind, "Pointer must be valid");
 	}
 
-	public override void Tick(int UnnamedParameter1)
+	public override void Tick(int timeMS)
 	{
 		if (App.DGH().getCSwerveGame().GetCurrCamId() != m_activeCameraID)
 		{

@@ -88,12 +88,12 @@ public class ScrollingContainer : WindowTransparent
 
 
     
-    public override void OnChildInitialized(Window UnnamedParameter1)
+    public override void OnChildInitialized(Window child)
     {
         m_contentChanged = true;
     }
     
-    public override void OnChildRectChanged(Window UnnamedParameter1)
+    public override void OnChildRectChanged(Window child)
     {
         if (!m_isInDragging) {
             m_contentChanged = true;

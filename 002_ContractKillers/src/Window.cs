@@ -2553,12 +2553,12 @@ public class Window
 	}
 
 	//! Событие: клавиша нажата.
-	public virtual void OnKeyPressed( ref Event UnnamedParameter1 )
+	public virtual void OnKeyPressed( ref Event e )
 	{
 	}
 
 	//! Событие: клавиша отжата.
-	public virtual void OnKeyReleased( ref Event UnnamedParameter1 )
+	public virtual void OnKeyReleased( ref Event e )
 	{
 	}
 
@@ -2576,7 +2576,7 @@ public class Window
 	}
 
 	//! Событие: когда получение конкретного события не удалось, то перехватить его - чтобы НЕ было рекурсии!!!
-	public virtual void OnUnhandledEvent( ref Event UnnamedParameter1 )
+	public virtual void OnUnhandledEvent( ref Event e )
 	{
 	}
 
@@ -2586,32 +2586,32 @@ public class Window
 	}
 
 	//! Событие: указатель нажат.
-	public virtual void OnPointerPressed( ref Event UnnamedParameter1 )
+	public virtual void OnPointerPressed( ref Event e )
 	{
 	}
 
 	//! Событие: указатель перемещен в нажатом состоянии.
-	public virtual void OnPointerDragged( ref Event UnnamedParameter1 )
+	public virtual void OnPointerDragged( ref Event e )
 	{
 	}
 
 	//! Событие: указатель отжат.
-	public virtual void OnPointerReleased( ref Event UnnamedParameter1 )
+	public virtual void OnPointerReleased( ref Event e )
 	{
 	}
 
 	//! Событие: дочернее окно получило все статусы для работоспособности.
-	public virtual void OnChildInitialized( Window UnnamedParameter1 )
+	public virtual void OnChildInitialized( Window child )
 	{
 	}
 
 	//! Событие: положение или размер дочернего окна был изменен.
-	public virtual void OnChildRectChanged( Window UnnamedParameter1 )
+	public virtual void OnChildRectChanged( Window child )
 	{
 	}
 
 	//! Событие: требование 3D отображения.
-	public virtual void Paint3D( ref com.zenmetor.m3g.Graphics3D UnnamedParameter1 )
+	public virtual void Paint3D( ref com.zenmetor.m3g.Graphics3D g )
 	{
 	}
 
@@ -4172,7 +4172,7 @@ public class Window
 	}
 
 	//! Залить прямоугольную область цветом.
-        public virtual void FillRect(ref com.zenmetor.shared.ICGraphics2d UnnamedParameter1, int ax, int ay, int aw, int ah, com.zenmetor.shared.Color_A8R8G8B8 color)
+        public virtual void FillRect(ref com.zenmetor.shared.ICGraphics2d g, int ax, int ay, int aw, int ah, com.zenmetor.shared.Color_A8R8G8B8 color)
 		{
                 float opacity = WindowApp.Instance().Opacity();
                 int alpha = color.GetAlpha();

@@ -9,7 +9,7 @@ public class WindowTransparent : Window
 	{
 	}
 	
-	public override void Paint(ref ICGraphics2d UnnamedParameter1)
+	public override void Paint(ref ICGraphics2d g)
 	{
 	}
 }

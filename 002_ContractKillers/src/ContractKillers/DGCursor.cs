@@ -199,7 +199,7 @@ namespace ContractKillers
 		{
 			DeInitImpl();
 		} //DeInit
-		public virtual void ShowCross(bool UnnamedParameter1)
+		public virtual void ShowCross(bool show)
 		{
 		}
 
