@@ -701,7 +701,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 
 	private CGPSInstantInformant m_pTargettingInformant;
 
-	private enum AnonymousEnum
+	private enum EMapState
 	{
 		STATE_NONE = 0,
 		STATE_INFORMANT_DIALOG = 1,
@@ -732,7 +732,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		STATE_BEFORE_FRIENDS_GATED_MISSION_DIALOG = 26
 	}
 
-	private void SetState(AnonymousEnum state)
+	private void SetState(EMapState state)
 	{
 		SetState((int)state);
 	}
@@ -834,7 +834,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		App.SurfaceManager().PopIndex();
 		Parent().AddModal(pDlg);
 		// Prevent all actions until dialog will be closed
-		SetState(AnonymousEnum.STATE_BEFORE_HUNT_DIALOG);
+		SetState(EMapState.STATE_BEFORE_HUNT_DIALOG);
 	}
 	
 	private void FillBeforeHuntInfo(CGPSHuntingItem item, string extraImageId, ICRenderSurface extraImageSurface = null)
@@ -1008,13 +1008,13 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			dialog.SetButtonsCommands(0x255FE8FF, 0xFFFFFFFF, 0xFFFFFFFF);
 			AddDialogInQueue(dialog);
 		}
-		SetState(AnonymousEnum.STATE_MISSION_START_DIALOGS);
+		SetState(EMapState.STATE_MISSION_START_DIALOGS);
 		ShowNextQueueDialog(true);
 	}
 
 	private void ShowMissionPriorDialogs(int missionId)
 	{
-		SetState(AnonymousEnum.STATE_MISSION_PRIOR_DIALOGS);
+		SetState(EMapState.STATE_MISSION_PRIOR_DIALOGS);
 		CMission pCurrentMission = App.MissionManager().GetMissionById(missionId);
 		App.SoundManager().PlaySound("IDM_MENU_WINDOW_OPEN_CLOSE", false, false);
 		for (int dialogIndex = 0; dialogIndex < pCurrentMission.GetPriorDialogs().Size(); ++dialogIndex )
@@ -1052,7 +1052,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 
 	private void ShowBountyPriorDialogs(XString message, XString title, CFont pFont = null)
 	{
-		SetState(AnonymousEnum.STATE_BOUNTY_PRIOR_DIALOGS);
+		SetState(EMapState.STATE_BOUNTY_PRIOR_DIALOGS);
 		ShowMessage(title, new XString(message), null, pFont);
 	}
 
@@ -1088,7 +1088,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		dlg.SetButtonsCommands(0x255FE8FF, GlobalEventIds.EventId_GPSMapDialogCancel, 0xFFFFFFFF);
 
 		Parent().AddModal(dlg);
-		SetState(AnonymousEnum.STATE_BUY_INFORMANT_DIALOG);
+		SetState(EMapState.STATE_BUY_INFORMANT_DIALOG);
 	}
 
 	private void ShowInformantIsSearchingDialog(CGPSInstantInformant pInformant)
@@ -1105,7 +1105,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		dlg.SetButtonsCommands(GlobalEventIds.EventId_GPSMapDialogExtra, 0x255FE8FF, 0xFFFFFFFF);
 
 		Parent().AddModal(dlg);
-		SetState(AnonymousEnum.STATE_INFORMANT_SEARCHING_DIALOG);
+		SetState(EMapState.STATE_INFORMANT_SEARCHING_DIALOG);
 	}
 
 	private bool NeedToShowRateMeDialog()
@@ -1123,7 +1123,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 
 	private void ShowLowMoneyDialog()
 	{
-		SetState(AnonymousEnum.STATE_LOW_MONEY_DIALOG);
+		SetState(EMapState.STATE_LOW_MONEY_DIALOG);
 		CDialogWindow pDialog = new CDialogWindow(true);
 		pDialog.SetButtons(CDialogWindow.EDialogButton.BUY, CDialogWindow.EDialogButton.CANCEL, CDialogWindow.EDialogButton.BUTTON_NONE);
 		pDialog.SetMessageText(ResString("IDS_MENU_LOW_MONEY_DIALOG"), null);
@@ -1601,7 +1601,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 	{
 		FillBeforeTargetHuntInfo(item);
 		Parent().AddModal(CreateBeforeTargettingDialog());
-		SetState(AnonymousEnum.STATE_BEFORE_HUNT_DIALOG);
+		SetState(EMapState.STATE_BEFORE_HUNT_DIALOG);
 	}
 
 	private void FilterRegionItems(int left, int top, int right, int bottom, ref CVector<CGPSItem> regionItems)
@@ -1824,7 +1824,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		App.AchievementManager().Update();
 		App.ChallengeManager().Update();
 
-		if (IsFocused() && m_state == (int)AnonymousEnum.STATE_NONE)
+		if (IsFocused() && m_state == (int)EMapState.STATE_NONE)
 		{
 			m_timeActive += (uint)deltaTimeMs;
 			bool isVersionUpdated = DRADARIA_Player.GetInstance().IsGameVersionNew();
@@ -2033,28 +2033,28 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			return;
 		}
 
-		switch ((AnonymousEnum)m_state)
+		switch ((EMapState)m_state)
 		{
-			case AnonymousEnum.STATE_NONE:
+			case EMapState.STATE_NONE:
 				break;
 
-			case AnonymousEnum.STATE_RATE_ME_DIALOG:
-				SetState(AnonymousEnum.STATE_NONE);
+			case EMapState.STATE_RATE_ME_DIALOG:
+				SetState(EMapState.STATE_NONE);
 				DRADARIA_Player.GetInstance().OnRateMeAccepted();
 				CGameAnalytics.logGameRated(true);
 				App.DGH().LaunchRateMe();
 				break;
 
-			case AnonymousEnum.STATE_BOUNTY:
-			case AnonymousEnum.STATE_MISSION_PRIOR_DIALOGS:
+			case EMapState.STATE_BOUNTY:
+			case EMapState.STATE_MISSION_PRIOR_DIALOGS:
 				ShowBeforeHuntDialog();
 				break;
 
-			case AnonymousEnum.STATE_BEFORE_HUNT_DIALOG:
+			case EMapState.STATE_BEFORE_HUNT_DIALOG:
 				StartHunt(m_selectedCamera);
 				break;
 
-			case AnonymousEnum.STATE_AMMO:
+			case EMapState.STATE_AMMO:
 			{
 				int ammoPacksCount = AMMO_PACKS_GIFT_IN_MISSION;
 				CAmmo pAmmo = App.AmmoManager().GetAmmoByType("pistol");
@@ -2063,33 +2063,33 @@ public class DRADARIA_GPSMap : CBaseScreen,
 					return;
 				}
 				DRADARIA_Player.GetInstance().IncAmmo(pAmmo, ammoPacksCount);
-				SetState(AnonymousEnum.STATE_NONE);
+				SetState(EMapState.STATE_NONE);
 			}
 			break;
 
-			case AnonymousEnum.STATE_ENERGY_CHECK:
-				SetState(AnonymousEnum.STATE_NONE);
+			case EMapState.STATE_ENERGY_CHECK:
+				SetState(EMapState.STATE_NONE);
 				ShowShop(CShopWindow.ETab.TAB_ENERGY);
 				CGameAnalytics.logStoreEnter(CGameAnalytics.EShopEnterFrom.FROM_POPUP);
 				break;
 
-			case AnonymousEnum.STATE_MISSION_START_DIALOGS:
-			case AnonymousEnum.STATE_BOUNTY_PRIOR_DIALOGS:
+			case EMapState.STATE_MISSION_START_DIALOGS:
+			case EMapState.STATE_BOUNTY_PRIOR_DIALOGS:
 				m_selectedCamera.SetAttractSpeed(CAMERA_ATTRACTION_SPEED);
-				SetState(AnonymousEnum.STATE_NONE);
+				SetState(EMapState.STATE_NONE);
 				break;
 
-			case AnonymousEnum.STATE_BUY_INFORMANT_DIALOG:
+			case EMapState.STATE_BUY_INFORMANT_DIALOG:
 			{
 				// In the tutorial, the tutorial informant is given free when money is short, so
 				// the tutorial cannot get stuck.
 				bool isBought = m_selectedInstantInformant.Buy();
-				SetState(AnonymousEnum.STATE_NONE);
+				SetState(EMapState.STATE_NONE);
 				if (!isBought)
 				{
 					if (App.TutorialManager().IsTutorialInstantInformant(m_selectedInstantInformant.GetId()))
 					{
-						SetState(AnonymousEnum.STATE_BUY_INFORMANT_FREE_DIALOG);
+						SetState(EMapState.STATE_BUY_INFORMANT_FREE_DIALOG);
 						m_selectedInstantInformant.BuyFree();
 						ShowMessage("IDS_TUTORIAL_TITLE", ResString("IDS_TUTORIAL_INFORMANT_NO_MONEY"), "IDB_DIALOG_TELEPHONE", null);
 						WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_InstantInformantBought, null, null, null);
@@ -2105,53 +2105,53 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			}
 			break;
 
-			case AnonymousEnum.STATE_BUY_INFORMANT_FREE_DIALOG:
-				SetState(AnonymousEnum.STATE_NONE);
+			case EMapState.STATE_BUY_INFORMANT_FREE_DIALOG:
+				SetState(EMapState.STATE_NONE);
 				OnGPSInstantInformantSelected(m_selectedInstantInformant);
 				break;
 
-			case AnonymousEnum.STATE_LOW_MONEY_DIALOG:
-				SetState(AnonymousEnum.STATE_NONE);
+			case EMapState.STATE_LOW_MONEY_DIALOG:
+				SetState(EMapState.STATE_NONE);
 				ShowShop(CShopWindow.ETab.TAB_CREDITS);
 				CGameAnalytics.logStoreEnter(CGameAnalytics.EShopEnterFrom.FROM_POPUP);
 				break;
 
-			case AnonymousEnum.STATE_BEFORE_FRIENDS_GATED_MISSION_DIALOG:
-				SetState(AnonymousEnum.STATE_NONE);
+			case EMapState.STATE_BEFORE_FRIENDS_GATED_MISSION_DIALOG:
+				SetState(EMapState.STATE_NONE);
 				StartNextFriendGatedMission();
 				break;
 
 			default:
-				SetState(AnonymousEnum.STATE_NONE);
+				SetState(EMapState.STATE_NONE);
 				break;
 		}
 	}
 
 	private void OnCancelCommand()
 	{
-		switch ((AnonymousEnum)m_state)
+		switch ((EMapState)m_state)
 		{
-			case AnonymousEnum.STATE_RATE_ME_DIALOG:
+			case EMapState.STATE_RATE_ME_DIALOG:
 				CGameAnalytics.logGameRated(false);
-				SetState(AnonymousEnum.STATE_NONE);
+				SetState(EMapState.STATE_NONE);
 				break;
 
-			case AnonymousEnum.STATE_MISSION_PRIOR_DIALOGS:
+			case EMapState.STATE_MISSION_PRIOR_DIALOGS:
 				FlushDialogsQueue();
-				SetState(AnonymousEnum.STATE_NONE);
+				SetState(EMapState.STATE_NONE);
 				break;
 
 			// This is reached by the OK button of the ammo warnings, whose commands are crossed.
 			// It returns early so the queued dialog is not popped and the camera is selected again
 			// past the ammo check.
-			case AnonymousEnum.STATE_AMMO_CHECK:
-				SetState(AnonymousEnum.STATE_NONE);
+			case EMapState.STATE_AMMO_CHECK:
+				SetState(EMapState.STATE_NONE);
 				m_ammoWarningIgnored = true;
 				OnCameraSelected(m_selectedCamera);
 				return;
 
 			default:
-				SetState(AnonymousEnum.STATE_NONE);
+				SetState(EMapState.STATE_NONE);
 				break;
 		}
 		PopLastQueueDialog();
@@ -2160,18 +2160,18 @@ public class DRADARIA_GPSMap : CBaseScreen,
 
 	private void OnBuyCommand(int weaponCategory)
 	{
-		switch ((AnonymousEnum)m_state)
+		switch ((EMapState)m_state)
 		{
-			case AnonymousEnum.STATE_AMMO_CHECK:
-			case AnonymousEnum.STATE_TRANQ_CHECK_AMMO:
-				SetState(AnonymousEnum.STATE_NONE);
+			case EMapState.STATE_AMMO_CHECK:
+			case EMapState.STATE_TRANQ_CHECK_AMMO:
+				SetState(EMapState.STATE_NONE);
 				ShowShop(CShopWindow.ETab.TAB_AMMO);
 				CGameAnalytics.logStoreEnter(CGameAnalytics.EShopEnterFrom.FROM_POPUP);
 				break;
 
-			case AnonymousEnum.STATE_INFORMANT_SEARCHING_DIALOG:
+			case EMapState.STATE_INFORMANT_SEARCHING_DIALOG:
 			{
-				SetState(AnonymousEnum.STATE_NONE);
+				SetState(EMapState.STATE_NONE);
 				bool isBought = m_selectedInstantInformant.BuyInfoFaster();
 				if (!isBought)
 				{
@@ -2183,15 +2183,15 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			}
 			break;
 
-			case AnonymousEnum.STATE_TRANQ_CHECK_WEAPON:
-				SetState(AnonymousEnum.STATE_NONE);
+			case EMapState.STATE_TRANQ_CHECK_WEAPON:
+				SetState(EMapState.STATE_NONE);
 				ShowShop(CShopWindow.ETab.TAB_WEAPONS);
 				CGameAnalytics.logStoreEnter(CGameAnalytics.EShopEnterFrom.FROM_POPUP);
 				break;
 
-			case AnonymousEnum.STATE_SHOW_SHOP_WITH_MOST_EXPENSIVE_WEAPON_IN_CATEGORY:
+			case EMapState.STATE_SHOW_SHOP_WITH_MOST_EXPENSIVE_WEAPON_IN_CATEGORY:
 			{
-				SetState(AnonymousEnum.STATE_NONE);
+				SetState(EMapState.STATE_NONE);
 				CDH_Weapon pMostExpensiveWeapon = GetMostExpensiveWeaponInCategory(weaponCategory);
 				if (!GlobalFunctions.CHECK(pMostExpensiveWeapon != null, "You dhould add at least one paid weapon to category"))
 				{
@@ -2202,14 +2202,14 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			}
 			break;
 
-			case AnonymousEnum.STATE_LOW_MONEY_DIALOG:
-				SetState(AnonymousEnum.STATE_NONE);
+			case EMapState.STATE_LOW_MONEY_DIALOG:
+				SetState(EMapState.STATE_NONE);
 				ShowShop(CShopWindow.ETab.TAB_CREDITS, true);
 				CGameAnalytics.logStoreEnter(CGameAnalytics.EShopEnterFrom.FROM_POPUP);
 				break;
 
 			default:
-				SetState(AnonymousEnum.STATE_NONE);
+				SetState(EMapState.STATE_NONE);
 				break;
 		}
 	}
@@ -2248,7 +2248,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		m_scanStarted = false;
 		m_pGPSScan = null;
 
-		m_state = (int)AnonymousEnum.STATE_NONE;
+		m_state = (int)EMapState.STATE_NONE;
 		m_timeActive = 0;
 		m_ambushItem = null;
 		m_rateMeShowed = false;
@@ -2820,7 +2820,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			// re-runs OnCameraSelected, so OK means "go on anyway".
 			notEnoughAmmoDialog.SetButtonsCommands(GlobalEventIds.EventId_GPSMapDialogCancel, 0x255FE8FF, GlobalEventIds.EventId_GPSMapDialogExtra);
 			Parent().AddModal(notEnoughAmmoDialog);
-			SetState(AnonymousEnum.STATE_AMMO_CHECK);
+			SetState(EMapState.STATE_AMMO_CHECK);
 			return false;
 		}
 		return true;
@@ -2852,7 +2852,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			}
 			
 			Parent().AddModal(notEnoughAmmoDialog);
-			SetState(AnonymousEnum.STATE_AMMO_CHECK);
+			SetState(EMapState.STATE_AMMO_CHECK);
 			return false;
 		}
 
@@ -2875,7 +2875,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			noEnergyDialog.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.CANCEL, CDialogWindow.EDialogButton.BUTTON_NONE);
 			noEnergyDialog.SetButtonsCommands(0x255FE8FF, GlobalEventIds.EventId_GPSMapDialogCancel, 0xFFFFFFFF);
 			Parent().AddModal(noEnergyDialog);
-			SetState(AnonymousEnum.STATE_ENERGY_CHECK);
+			SetState(EMapState.STATE_ENERGY_CHECK);
 			CGameAnalytics.logNotEnoughEnergy(DRADARIA_Player.GetInstance().GetEnergy());
 			return false;
 		}
@@ -2890,18 +2890,18 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		if (!DRADARIA_Player.GetInstance().HasTranqWeapon())
 		{
 			errorText = ResString("IDS_MESSAGE_NOT_READY_TO_TRANQ_NO_WEAPON");
-			SetState(AnonymousEnum.STATE_TRANQ_CHECK_WEAPON);
+			SetState(EMapState.STATE_TRANQ_CHECK_WEAPON);
 		}
 		else if (!DRADARIA_Player.GetInstance().HasTranqWeaponWithin())
 		{
 			errorText = ResString("IDS_MESSAGE_NOT_READY_TO_TRANQ_NO_WEAPON_WITHIN");
-			SetState(AnonymousEnum.STATE_TRANQ_CHECK_WEAPON_WITHIN);
+			SetState(EMapState.STATE_TRANQ_CHECK_WEAPON_WITHIN);
 			hasNoWeapon = false;
 		}
 		else if (!DRADARIA_Player.GetInstance().HasAmmoForTranqWeaponWithin())
 		{
 			errorText = ResString("IDS_MESSAGE_NOT_READY_TO_TRANQ_NO_AMMO");
-			SetState(AnonymousEnum.STATE_TRANQ_CHECK_AMMO);
+			SetState(EMapState.STATE_TRANQ_CHECK_AMMO);
 			andAmmo = true;
 			hasNoWeapon = false;
 		}
@@ -2944,7 +2944,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 
 		if (!hasWeapon || !hasWeaponInHands)
 		{
-			SetState(AnonymousEnum.STATE_TRANQ_CHECK_WEAPON);
+			SetState(EMapState.STATE_TRANQ_CHECK_WEAPON);
 			CDialogWindow dialog = new CDialogWindow(true);
 			dialog.SetTitleText("IDS_DIALOG_TITLE_WARNING");
 			int r = (int)minimalEffectiveRange;
@@ -3032,7 +3032,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 
 		permitionDialog.SetMessageText(weaponNeededMessage, null);
 		permitionDialog.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.WEAPON, CDialogWindow.EDialogButton.BUTTON_NONE);
-		SetState(AnonymousEnum.STATE_TRANQ_CHECK_WEAPON);
+		SetState(EMapState.STATE_TRANQ_CHECK_WEAPON);
 		permitionDialog.SetButtonsCommands(0x255FE8FF, GlobalEventIds.EventId_GPSMapDialogExtra, 0xFFFFFFFF);
 		Parent().AddModal(permitionDialog);
 		return false;
@@ -3058,7 +3058,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 		XString message = XString.Format(ResString("IDS_MESSAGE_YOU_NEED_WEAPON"), weaponCategoryString.ToChar());
 		permitionDialog.SetMessageText(message, null);
 		permitionDialog.SetButtons(CDialogWindow.EDialogButton.BUTTON_OK, CDialogWindow.EDialogButton.WEAPON, CDialogWindow.EDialogButton.BUTTON_NONE);
-		SetState(AnonymousEnum.STATE_SHOW_SHOP_WITH_MOST_EXPENSIVE_WEAPON_IN_CATEGORY);
+		SetState(EMapState.STATE_SHOW_SHOP_WITH_MOST_EXPENSIVE_WEAPON_IN_CATEGORY);
 		permitionDialog.SetButtonsCommands(0x255FE8FF, GlobalEventIds.EventId_GPSMapDialogExtra, 0xFFFFFFFF);
 		permitionDialog.SetButtonsCommandFirstParam(0, (uint)category, 0);
 		Parent().AddModal(permitionDialog);
@@ -3451,7 +3451,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 
 		DRADARIA_Player.GetInstance().LastBeforeHuntInfo().titleText = CUtility.GetString(message.title);
 		Parent().AddModal(CreateBeforeHuntDialog());
-		SetState(AnonymousEnum.STATE_BEFORE_FRIENDS_GATED_MISSION_DIALOG);
+		SetState(EMapState.STATE_BEFORE_FRIENDS_GATED_MISSION_DIALOG);
 	}
 
 	private void StartNextFriendGatedMission()

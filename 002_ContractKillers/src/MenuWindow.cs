@@ -949,7 +949,7 @@ public class MenuWindow : Window
     #region class MenuAbout
     public class MenuAbout : BaseMenuDialog
     {
-        public enum AnonymousEnum2
+        public enum EHelpTab
         {
             MODES,
             EQUIPMENT,
@@ -1017,15 +1017,15 @@ public class MenuWindow : Window
             // about page.
             switch (m_tabs[m_selectedTab].key)
             {
-                case (int)AnonymousEnum2.CONTROLS:
+                case (int)EHelpTab.CONTROLS:
                     PopulateControlsPage();
                     break;
 
-                case (int)AnonymousEnum2.OVERVIEW:
+                case (int)EHelpTab.OVERVIEW:
                     PopulateControlsPage();
                     break;
 
-                case (int)AnonymousEnum2.ABOUT:
+                case (int)EHelpTab.ABOUT:
                     PopulateAboutPage();
                     break;
 
@@ -1047,26 +1047,26 @@ public class MenuWindow : Window
             // tab.
             if (page < 0)
             {
-                AddTab((int)AnonymousEnum2.CONTROLS, ResString("IDS_TAB_CONTROLS"));
-                AddTab((int)AnonymousEnum2.ABOUT, ResString("IDS_TAB_ABOUT"));
+                AddTab((int)EHelpTab.CONTROLS, ResString("IDS_TAB_CONTROLS"));
+                AddTab((int)EHelpTab.ABOUT, ResString("IDS_TAB_ABOUT"));
                 return;
             }
             switch (page)
             {
-                case (int)AnonymousEnum2.OVERVIEW:
-                    AddTab((int)AnonymousEnum2.OVERVIEW, ResString("IDS_HELP_OVERVIEW"));
+                case (int)EHelpTab.OVERVIEW:
+                    AddTab((int)EHelpTab.OVERVIEW, ResString("IDS_HELP_OVERVIEW"));
                     break;
 
-                case (int)AnonymousEnum2.CONTROLS:
-                    AddTab((int)AnonymousEnum2.CONTROLS, ResString("IDS_HELP_CONTROLS"));
+                case (int)EHelpTab.CONTROLS:
+                    AddTab((int)EHelpTab.CONTROLS, ResString("IDS_HELP_CONTROLS"));
                     break;
 
-                case (int)AnonymousEnum2.ABOUT:
-                    AddTab((int)AnonymousEnum2.ABOUT, ResString("IDS_HELP_ABOUT"));
+                case (int)EHelpTab.ABOUT:
+                    AddTab((int)EHelpTab.ABOUT, ResString("IDS_HELP_ABOUT"));
                     break;
 
                 default:
-                    AddTab((int)AnonymousEnum2.ABOUT, ResString("IDS_HELP_ABOUT"));
+                    AddTab((int)EHelpTab.ABOUT, ResString("IDS_HELP_ABOUT"));
                     break;
             }
         }
@@ -1115,7 +1115,7 @@ public class MenuWindow : Window
     #region class MenuHelpPage
     public class MenuHelpPage : Window
     {
-        public enum AnonymousEnum3
+        public enum EHelpPage
         {
             MODES,
 
@@ -1151,27 +1151,27 @@ public class MenuWindow : Window
             m_titleFont = CFontMgr.GetInstance().GetFont(eGameFont.FONT_HEAD);
             switch (page)
             {
-                case (int)AnonymousEnum3.MODES:
+                case (int)EHelpPage.MODES:
                     m_title = ResString("IDS_HELP_MODES");
                     m_text = ResString("IDS_DLG_HELP_CONTROLS_TEXT");
                     break;
-                case (int)AnonymousEnum3.EQUIPMENT:
+                case (int)EHelpPage.EQUIPMENT:
                     m_title = ResString("IDS_HELP_EQUIPMENT");
                     m_text = ResString("IDS_DLG_HELP_CONTROLS_TEXT");
                     break;
-                case (int)AnonymousEnum3.OVERVIEW:
+                case (int)EHelpPage.OVERVIEW:
                     m_title = ResString("IDS_HELP_OVERVIEW");
                     m_text = ResString("IDS_DLG_HELP_CONTROLS_TEXT");
                     break;
-                case (int)AnonymousEnum3.SKILLS:
+                case (int)EHelpPage.SKILLS:
                     m_title = ResString("IDS_HELP_SKILLS");
                     m_text = ResString("IDS_DLG_HELP_CONTROLS_TEXT");
                     break;
-                case (int)AnonymousEnum3.CONTROLS:
+                case (int)EHelpPage.CONTROLS:
                     m_title = ResString("IDS_HELP_CONTROLS");
                     m_text = ResString("IDS_DLG_HELP_CONTROLS_TEXT");
                     break;
-                case (int)AnonymousEnum3.ABOUT:
+                case (int)EHelpPage.ABOUT:
                     m_title = ResString("IDS_HELP_ABOUT");
                     m_text = ResString("IDS_ABOUT_TEXT");
                     break;

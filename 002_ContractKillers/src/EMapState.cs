@@ -1,7 +1,7 @@
 /// <summary>
 /// Values follow declaration order from zero; inserting one shifts every later state.
 /// </summary>
-public enum AnonymousEnum
+public enum EMapState
 {
 	STATE_TEST,
 	STATE_INFORMANT_DIALOG,
