@@ -168,7 +168,7 @@ public class AppNode : CNode
 					// Mouse motion becomes a drag only while pointer 0 is captured; plain hovering
 					// is dropped.
 					if (WindowApp.PointerCapture(0) == null) break;
-					WindowApp.PutEvent(Event.EType.POINTER_DRAGGED, (uint)0, MouseUtil.MOUSE_EVENT_GET_X(param2), MouseUtil.MOUSE_EVENT_GET_Y(param2), -1);
+					WindowApp.PutEvent(Event.EType.POINTER_DRAGGED, 0, MouseUtil.MOUSE_EVENT_GET_X(param2), MouseUtil.MOUSE_EVENT_GET_Y(param2), -1);
 					break;
 	
 				case CEvent.EVENT_TOUCH_BEGAN:
@@ -178,7 +178,7 @@ public class AppNode : CNode
 				}
 				case CEvent.EVENT_MOUSE_LPRESS:
 				{
-					WindowApp.PutEvent(Event.EType.POINTER_PRESSED, (uint)0, MouseUtil.MOUSE_EVENT_GET_X(param2), MouseUtil.MOUSE_EVENT_GET_Y(param2), -1);
+					WindowApp.PutEvent(Event.EType.POINTER_PRESSED, 0, MouseUtil.MOUSE_EVENT_GET_X(param2), MouseUtil.MOUSE_EVENT_GET_Y(param2), -1);
 					break;
 				}
 				
@@ -191,7 +191,7 @@ public class AppNode : CNode
 				}
 				case CEvent.EVENT_MOUSE_LRELEASE:
 				{
-					WindowApp.PutEvent(Event.EType.POINTER_RELEASED, (uint)0, MouseUtil.MOUSE_EVENT_GET_X(param2), MouseUtil.MOUSE_EVENT_GET_Y(param2), -1);
+					WindowApp.PutEvent(Event.EType.POINTER_RELEASED, 0, MouseUtil.MOUSE_EVENT_GET_X(param2), MouseUtil.MOUSE_EVENT_GET_Y(param2), -1);
 					break;
 				}
 				

@@ -173,7 +173,7 @@ public class CNGS : CSingleton
 			// Polls only while authenticated with a valid session key and outside the login flow;
 			// if a sync cannot start, the timer is not reset and it retries on the next frame.
 			if (localUser != null
-			    && localUser.isAuthenticated(0)
+			    && localUser.isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_ZENMETOR)
 			    && localUser.GetSession().isSessionKeyValid()
 			    && !CNGSLoginFlow.GetInstance().IsRunning())
             {

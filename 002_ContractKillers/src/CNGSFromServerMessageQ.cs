@@ -710,7 +710,7 @@ public class CNGSFromServerMessageQ : CNGSServerObject
 
         CNGSLocalUser localUser = CNGS.GetInstance().GetLocalUser();
 
-        if (localUser != null && localUser.isAuthenticated(0))
+        if (localUser != null && localUser.isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_ZENMETOR))
         {
             CVector<long> msgVect = new CVector<long>();
 

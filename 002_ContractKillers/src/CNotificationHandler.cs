@@ -45,7 +45,7 @@ public class CNotificationHandler
         int loginStatus = 0;
         if (snType == 2)
         {
-            if (CNGS.GetInstance().GetLocalUser().isAuthenticated(1))
+            if (CNGS.GetInstance().GetLocalUser().isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_GAMECENTER))
             {
                 loginStatus = 3;
             }
@@ -58,7 +58,7 @@ public class CNotificationHandler
         {
             if (snType == 1)
             {
-                if (CNGS.GetInstance().GetLocalUser().isAuthenticated(2))
+                if (CNGS.GetInstance().GetLocalUser().isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_FACEBOOK))
                 {
                     loginStatus = 3;
                 }
@@ -158,9 +158,9 @@ public class CNotificationHandler
     {
         // The result of the second check is thrown away. Only the save lock and the dialog below
         // take effect.
-        if (!CNGS.GetInstance().GetLocalUser().isAuthenticated(1))
+        if (!CNGS.GetInstance().GetLocalUser().isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_GAMECENTER))
         {
-            CNGS.GetInstance().GetLocalUser().isAuthenticated(2);
+            CNGS.GetInstance().GetLocalUser().isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_FACEBOOK);
         }
         App.Instance().m_disableSave = 1;
         App.GServeHandler().ShowSocialNetworkSessionInvalidDialog();

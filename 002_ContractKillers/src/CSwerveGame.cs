@@ -2134,7 +2134,7 @@ public partial class CSwerveGame : Window
 
         bool needToShowGSPostDialog = false;
         CNGSLocalUser pUserData = CNGS.GetInstance().GetLocalUser();
-        bool bIsFacebookAuthenticated = pUserData.isValid() && pUserData.isAuthenticated(2);
+        bool bIsFacebookAuthenticated = pUserData.isValid() && pUserData.isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_FACEBOOK);
         bool isAvailableLevel = DRADARIA_Player.GetInstance().GetTutorialState() >= 13;
         bool bIsNetworkAvailable = App.Instance().m_NetworkCheck.IsAvailable();
         // The post option is offered only to a valid, authenticated network user with network
@@ -4014,7 +4014,7 @@ public partial class CSwerveGame : Window
         // what to post and login starts instead.
         case GlobalEventIds.EventId_GServeFacebookPostMessage:
             {
-                if (CNGS.GetInstance().GetLocalUser().isAuthenticated(2))
+                if (CNGS.GetInstance().GetLocalUser().isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_FACEBOOK))
                 {
                     int level = m_levelsToShare.ElementAt(0);
                     m_levelsToShare.RemoveElementAt(0);
@@ -4046,7 +4046,7 @@ public partial class CSwerveGame : Window
         case 1853706757u:
         case 1853706758u:
             {
-                if (CNGS.GetInstance().GetLocalUser().isAuthenticated(2))
+                if (CNGS.GetInstance().GetLocalUser().isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_FACEBOOK))
                 {
                     if (e.m_cmd == 1853706757u)
                     {

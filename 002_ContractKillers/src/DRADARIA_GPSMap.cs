@@ -1901,7 +1901,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			case 3:
 			{
 				CNGSLocalUser localUser = CNGS.GetInstance().GetLocalUser();
-				if (!localUser.isAuthenticated(6))
+				if (!localUser.isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE))
 				{
 					return;
 				}
@@ -1955,7 +1955,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 					return;
 				}
 				CNGSLocalUser localUser = CNGS.GetInstance().GetLocalUser();
-				if (localUser.isAuthenticated(6))
+				if (localUser.isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE))
 				{
 					return;
 				}
@@ -3306,12 +3306,12 @@ public class DRADARIA_GPSMap : CBaseScreen,
 							return;
 						}
 						CNGSLocalUser localUser = CNGS.GetInstance().GetLocalUser();
-						if (!localUser.isAuthenticated(2))
+						if (!localUser.isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_FACEBOOK))
 						{
 							App.Instance().StartLogin(App.EGServeLoginType.GServe_LoginType_AfterTutorial);
 							return;
 						}
-						if (!localUser.isAuthenticated(6))
+						if (!localUser.isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE))
 						{
 							App.Instance().StartLogin(App.EGServeLoginType.GServe_LoginType_AfterTutorial);
 							return;
@@ -3392,12 +3392,12 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			return;
 		}
 		CNGSLocalUser localUser = CNGS.GetInstance().GetLocalUser();
-		if (!localUser.isAuthenticated(6))
+		if (!localUser.isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE))
 		{
 			App.Instance().StartLogin(App.EGServeLoginType.GServe_LoginType_AfterTutorial);
 			return;
 		}
-		if (!localUser.isAuthenticated(6))
+		if (!localUser.isAuthenticated((int)eSocialNetworkType.SOCIAL_NETWORK_XBOXLIVE))
 		{
 			App.Instance().StartLogin(App.EGServeLoginType.GServe_LoginType_AfterTutorial);
 			return;
