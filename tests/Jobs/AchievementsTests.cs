@@ -91,7 +91,7 @@ namespace Tests.Jobs
                 // The back key, as WindowApp sends it when CApplet saw Back (the map's item intro answers it with the shop); not
                 // to a window closed but not yet removed, which passes it on to the map, and the map's back quits the game.
                 Window top = App.GameLayer().FrontChild();
-                if (top != null && !top.IsEasyRunning() && !top.IsClosed() && !top.IsOpeningOrClosing() && !HoldsMap(top)) WindowApp.HandleCommand(0x97204784);
+                if (top != null && !top.IsEasyRunning() && !top.IsClosed() && !top.IsOpeningOrClosing() && !HoldsMap(top)) WindowApp.HandleCommand(GlobalEventIds.EventId_InputBack);
             }
             Assert.True(quiet >= 90, "the map never came to rest: " + GameAtMap.Chain(App.GameLayer()));
         }

@@ -34,7 +34,7 @@ namespace Tests.Jobs
                 quiet = atMap ? quiet + 1 : 0;
                 if (quiet > 0 || ++wait < 15) continue;
                 wait = 0;
-                if (App.GameLayer().FrontChild() is Window top && !top.IsEasyRunning() && !top.IsClosed()) WindowApp.HandleCommand(0x97204784);
+                if (App.GameLayer().FrontChild() is Window top && !top.IsEasyRunning() && !top.IsClosed()) WindowApp.HandleCommand(GlobalEventIds.EventId_InputBack);
             }
         }
 

@@ -52,7 +52,7 @@ namespace Tests.Online
                 shown = GameAtMap.Find<T>(App.GameLayer(), w => w.IsEasyExist() && !w.IsEasyRunning() && !w.IsOpeningOrClosing());
                 Window front = App.GameLayer().FrontChild();
                 if (shown == null && frame % 15 == 14 && front != null && !(front is T) && !front.IsEasyRunning() && !front.IsClosed() && !front.IsOpeningOrClosing() && GameAtMap.Find<DRADARIA_GPSMap>(front, m => true) == null && !(front is DRADARIA_GPSMap))
-                    WindowApp.HandleCommand(0x97204784);
+                    WindowApp.HandleCommand(GlobalEventIds.EventId_InputBack);
             }
             Assert.True(shown != null, typeof(T).Name + ": " + GameAtMap.Chain(App.GameLayer()));
             return shown;
