@@ -1,10 +1,7 @@
 using System;
 
-// Token: 0x0200006B RID: 107
 public class CStdTime
 {
-	// Token: 0x17000018 RID: 24
-	// (get) Token: 0x060001DE RID: 478 RVA: 0x00007B25 File Offset: 0x00005D25
 	private DateTime DateTime
 	{
 		get
@@ -16,7 +13,6 @@ public class CStdTime
 		}
 	}
 
-	// Token: 0x060001E0 RID: 480 RVA: 0x00007B39 File Offset: 0x00005D39
 	public static CStdTime Now()
 	{
 		return new CStdTime
@@ -25,20 +21,17 @@ public class CStdTime
 		};
 	}
 
-	// Token: 0x060001E1 RID: 481 RVA: 0x00007B1D File Offset: 0x00005D1D
 	public CStdTime()
 	{
 		this.m_time = TimeSpan.FromTicks(DateTime.Now.Ticks);
 	}
 
-	// Token: 0x060001E2 RID: 482 RVA: 0x00007B57 File Offset: 0x00005D57
 	public CStdTime(uint millisec)
 	{
 		// This stores a duration, not a clock reading.
 		this.m_time = TimeSpan.FromMilliseconds(millisec);
 	}
 
-	// Token: 0x060001E3 RID: 483 RVA: 0x00007B6A File Offset: 0x00005D6A
 	public static explicit operator int(CStdTime time)
 	{
 		// The cast truncates fractional milliseconds. Only spans below int.MaxValue ms, about 24.8
@@ -46,8 +39,6 @@ public class CStdTime
 		return (int)time.m_time.TotalMilliseconds;
 	}
 
-	// Token: 0x17000019 RID: 25
-	// (get) Token: 0x060001E4 RID: 484 RVA: 0x00007B7D File Offset: 0x00005D7D
 	public uint tm_hour
 	{
 		get
@@ -56,8 +47,6 @@ public class CStdTime
 		}
 	}
 
-	// Token: 0x1700001A RID: 26
-	// (get) Token: 0x060001E5 RID: 485 RVA: 0x00007B8B File Offset: 0x00005D8B
 	public uint tm_min
 	{
 		get
@@ -66,8 +55,6 @@ public class CStdTime
 		}
 	}
 
-	// Token: 0x1700001B RID: 27
-	// (get) Token: 0x060001E6 RID: 486 RVA: 0x00007B99 File Offset: 0x00005D99
 	public uint tm_sec
 	{
 		get
@@ -76,8 +63,6 @@ public class CStdTime
 		}
 	}
 
-	// Token: 0x1700001C RID: 28
-	// (get) Token: 0x060001E7 RID: 487 RVA: 0x00007BA7 File Offset: 0x00005DA7
 	public uint tm_year
 	{
 		get
@@ -86,8 +71,6 @@ public class CStdTime
 		}
 	}
 
-	// Token: 0x1700001D RID: 29
-	// (get) Token: 0x060001E8 RID: 488 RVA: 0x00007BB5 File Offset: 0x00005DB5
 	public uint tm_mon
 	{
 		get
@@ -96,8 +79,6 @@ public class CStdTime
 		}
 	}
 
-	// Token: 0x1700001E RID: 30
-	// (get) Token: 0x060001E9 RID: 489 RVA: 0x00007BC3 File Offset: 0x00005DC3
 	public uint tm_mday
 	{
 		get
@@ -106,7 +87,6 @@ public class CStdTime
 		}
 	}
 
-	// Token: 0x060001EA RID: 490 RVA: 0x00007BD1 File Offset: 0x00005DD1
 	public static CStdTime operator -(CStdTime t1, CStdTime t2)
 	{
 		// The difference is negative when t1 is earlier than t2. Reading the calendar fields then
@@ -117,6 +97,5 @@ public class CStdTime
 		};
 	}
 
-	// Token: 0x040000D9 RID: 217
 	private TimeSpan m_time;
 }
