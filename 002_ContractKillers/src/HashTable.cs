@@ -3,40 +3,33 @@ using System.Collections.Generic;
 using System.Linq;
 using com.zenmetor.shared;
 
-// Token: 0x02000069 RID: 105
 public class HashTable<tKey, tValue>
 {
-	// Token: 0x060001C4 RID: 452 RVA: 0x00007728 File Offset: 0x00005928
 	public HashTable()
 	{
 		this.m_dict = new Dictionary<tKey, tValue>();
 	}
 
-	// Token: 0x060001C5 RID: 453 RVA: 0x00007735 File Offset: 0x00005935
 	public HashTable(int capacity)
 	{
 		this.m_dict = new Dictionary<tKey, tValue>(capacity);
 	}
 
-	// Token: 0x060001C6 RID: 454 RVA: 0x00007742 File Offset: 0x00005942
 	public void Clear()
 	{
 		this.m_dict.Clear();
 	}
 
-	// Token: 0x060001C7 RID: 455 RVA: 0x0000774F File Offset: 0x0000594F
 	public void DeleteContents()
 	{
 		this.m_dict.Clear();
 	}
 
-	// Token: 0x060001C8 RID: 456 RVA: 0x0000775C File Offset: 0x0000595C
 	public bool ContainsKey(tKey key)
 	{
 		return this.m_dict.ContainsKey(key);
 	}
 
-	// Token: 0x060001C9 RID: 457 RVA: 0x0000776A File Offset: 0x0000596A
 	public tValue Get(tKey key)
 	{
 		// A missing key returns default(tValue), null or zero, which looks the same as a stored
@@ -48,13 +41,11 @@ public class HashTable<tKey, tValue>
 		return default(tValue);
 	}
 
-	// Token: 0x060001CA RID: 458 RVA: 0x0000778E File Offset: 0x0000598E
 	public tValue GetValue(tKey key)
 	{
 		return this.Get(key);
 	}
 
-	// Token: 0x060001CB RID: 459 RVA: 0x00007797 File Offset: 0x00005997
 	public tValue GetValue(tKey key, tValue defaultVal)
 	{
 		if (this.m_dict.ContainsKey(key))
@@ -64,14 +55,12 @@ public class HashTable<tKey, tValue>
 		return defaultVal;
 	}
 
-	// Token: 0x060001CC RID: 460 RVA: 0x000077B4 File Offset: 0x000059B4
 	public tValue GetValueAt(int index)
 	{
 		tKey key;
 		return this.GetAt(index, out key);
 	}
 
-	// Token: 0x060001CD RID: 461 RVA: 0x000077CB File Offset: 0x000059CB
 	public void Set(tKey key, tValue value)
 	{
 		// Set overwrites an existing key and only inserts when the key is absent, so it never
@@ -84,7 +73,6 @@ public class HashTable<tKey, tValue>
 		this.Add(key, value);
 	}
 
-	// Token: 0x060001CE RID: 462 RVA: 0x000077DA File Offset: 0x000059DA
 	public void Add(tKey key, tValue value)
 	{
 		// Dictionary.Add throws on a duplicate key, and also on a null key for reference key
@@ -92,7 +80,6 @@ public class HashTable<tKey, tValue>
 		this.m_dict.Add(key, value);
 	}
 
-	// Token: 0x060001CF RID: 463 RVA: 0x000077E9 File Offset: 0x000059E9
 	public void Remove(tKey key)
 	{
 		// Removing a key that is not present does nothing.
@@ -102,7 +89,6 @@ public class HashTable<tKey, tValue>
 		}
 	}
 
-	// Token: 0x060001D0 RID: 464 RVA: 0x00007808 File Offset: 0x00005A08
 	public tValue GetAt(int index, out tKey key)
 	{
 		// Every call copies all keys, so cost grows with Count. Indexes follow the dictionary's
@@ -112,13 +98,11 @@ public class HashTable<tKey, tValue>
 		return this.m_dict[key];
 	}
 
-	// Token: 0x060001D1 RID: 465 RVA: 0x0000783B File Offset: 0x00005A3B
 	public int Count()
 	{
 		return this.m_dict.Count;
 	}
 
-	// Token: 0x060001D2 RID: 466 RVA: 0x00007848 File Offset: 0x00005A48
 	public void ToKeys(ref CVector<tKey> vec)
 	{
 		// This replaces the caller's reference with a new vector and does not fill the one passed
@@ -126,6 +110,5 @@ public class HashTable<tKey, tValue>
 		vec = new CVector<tKey>(this.Count(), this.m_dict.Keys.ToArray<tKey>());
 	}
 
-	// Token: 0x040000D1 RID: 209
 	private Dictionary<tKey, tValue> m_dict;
 }
