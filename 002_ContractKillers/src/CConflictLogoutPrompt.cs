@@ -4,10 +4,8 @@ using Microsoft.Xna.Framework.Graphics;
 using com.zenmetor.shared;
 using DorreVan;
 
-// Token: 0x020000F6 RID: 246
 public class CConflictLogoutPrompt : CBloodWindow
 {
-	// Token: 0x06000B22 RID: 2850 RVA: 0x000F9270 File Offset: 0x000F7470
 	private Window CreateTexts()
 	{
 		Window window = new Window(false);
@@ -53,7 +51,6 @@ public class CConflictLogoutPrompt : CBloodWindow
 		return window;
 	}
 
-	// Token: 0x06000B23 RID: 2851 RVA: 0x000F93B0 File Offset: 0x000F75B0
 	private Window CreateButtons()
 	{
 		Window window = new Window(false);
@@ -68,7 +65,6 @@ public class CConflictLogoutPrompt : CBloodWindow
 		return window;
 	}
 
-	// Token: 0x06000B24 RID: 2852 RVA: 0x000F9428 File Offset: 0x000F7628
 	private Window CreateButton(string imageId, XString caption, uint command)
 	{
 		Window window = new Window(false);
@@ -87,7 +83,6 @@ public class CConflictLogoutPrompt : CBloodWindow
 		return window;
 	}
 
-	// Token: 0x06000B25 RID: 2853 RVA: 0x000F94B8 File Offset: 0x000F76B8
 	public override void OnStartupEasy()
 	{
 		EasyParams easyParams = new EasyParams(this, EasyLib.EMethod.OUT_BACK);
@@ -101,7 +96,6 @@ public class CConflictLogoutPrompt : CBloodWindow
 		this.StartEasy(ref easyParams, FLAG_OPENING);
 	}
 
-	// Token: 0x06000B26 RID: 2854 RVA: 0x000F9530 File Offset: 0x000F7730
 	protected virtual void EasyClose()
 	{
 		EasyParams easyParams = new EasyParams(this, EasyLib.EMethod.IN_BACK);
@@ -114,7 +108,6 @@ public class CConflictLogoutPrompt : CBloodWindow
 		this.StartEasy(ref easyParams, FLAG_OPENING);
 	}
 
-	// Token: 0x06000B27 RID: 2855 RVA: 0x000F95A0 File Offset: 0x000F77A0
 	public CConflictLogoutPrompt()
 	{
 		SetTitle(Window.ResString("IDS_MENU_HELP"));
@@ -142,6 +135,5 @@ public class CConflictLogoutPrompt : CBloodWindow
 		window.AddToFront(dradaria_MenuButton);
 	}
 
-	// Token: 0x040007A0 RID: 1952
 	public const float DLG_MOVE_TIME_SEC = 0.7f;
 }
