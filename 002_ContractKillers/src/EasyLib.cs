@@ -1,89 +1,49 @@
-// Token: 0x0200014E RID: 334
 public class EasyLib
 {
-	// Token: 0x02000176 RID: 374
 	public enum EDirType
 	{
-		// Token: 0x040015F6 RID: 5622
 		NOTHING,
-		// Token: 0x040015F7 RID: 5623
 		FORWARD,
-		// Token: 0x040015F8 RID: 5624
 		BACK
 	}
 
-	// Token: 0x02000677 RID: 1655
 	public enum EMethod
 	{
-		// Token: 0x04003938 RID: 14648
 		LINEAR,
-		// Token: 0x04003939 RID: 14649
 		IN_QUAD,
-		// Token: 0x0400393A RID: 14650
 		OUT_QUAD,
-		// Token: 0x0400393B RID: 14651
 		IN_OUT_QUAD,
-		// Token: 0x0400393C RID: 14652
 		OUT_IN_QUAD,
-		// Token: 0x0400393D RID: 14653
 		IN_CUBIC,
-		// Token: 0x0400393E RID: 14654
 		OUT_CUBIC,
-		// Token: 0x0400393F RID: 14655
 		IN_OUT_CUBIC,
-		// Token: 0x04003940 RID: 14656
 		OUT_IN_CUBIC,
-		// Token: 0x04003941 RID: 14657
 		IN_QUART,
-		// Token: 0x04003942 RID: 14658
 		OUT_QUART,
-		// Token: 0x04003943 RID: 14659
 		IN_OUT_QUART,
-		// Token: 0x04003944 RID: 14660
 		OUT_IN_QUART,
-		// Token: 0x04003945 RID: 14661
 		IN_QUINT,
-		// Token: 0x04003946 RID: 14662
 		OUT_QUINT,
-		// Token: 0x04003947 RID: 14663
 		IN_OUT_QUINT,
-		// Token: 0x04003948 RID: 14664
 		OUT_IN_QUINT,
-		// Token: 0x04003949 RID: 14665
 		IN_EXPO,
-		// Token: 0x0400394A RID: 14666
 		OUT_EXPO,
-		// Token: 0x0400394B RID: 14667
 		IN_OUT_EXPO,
-		// Token: 0x0400394C RID: 14668
 		OUT_IN_EXPO,
-		// Token: 0x0400394D RID: 14669
 		IN_CIRC,
-		// Token: 0x0400394E RID: 14670
 		OUT_CIRC,
-		// Token: 0x0400394F RID: 14671
 		IN_OUT_CIRC,
-		// Token: 0x04003950 RID: 14672
 		OUT_IN_CIRC,
-		// Token: 0x04003951 RID: 14673
 		IN_BACK,
-		// Token: 0x04003952 RID: 14674
 		OUT_BACK,
-		// Token: 0x04003953 RID: 14675
 		IN_OUT_BACK,
-		// Token: 0x04003954 RID: 14676
 		OUT_IN_BACK,
-		// Token: 0x04003955 RID: 14677
 		IN_BOUNCE,
-		// Token: 0x04003956 RID: 14678
 		OUT_BOUNCE,
-		// Token: 0x04003957 RID: 14679
 		IN_OUT_BOUNCE,
-		// Token: 0x04003958 RID: 14680
 		OUT_IN_BOUNCE
 	}
 
-	// Token: 0x04001593 RID: 5523
 	public static float Linear(float t, float b, float c, float d)
 	{
 		// All easing functions share one convention: t is elapsed time, b the start value, c the
@@ -102,7 +62,6 @@ public class EasyLib
 		return b + c * t / d;
 	}
 
-	// Token: 0x04001594 RID: 5524
 	public static float InQuad(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -117,7 +76,6 @@ public class EasyLib
 		return c * t * t + b;
 	}
 
-	// Token: 0x04001595 RID: 5525
 	public static float OutQuad(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -132,7 +90,6 @@ public class EasyLib
 		return -c * t * (t - 2f) + b;
 	}
 
-	// Token: 0x04001596 RID: 5526
 	public static float InOutQuad(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -156,7 +113,6 @@ public class EasyLib
 		return num * (num2 * (t - 2f) - 1f) + b;
 	}
 
-	// Token: 0x04001597 RID: 5527
 	public static float OutInQuad(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -177,7 +133,6 @@ public class EasyLib
 		return EasyLib.InQuad(t * 2f - d, b + c / 2f, c / 2f, d);
 	}
 
-	// Token: 0x04001598 RID: 5528
 	public static float InCubic(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -194,7 +149,6 @@ public class EasyLib
 		return num * num2 * t * t + b;
 	}
 
-	// Token: 0x04001599 RID: 5529
 	public static float OutCubic(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -211,7 +165,6 @@ public class EasyLib
 		return num * (num2 * t * t + 1f) + b;
 	}
 
-	// Token: 0x0400159A RID: 5530
 	public static float InOutCubic(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -232,7 +185,6 @@ public class EasyLib
 		return num * (num2 * t * t + 2f) + b;
 	}
 
-	// Token: 0x0400159B RID: 5531
 	public static float OutInCubic(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -250,7 +202,6 @@ public class EasyLib
 		return EasyLib.InCubic(t * 2f - d, b + c / 2f, c / 2f, d);
 	}
 
-	// Token: 0x0400159C RID: 5532
 	public static float InQuart(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -267,7 +218,6 @@ public class EasyLib
 		return num * num2 * t * t * t + b;
 	}
 
-	// Token: 0x0400159D RID: 5533
 	public static float OutQuart(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -284,7 +234,6 @@ public class EasyLib
 		return num * (num2 * t * t * t - 1f) + b;
 	}
 
-	// Token: 0x0400159E RID: 5534
 	public static float InOutQuart(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -305,7 +254,6 @@ public class EasyLib
 		return num * (num2 * t * t * t - 2f) + b;
 	}
 
-	// Token: 0x0400159F RID: 5535
 	public static float OutInQuart(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -323,7 +271,6 @@ public class EasyLib
 		return EasyLib.InQuart(t * 2f - d, b + c / 2f, c / 2f, d);
 	}
 
-	// Token: 0x040015A0 RID: 5536
 	public static float InQuint(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -340,7 +287,6 @@ public class EasyLib
 		return num * num2 * t * t * t * t + b;
 	}
 
-	// Token: 0x040015A1 RID: 5537
 	public static float OutQuint(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -357,7 +303,6 @@ public class EasyLib
 		return num * (num2 * t * t * t * t + 1f) + b;
 	}
 
-	// Token: 0x040015A2 RID: 5538
 	public static float InOutQuint(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -376,7 +321,6 @@ public class EasyLib
 		return c / 2f * (t * t * t * t * t + 2f) + b;
 	}
 
-	// Token: 0x040015A3 RID: 5539
 	public static float OutInQuint(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -394,7 +338,6 @@ public class EasyLib
 		return EasyLib.InQuint(t * 2f - d, b + c / 2f, c / 2f, d);
 	}
 
-	// Token: 0x040015A4 RID: 5540
 	public static float InExpo(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -410,7 +353,6 @@ public class EasyLib
 		return c * MathLib.Pow(2f, 10f * (t / d - 1f)) + b;
 	}
 
-	// Token: 0x040015A5 RID: 5541
 	public static float OutExpo(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -426,7 +368,6 @@ public class EasyLib
 		return c * (-MathLib.Pow(2f, -10f * t / d) + 1f) + b;
 	}
 
-	// Token: 0x040015A6 RID: 5542
 	public static float InOutExpo(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -444,7 +385,6 @@ public class EasyLib
 		return c / 2f * (-MathLib.Pow(2f, -10f * (t -= 1f)) + 2f) + b;
 	}
 
-	// Token: 0x040015A7 RID: 5543
 	public static float OutInExpo(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -462,7 +402,6 @@ public class EasyLib
 		return EasyLib.InExpo(t * 2f - d, b + c / 2f, c / 2f, d);
 	}
 
-	// Token: 0x040015A8 RID: 5544
 	public static float InCirc(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -482,7 +421,6 @@ public class EasyLib
 		return num * (MathLib.Sqrt(num2 - num3 * t) - 1f) + b;
 	}
 
-	// Token: 0x040015A9 RID: 5545
 	public static float OutCirc(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -502,7 +440,6 @@ public class EasyLib
 		return num * MathLib.Sqrt(num2 - num3 * t) + b;
 	}
 
-	// Token: 0x040015AA RID: 5546
 	public static float InOutCirc(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -524,7 +461,6 @@ public class EasyLib
 		return num * (MathLib.Sqrt(num2 - num3 * t) + 1f) + b;
 	}
 
-	// Token: 0x040015AB RID: 5547
 	public static float OutInCirc(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -542,7 +478,6 @@ public class EasyLib
 		return EasyLib.InCirc(t * 2f - d, b + c / 2f, c / 2f, d);
 	}
 
-	// Token: 0x040015AC RID: 5548
 	public static float InBack(float t, float b, float c, float d, float s = 1.70158f)
 	{
 		if (t <= 0f)
@@ -562,7 +497,6 @@ public class EasyLib
 		return num * num2 * t * ((s + 1f) * t - s) + b;
 	}
 
-	// Token: 0x040015AD RID: 5549
 	public static float OutBack(float t, float b, float c, float d, float s = 1.70158f)
 	{
 		if (t <= 0f)
@@ -579,7 +513,6 @@ public class EasyLib
 		return num * (num2 * t * ((s + 1f) * t + s) + 1f) + b;
 	}
 
-	// Token: 0x040015AE RID: 5550
 	public static float InOutBack(float t, float b, float c, float d, float s = 1.70158f)
 	{
 		if (t <= 0f)
@@ -607,7 +540,6 @@ public class EasyLib
 		return num3 * (num5 * ((num6 + 1f) * t + s) + 2f) + b;
 	}
 
-	// Token: 0x040015AF RID: 5551
 	public static float OutInBack(float t, float b, float c, float d, float s = 1.70158f)
 	{
 		if (t <= 0f)
@@ -625,7 +557,6 @@ public class EasyLib
 		return EasyLib.InBack(t * 2f - d, b + c / 2f, c / 2f, d, s);
 	}
 
-	// Token: 0x040015B0 RID: 5552
 	public static float InBounce(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -641,7 +572,6 @@ public class EasyLib
 		return c - EasyLib.OutBounce(d - t, 0f, c, d) + b;
 	}
 
-	// Token: 0x040015B1 RID: 5553
 	public static float OutBounce(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -682,7 +612,6 @@ public class EasyLib
 		return num7 * (num8 * num9 * t + 0.984375f) + b;
 	}
 
-	// Token: 0x040015B2 RID: 5554
 	public static float InOutBounce(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -702,7 +631,6 @@ public class EasyLib
 		return EasyLib.OutBounce(t * 2f - d, 0f, c, d) * 0.5f + c * 0.5f + b;
 	}
 
-	// Token: 0x040015B3 RID: 5555
 	public static float OutInBounce(float t, float b, float c, float d)
 	{
 		if (t <= 0f)
@@ -720,7 +648,6 @@ public class EasyLib
 		return EasyLib.InBounce(t * 2f - d, b + c / 2f, c / 2f, d);
 	}
 
-	// Token: 0x040015B4 RID: 5556
 	public static float Run(EasyLib.EDirType dir, EasyLib.EMethod method, float t, float b, float c, float d, float s = 1.70158f)
 	{
 		// For BACK the change is negated, and b is moved to the old end value (b + c). Example: b
@@ -880,7 +807,6 @@ public class EasyLib
 		return b + c * t / d;
 	}
 
-	// Token: 0x040015B5 RID: 5557
 	public static EasyLib.EMethod ReverseMethod(EasyLib.EMethod method)
 	{
 		// The pairs are symmetric, so reversing twice returns the original method. LINEAR and
