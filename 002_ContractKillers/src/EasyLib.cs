@@ -652,8 +652,8 @@ public class EasyLib
 	{
 		// For BACK the change is negated, and b is moved to the old end value (b + c). Example: b
 		// = 10, c = 5 becomes b = 15, c = -5, so the animation runs from 15 back to 10.
-		bool flag = dir == EasyLib.EDirType.BACK;
-		if (flag)
+		bool isBack = dir == EasyLib.EDirType.BACK;
+		if (isBack)
 		{
 			c = -c;
 			b -= c;
@@ -668,136 +668,136 @@ public class EasyLib
 		{
 			return b + c;
 		}
-		bool flag2 = false;
+		bool isIn = false;
 		switch (method)
 		{
 		case EasyLib.EMethod.IN_QUAD:
 		case EasyLib.EMethod.OUT_QUAD:
-			flag2 = method == EasyLib.EMethod.IN_QUAD;
-			// Playing an In curve backwards traces an Out curve, so BACK swaps In and Out. flag2
-			// == flag picks Out when going FORWARD with an Out method or BACK with an In method.
+			isIn = method == EasyLib.EMethod.IN_QUAD;
+			// Playing an In curve backwards traces an Out curve, so BACK swaps In and Out. isIn
+			// == isBack picks Out when going FORWARD with an Out method or BACK with an In method.
 			// This keeps a reversed animation on the same path.
-			if (flag2 == flag)
+			if (isIn == isBack)
 			{
 				return EasyLib.OutQuad(t, b, c, d);
 			}
 			return EasyLib.InQuad(t, b, c, d);
 		case EasyLib.EMethod.IN_OUT_QUAD:
 		case EasyLib.EMethod.OUT_IN_QUAD:
-			flag2 = method == EasyLib.EMethod.IN_OUT_QUAD;
-			if (flag2 == flag)
+			isIn = method == EasyLib.EMethod.IN_OUT_QUAD;
+			if (isIn == isBack)
 			{
 				return EasyLib.OutInQuad(t, b, c, d);
 			}
 			return EasyLib.InOutQuad(t, b, c, d);
 		case EasyLib.EMethod.IN_CUBIC:
 		case EasyLib.EMethod.OUT_CUBIC:
-			flag2 = method == EasyLib.EMethod.IN_CUBIC;
-			if (flag2 == flag)
+			isIn = method == EasyLib.EMethod.IN_CUBIC;
+			if (isIn == isBack)
 			{
 				return EasyLib.OutCubic(t, b, c, d);
 			}
 			return EasyLib.InCubic(t, b, c, d);
 		case EasyLib.EMethod.IN_OUT_CUBIC:
 		case EasyLib.EMethod.OUT_IN_CUBIC:
-			flag2 = method == EasyLib.EMethod.IN_OUT_CUBIC;
-			if (flag2 == flag)
+			isIn = method == EasyLib.EMethod.IN_OUT_CUBIC;
+			if (isIn == isBack)
 			{
 				return EasyLib.OutInCubic(t, b, c, d);
 			}
 			return EasyLib.InOutCubic(t, b, c, d);
 		case EasyLib.EMethod.IN_QUART:
 		case EasyLib.EMethod.OUT_QUART:
-			flag2 = method == EasyLib.EMethod.IN_QUART;
-			if (flag2 == flag)
+			isIn = method == EasyLib.EMethod.IN_QUART;
+			if (isIn == isBack)
 			{
 				return EasyLib.OutQuart(t, b, c, d);
 			}
 			return EasyLib.InQuart(t, b, c, d);
 		case EasyLib.EMethod.IN_OUT_QUART:
 		case EasyLib.EMethod.OUT_IN_QUART:
-			flag2 = method == EasyLib.EMethod.IN_OUT_QUART;
-			if (flag2 == flag)
+			isIn = method == EasyLib.EMethod.IN_OUT_QUART;
+			if (isIn == isBack)
 			{
 				return EasyLib.OutInQuart(t, b, c, d);
 			}
 			return EasyLib.InOutQuart(t, b, c, d);
 		case EasyLib.EMethod.IN_QUINT:
 		case EasyLib.EMethod.OUT_QUINT:
-			flag2 = method == EasyLib.EMethod.IN_QUINT;
-			if (flag2 == flag)
+			isIn = method == EasyLib.EMethod.IN_QUINT;
+			if (isIn == isBack)
 			{
 				return EasyLib.OutQuint(t, b, c, d);
 			}
 			return EasyLib.InQuint(t, b, c, d);
 		case EasyLib.EMethod.IN_OUT_QUINT:
 		case EasyLib.EMethod.OUT_IN_QUINT:
-			flag2 = method == EasyLib.EMethod.IN_OUT_QUINT;
-			if (flag2 == flag)
+			isIn = method == EasyLib.EMethod.IN_OUT_QUINT;
+			if (isIn == isBack)
 			{
 				return EasyLib.OutInQuint(t, b, c, d);
 			}
 			return EasyLib.InOutQuint(t, b, c, d);
 		case EasyLib.EMethod.IN_EXPO:
 		case EasyLib.EMethod.OUT_EXPO:
-			flag2 = method == EasyLib.EMethod.IN_EXPO;
-			if (flag2 == flag)
+			isIn = method == EasyLib.EMethod.IN_EXPO;
+			if (isIn == isBack)
 			{
 				return EasyLib.OutExpo(t, b, c, d);
 			}
 			return EasyLib.InExpo(t, b, c, d);
 		case EasyLib.EMethod.IN_OUT_EXPO:
 		case EasyLib.EMethod.OUT_IN_EXPO:
-			flag2 = method == EasyLib.EMethod.IN_OUT_EXPO;
-			if (flag2 == flag)
+			isIn = method == EasyLib.EMethod.IN_OUT_EXPO;
+			if (isIn == isBack)
 			{
 				return EasyLib.OutInExpo(t, b, c, d);
 			}
 			return EasyLib.InOutExpo(t, b, c, d);
 		case EasyLib.EMethod.IN_CIRC:
 		case EasyLib.EMethod.OUT_CIRC:
-			flag2 = method == EasyLib.EMethod.IN_CIRC;
-			if (flag2 == flag)
+			isIn = method == EasyLib.EMethod.IN_CIRC;
+			if (isIn == isBack)
 			{
 				return EasyLib.OutCirc(t, b, c, d);
 			}
 			return EasyLib.InCirc(t, b, c, d);
 		case EasyLib.EMethod.IN_OUT_CIRC:
 		case EasyLib.EMethod.OUT_IN_CIRC:
-			flag2 = method == EasyLib.EMethod.IN_OUT_CIRC;
-			if (flag2 == flag)
+			isIn = method == EasyLib.EMethod.IN_OUT_CIRC;
+			if (isIn == isBack)
 			{
 				return EasyLib.OutInCirc(t, b, c, d);
 			}
 			return EasyLib.InOutCirc(t, b, c, d);
 		case EasyLib.EMethod.IN_BACK:
 		case EasyLib.EMethod.OUT_BACK:
-			flag2 = method == EasyLib.EMethod.IN_BACK;
-			if (flag2 == flag)
+			isIn = method == EasyLib.EMethod.IN_BACK;
+			if (isIn == isBack)
 			{
 				return EasyLib.OutBack(t, b, c, d, s);
 			}
 			return EasyLib.InBack(t, b, c, d, s);
 		case EasyLib.EMethod.IN_OUT_BACK:
 		case EasyLib.EMethod.OUT_IN_BACK:
-			flag2 = method == EasyLib.EMethod.IN_OUT_BACK;
-			if (flag2 == flag)
+			isIn = method == EasyLib.EMethod.IN_OUT_BACK;
+			if (isIn == isBack)
 			{
 				return EasyLib.OutInBack(t, b, c, d, s);
 			}
 			return EasyLib.InOutBack(t, b, c, d, s);
 		case EasyLib.EMethod.IN_BOUNCE:
 		case EasyLib.EMethod.OUT_BOUNCE:
-			flag2 = method == EasyLib.EMethod.IN_BOUNCE;
-			if (flag2 == flag)
+			isIn = method == EasyLib.EMethod.IN_BOUNCE;
+			if (isIn == isBack)
 			{
 				return EasyLib.OutBounce(t, b, c, d);
 			}
 			return EasyLib.InBounce(t, b, c, d);
 		case EasyLib.EMethod.IN_OUT_BOUNCE:
 		case EasyLib.EMethod.OUT_IN_BOUNCE:
-			flag2 = method == EasyLib.EMethod.IN_OUT_BOUNCE;
-			if (flag2 == flag)
+			isIn = method == EasyLib.EMethod.IN_OUT_BOUNCE;
+			if (isIn == isBack)
 			{
 				return EasyLib.OutInBounce(t, b, c, d);
 			}
