@@ -106,11 +106,9 @@ public class EasyLib
 		{
 			return c / 2f * t * t + b;
 		}
-		float num = -c / 2f;
-		// The assignment both shifts t down by 1 and copies it into num2. The (t - 2) term then
-		// uses the shifted t.
-		float num2 = t -= 1f;
-		return num * (num2 * (t - 2f) - 1f) + b;
+		// t is shifted down by 1 first, so the (t - 2) term also uses the shifted t.
+		t -= 1f;
+		return -c / 2f * (t * (t - 2f) - 1f) + b;
 	}
 
 	public static float OutInQuad(float t, float b, float c, float d)
@@ -143,10 +141,8 @@ public class EasyLib
 		{
 			return b + c;
 		}
-		float num = c;
-		float num2 = t / d;
-		t = num2;
-		return num * num2 * t * t + b;
+		t /= d;
+		return c * t * t * t + b;
 	}
 
 	public static float OutCubic(float t, float b, float c, float d)
@@ -159,10 +155,8 @@ public class EasyLib
 		{
 			return b + c;
 		}
-		float num = c;
-		float num2 = t / d - 1f;
-		t = num2;
-		return num * (num2 * t * t + 1f) + b;
+		t = t / d - 1f;
+		return c * (t * t * t + 1f) + b;
 	}
 
 	public static float InOutCubic(float t, float b, float c, float d)
@@ -179,10 +173,8 @@ public class EasyLib
 		{
 			return c / 2f * t * t * t + b;
 		}
-		float num = c / 2f;
-		float num2 = t - 2f;
-		t = num2;
-		return num * (num2 * t * t + 2f) + b;
+		t -= 2f;
+		return c / 2f * (t * t * t + 2f) + b;
 	}
 
 	public static float OutInCubic(float t, float b, float c, float d)
@@ -212,10 +204,8 @@ public class EasyLib
 		{
 			return b + c;
 		}
-		float num = c;
-		float num2 = t / d;
-		t = num2;
-		return num * num2 * t * t * t + b;
+		t /= d;
+		return c * t * t * t * t + b;
 	}
 
 	public static float OutQuart(float t, float b, float c, float d)
@@ -228,10 +218,8 @@ public class EasyLib
 		{
 			return b + c;
 		}
-		float num = -c;
-		float num2 = t / d - 1f;
-		t = num2;
-		return num * (num2 * t * t * t - 1f) + b;
+		t = t / d - 1f;
+		return -c * (t * t * t * t - 1f) + b;
 	}
 
 	public static float InOutQuart(float t, float b, float c, float d)
@@ -248,10 +236,8 @@ public class EasyLib
 		{
 			return c / 2f * t * t * t * t + b;
 		}
-		float num = -c / 2f;
-		float num2 = t - 2f;
-		t = num2;
-		return num * (num2 * t * t * t - 2f) + b;
+		t -= 2f;
+		return -c / 2f * (t * t * t * t - 2f) + b;
 	}
 
 	public static float OutInQuart(float t, float b, float c, float d)
@@ -281,10 +267,8 @@ public class EasyLib
 		{
 			return b + c;
 		}
-		float num = c;
-		float num2 = t / d;
-		t = num2;
-		return num * num2 * t * t * t * t + b;
+		t /= d;
+		return c * t * t * t * t * t + b;
 	}
 
 	public static float OutQuint(float t, float b, float c, float d)
@@ -297,10 +281,8 @@ public class EasyLib
 		{
 			return b + c;
 		}
-		float num = c;
-		float num2 = t / d - 1f;
-		t = num2;
-		return num * (num2 * t * t * t * t + 1f) + b;
+		t = t / d - 1f;
+		return c * (t * t * t * t * t + 1f) + b;
 	}
 
 	public static float InOutQuint(float t, float b, float c, float d)
@@ -412,13 +394,10 @@ public class EasyLib
 		{
 			return b + c;
 		}
-		float num = -c;
-		float num2 = 1f;
-		float num3 = t / d;
-		t = num3;
+		t /= d;
 		// The guards keep t/d strictly inside 0..1, so the square-root argument 1 - (t/d)^2 stays
 		// positive.
-		return num * (MathLib.Sqrt(num2 - num3 * t) - 1f) + b;
+		return -c * (MathLib.Sqrt(1f - t * t) - 1f) + b;
 	}
 
 	public static float OutCirc(float t, float b, float c, float d)
@@ -431,13 +410,10 @@ public class EasyLib
 		{
 			return b + c;
 		}
-		float num = c;
-		float num2 = 1f;
-		float num3 = t / d - 1f;
-		t = num3;
-		// Here (t/d - 1) lies in -1..0, so 1 - num3^2 stays in 0..1 and the square root is
+		t = t / d - 1f;
+		// Here (t/d - 1) lies in -1..0, so 1 - t^2 stays in 0..1 and the square root is
 		// defined.
-		return num * MathLib.Sqrt(num2 - num3 * t) + b;
+		return c * MathLib.Sqrt(1f - t * t) + b;
 	}
 
 	public static float InOutCirc(float t, float b, float c, float d)
@@ -454,11 +430,8 @@ public class EasyLib
 		{
 			return -c / 2f * (MathLib.Sqrt(1f - t * t) - 1f) + b;
 		}
-		float num = c / 2f;
-		float num2 = 1f;
-		float num3 = t - 2f;
-		t = num3;
-		return num * (MathLib.Sqrt(num2 - num3 * t) + 1f) + b;
+		t -= 2f;
+		return c / 2f * (MathLib.Sqrt(1f - t * t) + 1f) + b;
 	}
 
 	public static float OutInCirc(float t, float b, float c, float d)
@@ -488,13 +461,11 @@ public class EasyLib
 		{
 			return b + c;
 		}
-		float num = c;
-		float num2 = t / d;
-		t = num2;
+		t /= d;
 		// s controls the overshoot. With the default 1.70158 at t/d = 0.5, the factor is 0.25 *
 		// (2.70158 * 0.5 - 1.70158), about -0.088. The value briefly dips below b before rising to
 		// b + c.
-		return num * num2 * t * ((s + 1f) * t - s) + b;
+		return c * t * t * ((s + 1f) * t - s) + b;
 	}
 
 	public static float OutBack(float t, float b, float c, float d, float s = 1.70158f)
@@ -507,10 +478,8 @@ public class EasyLib
 		{
 			return b + c;
 		}
-		float num = c;
-		float num2 = t / d - 1f;
-		t = num2;
-		return num * (num2 * t * ((s + 1f) * t + s) + 1f) + b;
+		t = t / d - 1f;
+		return c * (t * t * ((s + 1f) * t + s) + 1f) + b;
 	}
 
 	public static float InOutBack(float t, float b, float c, float d, float s = 1.70158f)
@@ -525,19 +494,15 @@ public class EasyLib
 		}
 		if ((t /= d / 2f) < 1f)
 		{
-			float num = c / 2f * t * t;
-			// The compound assignment also updates s itself, so the trailing "- s" uses the scaled
-			// value. With the default, s becomes about 2.595. Only one branch runs, so s is scaled
-			// once per call.
-			float num2 = (s *= 1.525f);
-			return num * ((num2 + 1f) * t - s) + b;
+			// s is scaled in place, so the trailing "- s" uses the scaled value too. With the
+			// default, s becomes about 2.595. Only one branch runs, so s is scaled once per call.
+			s *= 1.525f;
+			return c / 2f * t * t * ((s + 1f) * t - s) + b;
 		}
-		float num3 = c / 2f;
-		float num4 = t - 2f;
-		t = num4;
-		float num5 = num4 * t;
-		float num6 = (s *= 1.525f);
-		return num3 * (num5 * ((num6 + 1f) * t + s) + 2f) + b;
+		t -= 2f;
+		float tSquared = t * t;
+		s *= 1.525f;
+		return c / 2f * (tSquared * ((s + 1f) * t + s) + 2f) + b;
 	}
 
 	public static float OutInBack(float t, float b, float c, float d, float s = 1.70158f)
@@ -591,25 +556,16 @@ public class EasyLib
 		}
 		if (t < 0.72727275f)
 		{
-			float num = c;
-			float num2 = 7.5625f;
-			float num3 = t - 0.54545456f;
-			t = num3;
-			return num * (num2 * num3 * t + 0.75f) + b;
+			t -= 0.54545456f;
+			return c * (7.5625f * t * t + 0.75f) + b;
 		}
 		if (t < 0.90909094f)
 		{
-			float num4 = c;
-			float num5 = 7.5625f;
-			float num6 = t - 0.8181818f;
-			t = num6;
-			return num4 * (num5 * num6 * t + 0.9375f) + b;
+			t -= 0.8181818f;
+			return c * (7.5625f * t * t + 0.9375f) + b;
 		}
-		float num7 = c;
-		float num8 = 7.5625f;
-		float num9 = t - 0.95454544f;
-		t = num9;
-		return num7 * (num8 * num9 * t + 0.984375f) + b;
+		t -= 0.95454544f;
+		return c * (7.5625f * t * t + 0.984375f) + b;
 	}
 
 	public static float InOutBounce(float t, float b, float c, float d)
