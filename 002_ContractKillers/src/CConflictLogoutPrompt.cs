@@ -9,45 +9,45 @@ public class CConflictLogoutPrompt : CBloodWindow
 	private Window CreateTexts()
 	{
 		Window window = new Window(false);
-		TextWindow textWindow = new TextWindow(Window.ResString("IDS_ACCOUNT_SAVE_CONFLICT_DESC"), CFontMgr.GetInstance().GetFont(eGameFont.FONT_ITEMS_22_WHITE));
-		textWindow.SetPercentWidth(100);
-		textWindow.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-		textWindow.SetAlign(12);
-		textWindow.SetCellPos(0, 0, 1, 1);
-		window.AddToFront(textWindow);
-		WindowTransparent windowTransparent = new WindowTransparent();
+		TextWindow description = new TextWindow(Window.ResString("IDS_ACCOUNT_SAVE_CONFLICT_DESC"), CFontMgr.GetInstance().GetFont(eGameFont.FONT_ITEMS_22_WHITE));
+		description.SetPercentWidth(100);
+		description.SetLayoutType(Window.ELayoutType.LT_ALIGN);
+		description.SetAlign(12);
+		description.SetCellPos(0, 0, 1, 1);
+		window.AddToFront(description);
+		WindowTransparent names = new WindowTransparent();
 		CFont font = CFontMgr.GetInstance().GetFont(eGameFont.FONT_ITEMS_22_WHITE);
 		// A network this platform has no interface for has no alias.
-		CStrWChar playerAlias = CNGS_Platform.GetInstance().getSocialInterface(2)?.getPlayerAlias() ?? (CStrWChar)"";
-		CStrWChar playerAlias2 = CNGS_Platform.GetInstance().getSocialInterface(1)?.getPlayerAlias() ?? (CStrWChar)"";
-		XString xstring = new XString();
-		XString xstring2 = new XString();
+		CStrWChar facebookAlias = CNGS_Platform.GetInstance().getSocialInterface(2)?.getPlayerAlias() ?? (CStrWChar)"";
+		CStrWChar gameCenterAlias = CNGS_Platform.GetInstance().getSocialInterface(1)?.getPlayerAlias() ?? (CStrWChar)"";
+		XString facebookName = new XString();
+		XString gameCenterName = new XString();
 		// The name is converted only when the alias is non-empty. Otherwise the empty XString
 		// keeps its cell so the layout still has two columns.
-		if (playerAlias.GetLength() > 0)
+		if (facebookAlias.GetLength() > 0)
 		{
-			xstring = playerAlias.ToString();
+			facebookName = facebookAlias.ToString();
 		}
-		if (playerAlias2.GetLength() > 0)
+		if (gameCenterAlias.GetLength() > 0)
 		{
-			xstring2 = playerAlias2.ToString();
+			gameCenterName = gameCenterAlias.ToString();
 		}
 		// Each name is cropped to a quarter of the dialog width so both fit side by side in row 1.
-		DGHelper.CropString(ref xstring, font, Width() / 4);
-		DGHelper.CropString(ref xstring2, font, Width() / 4);
-		TextWindow textWindow2 = new TextWindow(xstring, font);
-		textWindow2.SetCellPos(0, 1, 1, 1);
-		textWindow2.SetAlign(17);
-		textWindow2.SetFlag(FLAG_USE_DISPLAY_CLIP_AREA, true);
-		windowTransparent.AddToFront(textWindow2);
-		TextWindow textWindow3 = new TextWindow(xstring2, font);
-		textWindow3.SetCellPos(1, 1, 1, 1);
-		textWindow3.SetAlign(18);
-		textWindow3.SetFlag(FLAG_USE_DISPLAY_CLIP_AREA, true);
+		DGHelper.CropString(ref facebookName, font, Width() / 4);
+		DGHelper.CropString(ref gameCenterName, font, Width() / 4);
+		TextWindow facebookNameText = new TextWindow(facebookName, font);
+		facebookNameText.SetCellPos(0, 1, 1, 1);
+		facebookNameText.SetAlign(17);
+		facebookNameText.SetFlag(FLAG_USE_DISPLAY_CLIP_AREA, true);
+		names.AddToFront(facebookNameText);
+		TextWindow gameCenterNameText = new TextWindow(gameCenterName, font);
+		gameCenterNameText.SetCellPos(1, 1, 1, 1);
+		gameCenterNameText.SetAlign(18);
+		gameCenterNameText.SetFlag(FLAG_USE_DISPLAY_CLIP_AREA, true);
 		// This sets row 1, under the description text in row 0.
-		windowTransparent.SetCellPos(0, 1, 1, 1);
-		windowTransparent.AddToFront(textWindow3);
-		window.AddToFront(windowTransparent);
+		names.SetCellPos(0, 1, 1, 1);
+		names.AddToFront(gameCenterNameText);
+		window.AddToFront(names);
 		return window;
 	}
 
@@ -56,12 +56,10 @@ public class CConflictLogoutPrompt : CBloodWindow
 		Window window = new Window(false);
 		// Both buttons share the same logout caption. They differ only by icon and command id, and
 		// each id must match what the command handler expects.
-		uint command = 167335079u;
-		Window window2 = this.CreateButton("IDB_FACEBOOK_ICON", Window.ResString("IDS_ACCOUNT_LOGOUT"), command);
-		window.AddToFront(window2, 0, 0);
-		uint command2 = 424586811u;
-		Window window3 = this.CreateButton("IDB_GAMECENTER_ICON", Window.ResString("IDS_ACCOUNT_LOGOUT"), command2);
-		window.AddToFront(window3, 1, 0);
+		Window facebookButton = this.CreateButton("IDB_FACEBOOK_ICON", Window.ResString("IDS_ACCOUNT_LOGOUT"), 167335079u);
+		window.AddToFront(facebookButton, 0, 0);
+		Window gameCenterButton = this.CreateButton("IDB_GAMECENTER_ICON", Window.ResString("IDS_ACCOUNT_LOGOUT"), 424586811u);
+		window.AddToFront(gameCenterButton, 1, 0);
 		return window;
 	}
 
@@ -73,13 +71,13 @@ public class CConflictLogoutPrompt : CBloodWindow
 		labelWithIcon.SetPercentWidth(70);
 		labelWithIcon.SetLayoutType(Window.ELayoutType.LT_ALIGN);
 		labelWithIcon.SetAlign(12);
-		CImageButton cimageButton = new CImageButton();
-		cimageButton.AddImage("IDB_SHOP_MONEY_BUTTON", 0, 0);
-		cimageButton.AddToFront(labelWithIcon);
-		cimageButton.setCommand(command, null, null, null);
-		cimageButton.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-		cimageButton.SetAlign(36);
-		window.AddToFront(cimageButton);
+		CImageButton button = new CImageButton();
+		button.AddImage("IDB_SHOP_MONEY_BUTTON", 0, 0);
+		button.AddToFront(labelWithIcon);
+		button.setCommand(command, null, null, null);
+		button.SetLayoutType(Window.ELayoutType.LT_ALIGN);
+		button.SetAlign(36);
+		window.AddToFront(button);
 		return window;
 	}
 
@@ -111,28 +109,28 @@ public class CConflictLogoutPrompt : CBloodWindow
 	public CConflictLogoutPrompt()
 	{
 		SetTitle(Window.ResString("IDS_MENU_HELP"));
-		Window window = new Window(false);
+		Window content = new Window(false);
 		// The container is attached before its children are built and added to it.
-		base.AddToFront(window);
-		Window window2 = this.CreateTexts();
-		window2.SetPercentWidth(80);
-		window2.SetPercentHeight(50);
-		window2.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-		window2.SetAlign(36);
-		window.AddToFront(window2);
-		Window window3 = this.CreateButtons();
-		window3.SetPercentHeight(20);
-		window3.SetPercentWidth(100);
-		window3.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-		window3.SetAlign(16);
-		window.AddToFront(window3);
-		DRADARIA_MenuButton dradaria_MenuButton = new DRADARIA_MenuButton();
-		dradaria_MenuButton.setImage("IDB_BUTTON_QUESTION");
-		dradaria_MenuButton.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-		dradaria_MenuButton.SetAlign(10);
-		dradaria_MenuButton.SetOutsetSpacing(new SScreenAdaptingConstant(10, 20, -1), new SScreenAdaptingConstant(10, 20, -1), 0, 0);
-		dradaria_MenuButton.setCommand(2323247725u, null, null, null);
-		window.AddToFront(dradaria_MenuButton);
+		base.AddToFront(content);
+		Window texts = this.CreateTexts();
+		texts.SetPercentWidth(80);
+		texts.SetPercentHeight(50);
+		texts.SetLayoutType(Window.ELayoutType.LT_ALIGN);
+		texts.SetAlign(36);
+		content.AddToFront(texts);
+		Window buttons = this.CreateButtons();
+		buttons.SetPercentHeight(20);
+		buttons.SetPercentWidth(100);
+		buttons.SetLayoutType(Window.ELayoutType.LT_ALIGN);
+		buttons.SetAlign(16);
+		content.AddToFront(buttons);
+		DRADARIA_MenuButton helpButton = new DRADARIA_MenuButton();
+		helpButton.setImage("IDB_BUTTON_QUESTION");
+		helpButton.SetLayoutType(Window.ELayoutType.LT_ALIGN);
+		helpButton.SetAlign(10);
+		helpButton.SetOutsetSpacing(new SScreenAdaptingConstant(10, 20, -1), new SScreenAdaptingConstant(10, 20, -1), 0, 0);
+		helpButton.setCommand(2323247725u, null, null, null);
+		content.AddToFront(helpButton);
 	}
 
 	public const float DLG_MOVE_TIME_SEC = 0.7f;
