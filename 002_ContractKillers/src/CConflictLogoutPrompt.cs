@@ -87,7 +87,7 @@ public class CConflictLogoutPrompt : CBloodWindow
 		// The dialog slides from the parent's bottom edge up to its laid-out position. Left and
 		// Top are read before the animation starts, so they act as the target. OUT_BACK overshoots
 		// slightly past the target before settling.
-		easyParams.SetMoving((float)this.Left(), (float)base.Parent().Height(), (float)this.Left(), (float)this.Top());
+		easyParams.SetMoving(this.Left(), base.Parent().Height(), this.Left(), this.Top());
 		easyParams.SetFullTime(DLG_MOVE_TIME_SEC);
 		easyParams.SetDelayTime(0.1f);
 		easyParams.SetOpacity(0f, 1f);
@@ -99,7 +99,7 @@ public class CConflictLogoutPrompt : CBloodWindow
 		EasyParams easyParams = new EasyParams(this, EasyLib.EMethod.IN_BACK);
 		// Closing reverses the opening path, and IN_BACK pulls up briefly before dropping. The
 		// delay equals DLG_MOVE_TIME_SEC, so the drop starts 0.7 s after the call.
-		easyParams.SetMoving((float)this.Left(), (float)this.Top(), (float)this.Left(), (float)base.Parent().Height());
+		easyParams.SetMoving(this.Left(), this.Top(), this.Left(), base.Parent().Height());
 		easyParams.SetFullTime(DLG_MOVE_TIME_SEC);
 		easyParams.SetDelayTime(DLG_MOVE_TIME_SEC);
 		easyParams.SetOpacity(1f, 0f);
