@@ -30,52 +30,52 @@ public class DRADARIA_GPSHud : Window
 
     public override void Init()
     {
-        // Bars are laid out left to right; num is the running x of the next bar's left edge.
-        int num = (int)HUD_OFFSET_X;
+        // Bars are laid out left to right; x is the running left edge of the next bar.
+        int x = (int)HUD_OFFSET_X;
         if (!m_bIsLite)
         {
             m_pMoneyBar = new DRADARIA_ProgressBar(0, (int)MONEY_WIDTH, -1);
-            m_pMoneyBar.SetCorner(num, (int)HUD_OFFSET_Y);
+            m_pMoneyBar.SetCorner(x, (int)HUD_OFFSET_Y);
             m_pMoneyBar.SetDisplayMode(5);
             m_pMoneyBar.SetTextAlign(TextAlign.TEXT_ALIGN_RIGHT);
             m_pMoneyBar.SetCurrValue(DRADARIA_Player.GetInstance().GetMoney());
             m_pMoneyBar.SetDescImage("IDB_HUD_ICON_MONEY");
-            m_pMoneyBar.setCommand(GlobalEventIds.EventId_MoneyBarPressed, null, null, null);
+            m_pMoneyBar.setCommand(3436865650u, null, null, null);
             AddToFront(m_pMoneyBar);
 
             // Spacing is negative, so neighbouring bars overlap slightly.
-            num += m_pMoneyBar.Width() + (int)HUD_SPACING_X;
+            x += m_pMoneyBar.Width() + (int)HUD_SPACING_X;
 
             m_pCreditsBar = new DRADARIA_ProgressBar(0, (int)CREDITS_WIDTH, -1);
-            m_pCreditsBar.SetCorner(num, (int)HUD_OFFSET_Y);
+            m_pCreditsBar.SetCorner(x, (int)HUD_OFFSET_Y);
             m_pCreditsBar.SetDisplayMode(5);
             m_pCreditsBar.SetTextAlign(TextAlign.TEXT_ALIGN_RIGHT);
             m_pCreditsBar.SetCurrValue(DRADARIA_Player.GetInstance().GetCredits());
             m_pCreditsBar.SetDescImage("IDB_HUD_ICON_CREDITS");
-            m_pCreditsBar.setCommand(GlobalEventIds.EventId_CreditsBarPressed, null, null, null);
+            m_pCreditsBar.setCommand(879522598u, null, null, null);
             AddToFront(m_pCreditsBar);
 
-            num += m_pCreditsBar.Width() + (int)HUD_SPACING_X;
+            x += m_pCreditsBar.Width() + (int)HUD_SPACING_X;
 
             m_pEnergyBar = new CEnergyProgressBar(0, (int)ENERGY_WIDTH);
-            m_pEnergyBar.SetCorner(num, (int)HUD_OFFSET_Y);
+            m_pEnergyBar.SetCorner(x, (int)HUD_OFFSET_Y);
             m_pEnergyBar.SetDescImage("IDB_HUD_ICON_ENERGY");
             m_pEnergyBar.SetMaxValue(DRADARIA_Player.GetInstance().GetMaxEnergy());
-            m_pEnergyBar.setCommand(GlobalEventIds.EventId_EnergyBarPressed, null, null, null);
+            m_pEnergyBar.setCommand(2486790502u, null, null, null);
             AddToFront(m_pEnergyBar);
 
-            num += m_pEnergyBar.Width() + (int)HUD_SPACING_X;
+            x += m_pEnergyBar.Width() + (int)HUD_SPACING_X;
 
-            CImageButton cImageButton = new CImageButton();
-            cImageButton.AddImage("IDB_GET_MORE_GAMES", 0, 0);
-            cImageButton.SetLayoutType(Window.ELayoutType.LT_ALIGN);
-            cImageButton.SetAlign(17);
-            cImageButton.setCommand(GlobalEventIds.EventId_ShowPlayheaven, null, null, null);
+            CImageButton moreGamesButton = new CImageButton();
+            moreGamesButton.AddImage("IDB_GET_MORE_GAMES", 0, 0);
+            moreGamesButton.SetLayoutType(Window.ELayoutType.LT_ALIGN);
+            moreGamesButton.SetAlign(17);
+            moreGamesButton.setCommand(1912075797u, null, null, null);
 
             // The notification anchor is computed only in the full HUD and is halved on VGA
             // screens.
-            m_notificationX = (uint)(cImageButton.Width() * 0.95f);
-            m_notificationY = (uint)(App.DGH().GetScreenHeight() - cImageButton.Height() * 0.87f);
+            m_notificationX = (uint)(moreGamesButton.Width() * 0.95f);
+            m_notificationY = (uint)(App.DGH().GetScreenHeight() - moreGamesButton.Height() * 0.87f);
             if (App.IsVGA())
             {
                 m_notificationX = m_notificationX >> 1;
@@ -88,47 +88,47 @@ public class DRADARIA_GPSHud : Window
         m_pXPBar.SetCurrValue(0);
         // Holds the bar at full length until UpdateXPBar sets real values.
         m_pXPBar.SetMaxValue(SCANS_BAR_WIDTH);
-        m_pXPBar.SetCorner(num, (int)HUD_OFFSET_Y);
+        m_pXPBar.SetCorner(x, (int)HUD_OFFSET_Y);
         // The lite HUD has only the XP bar and level badge, starting at the left offset and nudged
         // up.
         if (m_bIsLite)
         {
-            m_pXPBar.SetCorner(num, (int)HUD_OFFSET_Y - (int)new SScreenAdaptingConstant(3, 6));
+            m_pXPBar.SetCorner(x, (int)HUD_OFFSET_Y - (int)new SScreenAdaptingConstant(3, 6));
         }
         m_pXPBar.SetDescImage("IDB_HUD_ICON_EXP");
         UpdateXPBar();
         AddToFront(m_pXPBar);
         m_pXPBar.SetFlags(FLAG_USE_DISPLAY_CLIP_AREA);
 
-        num += m_pXPBar.Width();
+        x += m_pXPBar.Width();
 
         m_pLevelButton = new CImageButton();
         m_pLevelButton.AddImage("IDB_MAP_HUD_LEVEL_BG", 0, 0);
         // Centres the level badge vertically on the XP bar and horizontally on its right end.
-        int num2 = m_pXPBar.Top() + m_pXPBar.Height() / 2 - m_pLevelButton.Height() / 2;
+        int levelTop = m_pXPBar.Top() + m_pXPBar.Height() / 2 - m_pLevelButton.Height() / 2;
         m_pLevelButton.SetLayoutType(Window.ELayoutType.LT_SIMPLE);
-        m_pLevelButton.SetCorner(num - m_pLevelButton.Width() / 2, num2);
+        m_pLevelButton.SetCorner(x - m_pLevelButton.Width() / 2, levelTop);
         m_pLevelButton.SetText((XString)DRADARIA_Player.GetInstance().GetLvl().ToString(), 36, CFontMgr.GetInstance().GetFont(eGameFont.FONT_NAMES_28_WHITE), -3 * App.Scale(), 0);
         AddToFront(m_pLevelButton);
     }
 
     /// <summary>
     /// xp is the amount just gained, or -1 for a plain refresh. If the gain pushed the player past
-    /// the current level's start (xp2 - xp below xpForCurrentLvl), the bar is filled to 100 so the
-    /// animation reaches the end before wrapping to the new level.
+    /// the current level's start (playerXp - xp below xpForCurrentLvl), the bar is filled to 100 so
+    /// the animation reaches the end before wrapping to the new level.
     /// </summary>
     private void UpdateXPBar(int xp = -1)
     {
         if (m_pXPBar != null)
         {
-            int xp2 = DRADARIA_Player.GetInstance().GetXp();
+            int playerXp = DRADARIA_Player.GetInstance().GetXp();
             int xpForNextLvl = DRADARIA_Player.GetInstance().GetXpForNextLvl();
             int xpForCurrentLvl = DRADARIA_Player.GetInstance().GetXpForCurrentLvl();
             if (xpForNextLvl > 0 && xpForNextLvl > xpForCurrentLvl)
             {
-                m_pXPBar.SetCurrValue(xp2);
+                m_pXPBar.SetCurrValue(playerXp);
                 m_pXPBar.SetMaxValue(xpForNextLvl);
-                if (xp2 - xp < xpForCurrentLvl)
+                if (playerXp - xp < xpForCurrentLvl)
                 {
                     m_pXPBar.SetSpecialPercents((int)SCANS_BAR_WIDTH);
                 }
@@ -136,13 +136,13 @@ public class DRADARIA_GPSHud : Window
                 {
                     // Progress within the level on a 0..100 scale: at level start 1000, next 1500
                     // and xp 1250, this is 50.
-                    m_pXPBar.SetSpecialPercents((xp2 - xpForCurrentLvl) * SCANS_BAR_WIDTH / (xpForNextLvl - xpForCurrentLvl));
+                    m_pXPBar.SetSpecialPercents((playerXp - xpForCurrentLvl) * SCANS_BAR_WIDTH / (xpForNextLvl - xpForCurrentLvl));
                 }
             }
             else
             {
                 m_pXPBar.SetDisplayMode(1);
-                m_pXPBar.SetCurrValue(xp2);
+                m_pXPBar.SetCurrValue(playerXp);
                 m_pXPBar.SetSpecialPercents((int)SCANS_BAR_WIDTH);
             }
             if (m_bIsLite)
@@ -216,41 +216,41 @@ public class DRADARIA_GPSHud : Window
 
     public override void OnCommand(ref Event e)
     {
-        CRegularShop cRegularShop;
-        CRegularShop cRegularShop2;
+        CRegularShop energyShop;
+        CRegularShop creditsShop;
         switch (e.m_cmd)
         {
             // Money and credits bars both open the shop on the credits tab; taps are ignored
             // during the tutorial.
-            case GlobalEventIds.EventId_CreditsBarPressed:
-            case GlobalEventIds.EventId_MoneyBarPressed:
+            case 879522598u:
+            case 3436865650u:
                 {
                     if (App.TutorialManager().IsPlayerInTutorial())
                     {
                         break;
                     }
                     // The tunnel command goes out before the modal is added.
-                    WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_HideGPSMapTabs, null, null, null);
-                    cRegularShop2 = CRegularShop.GetInstance();
-                    cRegularShop2.SetTab(CShopWindow.ETab.TAB_CREDITS);
-                    App.GameLayer().AddModal(cRegularShop2);
+                    WindowApp.HandleTunnelCommand(1904871030u, null, null, null);
+                    creditsShop = CRegularShop.GetInstance();
+                    creditsShop.SetTab(CShopWindow.ETab.TAB_CREDITS);
+                    App.GameLayer().AddModal(creditsShop);
                     break;
                 }
-            case GlobalEventIds.EventId_ShowAdColonyVideo:
+            case 1912075794u:
                 {
                     AddModal(new CAdColonyWindow(false));
                     break;
                 }
-            case GlobalEventIds.EventId_EnergyBarPressed:
+            case 2486790502u:
                 {
                     if (App.TutorialManager().IsPlayerInTutorial())
                     {
                         break;
                     }
-                    WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_HideGPSMapTabs, null, null, null);
-                    cRegularShop = CRegularShop.GetInstance();
-                    cRegularShop.SetTab(CShopWindow.ETab.TAB_ENERGY);
-                    App.GameLayer().AddModal(cRegularShop);
+                    WindowApp.HandleTunnelCommand(1904871030u, null, null, null);
+                    energyShop = CRegularShop.GetInstance();
+                    energyShop.SetTab(CShopWindow.ETab.TAB_ENERGY);
+                    App.GameLayer().AddModal(energyShop);
                     break;
                 }
         }
