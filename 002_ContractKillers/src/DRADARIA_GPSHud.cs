@@ -108,7 +108,7 @@ public class DRADARIA_GPSHud : Window
         int levelTop = m_pXPBar.Top() + m_pXPBar.Height() / 2 - m_pLevelButton.Height() / 2;
         m_pLevelButton.SetLayoutType(Window.ELayoutType.LT_SIMPLE);
         m_pLevelButton.SetCorner(x - m_pLevelButton.Width() / 2, levelTop);
-        m_pLevelButton.SetText((XString)DRADARIA_Player.GetInstance().GetLvl().ToString(), 36, CFontMgr.GetInstance().GetFont(eGameFont.FONT_NAMES_28_WHITE), -3 * App.Scale(), 0);
+        m_pLevelButton.SetText(DRADARIA_Player.GetInstance().GetLvl().ToString(), 36, CFontMgr.GetInstance().GetFont(eGameFont.FONT_NAMES_28_WHITE), -3 * App.Scale(), 0);
         AddToFront(m_pLevelButton);
     }
 
@@ -130,7 +130,7 @@ public class DRADARIA_GPSHud : Window
                 m_pXPBar.SetMaxValue(xpForNextLvl);
                 if (playerXp - xp < xpForCurrentLvl)
                 {
-                    m_pXPBar.SetSpecialPercents((int)SCANS_BAR_WIDTH);
+                    m_pXPBar.SetSpecialPercents(SCANS_BAR_WIDTH);
                 }
                 else
                 {
@@ -143,7 +143,7 @@ public class DRADARIA_GPSHud : Window
             {
                 m_pXPBar.SetDisplayMode(1);
                 m_pXPBar.SetCurrValue(playerXp);
-                m_pXPBar.SetSpecialPercents((int)SCANS_BAR_WIDTH);
+                m_pXPBar.SetSpecialPercents(SCANS_BAR_WIDTH);
             }
             if (m_bIsLite)
             {
@@ -178,7 +178,7 @@ public class DRADARIA_GPSHud : Window
         if (m_pLevelButton != null && m_lastPlayerLevel != DRADARIA_Player.GetInstance().GetLvl())
         {
             m_lastPlayerLevel = DRADARIA_Player.GetInstance().GetLvl();
-            m_pLevelButton.UpdateText((XString)m_lastPlayerLevel.ToString());
+            m_pLevelButton.UpdateText(m_lastPlayerLevel.ToString());
         }
         if (!m_bIsLite)
         {
@@ -191,8 +191,8 @@ public class DRADARIA_GPSHud : Window
             if (!m_pXPBar.IsAnimationRunning() && m_isXPBarAnimationStarted)
             {
                 m_isXPBarAnimationStarted = false;
-                SetLevelOnBar((int)DRADARIA_Player.GetInstance().GetLvl());
-                if ((double)m_pXPBar.GetSpecialPercents() >= 100.0 && !DRADARIA_Player.GetInstance().IsPlayerLevelMax())
+                SetLevelOnBar(DRADARIA_Player.GetInstance().GetLvl());
+                if (m_pXPBar.GetSpecialPercents() >= 100.0 && !DRADARIA_Player.GetInstance().IsPlayerLevelMax())
                 {
                     m_pXPBar.SetSpecialPercents(0);
                     UpdateXPBar();
