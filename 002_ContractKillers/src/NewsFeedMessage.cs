@@ -215,8 +215,8 @@ public class CNewsFeedManager
     public void MarkAllMessagesAsRead ()
     {
 	    // The size is read once; nothing is added or removed inside the loop.
-	    for ( int i = m_news.Size (), s = 0; s < i; s++ ) {
-		    m_news [ s ].bWasRead = true;
+	    for ( int count = m_news.Size (), i = 0; i < count; i++ ) {
+		    m_news [ i ].bWasRead = true;
 	    }
     }
     public void RemoveMessage ( SMessage pNews )
@@ -232,25 +232,25 @@ public class CNewsFeedManager
     }
     public int GetUnreadNonEmptyMessageCount ()
     {
-        int num = 0;
+        int count = 0;
         for ( int i = 0; i < m_news.Size (); i++ ) {
             // The placeholder is never counted even while unread, since it is never marked
             // otherwise until MarkAllMessagesAsRead.
             if ( !m_news [ i ].bWasRead && m_news [ i ].type != ENewsType.MESSAGE_TYPE_EMPTY ) {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
     public int GetUnreadNonEmptyMessageCount ( ENewsType type )
     {
-        int num = 0;
+        int count = 0;
         for ( int i = 0; i < m_news.Size (); i++ ) {
             if ( !m_news [ i ].bWasRead && m_news [ i ].type != ENewsType.MESSAGE_TYPE_EMPTY && m_news [ i ].type == type ) {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
     /// <summary>
     /// Counts read and unread alike, and counts placeholders when asked for MESSAGE_TYPE_EMPTY.
