@@ -1284,10 +1284,10 @@ public class MenuWindow : Window
             menu = p_menu;
             music = p_music;
             ticks = 0;
-            Window window2 = new TextWindow(ResString("IDS_LOADING"), CFontMgr.GetInstance().GetFont(eGameFont.FONT_WHITE));
-            window2.SetLayoutType(ELayoutType.LT_ALIGN);
-            window2.SetAlign(36);
-            AddToFront(window2);
+            Window loadingText = new TextWindow(ResString("IDS_LOADING"), CFontMgr.GetInstance().GetFont(eGameFont.FONT_WHITE));
+            loadingText.SetLayoutType(ELayoutType.LT_ALIGN);
+            loadingText.SetAlign(36);
+            AddToFront(loadingText);
         }
         
         public override void Init()
