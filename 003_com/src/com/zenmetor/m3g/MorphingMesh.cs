@@ -238,10 +238,10 @@ namespace com.zenmetor.m3g
                 // Non-colour components are signed, so an offset of 2^(bits−1) (128 or 32768)
                 // shifts them to unsigned before scaling. Colours are already unsigned and get no
                 // offset.
-                int num5 = (data == VertexBuffer.WhichData.COLORS) ? 0 : (((int) 1) << ((((int) element_size) * 8) - 1));
+                int offset = (data == VertexBuffer.WhichData.COLORS) ? 0 : (((int) 1) << ((((int) element_size) * 8) - 1));
                 this.m_scratch.SetCount(vertexComponentCount);
                 System.Array.Clear(this.m_scratch.GetStorage(), 0, this.m_scratch.Count);
-                float num6 = 0f;
+                float weightSum = 0f;
                 for (int i = 0; i < this.morphTargets.Length; i++)
                 {
                     float morphWeight = this.morphWeights[i];
@@ -270,23 +270,23 @@ namespace com.zenmetor.m3g
                         {
                             continue;
                         }
-                        num6 += morphWeight;
-                        this.morph_accumulate(array, vertexComponentCount, morphWeight, num5, element_size);
+                        weightSum += morphWeight;
+                        this.morph_accumulate(array, vertexComponentCount, morphWeight, offset, element_size);
                     }
                 }
                 // The base array gets the leftover weight 1 − Σw. For example weights 0.3 and 0.5
                 // leave 0.2 for the base, so the weights together always total one.
-                if (num6 != 1f)
+                if (weightSum != 1f)
                 {
-                    this.morph_accumulate(vertexArray, vertexComponentCount, 1f - num6, num5, element_size);
+                    this.morph_accumulate(vertexArray, vertexComponentCount, 1f - weightSum, offset, element_size);
                 }
-                VertexArray array3 = this.m_morpher.getArray(data);
-                if (((array3 == null) || (array3.ReadVertexCount() != vertexCount)) || ((array3.ReadComponentCount() != components) || (array3.ReadComponentType() != element_size)))
+                VertexArray morphed = this.m_morpher.getArray(data);
+                if (((morphed == null) || (morphed.ReadVertexCount() != vertexCount)) || ((morphed.ReadComponentCount() != components) || (morphed.ReadComponentType() != element_size)))
                 {
-                    array3 = new VertexArray(vertexCount, components, element_size);
+                    morphed = new VertexArray(vertexCount, components, element_size);
                 }
-                array3.SetComponentsClamped(0, vertexCount, this.m_scratch.GetStorage(), data == VertexBuffer.WhichData.COLORS);
-                return array3;
+                morphed.SetComponentsClamped(0, vertexCount, this.m_scratch.GetStorage(), data == VertexBuffer.WhichData.COLORS);
+                return morphed;
             }
             // If the base lacks this array, every target must lack it too, otherwise the morph
             // cannot be formed.
