@@ -238,7 +238,7 @@ namespace com.zenmetor.m3g
                 // Non-colour components are signed, so an offset of 2^(bits−1) (128 or 32768)
                 // shifts them to unsigned before scaling. Colours are already unsigned and get no
                 // offset.
-                int offset = (data == VertexBuffer.WhichData.COLORS) ? 0 : (((int) 1) << ((((int) element_size) * 8) - 1));
+                int offset = (data == VertexBuffer.WhichData.COLORS) ? 0 : (1 << (element_size * 8 - 1));
                 this.m_scratch.SetCount(vertexComponentCount);
                 System.Array.Clear(this.m_scratch.GetStorage(), 0, this.m_scratch.Count);
                 float weightSum = 0f;
