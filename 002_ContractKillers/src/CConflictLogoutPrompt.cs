@@ -18,8 +18,8 @@ public class CConflictLogoutPrompt : CBloodWindow
 		WindowTransparent names = new WindowTransparent();
 		CFont font = CFontMgr.GetInstance().GetFont(eGameFont.FONT_ITEMS_22_WHITE);
 		// A network this platform has no interface for has no alias.
-		CStrWChar facebookAlias = CNGS_Platform.GetInstance().getSocialInterface(2)?.getPlayerAlias() ?? (CStrWChar)"";
-		CStrWChar gameCenterAlias = CNGS_Platform.GetInstance().getSocialInterface(1)?.getPlayerAlias() ?? (CStrWChar)"";
+		CStrWChar facebookAlias = CNGS_Platform.GetInstance().getSocialInterface((int)SocialInterfaceIDs.NGS_SOCIAL_INTERFACE_FACEBOOK)?.getPlayerAlias() ?? (CStrWChar)"";
+		CStrWChar gameCenterAlias = CNGS_Platform.GetInstance().getSocialInterface((int)SocialInterfaceIDs.NGS_SOCIAL_INTERFACE_GAMECENTER)?.getPlayerAlias() ?? (CStrWChar)"";
 		XString facebookName = new XString();
 		XString gameCenterName = new XString();
 		// The name is converted only when the alias is non-empty. Otherwise the empty XString

@@ -40,7 +40,7 @@ public class DRADARIA_GPSHud : Window
             m_pMoneyBar.SetTextAlign(TextAlign.TEXT_ALIGN_RIGHT);
             m_pMoneyBar.SetCurrValue(DRADARIA_Player.GetInstance().GetMoney());
             m_pMoneyBar.SetDescImage("IDB_HUD_ICON_MONEY");
-            m_pMoneyBar.setCommand(3436865650u, null, null, null);
+            m_pMoneyBar.setCommand(GlobalEventIds.EventId_MoneyBarPressed, null, null, null);
             AddToFront(m_pMoneyBar);
 
             // Spacing is negative, so neighbouring bars overlap slightly.
@@ -52,7 +52,7 @@ public class DRADARIA_GPSHud : Window
             m_pCreditsBar.SetTextAlign(TextAlign.TEXT_ALIGN_RIGHT);
             m_pCreditsBar.SetCurrValue(DRADARIA_Player.GetInstance().GetCredits());
             m_pCreditsBar.SetDescImage("IDB_HUD_ICON_CREDITS");
-            m_pCreditsBar.setCommand(879522598u, null, null, null);
+            m_pCreditsBar.setCommand(GlobalEventIds.EventId_CreditsBarPressed, null, null, null);
             AddToFront(m_pCreditsBar);
 
             x += m_pCreditsBar.Width() + (int)HUD_SPACING_X;
@@ -61,7 +61,7 @@ public class DRADARIA_GPSHud : Window
             m_pEnergyBar.SetCorner(x, (int)HUD_OFFSET_Y);
             m_pEnergyBar.SetDescImage("IDB_HUD_ICON_ENERGY");
             m_pEnergyBar.SetMaxValue(DRADARIA_Player.GetInstance().GetMaxEnergy());
-            m_pEnergyBar.setCommand(2486790502u, null, null, null);
+            m_pEnergyBar.setCommand(GlobalEventIds.EventId_EnergyBarPressed, null, null, null);
             AddToFront(m_pEnergyBar);
 
             x += m_pEnergyBar.Width() + (int)HUD_SPACING_X;
@@ -70,7 +70,7 @@ public class DRADARIA_GPSHud : Window
             moreGamesButton.AddImage("IDB_GET_MORE_GAMES", 0, 0);
             moreGamesButton.SetLayoutType(Window.ELayoutType.LT_ALIGN);
             moreGamesButton.SetAlign(17);
-            moreGamesButton.setCommand(1912075797u, null, null, null);
+            moreGamesButton.setCommand(GlobalEventIds.EventId_ShowPlayheaven, null, null, null);
 
             // The notification anchor is computed only in the full HUD and is halved on VGA
             // screens.
@@ -222,32 +222,32 @@ public class DRADARIA_GPSHud : Window
         {
             // Money and credits bars both open the shop on the credits tab; taps are ignored
             // during the tutorial.
-            case 879522598u:
-            case 3436865650u:
+            case GlobalEventIds.EventId_CreditsBarPressed:
+            case GlobalEventIds.EventId_MoneyBarPressed:
                 {
                     if (App.TutorialManager().IsPlayerInTutorial())
                     {
                         break;
                     }
                     // The tunnel command goes out before the modal is added.
-                    WindowApp.HandleTunnelCommand(1904871030u, null, null, null);
+                    WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_HideGPSMapTabs, null, null, null);
                     creditsShop = CRegularShop.GetInstance();
                     creditsShop.SetTab(CShopWindow.ETab.TAB_CREDITS);
                     App.GameLayer().AddModal(creditsShop);
                     break;
                 }
-            case 1912075794u:
+            case GlobalEventIds.EventId_ShowAdColonyVideo:
                 {
                     AddModal(new CAdColonyWindow(false));
                     break;
                 }
-            case 2486790502u:
+            case GlobalEventIds.EventId_EnergyBarPressed:
                 {
                     if (App.TutorialManager().IsPlayerInTutorial())
                     {
                         break;
                     }
-                    WindowApp.HandleTunnelCommand(1904871030u, null, null, null);
+                    WindowApp.HandleTunnelCommand(GlobalEventIds.EventId_HideGPSMapTabs, null, null, null);
                     energyShop = CRegularShop.GetInstance();
                     energyShop.SetTab(CShopWindow.ETab.TAB_ENERGY);
                     App.GameLayer().AddModal(energyShop);
