@@ -12,7 +12,7 @@ namespace GameServer
     {
         public static void Main(string[] args)
         {
-            string settings = args.Length > 0 ? args[0] : "002_ContractKillers/XboxLIVESettings.xml";
+            string settings = args.Length > 0 ? args[0] : "ContractKillers/XboxLIVESettings.xml";
             Server server = new Server(ServicesUrl(settings));
             server.Log = Console.Out;
             if (args.Length > 1) server.GameVersion = Version.Parse(args[1]);
