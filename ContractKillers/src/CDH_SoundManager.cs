@@ -232,34 +232,31 @@ public class CDH_SoundManager : CClass
         }
 
         //Handle/and play music here         
-        if(!exclusive || !IsPlaying(resId))
-        {           
-            var sound = GetFromCache(resId);
-            // A sound played without precaching is loaded and cached on first play, so every later
-            // play of that ID reuses the same SSound.
-            if(sound == null)
-            {
-                sound = PrecacheAndGetSound(resId);
-            }
+        var sound = GetFromCache(resId);
+        // A sound played without precaching is loaded and cached on first play, so every later
+        // play of that ID reuses the same SSound.
+        if(sound == null)
+        {
+            sound = PrecacheAndGetSound(resId);
+        }
 
-            // A loop of an ID that is already tracked is stopped before its entry takes the new
-            // event ID, so no loop is left playing without an ID that can stop it.
-            if(loop && m_playingSounds.Contains(sound))
-            {
-                ICMediaPlayer.GetInstance().Stop(sound.eventId);
-            }
+        // A loop of an ID that is already tracked is stopped before its entry takes the new
+        // event ID, so no loop is left playing without an ID that can stop it.
+        if(loop && m_playingSounds.Contains(sound))
+        {
+            ICMediaPlayer.GetInstance().Stop(sound.eventId);
+        }
 
-            // The flag is rewritten on every play. An ID played as music and then as an effect
-            // switches which Stop-all method will stop it.
-            sound.isMusic = isMusic;
+        // The flag is rewritten on every play. An ID played as music and then as an effect
+        // switches which Stop-all method will stop it.
+        sound.isMusic = isMusic;
 
-            sound.eventId = ICMediaPlayer.GetInstance().Play(sound.pMedia, loopsToPlay);
+        sound.eventId = ICMediaPlayer.GetInstance().Play(sound.pMedia, loopsToPlay);
 
-            //Only add to be tracked by the sound manager if we actually want to stop it on error or the like
-            if(!m_playingSounds.Contains(sound))
-            {
-                m_playingSounds.AddElement(sound);
-            }
+        //Only add to be tracked by the sound manager if we actually want to stop it on error or the like
+        if(!m_playingSounds.Contains(sound))
+        {
+            m_playingSounds.AddElement(sound);
         }
     }
 
