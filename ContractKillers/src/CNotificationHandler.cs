@@ -532,7 +532,7 @@ public class CNotificationHandler
                     case 100:
                     {
                         CNGSMessageAward award = (CNGSMessageAward) message;                        
-                        if (!this.HasGiftMessageId(messageIds[i]))
+                        if (!this.m_giftMessageIds.Contains(messageIds[i]))
                         {
                             this.m_giftMessageIds.Add(messageIds[i]);
                         }
@@ -578,7 +578,7 @@ public class CNotificationHandler
                         CNGSMessageAward award = (CNGSMessageAward) message;                        
                         // The id is stored before the subtype check, so other subtypes also occupy
                         // a slot in the gift list.
-                        if (!this.HasGiftMessageId(messageIds[i]))
+                        if (!this.m_giftMessageIds.Contains(messageIds[i]))
                         {
                             this.m_giftMessageIds.Add(messageIds[i]);
                         }
@@ -871,18 +871,6 @@ public class CNotificationHandler
 
     private void showPopup(CStrWChar messageString)
     {
-    }
-
-    private bool HasGiftMessageId(long id)
-    {
-        for (int i = 0; i < this.m_giftMessageIds.Size(); i++)
-        {
-            if (this.m_giftMessageIds[i] == id)
-            {
-                return true;
-            }
-        }
-        return false;
     }
 
     // Fields
