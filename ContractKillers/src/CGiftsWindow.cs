@@ -33,9 +33,9 @@ public class CGiftsWindow : Window
         // dropped.
         for (int i = 0; i < gifts.Size(); ++i)
         {
-            // The loop index is a position in the filtered list, so it is mapped back to the
-            // manager's raw index, which the button and the use command expect.
-            Window button = CreateGiftButton(GetRawGiftIndex(i));
+            // The list holds only the shown gifts, so each gift's own index in the manager is
+            // taken, which the button and the use command expect.
+            Window button = CreateGiftButton(GetGiftIndex(gifts[i]));
             if (!giftsWindow.Add(button))
             {
                 giftsWindow = new CAutoArrangedWindow(WindowApp.Width(), (int)ARRANGED_WINDOW_HEIGHT);
@@ -99,15 +99,14 @@ public class CGiftsWindow : Window
     }
 
     /// <summary>
-    /// Maps a position in the filtered gift list to the manager's raw index.
+    /// The manager's index of a gift.
     /// </summary>
-    private int GetRawGiftIndex(int position)
+    private int GetGiftIndex(SGift gift)
     {
         CSocialGiftManager socialGiftManager = App.SocialGiftManager();
         for (int i = 0; i < socialGiftManager.GetGiftsCount(); ++i)
         {
-            SGift gift = socialGiftManager.GetGift(i);
-            if (gift != null && !gift.isHidden && position-- == 0)
+            if (socialGiftManager.GetGift(i) == gift)
                 return i;
         }
         return -1;
