@@ -251,7 +251,6 @@ public class CCollision {
             } else {
                 vec3 pNorm = penetration.Norm();
                 float lambda = pNorm.Dot(norm);
-                pNorm = penetration.Norm();
                 norm -= pNorm * lambda;
                 penetration += norm;
             }

@@ -178,7 +178,6 @@ public class CNGSServerRequest
 
 					timedOut.Dispose();
 				}
-				serverRequest = null;
 
 				//reset the timer
 				ms_timer = 0;

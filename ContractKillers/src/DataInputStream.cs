@@ -56,10 +56,8 @@ public class DataInputStream : CArrayInputStream
         SetEndian(true);
         uint length = ReadUInt16();
         // One extra byte holds a zero terminator; a length of 3 gives 4 bytes.
-        byte[] buffer = new byte[length + 1];
-        Read(buffer, length);
-        buffer[length] = 0;
-        Array.Copy(buffer, array, buffer.Length);
+        Read(array, length);
+        array[length] = 0;
 
         SetEndian(oldEndian);
     }
