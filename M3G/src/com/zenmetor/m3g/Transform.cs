@@ -84,7 +84,6 @@ namespace com.zenmetor.m3g
         public void transpose()
         {
             Matrix.Transpose();
-            Matrix.UpdateFlags();
         }
 
         /// <summary>
