@@ -75,10 +75,10 @@ public abstract class CAttackExecutor : IExecutor
         m_timer -= timeMS;
         if (m_timer <= 0)
         {
-            // ChangeState may call StartTimer, but ResetTimer runs right after and clears it, so a
-            // state reached from a timeout always waits for its animation.
-            ChangeState();
+            // The timer is cleared before ChangeState, so the next state sees no timer and a timer it
+            // starts itself stands.
             ResetTimer();
+            ChangeState();
         }
 
         // OnTakeCover is repeated every tick while hiding under a timer.
