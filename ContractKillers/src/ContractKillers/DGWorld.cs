@@ -319,6 +319,7 @@ namespace ContractKillers
 			m_effectsModels[(int)EGroundHitEffectType.GROUND_HIT_EFFECT_GROUND]	= (Node)wrldGround.find(SwerveHelper.Id("rootTransform"));
 			m_effectsModels[(int)EGroundHitEffectType.GROUND_HIT_EFFECT_DUST]		= (Node)wrldDust.find(SwerveHelper.Id("dummy_dustTransform"));
 			m_effectsModels[(int)EGroundHitEffectType.GROUND_HIT_EFFECT_WATER]	= (Node)wrldWater.find(SwerveHelper.Id("rootTransform"));
+			m_effectsModels[(int)EGroundHitEffectType.GROUND_HIT_EFFECT_BLAST]	= (Node)wrldBlast.find(SwerveHelper.Id("dummy_blastTransform"));
 
 			// Durations are in milliseconds and are compared against accumulated frame time in
 			// paintHitEffects.
