@@ -138,7 +138,7 @@ namespace com.zenmetor.shared
         /// </summary>
         /// <param name="dir">Vector receiving the normalized values.</param>
         /// <returns>the length of the original vector.</returns>
-        public float LenNorm(vec2 dir)
+        public float LenNorm(ref vec2 dir)
         {
             // One sqrt serves both the normalization and the returned length: sqrLen * (1 / len) =
             // len.
