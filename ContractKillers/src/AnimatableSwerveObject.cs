@@ -364,10 +364,10 @@ public class AnimatableSwerveObject : AnimatableObject
                                             // (w + accumulated). With two equal weights, k is 0.5
                                             // on the second track.
                                             int k = Fixed.div(weight, weightTotal);
-                                            // Flips q into the same hemisphere so the blend takes
-                                            // the short arc.
+                                            // Flips q into the same hemisphere (times -1, the same
+                                            // rotation) so the blend takes the short arc.
                                             if (QuaternionFixed.dot(curTargetChannelRotation[index], q) < 0)
-                                                QuaternionFixed.inverse(q);
+                                                QuaternionFixed.mul(q, new QuaternionFixed(-4096, 0, 0, 0));
                                             QuaternionFixed.interpolate(curTargetChannelRotation[index], q, k);
                                         }
                                         channelWeight[curTrackTargetChannelIndex] = weightTotal;
