@@ -638,7 +638,8 @@ public class CPlayerGameStats
 
 	/// <summary>
 	/// Counts the hit, and for pistol ammo raises the running pistol-hit count and its best. That
-	/// running count is reset only at hunt start. Stores the unit that was hit last.
+	/// running count restarts at hunt start and on a hit on another unit. Stores the unit that was
+	/// hit last.
 	/// </summary>
 	public void RegisterHit(CUnit unit, CDH_Weapon pWeapon)
 	{
@@ -647,6 +648,10 @@ public class CPlayerGameStats
 		if (pWeapon.GetActiveAmmo() != null &&
 		    pWeapon.GetActiveAmmo().getAmmoType() == new XString("pistol"))
 		{
+			if (unit != m_lastHitUnit)
+			{
+				m_pistolHitsOnePerson = 0;
+			}
 			m_pistolHitsOnePerson++;
 			if (m_pistolHitsOnePerson > m_pistolHitsOnePersonBest)
 			{

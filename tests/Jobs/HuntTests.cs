@@ -24,6 +24,12 @@ namespace Tests.Jobs
             int money = player.GetMoney(), xp = player.GetXp(), headshots = player.GetGameStats().GetHeadshotsNumber();
             // The boss's name in the before-hunt dialog and the informant's label are the configs' text, shown as it is.
             Assert.StartsWith(Window.ResString("IDS_DIALOG_NAME") + ": mission 1 boss\n", (string)player.LastBeforeHuntInfo().message);
+            // Pistol hits, two on the boss and one on another person: the best hits on one person is two (in a fresh record).
+            CPlayerGameStats stats = new CPlayerGameStats();
+            CUnit boss = ((CVector<CUnit>)GameAtMap.Field(hunt, typeof(CSwerveGame), "m_units")).ElementAt(0);
+            foreach (CUnit unit in new[] { boss, boss, (CUnit)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(CUnit)) })
+                stats.RegisterHit(unit, App.DGH().GetGamePlayManager().GetActiveWeapon());
+            Assert.Equal(2, stats.GetPistolHitsOnePersonBest());
 
             // The head shot, the result's OK, and the shop that the rebuilt map opens (on its ammo; on the weapon a level-up
             // unlocks, or none after a level-up that unlocks none), closed.
