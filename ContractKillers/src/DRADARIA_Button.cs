@@ -50,7 +50,7 @@ public class DRADARIA_Button : Window
                     if ((e.ParamsUint(0) >= 0) && (e.ParamsUint(0) < width) &&
                         (e.ParamsUint(1) >= 0) && (e.ParamsUint(1) < height) &&
                         (MathLib.Abs(m_pressedX - Parent().LocalToGlobalX(this.m_left)) < MAX_DRAG_DELTA * App.Scale()) &&
-                        (MathLib.Abs(m_pressedY - Parent().LocalToGlobalX(this.m_top)) < MAX_DRAG_DELTA * App.Scale()))
+                        (MathLib.Abs(m_pressedY - Parent().LocalToGlobalY(this.m_top)) < MAX_DRAG_DELTA * App.Scale()))
                     {
                         isUP = true;
                     }
@@ -76,7 +76,7 @@ public class DRADARIA_Button : Window
                     // Remembered so the release can tell whether the button itself was moved, for
                     // example by a scrolling parent, between press and release.
                     m_pressedX = Parent().LocalToGlobalX(this.m_left);
-                    m_pressedY = Parent().LocalToGlobalX(this.m_top);
+                    m_pressedY = Parent().LocalToGlobalY(this.m_top);
                     App.SoundManager().PlaySound("IDM_MENU_WINDOW_BUTTON", false, false);
                     OnPointerPressed(ref e);
                     e.Clear();
