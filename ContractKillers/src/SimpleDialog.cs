@@ -1046,7 +1046,7 @@ public class SimpleDialog : CDH_SoftkeysScreen
 	public void AddResourceItem(string id, int key = -1, int type = (int)DlgItemTypes.DLG_ITEM_TYPE_NORMAL)
 	{
 		// Resource rows are shown in upper case.
-		XString t = new XString(id).Upper();
+		XString t = new XString(ResString(id)).Upper();
 		AddItem(key, t, type);
 	}
 	public void AddResourceItem(string id, ref ImageRes imgSelected, ref ImageRes imgNonSelected, int key = -1, int type = (int)DlgItemTypes.DLG_ITEM_TYPE_NORMAL)
