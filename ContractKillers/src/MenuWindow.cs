@@ -137,7 +137,7 @@ public class MenuWindow : Window
             base.Init();
             // Broadcast that a menu dialog is opening, so the menu dialogs already shown close
             // themselves in OnCommand.
-            WindowApp.HandleTunnelCommand(0x49ad3e9c, SIMULATED_THIS_POINTER, null, null);
+            WindowApp.HandleTunnelCommand(0x49ad3e9c, this, null, null);
             InitRect();
         }
 
@@ -160,7 +160,7 @@ public class MenuWindow : Window
                 // This command is consumed so it does not travel further up the window chain.
                 e.Clear();
             }
-            else if (e.ParamsUint(0) != (uint)SIMULATED_THIS_POINTER)
+            else if (e.m_params[0] != (object)this)
             {
                 StartClosing();
             }
@@ -192,9 +192,9 @@ public class MenuWindow : Window
         public override void Init()
         {
             base.Init();
-            // Same broadcast as in BaseMenuDialog, except here the sender is compared by
-            // reference, so only this instance ignores it.
-            WindowApp.HandleTunnelCommand(0x49ad3e9c, SIMULATED_THIS_POINTER, null, null);
+            // Same broadcast as in BaseMenuDialog; the sender is compared by reference, so
+            // only this instance ignores it.
+            WindowApp.HandleTunnelCommand(0x49ad3e9c, this, null, null);
             // A temporary size lets the content be populated and measured; InitCenter and
             // AdjustByDefRect then set the real position and clamp the rect.
             SetSize(100, 100);
