@@ -1182,8 +1182,8 @@ public class SimpleDialog : CDH_SoftkeysScreen
 			return;
 		}
 
-		// Without rows, the text fills the whole inner height.
-		m_textArea.SetRect(m_sideSpace, m_topSpace + titleHeight, m_width - m_sideSpace * 2, m_height - m_bottomSpace - m_topSpace, true);
+		// Without rows, the text fills the whole inner height below the title.
+		m_textArea.SetRect(m_sideSpace, m_topSpace + titleHeight, m_width - m_sideSpace * 2, m_height - m_bottomSpace - m_topSpace - titleHeight, true);
 	}
 
 	public override void OnGetFocus()
