@@ -27,12 +27,11 @@ public class CObjectMapObject: CObjectMapValue
 		CObjectMapObject value = new CObjectMapObject();
 		for (int i = 0; i < m_values.Size(); i++)
 		{
-			// Values are cloned one by one, but the key list itself is shared with the clone, so
-			// adding entries to either object shifts the keys of the other.
+			// Values are cloned one by one; the clone gets its own key list below.
 			value.m_values.AddElement(m_values.ElementAt(i).clone());
 		}
 
-		value.m_keys = m_keys;
+		value.m_keys.AddAll(m_keys);
 		value.parent = null;
 		return value;
 	}

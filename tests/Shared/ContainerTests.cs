@@ -56,6 +56,22 @@ namespace Tests.Shared
         }
 
         [Fact]
+        public void ObjectMapKeepsEachKeyWithItsValueAfterTheClone()
+        {
+            CObjectMapObject original = new CObjectMapObject();
+            original.addEntry(new CStrWChar("a"), new CObjectMapString(new CStrWChar("1")));
+            CObjectMapObject copy = (CObjectMapObject)original.clone();
+            copy.addEntry(new CStrWChar("b"), new CObjectMapString(new CStrWChar("2")));
+            original.addEntry(new CStrWChar("c"), new CObjectMapString(new CStrWChar("3")));
+
+            Assert.Equal("c", original.getKeyAt(1).ToString());
+            Assert.Equal("3", ((CObjectMapString)original.getEntry(new CStrWChar("c"))).get().ToString());
+            Assert.Null(original.getEntry(new CStrWChar("b")));
+            Assert.Equal("2", ((CObjectMapString)copy.getEntry(new CStrWChar("b"))).get().ToString());
+            Assert.Null(copy.getEntry(new CStrWChar("c")));
+        }
+
+        [Fact]
         public void Vec3CrossIsRightHandedAndNormKeepsDirection()
         {
             vec3 z = new vec3(1, 0, 0).Cross(new vec3(0, 1, 0));
