@@ -68,6 +68,7 @@ public class CResBank
     public void addKeyset(string[] res_arr, int count)
     {
         TKeyset tKeyset = new TKeyset();
+        tKeyset.m_pKeyset = new CKeysetResource(res_arr[..count]);
 
         m_keysetsList.AddElement(tKeyset);
 
@@ -86,8 +87,8 @@ public class CResBank
             TKeyset tKeyset = m_keysetsList.ElementAt(i);
 
             // Releases only keysets fetched through the resource manager; ones holding their own
-            // data are skipped.
-            if (tKeyset.m_data == null && tKeyset.m_pKeyset != null)
+            // data or built from a name array (no resource id) are skipped.
+            if (tKeyset.m_data == null && tKeyset.m_pKeyset != null && tKeyset.m_resId != null)
             {
                 App.CRM().releaseResource(tKeyset.m_resId);
                 tKeyset.m_pKeyset = null;
@@ -215,7 +216,7 @@ public class CResBank
     {
         TKeyset tKeyset = m_keysetsList.ElementAt(0);
 
-        if (tKeyset.m_pKeyset != null)
+        if (tKeyset.m_pKeyset != null && tKeyset.m_resId != null)
         {
             App.CRM().releaseResource(tKeyset.m_resId);
             tKeyset.m_pKeyset = null;

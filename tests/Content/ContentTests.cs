@@ -32,6 +32,13 @@ namespace Tests.Content
 
                 SoundEffect silence = new Microsoft.Xna.Framework.Content.ContentManager(game.Services, "Content").Load<SoundEffect>("res/sounds/silence");
                 Assert.True(silence.Duration > System.TimeSpan.Zero);
+
+                // A bank queued from a name array starts loading and lets the queue go again.
+                CResBank bank = new CResBank();
+                bank.load(new string[] { "GPS_MAP_DESCRIPTION", "unused" }, 1);
+                Assert.Equal(eResBankState.BANK_LOAD_IN_PROGRESS, bank.GetState());
+                bank.removeAllKeysets();
+                Assert.Equal(eResBankState.BANK_LOAD_IDLE, bank.GetState());
                 DataLoader.Instance.UnloadContent();
             }
         }
