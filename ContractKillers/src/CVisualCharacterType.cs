@@ -440,9 +440,8 @@ public class CVisualCharacterType
         // Gender 0 means man; any other value means woman.
         m_bIsMan = (0 == genderID);
 
-        // The armor flag is read from the "gender" attribute, so it is true only when gender
-        // equals 1.
-        int armorID = CXmlHelper.GetAttributeValue(pNode, "gender").ToInt();
+        // The armor flag has its own "armor" attribute; a character without it has no armor.
+        int armorID = CXmlHelper.GetAttributeValueOrUseDefault(pNode, "armor", "0").ToInt();
         
         m_bHasBodyArmor = (1 == armorID);
         

@@ -33,6 +33,13 @@ namespace Tests.Content
                 SoundEffect silence = new Microsoft.Xna.Framework.Content.ContentManager(game.Services, "Content").Load<SoundEffect>("res/sounds/silence");
                 Assert.True(silence.Duration > System.TimeSpan.Zero);
 
+                // The armor flag is read apart from the gender: an armored man, then a woman without the attribute.
+                string character = "<visualCharacter name=\"c\"><info gender=\"{0}\" {1} /><model body=\"b\" head=\"h\" bodyTexture=\"t\" headTexture=\"t\" /><sounds /></visualCharacter>";
+                CVisualCharacterType armoredMan = new CVisualCharacterType(DataLoader.Instance.LoadDict(System.Text.Encoding.UTF8.GetBytes(string.Format(character, 0, "armor=\"1\"")), "visualCharacter"));
+                Assert.True(armoredMan.HasBodyArmor());
+                CVisualCharacterType woman = new CVisualCharacterType(DataLoader.Instance.LoadDict(System.Text.Encoding.UTF8.GetBytes(string.Format(character, 1, "")), "visualCharacter"));
+                Assert.False(woman.HasBodyArmor());
+
                 // A bank queued from a name array starts loading and lets the queue go again.
                 CResBank bank = new CResBank();
                 bank.load(new string[] { "GPS_MAP_DESCRIPTION", "unused" }, 1);
