@@ -233,6 +233,10 @@ namespace Tests.M3G
             var copiedMesh = Assert.IsType<Mesh>(copy.find(42));
             Assert.NotSame(scene.Mesh, copiedMesh);
             Assert.Same(scene.Vertices, copiedMesh.getVertexBuffer());
+            Appearance original = scene.Mesh.getAppearance(0);
+            Assert.Same(original, copiedMesh.getAppearance(0));
+            copiedMesh.setAppearance(0, new Appearance());
+            Assert.Same(original, scene.Mesh.getAppearance(0));
             var xyz = new float[3];
             copy.getTranslation(xyz);
             Assert.Equal(-5f, xyz[2]);

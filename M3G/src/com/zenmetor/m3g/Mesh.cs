@@ -134,8 +134,8 @@ namespace com.zenmetor.m3g
         }
 
         /// <summary>
-        /// The copy gets the same vertex buffer and the same Submesh objects, not new ones. Calling
-        /// setAppearance on the copy therefore also changes the submesh seen by the original.
+        /// The copy gets the same vertex buffer and its own Submesh objects that share the index
+        /// buffers and appearances, so setAppearance on the copy leaves the original as it is.
         /// </summary>
         internal Mesh(Mesh mesh)
             : base(mesh)
@@ -149,7 +149,10 @@ namespace com.zenmetor.m3g
             else
             {
                 this.submeshes = new List<Submesh>(tmp.Count);
-                this.submeshes.AddRange(tmp);
+                for (int i = 0; i < tmp.Count; ++i)
+                {
+                    this.submeshes.Add(new Submesh(tmp[i].Indices, tmp[i].Appearance));
+                }
             }
         }
 
