@@ -1046,7 +1046,7 @@ public class SimpleDialog : CDH_SoftkeysScreen
 	public void AddResourceItem(string id, int key = -1, int type = (int)DlgItemTypes.DLG_ITEM_TYPE_NORMAL)
 	{
 		// Resource rows are shown in upper case.
-		XString t = new XString(id).Upper();
+		XString t = new XString(ResString(id)).Upper();
 		AddItem(key, t, type);
 	}
 	public void AddResourceItem(string id, ref ImageRes imgSelected, ref ImageRes imgNonSelected, int key = -1, int type = (int)DlgItemTypes.DLG_ITEM_TYPE_NORMAL)
@@ -1182,8 +1182,8 @@ public class SimpleDialog : CDH_SoftkeysScreen
 			return;
 		}
 
-		// Without rows, the text fills the whole inner height.
-		m_textArea.SetRect(m_sideSpace, m_topSpace + titleHeight, m_width - m_sideSpace * 2, m_height - m_bottomSpace - m_topSpace, true);
+		// Without rows, the text fills the whole inner height below the title.
+		m_textArea.SetRect(m_sideSpace, m_topSpace + titleHeight, m_width - m_sideSpace * 2, m_height - m_bottomSpace - m_topSpace - titleHeight, true);
 	}
 
 	public override void OnGetFocus()
