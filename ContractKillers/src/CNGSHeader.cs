@@ -58,10 +58,10 @@ public class CNGSHeader
 		deviceModel = ICCore.GetPlatformIdentifier();
 		
 		string locale = "";
-		// The same string is passed to both detect calls and then copied into the fields.
-		ICCore.GetInstance().DetectLanguage(locale);
+		// Each detect call's answer is kept in the same string and then copied into its field.
+		locale = ICCore.GetInstance().DetectLanguage(locale);
 		deviceLocale = (CStrWChar)locale;
-		ICCore.GetInstance().DetectLocale(locale);
+		locale = ICCore.GetInstance().DetectLocale(locale);
 		deviceCountryCode = (CStrWChar)locale;
 	}
 	
