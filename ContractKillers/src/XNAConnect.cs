@@ -476,9 +476,9 @@ class XNAConnect
     {
         try
         {
+            m_isBusy = false;
             SignedInGamer gamer = Microsoft.Xna.Framework.GamerServices.Gamer.SignedInGamers[PlayerIndex.One];
             gamer.EndAwardAchievement(ar);
-            m_isBusy = false;
             // Each completion starts the next queued award; once the queue is empty the list is
             // refetched so earned flags update.
             if (m_pendingAchievements.Count() > 0)
