@@ -423,6 +423,12 @@ public class CNGSContentManager : CNGSServerObject
 
         errorHandlingStream.Close();
 
+        if (!bResult)
+        {
+            m_pContentHTTPrequest = null;
+            m_pContentHTTPtransport = null;
+        }
+
         return bResult;
     }
 
