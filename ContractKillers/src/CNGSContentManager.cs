@@ -550,7 +550,7 @@ public class CNGSContentManager : CNGSServerObject
     }
 
     /// <summary>
-    /// Example: client 42 with "save.dat" gives "GLUID42_save.dat". Upload and download must use
+    /// Example: client 42 with "save.dat" gives "GLUID42_save.dat". Upload, download and delete must use
     /// this same form to match.
     /// </summary>
     private CStrWChar generateFilename(int clientId, string filename)
@@ -561,9 +561,8 @@ public class CNGSContentManager : CNGSServerObject
     }
 
     /// <summary>
-    /// Returns 0 when busy. The filename is sent as given, without the per-user prefix that upload
-    /// and download add. The read counter is raised here and lowered in the delete response
-    /// handler.
+    /// Returns 0 when busy. The filename gets the same per-user prefix that upload and download
+    /// add. The read counter is raised here and lowered in the delete response handler.
     /// </summary>
     public uint DeleteContent(string filename)
     {
@@ -592,7 +591,7 @@ public class CNGSContentManager : CNGSServerObject
 
             objectMap.beginObject("content");
             objectMap.addEntry("gameid", new CObjectMapInt(hdr.gameId));
-            objectMap.addEntry("filename", new CObjectMapString(filename));
+            objectMap.addEntry("filename", new CObjectMapString(generateFilename(localUser.GetClientID(), filename)));
             objectMap.endObject();
         }
         objectMap.endObject();
