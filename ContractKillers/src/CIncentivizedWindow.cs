@@ -313,14 +313,13 @@ public class CIncentivizedWindow : CTextDialog
 			m_checkBoxes.RemoveAllElements();
 			int count = m_userNames.Size();
 			int row = 0;
-			// Rebuilt checkboxes use the name's overall index as their id, so selected ids from
-			// paged views are overall indices.
+			// Rebuilt checkboxes carry the friend ids kept beside the names, as AddFriend's do.
 			for (int i = pageId * 255; i < pageId * 255 + 255 && i < count; i++)
 			{
 				XString name = m_userNames.ElementAt(i);
-				CCheckBox cCheckBox = CreateCheckBox(name, i, row++);
+				CCheckBox cCheckBox = CreateCheckBox(name, m_checkBoxesIds.ElementAt(i), row++);
 				m_checkBoxes.AddElement(cCheckBox);
-				if (m_checkedIds.Contains(i))
+				if (m_checkedIds.Contains(m_checkBoxesIds.ElementAt(i)))
 				{
 					cCheckBox.SetChecked(true);
 				}

@@ -41,6 +41,13 @@ namespace Tests.Online
                 && contracts.LocalToGlobalY(contracts.Height()) <= friend.LocalToGlobalY(friend.Height()),
                 "lines at y " + name.LocalToGlobalY(0) + ", " + level.LocalToGlobalY(0) + ", " + contracts.LocalToGlobalY(0) + " in a row " + friend.Height() + " px high");
             Back(friends);
+
+            // A friend picker of 300 friends shows 255 a page; a friend ticked on the second page is chosen by their id.
+            CIncentivizedWindow picker = new CIncentivizedWindow(new XString("SEND"));
+            for (int i = 0; i < 300; i++) picker.AddFriend(new XString("Friend " + i), 1000 + i);
+            picker.ShowPage(1);
+            picker.SelectCheckBox(0);
+            Assert.Equal(1255, picker.GetSelectedIds()[0]);
         }
 
         // One gamer asks the other into the guild (the guild page's RECRUIT) and sends a gift from the gifts page; both
