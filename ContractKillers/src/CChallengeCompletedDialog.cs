@@ -10,8 +10,9 @@ class CChallengeCompletedDialog : CTextDialog
 {
 	private SMissionInviteMessage m_message = null;
 
-	public CChallengeCompletedDialog()
+	public CChallengeCompletedDialog(SMissionInviteMessage message)
 	{
+		m_message = message;
 		Window backgroundWindow = new Window(false);
 		m_backgroundImageWindow.AddToFront(backgroundWindow);
 		

@@ -3954,6 +3954,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 
 		HashTable<int, int> challengeId = new HashTable<int, int>();
 		HashTable<int, int> challengeIdToSenderId = new HashTable<int, int>();
+		HashTable<int, SMissionInviteMessage> challengeIdToMessage = new HashTable<int, SMissionInviteMessage>();
 		for (int i = 0; i < messages.Size(); i++)
 		{
 			SMissionInviteMessage msg = (SMissionInviteMessage)messages.ElementAt(i);
@@ -3974,6 +3975,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 					challengeId.Set(msg.missionId, ++value);
 
 					challengeIdToSenderId.Add(msg.missionId, msg.senderId);
+					challengeIdToMessage.Add(msg.missionId, msg);
 
 					pChallenge.FriendInvited(msg.senderId);
 					if (ENewsType.MESSAGE_TYPE_FRIEND_COMPLETED_CHALLENGE == newsType)
@@ -4039,7 +4041,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			CDialogWindow dialog = null;
 			if (ENewsType.MESSAGE_TYPE_FRIEND_COMPLETED_CHALLENGE == newsType)
 			{
-				dialog = new CChallengeCompletedDialog();
+				dialog = new CChallengeCompletedDialog(challengeIdToMessage.GetValue(mission));
 			}
 			else
 			{

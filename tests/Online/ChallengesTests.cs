@@ -141,9 +141,22 @@ namespace Tests.Online
             social.ChooseTheFriend(100);
             Assert.True(new GameAtMap(game.Applet).RunUntil(() => GameAtMap.Find<CIncentivizedWindow>(App.GameLayer(), w => true) == null, 300), GameAtMap.Chain(App.GameLayer()));
 
+            string sharer = CNGS.GetInstance().GetLocalUser().GetNickName().ToString();
             social.Restart(friend);
             social.Continue<Window>(w => false, 150);
             Assert.Equal(1, App.NewsFeedManager().GetNewsCount(ENewsType.MESSAGE_TYPE_CHALLENGE_INVITE));
+
+            // The friend completes the shared challenge: the sharer's next game says so, and its OK takes the news away.
+            CVector<SMessage> invites = new CVector<SMessage>();
+            App.NewsFeedManager().GetNewsByType(ENewsType.MESSAGE_TYPE_CHALLENGE_INVITE, ref invites);
+            App.ChallengeManager().GetChallengeById(((SMissionInviteMessage)invites[0]).missionId).ForceCompleteChallenge();
+            social.Sent();
+            social.Restart(sharer);
+            CTextDialog completed = social.Continue<CTextDialog>(w => w.GetType().Name == "CChallengeCompletedDialog", 600);
+            Assert.True(completed != null, GameAtMap.Chain(App.GameLayer()));
+            Assert.Equal(1, App.NewsFeedManager().GetNewsCount(ENewsType.MESSAGE_TYPE_FRIEND_COMPLETED_CHALLENGE));
+            ChallengesTests.Tap(game.Applet, (Window)GameAtMap.Field(completed, typeof(CDialogWindow), "m_positiveButton"));
+            Assert.Equal(0, App.NewsFeedManager().GetNewsCount(ENewsType.MESSAGE_TYPE_FRIEND_COMPLETED_CHALLENGE));
         }
     }
 

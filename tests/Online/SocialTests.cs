@@ -119,7 +119,7 @@ namespace Tests.Online
             Sent();
         }
 
-        void Sent()
+        internal void Sent()
         {
             for (int frame = 0; frame < 300 && CNGS.GetInstance().GetLocalUser().GetMessageQueue().isBusyWriting(); frame++) game.Applet.RunOneFrame();
         }
