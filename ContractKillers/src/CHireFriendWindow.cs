@@ -155,9 +155,9 @@ public class CHireFriendWindow : CTextDialog
         // With too few credits nothing happens.
         if (DRADARIA_Player.GetInstance().GetCredits() >= m_cost)
         {
-            // Create virtual friend
-            m_FriendInfo = App.VirtualFriendManager().GenerateVirtualFriend();
+            // Add the previewed friend, then create the next one to preview
             App.VirtualFriendManager().AddVirtualFriend(ref m_FriendInfo);
+            m_FriendInfo = App.VirtualFriendManager().GenerateVirtualFriend();
             
             // Log
             CGameAnalytics.logAssassinHired(1,m_cost);

@@ -48,6 +48,14 @@ namespace Tests.Online
             picker.ShowPage(1);
             picker.SelectCheckBox(0);
             Assert.Equal(1255, picker.GetSelectedIds()[0]);
+
+            // The hire window's hire keeps the friend it previews.
+            CHireFriendWindow hire = new CHireFriendWindow();
+            object previewed = GameAtMap.Field(hire, typeof(CHireFriendWindow), "m_FriendInfo");
+            Event press = new Event();
+            press.m_cmd = GlobalEventIds.EventId_HirePressed;
+            hire.OnCommand(ref press);
+            Assert.Same(previewed, App.VirtualFriendManager().GetFriend(App.VirtualFriendManager().GetFriendsCount() - 1));
         }
 
         // One gamer asks the other into the guild (the guild page's RECRUIT) and sends a gift from the gifts page; both
