@@ -3974,8 +3974,8 @@ public class DRADARIA_GPSMap : CBaseScreen,
 					int value = challengeId.GetValue(msg.missionId, 0);
 					challengeId.Set(msg.missionId, ++value);
 
-					challengeIdToSenderId.Add(msg.missionId, msg.senderId);
-					challengeIdToMessage.Add(msg.missionId, msg);
+					challengeIdToSenderId.Set(msg.missionId, msg.senderId);
+					challengeIdToMessage.Set(msg.missionId, msg);
 
 					pChallenge.FriendInvited(msg.senderId);
 					if (ENewsType.MESSAGE_TYPE_FRIEND_COMPLETED_CHALLENGE == newsType)
@@ -4022,7 +4022,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			senderName = friend.GetNickName().ToString();
 
 			int numChallenges = challengeId.GetValue(mission);
-			// Grouped news names one sender plus "N more". Example: 3 invites show the first
+			// Grouped news names one sender plus "N more". Example: 3 invites show the last
 			// sender and 2.
 			if (numChallenges > 1)
 			{

@@ -157,6 +157,19 @@ namespace Tests.Online
             Assert.Equal(1, App.NewsFeedManager().GetNewsCount(ENewsType.MESSAGE_TYPE_FRIEND_COMPLETED_CHALLENGE));
             ChallengesTests.Tap(game.Applet, (Window)GameAtMap.Field(completed, typeof(CDialogWindow), "m_positiveButton"));
             Assert.Equal(0, App.NewsFeedManager().GetNewsCount(ENewsType.MESSAGE_TYPE_FRIEND_COMPLETED_CHALLENGE));
+
+            // The sharer's games on two new installs share it once more each: the friend's next game shows both invitations.
+            for (int install = 0; install < 2; install++)
+            {
+                social.Restart(sharer);
+                friends = social.OpenFromTheBar(out tabs);
+                social.Tab(tabs, CFriendsWindow.ETabType.TAB_TYPE_COOPERATION);
+                ChallengesTests.Tap(game.Applet, GameAtMap.Find<StretchImageButton>(friends, b => GameAtMap.Command(b) == GlobalEventIds.EventId_ShowShareChallengeDialog));
+                social.ChooseTheFriend(100);
+            }
+            social.Restart(friend);
+            Assert.NotNull(social.Continue<CTextDialog>(w => w.GetType() == typeof(CTextDialog), 600));
+            Assert.Equal(2, App.NewsFeedManager().GetNewsCount(ENewsType.MESSAGE_TYPE_CHALLENGE_INVITE));
         }
     }
 
