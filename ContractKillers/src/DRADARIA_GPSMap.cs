@@ -3954,6 +3954,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 
 		HashTable<int, int> challengeId = new HashTable<int, int>();
 		HashTable<int, int> challengeIdToSenderId = new HashTable<int, int>();
+		HashTable<int, SMissionInviteMessage> challengeIdToMessage = new HashTable<int, SMissionInviteMessage>();
 		for (int i = 0; i < messages.Size(); i++)
 		{
 			SMissionInviteMessage msg = (SMissionInviteMessage)messages.ElementAt(i);
@@ -3973,7 +3974,8 @@ public class DRADARIA_GPSMap : CBaseScreen,
 					int value = challengeId.GetValue(msg.missionId, 0);
 					challengeId.Set(msg.missionId, ++value);
 
-					challengeIdToSenderId.Add(msg.missionId, msg.senderId);
+					challengeIdToSenderId.Set(msg.missionId, msg.senderId);
+					challengeIdToMessage.Set(msg.missionId, msg);
 
 					pChallenge.FriendInvited(msg.senderId);
 					if (ENewsType.MESSAGE_TYPE_FRIEND_COMPLETED_CHALLENGE == newsType)
@@ -4020,7 +4022,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			senderName = friend.GetNickName().ToString();
 
 			int numChallenges = challengeId.GetValue(mission);
-			// Grouped news names one sender plus "N more". Example: 3 invites show the first
+			// Grouped news names one sender plus "N more". Example: 3 invites show the last
 			// sender and 2.
 			if (numChallenges > 1)
 			{
@@ -4039,7 +4041,7 @@ public class DRADARIA_GPSMap : CBaseScreen,
 			CDialogWindow dialog = null;
 			if (ENewsType.MESSAGE_TYPE_FRIEND_COMPLETED_CHALLENGE == newsType)
 			{
-				dialog = new CChallengeCompletedDialog();
+				dialog = new CChallengeCompletedDialog(challengeIdToMessage.GetValue(mission));
 			}
 			else
 			{
