@@ -7,6 +7,7 @@ internal static class Program
         System.Environment.CurrentDirectory = System.AppContext.BaseDirectory;
         // A phone always has a named culture (CGameApp.OnInit reads its language); LANG=C gives the invariant one.
         if (System.Globalization.CultureInfo.CurrentCulture.Name == "") System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+        if (System.Globalization.CultureInfo.CurrentUICulture.Name == "") System.Globalization.CultureInfo.CurrentUICulture = new System.Globalization.CultureInfo("en-US");
         using (var game = new PXNA.CGameApplet()) game.Run();
     }
 }

@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Text.Json.Nodes;
 using Xunit;
 
 namespace Tests.Online
@@ -20,6 +22,11 @@ namespace Tests.Online
             Assert.True(user.isAuthenticated((int)SocialNetworkType.SNT_XBOXLIVE));
             Assert.True(user.GetClientID() > 0);
             Assert.Equal("Player", user.GetNickName().ToString());
+            // Each request's header carries the device's language and country, here of the en-US the game starts under.
+            string validate = game.Login.ToString().Split('\n').First(l => l.StartsWith("PUT /resources/user/validateuser/ "));
+            JsonNode device = JsonNode.Parse(validate.Substring(validate.IndexOf('{')))["payload"][0]["message"]["header"]["device"];
+            Assert.Equal("en", (string)device["locale"]);
+            Assert.Equal("US", (string)device["countryCode"]);
         }
     }
 }

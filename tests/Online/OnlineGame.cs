@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.IO.IsolatedStorage;
 using com.zenmetor.shared;
 using Microsoft.Xna.Framework.GamerServices;
@@ -18,6 +19,8 @@ namespace Tests.Online
         public readonly GameServer.Server Server;
         public PXNA.CGameApplet Applet;
         public DRADARIA_GPSMap Map;
+        // The requests the server was sent while the first start logged in, one a line.
+        public readonly StringWriter Login = new StringWriter();
         // Whether the game offered to play offline on its way to the map.
         public bool OfferedOffline;
 
@@ -27,8 +30,10 @@ namespace Tests.Online
             Environment.CurrentDirectory = AppContext.BaseDirectory;
             Forget();
             Server = new GameServer.Server(GameServer.Program.ServicesUrl("XboxLIVESettings.xml"));
+            Server.Log = TextWriter.Synchronized(Login);
             Server.Start();
             Start(null);
+            Server.Log = null;
             Assert.True(Map != null, "the city map never came to the front: " + GameAtMap.Chain(App.GameLayer()));
         }
 
@@ -40,6 +45,7 @@ namespace Tests.Online
         {
             // As Program.Main: the game sets the invariant culture, which has no name, at its start.
             if (CultureInfo.CurrentCulture.Name == "") CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            if (CultureInfo.CurrentUICulture.Name == "") CultureInfo.CurrentUICulture = new CultureInfo("en-US");
             Guide.SimulateTrialMode = false;
             Applet = new PXNA.CGameApplet();
             OfferedOffline = false;

@@ -46,12 +46,12 @@ namespace com.zenmetor.shared
         }
 
         /// <summary>
-        /// The device language ("en"). A string argument cannot be filled in, so the answer is the
-        /// return value.
+        /// The device language ("en"), of the UI culture: CGameApp.OnInit sets the thread's culture to
+        /// the invariant one. A string argument cannot be filled in, so the answer is the return value.
         /// </summary>
         public string DetectLanguage(string locale)
         {
-            return CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
+            return CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace com.zenmetor.shared
         /// </summary>
         public string DetectLocale(string locale)
         {
-            string name = CultureInfo.CurrentCulture.Name;
+            string name = CultureInfo.CurrentUICulture.Name;
             int dash = name.LastIndexOf('-');
             return dash < 0 ? "" : name.Substring(dash + 1);
         }
