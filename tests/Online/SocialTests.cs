@@ -40,6 +40,17 @@ namespace Tests.Online
             Assert.True(name.LocalToGlobalY(name.Height()) <= level.LocalToGlobalY(0) && level.LocalToGlobalY(level.Height()) <= contracts.LocalToGlobalY(0)
                 && contracts.LocalToGlobalY(contracts.Height()) <= friend.LocalToGlobalY(friend.Height()),
                 "lines at y " + name.LocalToGlobalY(0) + ", " + level.LocalToGlobalY(0) + ", " + contracts.LocalToGlobalY(0) + " in a row " + friend.Height() + " px high");
+            // With more rows the list scrolls: pressed on the friend's Target, dragged up so that the list and the button
+            // move with the finger, and released over it, the button starts no targetting mission (nor says no camera is free).
+            CFriendListWindow list = GameAtMap.Find<CFriendListWindow>(friends, w => true);
+            for (int i = 0; i < 5; i++) list.AddFriend((int)GameAtMap.Field(friend, typeof(CFriendWindow), "m_clientId"));
+            for (int frame = 0; frame < 10; frame++) game.Applet.RunOneFrame();
+            StretchImageButton target = GameAtMap.Find<StretchImageButton>(friend, b => true);
+            int top = target.LocalToGlobalY(0);
+            Window front = App.GameLayer().FrontChild();
+            GameAtMap.Drag(game.Applet, target.LocalToGlobalX(target.Width() / 2), top + target.Height() / 2, target.LocalToGlobalX(target.Width() / 2), top + target.Height() / 2 - 60);
+            Assert.True(top - target.LocalToGlobalY(0) >= 2 * DRADARIA_Button.MAX_DRAG_DELTA * App.Scale(), "the button moved from y " + top + " to " + target.LocalToGlobalY(0));
+            Assert.True(App.GameLayer().FrontChild() == front, "in front: " + GameAtMap.Chain(App.GameLayer()));
             Back(friends);
 
             // A friend picker of 300 friends shows 255 a page; a friend ticked on the second page is chosen by their id.
