@@ -70,6 +70,11 @@ public class CAchievementsWindow : CBaseScreen
         PopulateContentLayer();
     }
 
+    public override void OnClosed()
+    {
+        XNAConnect.AchievementsChanged -= new XNAConnect.AchievementsChangedEvent(XNAConnect_AchievementsChanged);
+    }
+
     protected void PopulateContentLayer()
     {
         CFont entryFont = CFontMgr.GetInstance().GetFont(eGameFont.FONT_NAMES_28_WHITE);

@@ -405,8 +405,8 @@ public class SimpleDialog : CDH_SoftkeysScreen
 			// search next
 			int n = ItemsNumber();
 			// This makes at most n attempts and wraps around both ends, so separators and
-			// non-selectable rows are skipped. If no row is selectable, the loop ends on whatever
-			// index it reached after n steps.
+			// non-selectable rows are skipped. If no row is selectable, the previous selection is
+			// kept.
 			for( i = 0; i < n; ++i)
 			{
 				if(m_selectedIndex < 0) m_selectedIndex = n-1;
@@ -416,6 +416,7 @@ public class SimpleDialog : CDH_SoftkeysScreen
 					break;
 				m_selectedIndex += diff;
 			}
+			if(i == n) m_selectedIndex = prev;
 
 			// Notifications and the click sound happen only when the selection really moves, so
 			// setting the same index again stays silent.

@@ -30,6 +30,10 @@ namespace Tests.Jobs
             Assert.Contains(lines, l => l.Name == entry.screenName && l.Description == (entry.IsEarned() ? entry.completedDescription : entry.description));
             game.Tap((Window)GameAtMap.Field(achievements, typeof(CBaseScreen), "m_pBackButton"));
             Assert.True(game.RunUntil(() => AtMap(), 300), GameAtMap.Chain(App.GameLayer()));
+            // The closed window no longer hangs on LIVE's achievements event (which would refill it at every change).
+            var changed = (System.Delegate)typeof(CAchievementsWindow).Assembly.GetType("XNAConnect")
+                .GetField("AchievementsChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            Assert.DoesNotContain(changed?.GetInvocationList() ?? new System.Delegate[0], d => d.Target == achievements);
 
             // Leaderboards: the LIVE stand-in's rows (a hunt writes them), or for a board nobody wrote, the dialog says so.
             TapIcon<CGPSLeaderboards>();
