@@ -507,15 +507,12 @@ public class CNGSContentManager : CNGSServerObject
     }
 
     /// <summary>
-    /// Ids and filename are stored before sending and read back when the download completes, so a
-    /// second call before completion overwrites them.
+    /// Ids and filename are stored once the request is sent and read back when the download
+    /// completes, so a call refused as busy leaves those of the running download alone.
     /// </summary>
     public bool GetContentFriend(int friendId, string filename)
     {
         var localUser = CNGS.GetInstance().GetLocalUser();
-
-        m_filename = filename; // for CallBack
-        m_currentZenmetorId = friendId;
 
         var hdr = new CNGSHeader();
 
@@ -546,7 +543,14 @@ public class CNGSContentManager : CNGSServerObject
         }
         objectMap.endObject();
 
-        return GetContent(objectMap, null);
+        if (!GetContent(objectMap, null))
+        {
+            return false;
+        }
+
+        m_filename = filename; // for CallBack
+        m_currentZenmetorId = friendId;
+        return true;
     }
 
     /// <summary>
