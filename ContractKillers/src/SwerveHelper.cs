@@ -554,7 +554,7 @@ public class SwerveHelper
     // Functions to full duplicate (change all IDs of duplicated model)
     public static Group FullObjectDuplicate(Group obj, int addUserId = 0)
     {
-        // duplicate() gives copies that still share appearances, textures and animation
+        // duplicate() gives copies that still share appearances, materials, textures and animation
         // controllers with the source. CopyAnimationsTracks then separates them so the copy can be
         // animated on its own.
         Group duplicated = (Group)obj.duplicate();
@@ -564,9 +564,9 @@ public class SwerveHelper
 
 	public static void CopyAnimationsTracks(Group source, Group dest, int add = 0)
 	{
-	    // The order matters. Appearances and textures are cloned first so that removing tracks
-	    // from the copy does not strip them from the source's shared objects. The tracks are then
-	    // rebuilt from the source.
+	    // The order matters. Appearances, materials and textures are cloned first so that removing
+	    // tracks from the copy does not strip them from the source's shared objects. The tracks
+	    // are then rebuilt from the source.
 	    SeparateAnimationAppearances_r(dest);
         RemoveAnimationTracks_r(dest);
         CVector<int> renamedControllersIds = new CVector<int>();
@@ -681,6 +681,12 @@ public class SwerveHelper
                     if (appearance != null)
                     {
                         appearance = (Appearance)appearance.duplicate();
+
+                        Material material = appearance.getMaterial();
+                        if (material != null)
+                        {
+                            appearance.setMaterial((Material)material.duplicate());
+                        }
 
                         int layerIndex = 0;
                         Texture2D tex = appearance.getTexture(layerIndex);

@@ -241,5 +241,43 @@ namespace Tests.M3G
             copy.getTranslation(xyz);
             Assert.Equal(-5f, xyz[2]);
         }
+
+        [Fact]
+        public void FullObjectDuplicateLeavesTheSourceMaterialItsAnimation()
+        {
+            var scene = new Scene();
+            var sequence = new KeyframeSequence(2, 3, KeyframeSequence.LINEAR);
+            sequence.setKeyframe(0, 0, new[] { 1f, 0f, 0f });
+            sequence.setKeyframe(1, 1000, new[] { 0f, 1f, 0f });
+            sequence.setDuration(1000);
+            var track = new AnimationTrack(sequence, AnimationTrack.DIFFUSE_COLOR);
+            track.setController(new AnimationController());
+            Material material = scene.Mesh.getAppearance(0).getMaterial();
+            material.addAnimationTrack(track);
+
+            SwerveHelper.FullObjectDuplicate(scene.Group);
+            scene.World.animate(1000);
+            // The source's track still turns its red diffuse (ARGB) green.
+            int diffuse = material.getColor(Material.DIFFUSE);
+            Assert.True((diffuse >> 16 & 0xFF) < 50 && (diffuse >> 8 & 0xFF) > 200, diffuse.ToString("X8"));
+        }
+
+        [Fact]
+        public void DisposingACopyOfAnImmutableImageOrItsSourceLeavesTheOtherDrawing()
+        {
+            var scene = new Scene();
+            var background = new Background();
+            scene.World.setBackground(background);
+            var image = new Image2D(Image2D.RGB, 1, 1, new byte[] { 0, 255, 0 });
+
+            ((Image2D)image.duplicate()).Dispose();
+            background.setImage(image);
+            Assert.Equal(new Color(0, 255, 0), At(Render(scene.World), 2, 2));
+
+            var copy = (Image2D)image.duplicate();
+            image.Dispose();
+            background.setImage(copy);
+            Assert.Equal(new Color(0, 255, 0), At(Render(scene.World), 2, 2));
+        }
     }
 }

@@ -29,6 +29,9 @@ namespace com.zenmetor.m3g
         private byte[] fAlphaMask;
         [ContentSerializer(ElementName = "Texture")]
         private XnaTexture2D fTexture;
+        // How many images use fTexture; copies of an immutable image share the texture and the count.
+        [ContentSerializerIgnore]
+        private int[] fTextureUsers = { 1 };
 
         internal enum Origin
         {
@@ -65,8 +68,8 @@ namespace com.zenmetor.m3g
             GC.SuppressFinalize(this);
         }
         /// <summary>
-        /// Only managed disposal releases the texture; the finalizer path does not touch it, since
-        /// it may already have been finalized.
+        /// Only managed disposal releases the texture, and only by the last image using it; the
+        /// finalizer path does not touch it, since it may already have been finalized.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -74,7 +77,8 @@ namespace com.zenmetor.m3g
             {
                 if (fTexture != null)
                 {
-                    fTexture.Dispose();
+                    if (--fTextureUsers[0] == 0)
+                        fTexture.Dispose();
                     fTexture = null;
                 }
             }
@@ -312,9 +316,11 @@ namespace com.zenmetor.m3g
                 fTexture.SetData<Color>(imageData);
             }
             else {
-                // The shared texture is then owned by both images, and disposing either one
-                // disposes it for both.
+                // The shared texture is then owned by both images, and only the last of them to be
+                // disposed disposes it.
                 fTexture = that.fTexture;
+                fTextureUsers = that.fTextureUsers;
+                fTextureUsers[0]++;
                 fAlphaMask = that.fAlphaMask;
             }
         }
