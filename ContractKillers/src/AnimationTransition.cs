@@ -74,8 +74,8 @@ public class AnimationTransition : AnimationListener
     {
         AnimationInstance ai = m_skeletonAnimObj.play(anim, weight, false);
 
-        // Looped animations are always listened to so their seek events can be filtered out in
-        // eventListener even when no outer listener exists.
+        // Looped animations are always listened to so their started and finished events can be filtered
+        // out in eventListener even when no outer listener exists.
         if(m_animListener != null || looped)
         {
             ai.addAnimationListener(this);
@@ -305,7 +305,7 @@ public class AnimationTransition : AnimationListener
     }
 
     /// <summary>
-    /// For looped animations, seek-to-start and seek-to-finish events from wrapping are swallowed;
+    /// For looped animations, the started and finished events (at the start and each wrap) are swallowed;
     /// other events reach the outer listener only while the animation is alive. An instance with no
     /// descriptor would make ad null here.
     /// </summary>

@@ -847,7 +847,7 @@ public class CNotificationHandler
         return false;
     }
 
-    public virtual bool HandleProfileDataFormatIncorrect(CStrWChar fn, CStrWChar subdirectory, byte[] newData, ref uint newSize)
+    public virtual bool HandleProfileDataFormatIncorrect(CStrWChar fn, CStrWChar subdirectory, ref byte[] newData, ref uint newSize)
     {
         return false;
     }

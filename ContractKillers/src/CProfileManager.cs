@@ -645,7 +645,7 @@ public class CProfileManager : CNGSServerObject
             {
                 byte[] newData = null;
                 filesize = 0;
-                if (CNGS.GetInstance().GetLocalUser().getNotificationHandler().HandleProfileDataFormatIncorrect(pGameData.getFilename(), CNGSUserCredentials.getSubDirectoryPath(clientId), newData, ref filesize) == true)
+                if (CNGS.GetInstance().GetLocalUser().getNotificationHandler().HandleProfileDataFormatIncorrect(pGameData.getFilename(), CNGSUserCredentials.getSubDirectoryPath(clientId), ref newData, ref filesize) == true)
                 {
                     // Also return the data
                     data = newData;
